@@ -1,0 +1,87 @@
+using System;
+using System.Windows;
+using System.Windows.Controls;
+using System.Windows.Media;
+using DashEditor.Views;
+using DashEditor.Model.Graphics;
+
+namespace DashEditor.Model.DisplayObjects
+{
+    public class DisplayLabel : DisplayTextObject
+    {
+        #region Events
+        public event OnLabelSizeChangedDelegate OnLabelSizeChanged = delegate (float a, float b) { };
+        #endregion
+
+        public DisplayLabel(ScreenView _screenParam, IGalvozaGraphicObject obj) : base(_screenParam, obj)
+        {
+            l = new Label();
+            l.Content = (this.GalvozaParent as GalvozaLabel).Text;
+            // The font family is looked up by name among the application's packed resources.
+            l.FontFamily = new FontFamily(new Uri("pack://application:,,,/"), ScreenView._doc.tableFonts[ScreenView._doc.CurrentConfigFontFamily].sName);
+            l.FontWeight = FontWeights.Thin;
+            l.FontSize = ScreenView._doc.tableFonts[iFontFamily].pSizes[iFontSizeType].iHeight;
+            l.Padding = new Thickness(0.0f);
+            l.Margin = new Thickness(0.0f);
+            SetColor(Colors.Black, Colors.White, Colors.Yellow, Colors.Orange, Colors.OrangeRed, Colors.Red, obj);
+            // The background and first colour are marked so SetColor's defaults are not used for
+            // them.
+            bOlCouleurFond = bOlCouleurS0 = true;
+        }
+
+        /// <summary>
+        /// Met a jour la taille du composant.
+        /// </summary>
+        public override bool SetSize()
+        {
+            // FontSizes is 1-based, hence the minus 1. A value of 0 would index out of range.
+            h = ScreenView._doc.tableFonts[ScreenView._doc.CurrentConfigFontFamily].pSizes[((GalvozaLabel)GalvozaParent).FontSizes - 1].iHeight;// hauteur;
+            // Width assumes a fixed-pitch font: glyph width multiplied by the character count.
+            w = ScreenView._doc.tableFonts[ScreenView._doc.CurrentConfigFontFamily].pSizes[((GalvozaLabel)GalvozaParent).FontSizes - 1].iWidth * l.Content.ToString().Length;// largeur;
+
+            // The new size is applied only if the whole label stays inside the canvas. Otherwise
+            // the user is warned, and false is returned with nothing changed.
+            if (PosX >= 0 && ((PosX + w) <= ScreenView.ObjectsCanvas.Width) && PosY >= 0 && ((PosY + h) <= ScreenView.ObjectsCanvas.Height))
+            {
+                Width = w;
+                Height = h;
+                // The size is truncated to ushort for the model.
+                GalvozaParent.Width = (ushort)w;
+                GalvozaParent.Height = (ushort)h;
+                OnLabelSizeChanged(w, h);//update the parent STATIC CLASS object.
+            }
+            else
+            {
+                MessageBox.Show(Application.Current.Resources["ComponentSizeErrorText"].ToString());
+                return false;
+            }
+
+            UpdateDisplay();
+            return true;
+        }
+
+
+        #region Display methods - UpdateDisplay()
+        public override void UpdateDisplay()
+        {
+            base.UpdateDisplay();
+
+            l.FontSize = ScreenView._doc.tableFonts[iFontFamily].pSizes[iFontSizeType].iHeight;
+
+            _color.R = (byte)((GalvozaParent.BG & 0xFF0000) >> 16);
+            _color.G = (byte)((GalvozaParent.BG & 0xFF00) >> 8);
+            _color.B = (byte)((GalvozaParent.BG) & 0xFF);
+            // The background takes alpha from the top byte of BG, while the foreground below is
+            // always opaque.
+            _color.A = (byte)((GalvozaParent.BG & 0xFF000000) >> 24);
+            l.Background = new SolidColorBrush(_color);
+            _color.R = (byte)((GalvozaParent.FG & 0xFF0000) >> 16);
+            _color.G = (byte)((GalvozaParent.FG & 0xFF00) >> 8);
+            _color.B = (byte)((GalvozaParent.FG) & 0xFF);
+            _color.A = 0xFF;
+            l.Foreground = new SolidColorBrush(_color);
+
+        }
+        #endregion
+    }
+}

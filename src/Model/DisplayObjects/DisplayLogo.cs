@@ -1,0 +1,97 @@
+using DashEditor.Model.Graphics;
+using DashEditor.Utils;
+using DashEditor.Views;
+using System;
+using System.IO;
+using System.Windows;
+using System.Windows.Media.Imaging;
+using System.Windows.Shapes;
+using Path = System.Windows.Shapes.Path;
+
+namespace DashEditor.Model.DisplayObjects
+{
+    /// <summary>
+    /// Display Logo, allow to add image to the screen.
+    /// </summary>
+    public class DisplayLogo : DisplayDrawingObject
+    {
+        #region Events
+        public event OnGraphicPathNeedsToBeUpdated OnGraphicPathNeedsUpdate = delegate (Path a) { };
+        public event OnDrawingObjectSetsMaskOrImage OnDrawingObjectSetsWithImage = delegate (BitmapImage a, double b, double c) { };
+        #endregion
+
+        public DisplayLogo(ScreenView _screenParam, IGalvozaGraphicObject obj) : base(_screenParam, obj)
+        {
+           
+        }
+
+        public void InitBitmaps()
+        {
+            // The default "Logo.bmp" is first copied from the application folder into the
+            // configuration folder. Every other name is expected to be there already.
+            if ((this.GalvozaParent as GalvozaLogo).imageName.Equals("Logo.bmp"))
+            {
+                SetMaskImage((this.GalvozaParent as GalvozaLogo).imageName, false);
+            }
+            else
+            {
+                SetMaskImage((this.GalvozaParent as GalvozaLogo).imageName, true);
+            }
+        }
+
+        #region Logos methods - SetMaskImage()
+        /// <summary>
+        /// Loads the logo and resizes the model to the image's pixel size. Any failure is logged
+        /// and shown to the user rather than thrown.
+        /// </summary>
+        internal void SetMaskImage(string v, bool SetByUserParam)
+        {
+            try
+            {
+                if (GalvozaParent.GetType() == typeof(GalvozaLogo))
+                {
+                    BitmapImage bi2 = new BitmapImage();
+                    (GalvozaParent as GalvozaLogo).imageName = v;
+
+                    if (SetByUserParam == false)
+                    {
+                        // FileMode.Create overwrites any copy already in the configuration folder.
+                        using (FileStream fs_inner = new FileStream(GalvozaPath.ROOT_PATH + "Logos\\" + v, FileMode.Open))
+                        {
+                            using (FileStream fs_externe = new FileStream(GalvozaPath.PATH_CONFIGS + ScreenView._doc.Config._configName + "\\Logos\\" + v, FileMode.Create))
+                            {
+                                fs_inner.CopyTo(fs_externe);
+                            }
+                        }
+
+                        bi2.BeginInit();
+                        bi2.UriSource = new Uri(GalvozaPath.ROOT_PATH + "Logos\\" + v);
+                        // OnLoad reads the whole file at once, so the file is not kept locked
+                        // afterwards.
+                        bi2.CacheOption = BitmapCacheOption.OnLoad;
+                        bi2.EndInit();
+                    }
+                    else
+                    {
+                        bi2.BeginInit();
+                        bi2.UriSource = new Uri(GalvozaPath.PATH_CONFIGS + ScreenView._doc.Config._configName + "\\Logos\\" + v);
+                        bi2.CacheOption = BitmapCacheOption.OnLoad;
+                        bi2.EndInit();
+                    }
+
+                    GalvozaParent.Width = (ushort)bi2.Width;
+                    GalvozaParent.Height = (ushort)bi2.Height;
+                    OnDrawingObjectSetsWithImage(bi2, bi2.Width, bi2.Height);
+                }
+            }
+            catch (Exception ex)
+            {
+                GalvozaLogger.Log("[MovableObject].SetMaskImage() : " + ex.Message);
+                GalvozaLogger.Flush();
+                MessageBox.Show(ex.Message.ToString());
+            }
+        }
+
+        #endregion
+    }
+}

@@ -1,0 +1,7 @@
+namespace DashEditor.Views
+{
+    /// <summary>
+    /// Carries no arguments, so the released object is not passed to handlers.
+    /// </summary>
+    public delegate void GraphicObjectReleased();
+}
