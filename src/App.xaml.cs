@@ -1,0 +1,8 @@
+using System.Windows;
+
+namespace DashEditor
+{
+    public partial class App : Application
+    {
+    }
+}
