@@ -52,7 +52,7 @@ namespace DashEditor
 
         #region Public Events
 
-        public event GalvozaDeleteScreenDelegate OnScreenDeleted = delegate { };
+        public event XapDeleteScreenDelegate OnScreenDeleted = delegate { };
 
         //Country culture to select the language
         public string LangueSelected = "";
@@ -299,8 +299,8 @@ namespace DashEditor
 
                     // The thumbnail image is painted as the background of the first StackPanel in
                     // the item's template, the tile declared in the XAML.
-                    StackPanel st = this.FindFirstElementInVisualTree<StackPanel>(sw);
-                    st.Background = new ImageBrush(image);
+                    StackPanel st = sw == null ? null : this.FindFirstElementInVisualTree<StackPanel>(sw);
+                    if (st != null) st.Background = new ImageBrush(image);
                     break;
                 }
                 index++;
@@ -336,7 +336,7 @@ namespace DashEditor
             GalvozaStates.IsPnlPropertiesOpen = true;
 
             //set then object to update on the PropertyGrid
-            _propertyGrid.SelectedObject = _ScreenView.DraggingObject.ObjDisplayed.GalvozaParent;
+            _propertyGrid.SelectedObject = _ScreenView.DraggingObject.ObjDisplayed.XapParent;
 
             // On an RTCM ECU the data is looked up across all tables of the RTCM dictionary. If a
             // name appears in several tables, the last match wins.
@@ -346,14 +346,14 @@ namespace DashEditor
 
                 foreach (KeyValuePair<int, ObservableCollection<GalvozaDataVals>> item in _document.Config.ListeRTCMDataTable.ListeRTCMDataTable)
                 {
-                    if (item.Value.Any(x => x.Name == (_ScreenView.DraggingObject.ObjDisplayed.GalvozaParent).Data))
+                    if (item.Value.Any(x => x.Name == (_ScreenView.DraggingObject.ObjDisplayed.XapParent).Data))
                     {
-                        datas = item.Value.First(x => x.Name == (_ScreenView.DraggingObject.ObjDisplayed.GalvozaParent).Data);
+                        datas = item.Value.First(x => x.Name == (_ScreenView.DraggingObject.ObjDisplayed.XapParent).Data);
                     }
                 }
                 // The simulation slider is only shown when the object has a data name that exists
                 // in the tables. Otherwise the "No Data" label replaces it.
-                if (((_ScreenView.DraggingObject.ObjDisplayed.GalvozaParent).Data != null && datas != null))
+                if (((_ScreenView.DraggingObject.ObjDisplayed.XapParent).Data != null && datas != null))
                 {
                     sliderValue.Visibility = Visibility.Visible;
                     lblValueSlideBar.Visibility = Visibility.Visible;
@@ -367,7 +367,7 @@ namespace DashEditor
                 }
             }
             else
-            if ((_ScreenView.DraggingObject.ObjDisplayed.GalvozaParent).Data != null && _document.Config.ListeDataTable.ListeDataTable.Any(x => x.Name == (_ScreenView.DraggingObject.ObjDisplayed.GalvozaParent).Data))
+            if ((_ScreenView.DraggingObject.ObjDisplayed.XapParent).Data != null && _document.Config.ListeDataTable.ListeDataTable.Any(x => x.Name == (_ScreenView.DraggingObject.ObjDisplayed.XapParent).Data))
             {
                 sliderValue.Visibility = Visibility.Visible;
                 lblValueSlideBar.Visibility = Visibility.Visible;
@@ -544,7 +544,7 @@ namespace DashEditor
             ScreenViewGrid.Width = _document._ConfigSettings.ScreenWidth;
             ScreenViewGrid.Height = _document._ConfigSettings.ScreenHeight;
             //Window size
-            if (ScreenViewGrid.Height > 1300)
+            if (ScreenViewGrid.Width > 1300)
                 Width = ScreenViewGrid.Width + 500;
             if (ScreenViewGrid.Height + 200 > 705.0)
                 Height = ScreenViewGrid.Height + 200;
@@ -693,7 +693,7 @@ namespace DashEditor
                     }
                     else
                     {
-                        datas = _document.Config.ListeDataTable.ListeDataTable.First(x => x.Name == changedItem.Value.ToString());
+                        datas = _document.Config.ListeDataTable.ListeDataTable.FirstOrDefault(x => x.Name == changedItem.Value.ToString());
                     }
 
                     //display the linked Data in the data grid and the simulation slider
@@ -1097,7 +1097,7 @@ namespace DashEditor
 
         private void DuplicateScreen()
         {
-            if (screenToDelete == null)
+            if (screenToDelete == null || _document.Situation.ScreenList.Count >= 30 || _document.Situation.ScreenList.Any(x => x.Name == screenToDelete.Name + "_Copy"))
                 return;
 
             // The copy is named after the source plus "_Copy". It shares the same BackgroundImage
@@ -1151,7 +1151,7 @@ namespace DashEditor
 
         private void getNewScreenWindow(bool fromTopMenu, String actionParam)
         {
-            GalvozaNewScreen newScreenWin = new GalvozaNewScreen(_document, this, actionParam);
+            XapNewScreen newScreenWin = new XapNewScreen(_document, this, actionParam);
             newScreenWin.WindowStartupLocation = WindowStartupLocation.Manual;
 
             //position the window if the call is from the top menu
@@ -1849,7 +1849,7 @@ namespace DashEditor
         {
             //landing the cursor escape off the component-board
             if (e.Key == Key.Escape) { _ScreenView_ObjReleased(); }
-            if (e.Key == Key.Left || e.Key == Key.Right || e.Key == Key.Up || e.Key == Key.Down)
+            if ((e.Key == Key.Left || e.Key == Key.Right || e.Key == Key.Up || e.Key == Key.Down) && !(e.OriginalSource is TextBox))
             {
                 _ScreenView.MoveKeyDown(e.Key);
             }
@@ -1865,12 +1865,13 @@ namespace DashEditor
             }
             // Delete removes only the first selected object, from both the view and the document,
             // then returns to the tools panel.
-            if (e.Key == Key.Delete)
+            if (e.Key == Key.Delete && !(e.OriginalSource is TextBox))
             {
                 if (_ScreenView.SelectedObjects.Count > 0)
                 {
-                    _ScreenView.RemoveObjectFromView(_ScreenView.SelectedObjects[0]);
-                    _ScreenView._doc.RemoveObjectFromDocument(_ScreenView.SelectedObjects[0].ObjDisplayed.GalvozaParent);
+                    MovableObject selectedObject = _ScreenView.SelectedObjects[0];
+                    _ScreenView.RemoveObjectFromView(selectedObject);
+                    _ScreenView._doc.RemoveObjectFromDocument(selectedObject.ObjDisplayed.XapParent);
                 }
                 _ScreenView_ObjReleased();
             }

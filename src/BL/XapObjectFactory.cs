@@ -19,72 +19,72 @@ namespace DashEditor.BL
         /// Dispatch uses the exact type, so a subclass of a listed type matches none of these
         /// branches and nothing is made.
         /// </summary>
-        public void MakeComponent(IXapGraphicObject obj, ScreenView ScreenView, int layerIndex, ushort pX, ushort pY, bool Dropped)
+        public void MakeComponent(IGalvozaGraphicObject obj, ScreenView ScreenView, int layerIndex, ushort pX, ushort pY, bool Dropped)
         {
-            if (obj.GetType() == typeof(XapLabel))
+            if (obj.GetType() == typeof(GalvozaLabel))
             {
                 MakeLabel(obj, ScreenView, layerIndex, pX, pY, Dropped);
             }
 
-            if (obj.GetType() == typeof(XapDigit))
+            if (obj.GetType() == typeof(GalvozaDigit))
             {
                 MakeDigit(obj, ScreenView, layerIndex, pX, pY, Dropped);
             }
 
-            if (obj.GetType() == typeof(XapBarGraph))
+            if (obj.GetType() == typeof(GalvozaBarGraph))
             {
                 MakeBarGraph(obj, ScreenView, layerIndex, pX, pY, Dropped);
             }
 
-            if (obj.GetType() == typeof(XapProgressBar))
+            if (obj.GetType() == typeof(GalvozaProgressBar))
             {
                 MakeProgressBar(obj, ScreenView, layerIndex, pX, pY, Dropped);
             }
 
-            if (obj.GetType() == typeof(XapGauge))
+            if (obj.GetType() == typeof(GalvozaGauge))
             {
                 MakeGauge(obj, ScreenView, layerIndex, pX, pY, Dropped);
             }
 
-            if (obj.GetType() == typeof(XapNeedle))
+            if (obj.GetType() == typeof(GalvozaNeedle))
             {
                 MakeNeedle(obj, ScreenView, layerIndex, pX, pY, Dropped);
             }
 
-            if (obj.GetType() == typeof(XapMask))
+            if (obj.GetType() == typeof(GalvozaMask))
             {
                 MakeMask(obj, ScreenView, layerIndex, pX, pY, Dropped);
             }
 
-            if (obj.GetType() == typeof(XapFrame))
+            if (obj.GetType() == typeof(GalvozaFrame))
             {
                 MakeFrame(obj, ScreenView, layerIndex, pX, pY, Dropped);
             }
 
-            if (obj.GetType() == typeof(XapLogo))
+            if (obj.GetType() == typeof(GalvozaLogo))
             {
                 MakeLogo(obj, ScreenView, layerIndex, pX, pY, Dropped);
             }
 
-            if (obj.GetType() == typeof(XapGmeter))
+            if (obj.GetType() == typeof(GalvozaGmeter))
             {
                 MakeGmeter(obj, ScreenView, layerIndex, pX, pY, Dropped);
             }
 
-            if (obj.GetType() == typeof(XapMap))
+            if (obj.GetType() == typeof(GalvozaMap))
             {
                 MakeMap(obj, ScreenView, layerIndex, pX, pY, Dropped);
             }
 
-            if (obj.GetType() == typeof(XapComposite))
+            if (obj.GetType() == typeof(GalvozaComposite))
             {
                 MakeComposite(obj, ScreenView, layerIndex, pX, pY, Dropped);
             }
         }
 
-        public void MakeLabel(IXapGraphicObject obj, ScreenView ScreenView, int layerIndex, ushort pX, ushort pY, bool Dropped)
+        public void MakeLabel(IGalvozaGraphicObject obj, ScreenView ScreenView, int layerIndex, ushort pX, ushort pY, bool Dropped)
         {
-            XapLabel RxLabel = (XapLabel)obj;
+            GalvozaLabel RxLabel = (GalvozaLabel)obj;
             // The control is added to the canvas before the move event is wired, and the position
             // is stored only on a drop.
             MovableObject movObj = new MovableObject(true, true, new Uri("pack://application:,,,/DashEditor;component/assets/Label.png", UriKind.Absolute), obj, ScreenView);
@@ -101,9 +101,9 @@ namespace DashEditor.BL
             }
         }
 
-        public void MakeDigit(IXapGraphicObject obj, ScreenView ScreenView, int layerIndex, ushort pX, ushort pY, bool Dropped)
+        public void MakeDigit(IGalvozaGraphicObject obj, ScreenView ScreenView, int layerIndex, ushort pX, ushort pY, bool Dropped)
         {
-            XapDigit RxDigit = (XapDigit)obj;
+            GalvozaDigit RxDigit = (GalvozaDigit)obj;
             MovableObject movObj = new MovableObject(true, true, new Uri("pack://application:,,,/DashEditor;component/assets/Digit.png", UriKind.Absolute), obj, ScreenView);
             RxDigit.Control = movObj;
             ScreenView.AddUserMovableToCanvasAt(movObj, pX, pY, layerIndex);
@@ -116,9 +116,9 @@ namespace DashEditor.BL
             }
         }
 
-        public void MakeBarGraph(IXapGraphicObject obj, ScreenView ScreenView, int layerIndex, ushort pX, ushort pY, bool Dropped)
+        public void MakeBarGraph(IGalvozaGraphicObject obj, ScreenView ScreenView, int layerIndex, ushort pX, ushort pY, bool Dropped)
         {
-            XapBarGraph RxBarGraph = (XapBarGraph)obj;
+            GalvozaBarGraph RxBarGraph = (GalvozaBarGraph)obj;
             MovableObject movObj = new MovableObject(true, true, new Uri("pack://application:,,,/DashEditor;component/assets/BarGraph.png", UriKind.Absolute), obj, ScreenView);
             RxBarGraph.Control = movObj;
             ScreenView.AddUserMovableToCanvasAt(movObj, pX, pY, layerIndex);
@@ -131,9 +131,9 @@ namespace DashEditor.BL
             }
         }
 
-        public void MakeProgressBar(IXapGraphicObject obj, ScreenView ScreenView, int layerIndex, ushort pX, ushort pY, bool Dropped)
+        public void MakeProgressBar(IGalvozaGraphicObject obj, ScreenView ScreenView, int layerIndex, ushort pX, ushort pY, bool Dropped)
         {
-            XapProgressBar RxProgressBar = (XapProgressBar)obj;
+            GalvozaProgressBar RxProgressBar = (GalvozaProgressBar)obj;
             MovableObject movObj = new MovableObject(true, true, new Uri("pack://application:,,,/DashEditor;component/assets/ProgressBar.png", UriKind.Absolute), obj, ScreenView);
             RxProgressBar.Control = movObj;
             ScreenView.AddUserMovableToCanvasAt(movObj, pX, pY, layerIndex);
@@ -146,7 +146,7 @@ namespace DashEditor.BL
             }
         }
 
-        public void MakeGauge(IXapGraphicObject obj, ScreenView ScreenView, int layerIndex, ushort pX, ushort pY, bool Dropped)
+        public void MakeGauge(IGalvozaGraphicObject obj, ScreenView ScreenView, int layerIndex, ushort pX, ushort pY, bool Dropped)
         {
             // A default size of 150x150 is set only for a new drop, so a loaded gauge keeps its
             // saved size.
@@ -155,7 +155,7 @@ namespace DashEditor.BL
                 obj.Width = 150;
                 obj.Height = 150;
             }
-            XapGauge RxGauge = (XapGauge)obj;
+            GalvozaGauge RxGauge = (GalvozaGauge)obj;
             MovableObject movObj = new MovableObject(true, true, new Uri("pack://application:,,,/DashEditor;component/assets/Gauge.png", UriKind.Absolute), obj, ScreenView);
             RxGauge.Control = movObj;
             ScreenView.AddUserMovableToCanvasAt(movObj, pX, pY, layerIndex);
@@ -168,14 +168,14 @@ namespace DashEditor.BL
                 _doc.Situation.AddObject(RxGauge);
             }
         }
-        public void MakeNeedle(IXapGraphicObject obj, ScreenView ScreenView, int layerIndex, ushort pX, ushort pY, bool Dropped)
+        public void MakeNeedle(IGalvozaGraphicObject obj, ScreenView ScreenView, int layerIndex, ushort pX, ushort pY, bool Dropped)
         {
             if (Dropped)
             {
                 obj.Width = 150;
                 obj.Height = 150;
             }
-            XapNeedle RxNeedle = (XapNeedle)obj;
+            GalvozaNeedle RxNeedle = (GalvozaNeedle)obj;
             MovableObject movObj = new MovableObject(true, true, new Uri("pack://application:,,,/DashEditor;component/assets/Needle.png", UriKind.Absolute), obj, ScreenView);
             RxNeedle.Control = movObj;
             ScreenView.AddUserMovableToCanvasAt(movObj, pX, pY, layerIndex);
@@ -188,7 +188,7 @@ namespace DashEditor.BL
             }
         }
 
-        public void MakeMask(IXapGraphicObject obj, ScreenView ScreenView, int layerIndex, ushort pX, ushort pY, bool Dropped)
+        public void MakeMask(IGalvozaGraphicObject obj, ScreenView ScreenView, int layerIndex, ushort pX, ushort pY, bool Dropped)
         {
             if (Dropped)
             {
@@ -196,7 +196,7 @@ namespace DashEditor.BL
                 obj.Width = 25;
                 obj.Height = 25;
             }
-            XapMask RxMask = (XapMask)obj;
+            GalvozaMask RxMask = (GalvozaMask)obj;
             MovableObject movObj = new MovableObject(true, true, new Uri("pack://application:,,,/DashEditor;component/assets/Mask.png", UriKind.Absolute), obj, ScreenView);
             RxMask.Control = movObj;
             ScreenView.AddUserMovableToCanvasAt(movObj, pX, pY, layerIndex);
@@ -209,9 +209,9 @@ namespace DashEditor.BL
             }
         }
 
-        public void MakeFrame(IXapGraphicObject obj, ScreenView ScreenView, int layerIndex, ushort pX, ushort pY, bool Dropped)
+        public void MakeFrame(IGalvozaGraphicObject obj, ScreenView ScreenView, int layerIndex, ushort pX, ushort pY, bool Dropped)
         {
-            XapFrame RxFrame = (XapFrame)obj;
+            GalvozaFrame RxFrame = (GalvozaFrame)obj;
             MovableObject movObj = new MovableObject(true, true, new Uri("pack://application:,,,/DashEditor;component/assets/Frame.png", UriKind.Absolute), obj, ScreenView);
             RxFrame.Control = movObj;
             ScreenView.AddUserMovableToCanvasAt(movObj, pX, pY, layerIndex);
@@ -224,9 +224,9 @@ namespace DashEditor.BL
             }
         }
 
-        public void MakeLogo(IXapGraphicObject obj, ScreenView ScreenView, int layerIndex, ushort pX, ushort pY, bool Dropped)
+        public void MakeLogo(IGalvozaGraphicObject obj, ScreenView ScreenView, int layerIndex, ushort pX, ushort pY, bool Dropped)
         {
-            XapLogo RxLogo = (XapLogo)obj;
+            GalvozaLogo RxLogo = (GalvozaLogo)obj;
             MovableObject movObj = new MovableObject(true, true, new Uri("pack://application:,,,/DashEditor;component/assets/Logo.png", UriKind.Absolute), obj, ScreenView);
             RxLogo.Control = movObj;
             ScreenView.AddUserMovableToCanvasAt(movObj, pX, pY, layerIndex);
@@ -239,14 +239,14 @@ namespace DashEditor.BL
             }
         }
 
-        public void MakeGmeter(IXapGraphicObject obj, ScreenView ScreenView, int layerIndex, ushort pX, ushort pY, bool Dropped)
+        public void MakeGmeter(IGalvozaGraphicObject obj, ScreenView ScreenView, int layerIndex, ushort pX, ushort pY, bool Dropped)
         {
             if (Dropped)
             {
                 obj.Width = 150;
                 obj.Height = 150;
             }
-            XapGmeter RxGmeter = (XapGmeter)obj;
+            GalvozaGmeter RxGmeter = (GalvozaGmeter)obj;
             // Gmeter, map and composite all reuse the Logo image.
             MovableObject movObj = new MovableObject(true, true, new Uri("pack://application:,,,/DashEditor;component/assets/Logo.png", UriKind.Absolute), obj, ScreenView);
             RxGmeter.Control = movObj;
@@ -260,14 +260,14 @@ namespace DashEditor.BL
             }
         }
 
-        public void MakeMap(IXapGraphicObject obj, ScreenView ScreenView, int layerIndex, ushort pX, ushort pY, bool Dropped)
+        public void MakeMap(IGalvozaGraphicObject obj, ScreenView ScreenView, int layerIndex, ushort pX, ushort pY, bool Dropped)
         {
             if (Dropped)
             {
                 obj.Width = 150;
                 obj.Height = 150;
             }
-            XapMap RxMap = (XapMap)obj;
+            GalvozaMap RxMap = (GalvozaMap)obj;
             MovableObject movObj = new MovableObject(true, true, new Uri("pack://application:,,,/DashEditor;component/assets/Logo.png", UriKind.Absolute), obj, ScreenView);
             RxMap.Control = movObj;
             ScreenView.AddUserMovableToCanvasAt(movObj, pX, pY, layerIndex);
@@ -280,9 +280,9 @@ namespace DashEditor.BL
             }
         }
 
-        public void MakeComposite(IXapGraphicObject obj, ScreenView ScreenView, int layerIndex, ushort pX, ushort pY, bool Dropped)
+        public void MakeComposite(IGalvozaGraphicObject obj, ScreenView ScreenView, int layerIndex, ushort pX, ushort pY, bool Dropped)
         {
-            XapComposite RxComponent = (XapComposite)obj;
+            GalvozaComposite RxComponent = (GalvozaComposite)obj;
             // A composite is neither placed on the canvas nor given a position here; the first
             // flag follows Dropped, not true.
             MovableObject movObj = new MovableObject(Dropped, true, new Uri("pack://application:,,,/DashEditor;component/assets/Logo.png", UriKind.Absolute), obj, ScreenView);

@@ -79,7 +79,7 @@ namespace CanTest
             Msg.LEN = dlcTrame;
             // Frames are always sent with extended identifiers, whatever the id's size.
             Msg.MSGTYPE = TPCANMessageType.PCAN_MESSAGE_EXTENDED;
-            Msg.DATA = new byte[dlcTrame];
+            Msg.DATA = new byte[8];
             for (int i = 0; i < dlcTrame; i++)
             {
                 Msg.DATA[i] = DataTrame[i];

@@ -27,7 +27,7 @@ namespace CanTest
                     case 1:
                         if (isSigned)
                         {
-                            rval = Convert.ToChar(Trame.GetData(pos));
+                            rval = (sbyte)Trame.GetData(pos);
                         }
                         else
                         {
@@ -41,11 +41,11 @@ namespace CanTest
                             {
                                 // Big-endian puts the high byte at pos. Bytes 0x12 at pos and 0x34
                                 // at pos+1 give 0x1234.
-                                rval = Convert.ToInt16(Trame.GetData((byte)(pos + 1)) + 256 * (Trame.GetData(pos)));
+                                rval = unchecked((short)(Trame.GetData((byte)(pos + 1)) + 256 * (Trame.GetData(pos))));
                             }
                             else
                             {
-                                rval = Convert.ToInt16(Trame.GetData(pos) + 256 * Trame.GetData((byte)(pos + 1)));
+                                rval = unchecked((short)(Trame.GetData(pos) + 256 * Trame.GetData((byte)(pos + 1))));
                             }
                         }
                         else
@@ -81,7 +81,7 @@ namespace CanTest
                     case 1:
                         if (isSigned)
                         {
-                            val = Convert.ToChar(Trame.GetData(pos));
+                            val = (sbyte)Trame.GetData(pos);
                         }
                         else
                         {
@@ -93,11 +93,11 @@ namespace CanTest
                         {
                             if (isBigEndian)
                             {
-                                val = Convert.ToInt16(Trame.GetData((byte)(pos + 1)) + 256 * (Trame.GetData(pos)));
+                                val = unchecked((short)(Trame.GetData((byte)(pos + 1)) + 256 * (Trame.GetData(pos))));
                             }
                             else
                             {
-                                val = Convert.ToInt16(Trame.GetData(pos) + 256 * Trame.GetData((byte)(pos + 1)));
+                                val = unchecked((short)(Trame.GetData(pos) + 256 * Trame.GetData((byte)(pos + 1))));
                             }
                         }
                         else

@@ -54,6 +54,7 @@ namespace CanTest
                 buffers.Add(new float[maxValues]);
             }
             trigInitialState = Convert.ToUInt16(Trigger.ValeurBrute);
+            trigLastState = trigInitialState;
             index = 0;
 
             LogState = LoggerState.WAITING;

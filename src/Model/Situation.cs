@@ -839,26 +839,26 @@ namespace DashEditor.Model
                                         // Stays -1 for a type with no case below, such as
                                         // composites.
                                         int layerElementIndex = -1;
-                                        switch (movableObject.ObjDisplayed.GalvozaParent.Type)
+                                        switch (movableObject.ObjDisplayed.XapParent.Type)
                                         {
-                                            case ObjectType.Label: layerElementIndex = this.LabelLayer.FindIndex(x => x.Id.Equals(movableObject.ObjDisplayed.GalvozaParent.Id)); break;
-                                            case ObjectType.Digit: layerElementIndex = this.DigitLayer.FindIndex(x => x.Id.Equals(movableObject.ObjDisplayed.GalvozaParent.Id)); break;
-                                            case ObjectType.BarGraph: layerElementIndex = this.BarGraphLayer.FindIndex(x => x.Id.Equals(movableObject.ObjDisplayed.GalvozaParent.Id)); break;
-                                            case ObjectType.Gauge: layerElementIndex = this.GaugeLayer.FindIndex(x => x.Id.Equals(movableObject.ObjDisplayed.GalvozaParent.Id)); break;
-                                            case ObjectType.ProgressBar: layerElementIndex = this.ProgressBarLayer.FindIndex(x => x.Id.Equals(movableObject.ObjDisplayed.GalvozaParent.Id)); break;
-                                            case ObjectType.Needle: layerElementIndex = this.NeedleLayer.FindIndex(x => x.Id.Equals(movableObject.ObjDisplayed.GalvozaParent.Id)); break;
-                                            case ObjectType.Mask: layerElementIndex = this.MaskLayer.FindIndex(x => x.Id.Equals(movableObject.ObjDisplayed.GalvozaParent.Id)); break;
-                                            case ObjectType.Frame: layerElementIndex = this.FrameLayer.FindIndex(x => x.Id.Equals(movableObject.ObjDisplayed.GalvozaParent.Id)); break;
-                                            case ObjectType.Logo: layerElementIndex = this.LogoLayer.FindIndex(x => x.Id.Equals(movableObject.ObjDisplayed.GalvozaParent.Id)); break;
-                                            case ObjectType.Gmeter: layerElementIndex = this.GmeterLayer.FindIndex(x => x.Id.Equals(movableObject.ObjDisplayed.GalvozaParent.Id)); break;
-                                            case ObjectType.Map: layerElementIndex = this.MapLayer.FindIndex(x => x.Id.Equals(movableObject.ObjDisplayed.GalvozaParent.Id)); break;
+                                            case ObjectType.Label: layerElementIndex = this.LabelLayer.FindIndex(x => x.Id.Equals(movableObject.ObjDisplayed.XapParent.Id)); break;
+                                            case ObjectType.Digit: layerElementIndex = this.DigitLayer.FindIndex(x => x.Id.Equals(movableObject.ObjDisplayed.XapParent.Id)); break;
+                                            case ObjectType.BarGraph: layerElementIndex = this.BarGraphLayer.FindIndex(x => x.Id.Equals(movableObject.ObjDisplayed.XapParent.Id)); break;
+                                            case ObjectType.Gauge: layerElementIndex = this.GaugeLayer.FindIndex(x => x.Id.Equals(movableObject.ObjDisplayed.XapParent.Id)); break;
+                                            case ObjectType.ProgressBar: layerElementIndex = this.ProgressBarLayer.FindIndex(x => x.Id.Equals(movableObject.ObjDisplayed.XapParent.Id)); break;
+                                            case ObjectType.Needle: layerElementIndex = this.NeedleLayer.FindIndex(x => x.Id.Equals(movableObject.ObjDisplayed.XapParent.Id)); break;
+                                            case ObjectType.Mask: layerElementIndex = this.MaskLayer.FindIndex(x => x.Id.Equals(movableObject.ObjDisplayed.XapParent.Id)); break;
+                                            case ObjectType.Frame: layerElementIndex = this.FrameLayer.FindIndex(x => x.Id.Equals(movableObject.ObjDisplayed.XapParent.Id)); break;
+                                            case ObjectType.Logo: layerElementIndex = this.LogoLayer.FindIndex(x => x.Id.Equals(movableObject.ObjDisplayed.XapParent.Id)); break;
+                                            case ObjectType.Gmeter: layerElementIndex = this.GmeterLayer.FindIndex(x => x.Id.Equals(movableObject.ObjDisplayed.XapParent.Id)); break;
+                                            case ObjectType.Map: layerElementIndex = this.MapLayer.FindIndex(x => x.Id.Equals(movableObject.ObjDisplayed.XapParent.Id)); break;
                                         }
                                         // Each slot is three ints: the index within its own layer
                                         // list, the object type as an int, then the ZIndex. The
                                         // index refers to the order of that layer's file.
                                         m.Write(layerElementIndex);
-                                        m.Write((int)movableObject.ObjDisplayed.GalvozaParent.Type);
-                                        m.Write(movableObject.ObjDisplayed.GalvozaParent.ZIndex);
+                                        m.Write((int)movableObject.ObjDisplayed.XapParent.Type);
+                                        m.Write(movableObject.ObjDisplayed.XapParent.ZIndex);
                                     }
                                     else
                                     {

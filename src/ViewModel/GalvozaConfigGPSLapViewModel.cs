@@ -15,7 +15,7 @@ namespace DashEditor.ViewModel
     /// <summary>
     /// Holds the lap circuits and the index of the circuit selected for the device.
     /// </summary>
-    class GalvozaConfigGPSLapViewModel : INotifyPropertyChanged
+    public class GalvozaConfigGPSLapViewModel : INotifyPropertyChanged
     {
         /// <summary>
         /// Index into CircuitConfig. It must lie within 0..Count-1 when exporting.

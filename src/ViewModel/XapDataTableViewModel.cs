@@ -12,7 +12,7 @@ using System.Xml.Serialization;
 namespace DashEditor.ViewModel
 {
     /// <summary>
-    /// Holds the main data channel table. The XML save can be encrypted into a .xap file, and the
+    /// Holds the main data channel table. The XML save can be encrypted into a .galvoza file, and the
     /// binary export uses compact byte and ushort fields.
     /// </summary>
     public class XapDataTableViewModel : INotifyPropertyChanged
@@ -30,7 +30,7 @@ namespace DashEditor.ViewModel
 
         #region [Accessors]
 
-        public ObservableCollection<XapDataVals> ListeDataTable { get; set; } = new ObservableCollection<XapDataVals>();
+        public ObservableCollection<GalvozaDataVals> ListeDataTable { get; set; } = new ObservableCollection<GalvozaDataVals>();
 
         /// <summary>
         /// Used during export to turn each item's DataSource index into the device code.
@@ -40,7 +40,7 @@ namespace DashEditor.ViewModel
 
         /// <summary>
         /// Returns false on an empty path or failure. An encrypted save writes plain XML, encrypts
-        /// it to .xap and then deletes the XML, so on success only the .xap remains. If encryption
+        /// it to .galvoza and then deletes the XML, so on success only the .galvoza remains. If encryption
         /// throws, the plain file stays.
         /// </summary>
         public bool SerializeDataTable(string filePathParam, bool isEncrypted)
@@ -52,7 +52,7 @@ namespace DashEditor.ViewModel
 
                 StreamWriter sw = new StreamWriter(filePathParam, false);
 
-                XmlSerializer serializer = new XmlSerializer(typeof(ObservableCollection<XapDataVals>));
+                XmlSerializer serializer = new XmlSerializer(typeof(ObservableCollection<GalvozaDataVals>));
                 serializer.Serialize(sw, ListeDataTable);
 
                 sw.Close();
@@ -61,8 +61,8 @@ namespace DashEditor.ViewModel
                 {
                     // Replace changes every ".xml" in the path, not just the extension.
                     // LoadDataTable applies the same replacement, so the pair still matches.
-                    var filePathParamFinal = filePathParam.Replace(".xml", ".xap");
-                    XapEncryption.EncryptFile(filePathParam, filePathParamFinal);
+                    var filePathParamFinal = filePathParam.Replace(".xml", ".galvoza");
+                    GalvozaEncryption.EncryptFile(filePathParam, filePathParamFinal);
                     File.Delete(filePathParam);
                 }
 
@@ -70,15 +70,15 @@ namespace DashEditor.ViewModel
             }
             catch (Exception e)
             {
-                XapLogger.Log("[XapCanConfigurationViewModel].SerializeCanConfiguration() : " + e.Message);
+                GalvozaLogger.Log("[XapCanConfigurationViewModel].SerializeCanConfiguration() : " + e.Message);
                 return false;
             }
         }
 
         /// <summary>
-        /// The file pairs are handled as follows. When encrypted and a .xap exists, the .xap is
-        /// decrypted, loaded, and the XML is then removed. When not encrypted and only a .xap
-        /// exists, nothing is loaded. When both files exist, the plain XML is loaded and the .xap
+        /// The file pairs are handled as follows. When encrypted and a .galvoza exists, the .galvoza is
+        /// decrypted, loaded, and the XML is then removed. When not encrypted and only a .galvoza
+        /// exists, nothing is loaded. When both files exist, the plain XML is loaded and the .galvoza
         /// is deleted.
         /// </summary>
         public void LoadDataTable(string filePathParam, bool isEncrypted)
@@ -86,14 +86,14 @@ namespace DashEditor.ViewModel
             try
             {
                 if (filePathParam.Equals("")) return;
-                var filePathParamFinal = filePathParam.Replace(".xml", ".xap");
+                var filePathParamFinal = filePathParam.Replace(".xml", ".galvoza");
 
                 if(isEncrypted && File.Exists(filePathParamFinal))
                 {
                     // The old plain copy is removed first, so the data loaded comes from the
-                    // decrypted .xap.
+                    // decrypted .galvoza.
                     File.Delete(filePathParam);
-                    XapEncryption.DecryptFile(filePathParam.Replace(".xml", ".xap"), filePathParam);
+                    GalvozaEncryption.DecryptFile(filePathParam.Replace(".xml", ".galvoza"), filePathParam);
                 }
                 else if (!isEncrypted && File.Exists(filePathParamFinal) && !File.Exists(filePathParam))
                 {
@@ -102,7 +102,7 @@ namespace DashEditor.ViewModel
                 else if (File.Exists(filePathParamFinal) && File.Exists(filePathParam))
                 {
                     // This branch is reached only on an unencrypted load. The plain file wins, and
-                    // the .xap is discarded.
+                    // the .galvoza is discarded.
                     File.Delete(filePathParamFinal);
                 }
 
@@ -110,8 +110,8 @@ namespace DashEditor.ViewModel
                 // table unchanged.
                 StreamReader sr = new StreamReader(filePathParam, false);
 
-                XmlSerializer serializer = new XmlSerializer(typeof(ObservableCollection<XapDataVals>));
-                ListeDataTable = (ObservableCollection<XapDataVals>)serializer.Deserialize(sr);
+                XmlSerializer serializer = new XmlSerializer(typeof(ObservableCollection<GalvozaDataVals>));
+                ListeDataTable = (ObservableCollection<GalvozaDataVals>)serializer.Deserialize(sr);
 
                 sr.Close();
 
@@ -120,7 +120,7 @@ namespace DashEditor.ViewModel
                     File.Delete(filePathParam);
                 }
                 // This is true only on the encrypted path, since the unencrypted path has already
-                // deleted the .xap. Afterwards no decrypted copy is left beside it.
+                // deleted the .galvoza. Afterwards no decrypted copy is left beside it.
                 if ( File.Exists(filePathParamFinal))
                 {
                     File.Delete(filePathParam);
@@ -128,7 +128,7 @@ namespace DashEditor.ViewModel
             }
             catch (Exception e)
             {
-                XapLogger.Log("[XapCanConfigurationViewModel].LoadDataTable() : " + e.Message);
+                GalvozaLogger.Log("[XapCanConfigurationViewModel].LoadDataTable() : " + e.Message);
             }
         }
 
@@ -153,7 +153,7 @@ namespace DashEditor.ViewModel
                     //Header
                     writer.Write(0x504058);
                     //Writing file name
-                    System.Text.Encoding.UTF8.GetBytes(XapPath.XAP_EXPORT).CopyTo(string_buffer, 0);
+                    System.Text.Encoding.UTF8.GetBytes(GalvozaPath.GALVOZA_EXPORT).CopyTo(string_buffer, 0);
                     writer.Write(string_buffer);
                     Array.Clear(string_buffer, 0, string_buffer.Length);
 
@@ -268,7 +268,7 @@ namespace DashEditor.ViewModel
             }
             catch (Exception e)
             {
-                XapLogger.Log("[XapDataTableViewModel].ExportBinary() : " + e.Message);
+                GalvozaLogger.Log("[XapDataTableViewModel].ExportBinary() : " + e.Message);
                 return false;
             }
         }

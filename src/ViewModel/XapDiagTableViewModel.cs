@@ -23,7 +23,7 @@ namespace DashEditor.ViewModel
 
         #region [Accessors]
 
-        public ObservableCollection<XapDiagVals> ListeDiagTable { get; set; } = new ObservableCollection<XapDiagVals>();
+        public ObservableCollection<GalvozaDiagVals> ListeDiagTable { get; set; } = new ObservableCollection<GalvozaDiagVals>();
 
         #endregion
 
@@ -36,7 +36,7 @@ namespace DashEditor.ViewModel
                 
                 StreamWriter sw = new StreamWriter(filePathParam, false);
 
-                XmlSerializer serializer = new XmlSerializer(typeof(ObservableCollection<XapDiagVals>));
+                XmlSerializer serializer = new XmlSerializer(typeof(ObservableCollection<GalvozaDiagVals>));
                 serializer.Serialize(sw, ListeDiagTable);
 
                 sw.Close();
@@ -44,7 +44,7 @@ namespace DashEditor.ViewModel
             }
             catch (Exception e)
             {
-                XapLogger.Log("[XapDiagTableViewModel].SerializeDiagTable() : " + e.Message);
+                GalvozaLogger.Log("[XapDiagTableViewModel].SerializeDiagTable() : " + e.Message);
             }
         }
 
@@ -58,15 +58,15 @@ namespace DashEditor.ViewModel
                 
                 StreamReader sr = new StreamReader(filePathParam, false);
 
-                XmlSerializer serializer = new XmlSerializer(typeof(ObservableCollection<XapDiagVals>));
-                ListeDiagTable = (ObservableCollection<XapDiagVals>)serializer.Deserialize(sr);
+                XmlSerializer serializer = new XmlSerializer(typeof(ObservableCollection<GalvozaDiagVals>));
+                ListeDiagTable = (ObservableCollection<GalvozaDiagVals>)serializer.Deserialize(sr);
                 
                 sr.Close();
 
             }
             catch (Exception e)
             {
-                XapLogger.Log("[XapDiagTableViewModel].LoadDiagTable() : " + e.Message);
+                GalvozaLogger.Log("[XapDiagTableViewModel].LoadDiagTable() : " + e.Message);
             }
         }
         
@@ -94,7 +94,7 @@ namespace DashEditor.ViewModel
                     //Header
                     writer.Write(0x504058);
                     //XAP filename
-                    Encoding.UTF8.GetBytes(XapPath.XAP_EXPORT).CopyTo(string_buffer, 0);
+                    Encoding.UTF8.GetBytes(GalvozaPath.GALVOZA_EXPORT).CopyTo(string_buffer, 0);
                     writer.Write(string_buffer);
                     Array.Clear(string_buffer, 0, string_buffer.Length);
 
@@ -138,7 +138,7 @@ namespace DashEditor.ViewModel
             }
             catch (Exception e)
             {
-                XapLogger.Log("[XapDiagTableViewModel].ExportBinary() : " + e.Message);
+                GalvozaLogger.Log("[XapDiagTableViewModel].ExportBinary() : " + e.Message);
                 return false;
             }
         }

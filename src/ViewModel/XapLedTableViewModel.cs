@@ -23,9 +23,9 @@ namespace DashEditor.ViewModel
 
         #region [Accessors]
 
-        public ObservableCollection<XapLedVals> ListeLedTable { get; set; } = new ObservableCollection<XapLedVals>();
-        public ObservableCollection<XapLedVals> ListeButtonTable { get; set; } = new ObservableCollection<XapLedVals>();
-        public ObservableCollection<XapLedActivationParam> ListeLedActivationTable { get; set; } = new ObservableCollection<XapLedActivationParam>();
+        public ObservableCollection<GalvozaLedVals> ListeLedTable { get; set; } = new ObservableCollection<GalvozaLedVals>();
+        public ObservableCollection<GalvozaLedVals> ListeButtonTable { get; set; } = new ObservableCollection<GalvozaLedVals>();
+        public ObservableCollection<GalvozaLedActivationParam> ListeLedActivationTable { get; set; } = new ObservableCollection<GalvozaLedActivationParam>();
         #endregion
 
         /// <summary>
@@ -42,7 +42,7 @@ namespace DashEditor.ViewModel
                 //Serialize Led Table
                 StreamWriter sw = new StreamWriter(filePathParam, false);
 
-                XmlSerializer serializer = new XmlSerializer(typeof(ObservableCollection<XapLedVals>));
+                XmlSerializer serializer = new XmlSerializer(typeof(ObservableCollection<GalvozaLedVals>));
                 serializer.Serialize(sw, ListeLedTable);
 
                 sw.Close();
@@ -52,7 +52,7 @@ namespace DashEditor.ViewModel
 
                 StreamWriter swB = new StreamWriter(names_append + "_b.xml", false);
 
-                XmlSerializer serializerB = new XmlSerializer(typeof(ObservableCollection<XapLedVals>));
+                XmlSerializer serializerB = new XmlSerializer(typeof(ObservableCollection<GalvozaLedVals>));
                 serializerB.Serialize(swB, ListeButtonTable);
 
                 swB.Close();
@@ -60,14 +60,14 @@ namespace DashEditor.ViewModel
                 //Serialize Led Activation Table
                 StreamWriter swC = new StreamWriter(names_append + "_Led_Act.xml", false);
 
-                XmlSerializer serializerC = new XmlSerializer(typeof(ObservableCollection<XapLedActivationParam>));
+                XmlSerializer serializerC = new XmlSerializer(typeof(ObservableCollection<GalvozaLedActivationParam>));
                 serializerC.Serialize(swC, ListeLedActivationTable);
 
                 swC.Close();
             }
             catch (Exception e)
             {
-                XapLogger.Log("[XapLedTableViewModel].SerializeLedTable() : " + e.Message);
+                GalvozaLogger.Log("[XapLedTableViewModel].SerializeLedTable() : " + e.Message);
             }
         }
 
@@ -84,8 +84,8 @@ namespace DashEditor.ViewModel
 
                 StreamReader sr = new StreamReader(filePathParam, false);
 
-                XmlSerializer serializer = new XmlSerializer(typeof(ObservableCollection<XapLedVals>));
-                ListeLedTable = (ObservableCollection<XapLedVals>)serializer.Deserialize(sr);
+                XmlSerializer serializer = new XmlSerializer(typeof(ObservableCollection<GalvozaLedVals>));
+                ListeLedTable = (ObservableCollection<GalvozaLedVals>)serializer.Deserialize(sr);
 
                 sr.Close();
 
@@ -96,8 +96,8 @@ namespace DashEditor.ViewModel
                 // ListeLedTable has already been replaced, and the activation table is not loaded.
                 StreamReader srB = new StreamReader(names_append + "_b.xml", false);
 
-                XmlSerializer serializerB = new XmlSerializer(typeof(ObservableCollection<XapLedVals>));
-                ListeButtonTable = (ObservableCollection<XapLedVals>)serializerB.Deserialize(srB);
+                XmlSerializer serializerB = new XmlSerializer(typeof(ObservableCollection<GalvozaLedVals>));
+                ListeButtonTable = (ObservableCollection<GalvozaLedVals>)serializerB.Deserialize(srB);
 
                 srB.Close();
 
@@ -112,15 +112,15 @@ namespace DashEditor.ViewModel
 
                 StreamReader geg = new StreamReader(names_append + "_Led_Act.xml", false);
 
-                XmlSerializer serializerC = new XmlSerializer(typeof(ObservableCollection<XapLedActivationParam>));
-                ListeLedActivationTable = (ObservableCollection<XapLedActivationParam>)serializerC.Deserialize(geg);
+                XmlSerializer serializerC = new XmlSerializer(typeof(ObservableCollection<GalvozaLedActivationParam>));
+                ListeLedActivationTable = (ObservableCollection<GalvozaLedActivationParam>)serializerC.Deserialize(geg);
 
                 geg.Close();
 
             }
             catch (Exception e)
             {
-                XapLogger.Log("[XapLedTableViewModel].LoadLedTable() : " + e.Message);
+                GalvozaLogger.Log("[XapLedTableViewModel].LoadLedTable() : " + e.Message);
             }
         }
 
@@ -146,7 +146,7 @@ namespace DashEditor.ViewModel
                     //Header
                     writer.Write(0x504058);
                     //Nom fichier Xap
-                    Encoding.UTF8.GetBytes(XapPath.XAP_EXPORT).CopyTo(string_buffer, 0);
+                    Encoding.UTF8.GetBytes(GalvozaPath.GALVOZA_EXPORT).CopyTo(string_buffer, 0);
                     writer.Write(string_buffer);
                     // Cleared so the buffer starts empty for any later string.
                     Array.Clear(string_buffer, 0, string_buffer.Length);
@@ -226,7 +226,7 @@ namespace DashEditor.ViewModel
             }
             catch (Exception e)
             {
-                XapLogger.Log("[XapLedTableViewModel].ExportBinary() : " + e.Message);
+                GalvozaLogger.Log("[XapLedTableViewModel].ExportBinary() : " + e.Message);
                 return false;
             }
         }

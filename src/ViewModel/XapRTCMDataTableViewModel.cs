@@ -33,9 +33,9 @@ namespace DashEditor.ViewModel
 
         /// <summary>
         /// XmlSerializer cannot serialize a Dictionary, so saving and loading convert it to and
-        /// from a XapDicoItem array.
+        /// from a GalvozaDicoItem array.
         /// </summary>
-        public Dictionary<int,ObservableCollection<XapDataVals>>ListeRTCMDataTable { get; set; } = new Dictionary<int, ObservableCollection<XapDataVals>>();
+        public Dictionary<int,ObservableCollection<GalvozaDataVals>>ListeRTCMDataTable { get; set; } = new Dictionary<int, ObservableCollection<GalvozaDataVals>>();
 
         #endregion
         public void SerializeDataTable(string filePathParam)
@@ -50,17 +50,17 @@ namespace DashEditor.ViewModel
 
                 // The root element name "items" must match the one used in LoadDataTable, or the
                 // saved file will not load.
-                var serializer = new XmlSerializer(typeof(XapDicoItem[]),
+                var serializer = new XmlSerializer(typeof(GalvozaDicoItem[]),
                             new XmlRootAttribute { ElementName = "items" });
 
                 serializer.Serialize(sw,
-                    ListeRTCMDataTable.Select(kv => new XapDicoItem { id = kv.Key, value = kv.Value }).ToArray());
+                    ListeRTCMDataTable.Select(kv => new GalvozaDicoItem { id = kv.Key, value = kv.Value }).ToArray());
 
                 sw.Close();
             }
             catch (Exception e)
             {
-                XapLogger.Log("[XapCanConfigurationViewModel].SerializeCanConfiguration() : " + e.Message);
+                GalvozaLogger.Log("[XapCanConfigurationViewModel].SerializeCanConfiguration() : " + e.Message);
             }
         }
 
@@ -74,18 +74,18 @@ namespace DashEditor.ViewModel
                StreamReader sr = new StreamReader(filePathParam, false);
 
 
-                var serializer = new XmlSerializer(typeof(XapDicoItem[]),
+                var serializer = new XmlSerializer(typeof(GalvozaDicoItem[]),
                             new XmlRootAttribute { ElementName = "items" });
 
                // ToDictionary throws on a duplicate id. The exception is only logged, and the
                // table keeps its previous contents because the assignment never runs.
-               ListeRTCMDataTable = ((XapDicoItem[])serializer.Deserialize(sr)).ToDictionary(i => i.id, i => i.value);
+               ListeRTCMDataTable = ((GalvozaDicoItem[])serializer.Deserialize(sr)).ToDictionary(i => i.id, i => i.value);
                sr.Close();
 
             }
             catch (Exception e)
             {
-                XapLogger.Log("[XapCanConfigurationViewModel].LoadDataTable() : " + e.Message);
+                GalvozaLogger.Log("[XapCanConfigurationViewModel].LoadDataTable() : " + e.Message);
             }
         }
 
@@ -116,7 +116,7 @@ namespace DashEditor.ViewModel
                     // Header
                     writer.Write(0x504058);
                     // Writing file name
-                    System.Text.Encoding.UTF8.GetBytes(XapPath.XAP_EXPORT).CopyTo(string_buffer, 0);
+                    System.Text.Encoding.UTF8.GetBytes(GalvozaPath.GALVOZA_EXPORT).CopyTo(string_buffer, 0);
                     writer.Write(string_buffer);
                     // The buffer is cleared so a shorter next string carries no leftover bytes.
                     // For example, "ABCDEFG" followed by "XY" would otherwise be written as
@@ -209,7 +209,7 @@ namespace DashEditor.ViewModel
             }
             catch (Exception e)
             {
-                XapLogger.Log("[XapDataTableViewModel].ExportBinary() : " + e.Message);
+                GalvozaLogger.Log("[XapDataTableViewModel].ExportBinary() : " + e.Message);
             }
         }
     }

@@ -18,7 +18,7 @@ namespace DashEditor.ViewModel
 
         #region [Accessors]
 
-        public ObservableCollection<XapScreenThumbnail> ScreenList { get; set; } = new ObservableCollection<XapScreenThumbnail>();
+        public ObservableCollection<GalvozaScreenThumbnail> ScreenList { get; set; } = new ObservableCollection<GalvozaScreenThumbnail>();
 
         #endregion
 

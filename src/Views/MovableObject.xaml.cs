@@ -45,7 +45,7 @@ namespace DashEditor.Views
         /// read from it. It is then replaced by the type-specific instance. The handlers stay on
         /// the model objects, so they still fire after the replacement.
         /// </summary>
-        public MovableObject(bool isDropped, bool allowUserTranslateParam, Uri imagePath,  IXapGraphicObject obj, ScreenView _screenParam)
+        public MovableObject(bool isDropped, bool allowUserTranslateParam, Uri imagePath,  IGalvozaGraphicObject obj, ScreenView _screenParam)
         {
             InitializeComponent();
             // The AllowTranslate property can be disabled to prevent the developer from accidently moving the object
@@ -70,7 +70,7 @@ namespace DashEditor.Views
 
             // Exact type tests are used here, so a subclass of any of these model types falls back
             // to the generic DisplayObject.
-            if (obj.GetType() == typeof(XapLabel))
+            if (obj.GetType() == typeof(GalvozaLabel))
             {
                 // The size event handler is attached before SetSize so that the first size
                 // computation already resizes the canvas and viewbox.
@@ -81,7 +81,7 @@ namespace DashEditor.Views
                 graphicObjectViewBox.Stretch = Stretch.Fill;
             }
 
-            if (obj.GetType() == typeof(XapDigit))
+            if (obj.GetType() == typeof(GalvozaDigit))
             {
                 ObjDisplayed = new DisplayDigit(_screenParam, obj);
                 (ObjDisplayed as DisplayDigit).OnLabelWidthChanged += DigitDisplayed_OnLabelWidthChanged;
@@ -100,19 +100,19 @@ namespace DashEditor.Views
                 graphicObjectViewBox.Child = digitPanel;
             }
 
-            if (obj.GetType() == typeof(XapBarGraph))
+            if (obj.GetType() == typeof(GalvozaBarGraph))
             {
                 ObjDisplayed = new DisplayBarGraph(_screenParam, obj);
                 (ObjDisplayed as DisplayBarGraph).OnGraphicPathNeedsUpdate += DisplayBarGraph_OnGraphicPathNeedsUpdate1;
             }
 
-            if(obj.GetType() == typeof(XapProgressBar))
+            if(obj.GetType() == typeof(GalvozaProgressBar))
             {
                 ObjDisplayed = new DisplayProgressBar(_screenParam, obj);
                 (ObjDisplayed as DisplayProgressBar).OnGraphicPathNeedsUpdate += DisplayProgressBar_OnGraphicPathNeedsUpdate;
             }
 
-            if (obj.GetType() == typeof(XapGauge))
+            if (obj.GetType() == typeof(GalvozaGauge))
             {
                 ObjDisplayed = new DisplayGauge(_screenParam, obj);
                 (ObjDisplayed as DisplayGauge).OnDrawingObjectNeedsResize += DisplauGauge_OnDrawingObjectNeedsResize;
@@ -125,7 +125,7 @@ namespace DashEditor.Views
                 (ObjDisplayed as DisplayDrawingObject).radiusY = obj.Height/2;
             }
 
-            if(obj.GetType()== typeof(XapNeedle))
+            if(obj.GetType()== typeof(GalvozaNeedle))
             {
                 ObjDisplayed = new DisplayNeedle(_screenParam, obj);
                 (ObjDisplayed as DisplayNeedle).OnDrawingObjectNeedsResize += DisplayNeedle_OnDrawingObjectNeedsResize;
@@ -134,7 +134,7 @@ namespace DashEditor.Views
                 (ObjDisplayed as DisplayNeedle).oldHeight = obj.Height;
             }
 
-            if (obj.GetType() == typeof(XapMask))
+            if (obj.GetType() == typeof(GalvozaMask))
             {
                 ObjDisplayed = new DisplayMask(_screenParam, obj);
                 (ObjDisplayed as DisplayMask).OnDrawingObjectSetsWithMask += DisplayMask_OnDrawingObjectSetsWithMask;
@@ -142,26 +142,26 @@ namespace DashEditor.Views
                 (ObjDisplayed as DisplayMask).InitBitmaps();
             }
 
-            if(obj.GetType()==typeof(XapLogo))
+            if(obj.GetType()==typeof(GalvozaLogo))
             {
                 ObjDisplayed = new DisplayLogo(_screenParam, obj);
                 (ObjDisplayed as DisplayLogo).OnDrawingObjectSetsWithImage += DisplayLogo_OnDrawingObjectSetsWithImage;
                 (ObjDisplayed as DisplayLogo).InitBitmaps();
             }
 
-            if (obj.GetType() == typeof(XapFrame))
+            if (obj.GetType() == typeof(GalvozaFrame))
             {
                 ObjDisplayed = new DisplayFrame(_screenParam, obj);
                 (ObjDisplayed as DisplayFrame).onGraphicPathNeedsUpdate += DisplayFrame_onGraphicPathNeedsUpdate;
             }
 
-            if (obj.GetType() == typeof(XapGmeter))
+            if (obj.GetType() == typeof(GalvozaGmeter))
             {
                 ObjDisplayed = new DisplayGmeter(_screenParam, obj);
                 (ObjDisplayed as DisplayGmeter).onGraphicPathNeedsUpdate += DisplayGmeter_onGraphicPathNeedsUpdate;
             }
 
-            if (obj.GetType() == typeof(XapMap))
+            if (obj.GetType() == typeof(GalvozaMap))
             {
                 ObjDisplayed = new DisplayMap(_screenParam, obj);
                 // Maps show a fixed bitmap loaded from the application resources. OnLoad caching
@@ -353,15 +353,15 @@ namespace DashEditor.Views
                 UpdateDisplay();
             }
 
-            if (e.PropertyName == "value")
+            if (e.PropertyName == "Value")
             {
-                if (ObjDisplayed.XapParent.GetType() != typeof(XapLabel))
+                if (ObjDisplayed.XapParent.GetType() != typeof(GalvozaLabel))
                 {
                     // The new value is copied before a digit reformats, because the formatting
                     // reads valueXapData.
-                    ObjDisplayed.valueXapData = (sender as XapDataVals).Value;
+                    ObjDisplayed.valueXapData = (sender as GalvozaDataVals).Value;
 
-                    if (ObjDisplayed.XapParent.GetType() == typeof(XapDigit))
+                    if (ObjDisplayed.XapParent.GetType() == typeof(GalvozaDigit))
                     {
                         (ObjDisplayed as DisplayDigit).DigitFormatNumberWithDataConfiguration();
                     }
@@ -374,7 +374,7 @@ namespace DashEditor.Views
             // redraw the paths.
             if (e.PropertyName == "IntPart")
             {
-                if(ObjDisplayed.XapParent.GetType() == typeof(XapDigit))
+                if(ObjDisplayed.XapParent.GetType() == typeof(GalvozaDigit))
                 {
                     (ObjDisplayed as DisplayDigit).MajIntPart();
                 }
@@ -382,7 +382,7 @@ namespace DashEditor.Views
 
             if (e.PropertyName == "FloatPart")
             {
-                if (ObjDisplayed.XapParent.GetType() == typeof(XapDigit))
+                if (ObjDisplayed.XapParent.GetType() == typeof(GalvozaDigit))
                 {
                     (ObjDisplayed as DisplayDigit).MajFloatPart();
                 }
@@ -397,11 +397,11 @@ namespace DashEditor.Views
         {
             if (e.PropertyName == "BG")
             {
-                ObjDisplayed.couleurFond = (sender as XapGraphicObject).BG;
+                ObjDisplayed.couleurFond = (sender as GalvozaGraphicObject).BG;
                 CleanCanvas();
                 ObjDisplayed.UpdateDisplay();
 
-                if (sender.GetType() == typeof(XapFrame))
+                if (sender.GetType() == typeof(GalvozaFrame))
                 {
                     CleanCanvas();
                     ObjDisplayed.UpdateDisplay();
@@ -410,14 +410,14 @@ namespace DashEditor.Views
 
             if(e.PropertyName =="FG")
             {
-                if (sender.GetType() == typeof(XapLabel))
+                if (sender.GetType() == typeof(GalvozaLabel))
                 {
-                    ObjDisplayed.couleurS0 = (sender as XapLabel).FG;
+                    ObjDisplayed.couleurS0 = (sender as GalvozaLabel).FG;
                     CleanCanvas();
                     ObjDisplayed.UpdateDisplay();
                 }
 
-                if(sender.GetType()== typeof(XapFrame))
+                if(sender.GetType()== typeof(GalvozaFrame))
                 {
                     CleanCanvas();
                     ObjDisplayed.UpdateDisplay();
@@ -429,13 +429,13 @@ namespace DashEditor.Views
                 // A width at or above the screen width is clamped to width minus one. That write
                 // raises this event again and takes the else branch. Labels and digits size
                 // themselves from their text, so they skip this step.
-                if ((sender as XapGraphicObject).Width >= ObjDisplayed.ScreenView.Width)
+                if ((sender as GalvozaGraphicObject).Width >= ObjDisplayed.ScreenView.Width)
                 {
-                    (sender as XapGraphicObject).Width = (ushort)(ObjDisplayed.ScreenView.Width - 1);
+                    (sender as GalvozaGraphicObject).Width = (ushort)(ObjDisplayed.ScreenView.Width - 1);
                 }
                 else
                 {
-                    if (sender.GetType() != typeof(XapLabel) && sender.GetType() != typeof(XapDigit))
+                    if (sender.GetType() != typeof(GalvozaLabel) && sender.GetType() != typeof(GalvozaDigit))
                     {
                         changeRayon();
                         (ObjDisplayed as DisplayDrawingObject).iCenterX = (int)(ObjDisplayed.PosX + this.Width/2);
@@ -445,7 +445,7 @@ namespace DashEditor.Views
                         // can run before the new width is applied.
                         if (Application.Current.Dispatcher.CheckAccess())
                         {
-                            this.Width = (double)(sender as XapGraphicObject).Width;
+                            this.Width = (double)(sender as GalvozaGraphicObject).Width;
                             CanvasBorder.Width = Width;
                             graphicObjectViewBox.Width = Width;
                             graphicObjectCanvas.Width = Width;
@@ -456,7 +456,7 @@ namespace DashEditor.Views
                         {
                             Application.Current.Dispatcher.BeginInvoke(DispatcherPriority.Background, (Action)(() =>
                             {
-                                this.Width = (double)(sender as XapGraphicObject).Width;
+                                this.Width = (double)(sender as GalvozaGraphicObject).Width;
                                 CanvasBorder.Width = Width;
                                 graphicObjectViewBox.Width = Width;
                                 graphicObjectCanvas.Width = Width;
@@ -474,13 +474,13 @@ namespace DashEditor.Views
             {
                 // The height works the same way as the width: it is clamped to screen height minus
                 // one, and the new-height lines may be queued from other threads.
-                if((sender as XapGraphicObject).Height >=ObjDisplayed.ScreenView.Height)
+                if((sender as GalvozaGraphicObject).Height >=ObjDisplayed.ScreenView.Height)
                 {
-                    (sender as XapGraphicObject).Height = (ushort)(ObjDisplayed.ScreenView.Height - 1);
+                    (sender as GalvozaGraphicObject).Height = (ushort)(ObjDisplayed.ScreenView.Height - 1);
                 }
                 else
                 {
-                    if (sender.GetType() != typeof(XapLabel) && sender.GetType()!=typeof(XapDigit))
+                    if (sender.GetType() != typeof(GalvozaLabel) && sender.GetType()!=typeof(GalvozaDigit))
                     {
                         changeRayon();
                         (ObjDisplayed as DisplayDrawingObject).iCenterY = (int)(ObjDisplayed.PosY + this.Height/2);
@@ -488,7 +488,7 @@ namespace DashEditor.Views
 
                         if (Application.Current.Dispatcher.CheckAccess())
                         {
-                            this.Height = (double)(sender as XapGraphicObject).Height;
+                            this.Height = (double)(sender as GalvozaGraphicObject).Height;
                             CanvasBorder.Height = Height;
                             graphicObjectViewBox.Height = Height;
                             graphicObjectCanvas.Height = Height;
@@ -499,7 +499,7 @@ namespace DashEditor.Views
                         {
                             Application.Current.Dispatcher.BeginInvoke(DispatcherPriority.Background, (Action)(() =>
                             {
-                                this.Height = (double)(sender as XapGraphicObject).Height;
+                                this.Height = (double)(sender as GalvozaGraphicObject).Height;
                                 CanvasBorder.Height = Height;
                                 graphicObjectViewBox.Height = Height;
                                 graphicObjectCanvas.Height = Height;
@@ -517,7 +517,7 @@ namespace DashEditor.Views
             // places the control at the same coordinates.
             if (e.PropertyName == "PosX")
             {
-                ObjDisplayed.PosX = (sender as XapGraphicObject).PosX;
+                ObjDisplayed.PosX = (sender as GalvozaGraphicObject).PosX;
                 if (Application.Current.Dispatcher.CheckAccess())
                 {
                     Canvas.SetLeft(this, ObjDisplayed.PosX);
@@ -533,7 +533,7 @@ namespace DashEditor.Views
 
             if(e.PropertyName == "PosY")
             {
-                ObjDisplayed.PosY = (sender as XapGraphicObject).PosY;
+                ObjDisplayed.PosY = (sender as GalvozaGraphicObject).PosY;
                 if (Application.Current.Dispatcher.CheckAccess())
                 {
                     Canvas.SetTop(this, ObjDisplayed.PosY);
@@ -563,7 +563,7 @@ namespace DashEditor.Views
                 ObjDisplayed.valueS3 = ObjDisplayed.XapData.WHVal;
                 ObjDisplayed.valueS4 = ObjDisplayed.XapData.ALHVal;
                 ObjDisplayed.valueXapData = ObjDisplayed.XapData.Value;
-                if (sender.GetType() == typeof(XapDigit))
+                if (sender.GetType() == typeof(GalvozaDigit))
                 {
                     (ObjDisplayed as DisplayDigit).lblDataName.Content = (ObjDisplayed.XapData.Name+"        ").Substring(0,8);
                 }
@@ -572,29 +572,29 @@ namespace DashEditor.Views
 
             if (e.PropertyName == "NeedleAxeW")
             {
-                (ObjDisplayed as DisplayDrawingObject).iEpaisseurW = (sender as XapNeedle).NeedleAxeW;
+                (ObjDisplayed as DisplayDrawingObject).iEpaisseurW = (sender as GalvozaNeedle).NeedleAxeW;
                 CleanCanvas();
                 ObjDisplayed.UpdateDisplay();
             }
 
             if(e.PropertyName == "NeedleAxeH")
             {
-                (ObjDisplayed as DisplayDrawingObject).iEpaisseurH = (sender as XapNeedle).NeedleAxeH;
+                (ObjDisplayed as DisplayDrawingObject).iEpaisseurH = (sender as GalvozaNeedle).NeedleAxeH;
                 CleanCanvas();
                 ObjDisplayed.UpdateDisplay();
             }
 
             if(e.PropertyName == "Angle1")
             {
-                if(sender.GetType()== typeof(XapGauge))
+                if(sender.GetType()== typeof(GalvozaGauge))
                 {
-                    (ObjDisplayed as DisplayDrawingObject).angleMin = (sender as XapGauge).Angle1;
+                    (ObjDisplayed as DisplayDrawingObject).angleMin = (sender as GalvozaGauge).Angle1;
                     CleanCanvas();
                     ObjDisplayed.UpdateDisplay();
                 }
-                if(sender.GetType()==typeof(XapNeedle))
+                if(sender.GetType()==typeof(GalvozaNeedle))
                 {
-                    (ObjDisplayed as DisplayDrawingObject).angleMin = (sender as XapNeedle).Angle1;
+                    (ObjDisplayed as DisplayDrawingObject).angleMin = (sender as GalvozaNeedle).Angle1;
                     CleanCanvas();
                     ObjDisplayed.UpdateDisplay();
                 }
@@ -602,15 +602,15 @@ namespace DashEditor.Views
 
             if(e.PropertyName == "Angle2")
             {
-                if(sender.GetType()== typeof(XapGauge))
+                if(sender.GetType()== typeof(GalvozaGauge))
                 {
-                    (ObjDisplayed as DisplayDrawingObject).angleMax = (sender as XapGauge).Angle2;
+                    (ObjDisplayed as DisplayDrawingObject).angleMax = (sender as GalvozaGauge).Angle2;
                     CleanCanvas();
                     ObjDisplayed.UpdateDisplay();
                 }
-                if(sender.GetType()== typeof(XapNeedle))
+                if(sender.GetType()== typeof(GalvozaNeedle))
                 {
-                    (ObjDisplayed as DisplayDrawingObject).angleMax = (sender as XapNeedle).Angle2;
+                    (ObjDisplayed as DisplayDrawingObject).angleMax = (sender as GalvozaNeedle).Angle2;
                     CleanCanvas();
                     ObjDisplayed.UpdateDisplay();
                 }
@@ -618,9 +618,9 @@ namespace DashEditor.Views
 
             if(e.PropertyName == "SolidColor")
             {
-                if(sender.GetType()== typeof(XapGauge))
+                if(sender.GetType()== typeof(GalvozaGauge))
                 {
-                    if((sender as XapGauge).SolidColor)
+                    if((sender as GalvozaGauge).SolidColor)
                     {
                         (ObjDisplayed as DisplayDrawingObject).colorMode = eColorMode.ENUM_COLORMODE_CONTINUOUS;
                     }
@@ -632,9 +632,9 @@ namespace DashEditor.Views
                     ObjDisplayed.UpdateDisplay();
                 }
 
-                if(sender.GetType()== typeof(XapProgressBar))
+                if(sender.GetType()== typeof(GalvozaProgressBar))
                 {
-                    if((sender as XapProgressBar).SolidColor)
+                    if((sender as GalvozaProgressBar).SolidColor)
                     {
                         (ObjDisplayed as DisplayDrawingObject).colorMode = eColorMode.ENUM_COLORMODE_CONTINUOUS;
                     }
@@ -647,9 +647,9 @@ namespace DashEditor.Views
                 }
             }
 
-            if(e.PropertyName == "ContinuousGraph" && sender.GetType()== typeof(XapGauge))
+            if(e.PropertyName == "ContinuousGraph" && sender.GetType()== typeof(GalvozaGauge))
             {
-                if((sender as XapGauge).ContinuousGraph)
+                if((sender as GalvozaGauge).ContinuousGraph)
                 {
                     (ObjDisplayed as DisplayDrawingObject).iBarGraphType = eGraphType.ENUM_JAUGETYPE_CONTINUOUS;
                 }
@@ -663,19 +663,19 @@ namespace DashEditor.Views
 
             // The bar graph orientation maps onto the shared graph-type enum: Vertical maps to
             // CONTINUOUS and Horizontal to DISCRETE. Any other string keeps the previous type.
-            if(e.PropertyName == "GraphType" && sender.GetType()== typeof(XapBarGraph))
+            if(e.PropertyName == "GraphType" && sender.GetType()== typeof(GalvozaBarGraph))
             {
-                if((sender as XapBarGraph).GraphType == "Vertical")
+                if((sender as GalvozaBarGraph).GraphType == "Vertical")
                 {
                     (ObjDisplayed as DisplayDrawingObject).iBarGraphType = eGraphType.ENUM_JAUGETYPE_CONTINUOUS;
                 }
 
-                if((sender as XapBarGraph).GraphType == "Horizontal")
+                if((sender as GalvozaBarGraph).GraphType == "Horizontal")
                 {
                     (ObjDisplayed as DisplayDrawingObject).iBarGraphType = eGraphType.ENUM_JAUGETYPE_DISCRETE;
                 }
 
-                if((sender as XapBarGraph).GraphType == "Curve")
+                if((sender as GalvozaBarGraph).GraphType == "Curve")
                 {
                     (ObjDisplayed as DisplayDrawingObject).iBarGraphType = eGraphType.ENUM_BARTYPE_CURVE;
                 }
@@ -686,9 +686,9 @@ namespace DashEditor.Views
 
             if(e.PropertyName == "Direction")
             {
-                if(sender.GetType()== typeof(XapGauge))
+                if(sender.GetType()== typeof(GalvozaGauge))
                 {
-                    if((sender as XapGauge).Direction)
+                    if((sender as GalvozaGauge).Direction)
                     {
                         (ObjDisplayed as DisplayDrawingObject).bTrigo = true;
                     }
@@ -699,9 +699,9 @@ namespace DashEditor.Views
                     CleanCanvas();
                     ObjDisplayed.UpdateDisplay();
                 }
-                if(sender.GetType()==typeof(XapNeedle))
+                if(sender.GetType()==typeof(GalvozaNeedle))
                 {
-                    if((sender as XapNeedle).Direction)
+                    if((sender as GalvozaNeedle).Direction)
                     {
                         (ObjDisplayed as DisplayDrawingObject).bTrigo = true;
                     }
@@ -712,9 +712,9 @@ namespace DashEditor.Views
                     CleanCanvas();
                     ObjDisplayed.UpdateDisplay();
                 }
-                if(sender.GetType()== typeof(XapProgressBar))
+                if(sender.GetType()== typeof(GalvozaProgressBar))
                 {
-                    if((sender as XapProgressBar).Direction)
+                    if((sender as GalvozaProgressBar).Direction)
                     {
                         (ObjDisplayed as DisplayDrawingObject).bTrigo = true;
                     }
@@ -728,9 +728,9 @@ namespace DashEditor.Views
             }
 
             // For progress bars, horizontal maps to DISCRETE and vertical to CONTINUOUS.
-            if(e.PropertyName == "Horizontal" && sender.GetType()== typeof(XapProgressBar))
+            if(e.PropertyName == "Horizontal" && sender.GetType()== typeof(GalvozaProgressBar))
             {
-                if((sender as XapProgressBar).Horizontal)
+                if((sender as GalvozaProgressBar).Horizontal)
                 {
                     (ObjDisplayed as DisplayDrawingObject).iBarGraphType = eGraphType.ENUM_JAUGETYPE_DISCRETE;
                 }
@@ -742,26 +742,26 @@ namespace DashEditor.Views
                 ObjDisplayed.UpdateDisplay();
             }
 
-            if(e.PropertyName == "GaugeWeight" && sender.GetType()== typeof(XapNeedle))
+            if(e.PropertyName == "GaugeWeight" && sender.GetType()== typeof(GalvozaNeedle))
             {
-                (ObjDisplayed as DisplayDrawingObject).iStrokeThicknessX= (sender as XapNeedle).GaugeWeight;
+                (ObjDisplayed as DisplayDrawingObject).iStrokeThicknessX= (sender as GalvozaNeedle).GaugeWeight;
                 CleanCanvas();
                 ObjDisplayed.UpdateDisplay();
             }
 
-            if(e.PropertyName == "GaugePadding" && sender.GetType()== typeof(XapNeedle))
+            if(e.PropertyName == "GaugePadding" && sender.GetType()== typeof(GalvozaNeedle))
             {
-                (ObjDisplayed as DisplayDrawingObject).iMarge = (sender as XapNeedle).GaugePadding;
+                (ObjDisplayed as DisplayDrawingObject).iMarge = (sender as GalvozaNeedle).GaugePadding;
                 CleanCanvas();
                 ObjDisplayed.UpdateDisplay();
             }
 
             // Showing or hiding the internal gauge also re-applies the needle's full format from
             // its current angles, axis sizes, direction and stroke weight.
-            if(e.PropertyName == "GaugeDisplay" && sender.GetType()== typeof(XapNeedle))
+            if(e.PropertyName == "GaugeDisplay" && sender.GetType()== typeof(GalvozaNeedle))
             {
-                (ObjDisplayed as DisplayDrawingObject).bDisplayInternalJauge = (sender as XapNeedle).GaugeDisplay;
-                (ObjDisplayed as DisplayDrawingObject).iStrokeThicknessX = (sender as XapNeedle).GaugeWeight;
+                (ObjDisplayed as DisplayDrawingObject).bDisplayInternalJauge = (sender as GalvozaNeedle).GaugeDisplay;
+                (ObjDisplayed as DisplayDrawingObject).iStrokeThicknessX = (sender as GalvozaNeedle).GaugeWeight;
                 (ObjDisplayed as DisplayDrawingObject).SetJaugeFormat((ObjDisplayed as DisplayDrawingObject).angleMin.ToString(), (ObjDisplayed as DisplayDrawingObject).angleMax.ToString(), (ObjDisplayed as DisplayDrawingObject).iEpaisseurW.ToString(),
                     (ObjDisplayed as DisplayDrawingObject).iEpaisseurH.ToString(), (ObjDisplayed as DisplayDrawingObject).bTrigo, (ObjDisplayed as DisplayDrawingObject).iStrokeThicknessX.ToString(), (ObjDisplayed as DisplayDrawingObject).bDisplayInternalJauge, "");
                 CleanCanvas();
@@ -770,34 +770,34 @@ namespace DashEditor.Views
 
             // The "Thickness" property is handled for both gauges and frames. The sender type
             // decides which branch runs.
-            if(e.PropertyName == "Thickness" && sender.GetType()== typeof(XapGauge))
+            if(e.PropertyName == "Thickness" && sender.GetType()== typeof(GalvozaGauge))
             {
-                (ObjDisplayed as DisplayDrawingObject).iEpaisseurW = (sender as XapGauge).Thickness;
-                (ObjDisplayed as DisplayDrawingObject).iEpaisseurH = (sender as XapGauge).Thickness;
+                (ObjDisplayed as DisplayDrawingObject).iEpaisseurW = (sender as GalvozaGauge).Thickness;
+                (ObjDisplayed as DisplayDrawingObject).iEpaisseurH = (sender as GalvozaGauge).Thickness;
                 CleanCanvas();
                 ObjDisplayed.UpdateDisplay();
             }
 
             if(e.PropertyName == "NbBars")
             {
-                if(sender.GetType()== typeof(XapGauge))
+                if(sender.GetType()== typeof(GalvozaGauge))
                 {
-                    (ObjDisplayed as DisplayDrawingObject).valueNbBars = (sender as XapGauge).NbBars;
+                    (ObjDisplayed as DisplayDrawingObject).valueNbBars = (sender as GalvozaGauge).NbBars;
                     CleanCanvas();
                     ObjDisplayed.UpdateDisplay();
                 }
-                if(sender.GetType()== typeof(XapBarGraph))
+                if(sender.GetType()== typeof(GalvozaBarGraph))
                 {
-                    (ObjDisplayed as DisplayDrawingObject).valueNbBars = (sender as XapBarGraph).NbBars;
+                    (ObjDisplayed as DisplayDrawingObject).valueNbBars = (sender as GalvozaBarGraph).NbBars;
                     CleanCanvas();
                     ObjDisplayed.UpdateDisplay();
                 }
             }
             if(e.PropertyName == "FontSizes")
             {
-                if(sender.GetType()== typeof(XapLabel) || sender.GetType()== typeof(XapDigit))
+                if(sender.GetType()== typeof(GalvozaLabel) || sender.GetType()== typeof(GalvozaDigit))
                 {
-                    if(sender.GetType()==typeof(XapDigit))
+                    if(sender.GetType()==typeof(GalvozaDigit))
                     {
                         (ObjDisplayed as DisplayDigit).DigitFormatNumberWithDataConfiguration();
                     }
@@ -805,45 +805,45 @@ namespace DashEditor.Views
                 }
             }
 
-            if(e.PropertyName == "CornerRadius" && sender.GetType()==typeof(XapFrame))
+            if(e.PropertyName == "CornerRadius" && sender.GetType()==typeof(GalvozaFrame))
             {
-                (ObjDisplayed as DisplayFrame).iCornerRadius = (sender as XapFrame).CornerRadius;
+                (ObjDisplayed as DisplayFrame).iCornerRadius = (sender as GalvozaFrame).CornerRadius;
                 CleanCanvas();
                 UpdateDisplay();
             }
 
-            if(e.PropertyName == "Thickness" && sender.GetType()==typeof(XapFrame))
+            if(e.PropertyName == "Thickness" && sender.GetType()==typeof(GalvozaFrame))
             {
-                (ObjDisplayed as DisplayDrawingObject).iStrokeThicknessX = (sender as XapFrame).Thickness;
+                (ObjDisplayed as DisplayDrawingObject).iStrokeThicknessX = (sender as GalvozaFrame).Thickness;
                 CleanCanvas();
                 UpdateDisplay();
             }
 
-            if(e.PropertyName == "ReliefPadding" && sender.GetType()==typeof(XapFrame))
+            if(e.PropertyName == "ReliefPadding" && sender.GetType()==typeof(GalvozaFrame))
             {
-                (ObjDisplayed as DisplayDrawingObject).iMarge = (sender as XapFrame).ReliefPadding;
+                (ObjDisplayed as DisplayDrawingObject).iMarge = (sender as GalvozaFrame).ReliefPadding;
                 CleanCanvas();
                 UpdateDisplay();
             }
 
-            if(e.PropertyName == "ReliefDisplay" && sender.GetType()==typeof(XapFrame))
+            if(e.PropertyName == "ReliefDisplay" && sender.GetType()==typeof(GalvozaFrame))
             {
-                (ObjDisplayed as DisplayFrame).bDisplayRelief = (sender as XapFrame).ReliefDisplay;
+                (ObjDisplayed as DisplayFrame).bDisplayRelief = (sender as GalvozaFrame).ReliefDisplay;
                 CleanCanvas();
                 UpdateDisplay();
             }
 
-            if(e.PropertyName == "Text" && sender.GetType()==typeof(XapLabel))
+            if(e.PropertyName == "Text" && sender.GetType()==typeof(GalvozaLabel))
             {
-                (ObjDisplayed as DisplayLabel).l.Content = (sender as XapLabel).Text;
+                (ObjDisplayed as DisplayLabel).l.Content = (sender as GalvozaLabel).Text;
                 ObjDisplayed.SetSize();
             }
 
             // Format strings that are not recognized leave the previous format in place. The
             // number is reformatted before resizing so the size fits the new text.
-            if(e.PropertyName == "DigitFormat" && sender.GetType()==typeof(XapDigit))
+            if(e.PropertyName == "DigitFormat" && sender.GetType()==typeof(GalvozaDigit))
             {
-                string s = (sender as XapDigit).DigitFormat;
+                string s = (sender as GalvozaDigit).DigitFormat;
                 if (s.Equals("NUMBER"))
                 {
                     (ObjDisplayed as DisplayDigit).iDigitsTypeFormat = DigitsFormatType.NUMBER;
@@ -876,9 +876,9 @@ namespace DashEditor.Views
                 ObjDisplayed.SetSize();
             }
 
-            if(e.PropertyName == "DisplayLabel" && sender.GetType()==typeof(XapDigit))
+            if(e.PropertyName == "DisplayLabel" && sender.GetType()==typeof(GalvozaDigit))
             {
-                (ObjDisplayed as DisplayDigit).bDisplayLabel = (sender as XapDigit).DisplayLabel;
+                (ObjDisplayed as DisplayDigit).bDisplayLabel = (sender as GalvozaDigit).DisplayLabel;
                 ObjDisplayed.SetSize();
             }
         }
@@ -904,23 +904,23 @@ namespace DashEditor.Views
             Canvas.SetLeft(this, ObjDisplayed.PosX);
             Canvas.SetTop(this, ObjDisplayed.PosY);
 
-            if (ObjDisplayed.XapParent.GetType() == typeof(XapLabel))
+            if (ObjDisplayed.XapParent.GetType() == typeof(GalvozaLabel))
             {
                 ObjDisplayed.UpdateDisplay();
             }
 
-            if (ObjDisplayed.XapParent.GetType() == typeof(XapDigit))
+            if (ObjDisplayed.XapParent.GetType() == typeof(GalvozaDigit))
             {
                 ObjDisplayed.UpdateDisplay();
             }
 
-            if (ObjDisplayed.XapParent.GetType() == typeof(XapBarGraph))
+            if (ObjDisplayed.XapParent.GetType() == typeof(GalvozaBarGraph))
             {
                 CleanCanvas();
                 ObjDisplayed.UpdateDisplay();
             }
 
-            if (ObjDisplayed.XapParent.GetType() == typeof(XapProgressBar))
+            if (ObjDisplayed.XapParent.GetType() == typeof(GalvozaProgressBar))
             {
                 CleanCanvas();
                 ObjDisplayed.UpdateDisplay();
@@ -929,33 +929,33 @@ namespace DashEditor.Views
                 graphicObjectCanvas.Background = new SolidColorBrush(ObjDisplayed._colorBG);
             }
 
-            if (ObjDisplayed.XapParent.GetType() == typeof(XapGauge))
+            if (ObjDisplayed.XapParent.GetType() == typeof(GalvozaGauge))
             {
                 CleanCanvas();
                 ObjDisplayed.UpdateDisplay();
                 graphicObjectCanvas.Background = new SolidColorBrush(Colors.Transparent);
             }
 
-            if (ObjDisplayed.XapParent.GetType() == typeof(XapNeedle))
+            if (ObjDisplayed.XapParent.GetType() == typeof(GalvozaNeedle))
             {
                 CleanCanvas();
                 ObjDisplayed.UpdateDisplay();
             }
 
-            if(ObjDisplayed.XapParent.GetType()==typeof(XapMask))
+            if(ObjDisplayed.XapParent.GetType()==typeof(GalvozaMask))
             {
                 CleanCanvas();
                 ObjDisplayed.UpdateDisplay();
             }
 
-            if (ObjDisplayed.XapParent.GetType() == typeof(XapFrame))
+            if (ObjDisplayed.XapParent.GetType() == typeof(GalvozaFrame))
             {
                 CleanCanvas();
                 ObjDisplayed.UpdateDisplay();
                 graphicObjectCanvas.Background = new SolidColorBrush(Colors.Transparent);
             }
 
-            if(ObjDisplayed.XapParent.GetType()==typeof(XapGmeter))
+            if(ObjDisplayed.XapParent.GetType()==typeof(GalvozaGmeter))
             {
                 CleanCanvas();
                 ObjDisplayed.UpdateDisplay();
@@ -1047,19 +1047,18 @@ namespace DashEditor.Views
                     {
                         newPosX = 0;
                     }
-                    // In the queued path, the bounds come from this object's own canvas size
-                    // rather than the screen.
-                    if (newPosX + ObjDisplayed.Width > graphicObjectCanvas.Width)
+                    // The bounds are the screen's objects canvas, as in the direct path.
+                    if (newPosX + ObjDisplayed.Width > ObjDisplayed.ScreenView.ObjectsCanvas.Width)
                     {
-                        newPosX = (int)(graphicObjectCanvas.Width - ObjDisplayed.Width - 1);
+                        newPosX = (int)(ObjDisplayed.ScreenView.ObjectsCanvas.Width - ObjDisplayed.Width - 1);
                     }
                     if (newPosY < 0)
                     {
                         newPosY = 0;
                     }
-                    if (newPosY + ObjDisplayed.Height > graphicObjectCanvas.Height)
+                    if (newPosY + ObjDisplayed.Height > ObjDisplayed.ScreenView.ObjectsCanvas.Height)
                     {
-                        newPosY = (int)(graphicObjectCanvas.Height - ObjDisplayed.Height - 1);
+                        newPosY = (int)(ObjDisplayed.ScreenView.ObjectsCanvas.Height - ObjDisplayed.Height - 1);
                     }
 
                     ObjDisplayed.PosX = newPosX;
@@ -1158,7 +1157,7 @@ namespace DashEditor.Views
         {
             {
                 // G-meter and map objects always stay square: the width follows the height.
-                if(ObjDisplayed.XapParent.GetType()==typeof(XapGmeter) || ObjDisplayed.XapParent.GetType()==typeof(XapMap))
+                if(ObjDisplayed.XapParent.GetType()==typeof(GalvozaGmeter) || ObjDisplayed.XapParent.GetType()==typeof(GalvozaMap))
                 {
                     xadjust = yadjust;
                 }
@@ -1226,7 +1225,7 @@ namespace DashEditor.Views
         /// </summary>
         private void UserControl_PreviewMouseDoubleClick(object sender, MouseButtonEventArgs e)
         {
-            if(ObjDisplayed.XapParent.GetType()==typeof(XapLabel))
+            if(ObjDisplayed.XapParent.GetType()==typeof(GalvozaLabel))
             {
                 ObjDisplayed.ScreenView.LabelItemDoubleClicked(ObjDisplayed.XapParent);
             }

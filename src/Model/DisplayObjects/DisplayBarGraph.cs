@@ -20,24 +20,24 @@ namespace DashEditor.Model.DisplayObjects
         /// </summary>
         new public event OnGraphicPathNeedsToBeUpdated OnGraphicPathNeedsUpdate = (Path a) => { };
 
-        public DisplayBarGraph(ScreenView _screenParam, IXapGraphicObject obj) : base(_screenParam, obj)
+        public DisplayBarGraph(ScreenView _screenParam, IGalvozaGraphicObject obj) : base(_screenParam, obj)
         {
             // The bar count is read before the type checks because SetBarGraphFormat at the end of
             // the constructor validates it against the width or height.
-            valueNbBars = (XapParent as XapBarGraph).NbBars;
+            valueNbBars = (XapParent as GalvozaBarGraph).NbBars;
 
             // "Vertical" maps to the CONTINUOUS type and "Horizontal" to DISCRETE; UpdateDisplay
             // relies on this mapping, so vertical bars are laid along Height and horizontal ones
             // along Width.
-            if ((XapParent as XapBarGraph).GraphType == "Vertical") //see ScreenCanvasTypes.cs => GraphType and Difference between Horizontal jauge and horizontal bargraph are notthe same which explain the inverted signs 
+            if ((XapParent as GalvozaBarGraph).GraphType == "Vertical") //see ScreenCanvasTypes.cs => GraphType and Difference between Horizontal jauge and horizontal bargraph are notthe same which explain the inverted signs 
             {
                 iBarGraphType = eGraphType.ENUM_JAUGETYPE_CONTINUOUS;
             }
-            if ((XapParent as XapBarGraph).GraphType == "Horizontal")
+            if ((XapParent as GalvozaBarGraph).GraphType == "Horizontal")
             {
                 iBarGraphType = eGraphType.ENUM_JAUGETYPE_DISCRETE;
             }
-            if ((XapParent as XapBarGraph).GraphType == "Curve")
+            if ((XapParent as GalvozaBarGraph).GraphType == "Curve")
             {
                 iBarGraphType = eGraphType.ENUM_BARTYPE_CURVE;
             }
@@ -56,7 +56,7 @@ namespace DashEditor.Model.DisplayObjects
         public void SetBarGraphFormat(int iNbBars)
         {
             int _barLenght = 0;
-            if (XapParent.GetType() == typeof(XapBarGraph))
+            if (XapParent.GetType() == typeof(GalvozaBarGraph))
             {
                 switch (iBarGraphType)
                 {

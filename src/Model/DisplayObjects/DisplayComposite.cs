@@ -12,7 +12,7 @@ namespace DashEditor.Model.DisplayObjects
     public class DisplayComposite : DisplayObject
     {
         new public event OnTranslateCompositeObject OnCompositeTranslated = (Vector a) => { };
-        public DisplayComposite(ScreenView _ScreenParam, IXapGraphicObject obj, bool isDropped) : base(_ScreenParam, obj)
+        public DisplayComposite(ScreenView _ScreenParam, IGalvozaGraphicObject obj, bool isDropped) : base(_ScreenParam, obj)
         {
 
         }

@@ -27,14 +27,14 @@ namespace DashEditor.Model.DisplayObjects
         public DigitsType iDigitsType;
         public DigitsFormatType iDigitsTypeFormat;
 
-        public DisplayDigit(ScreenView _screenParam, IXapGraphicObject obj) : base(_screenParam, obj)
+        public DisplayDigit(ScreenView _screenParam, IGalvozaGraphicObject obj) : base(_screenParam, obj)
         {
             //initialise the graphic component Digit
             l = new Label();
             lblDataName = new Label();
-            bDisplayLabel = (obj as XapDigit).DisplayLabel;
+            bDisplayLabel = (obj as GalvozaDigit).DisplayLabel;
             //Label Value
-            l.Content = (obj as XapDigit).Value;
+            l.Content = (obj as GalvozaDigit).Value;
             l.IsEnabled = false;
             l.Name = "Display";
             l.Content = valueXapData;
@@ -54,7 +54,7 @@ namespace DashEditor.Model.DisplayObjects
             lblDataName.HorizontalAlignment = System.Windows.HorizontalAlignment.Left;
 
             //Digit Format
-            string _digitFormat = (obj as XapDigit).DigitFormat;
+            string _digitFormat = (obj as GalvozaDigit).DigitFormat;
             // An unknown format string leaves iDigitsTypeFormat at its default value.
             if (_digitFormat.Equals("NUMBER"))
             {
@@ -106,7 +106,7 @@ namespace DashEditor.Model.DisplayObjects
                 return;
             }
 
-            if ((XapParent.GetType() == typeof(XapDigit)) || (XapParent.GetType() == typeof(XapLabel)))
+            if ((XapParent.GetType() == typeof(GalvozaDigit)) || (XapParent.GetType() == typeof(GalvozaLabel)))
             {
                 // At least one integer digit is always reserved, even when the value is 0.
                 if (iNbDigitsBefore == 0)
@@ -571,7 +571,7 @@ namespace DashEditor.Model.DisplayObjects
                         {
                             // EnumSrc is 1-based, so a value of 0 fails on this lookup and the
                             // exception handler leaves the label unchanged.
-                            XapEnumerationVals enumeration = ScreenView._doc.Config.ListeEnumerationTable.ListeEnumerationTable[XapData.EnumSrc - 1]; //data list starts at 1
+                            GalvozaEnumerationVals enumeration = ScreenView._doc.Config.ListeEnumerationTable.ListeEnumerationTable[XapData.EnumSrc - 1]; //data list starts at 1
                             List<string> listEnumString = new List<string>();
                             int iLen = 0;
                             string sBuf = "";
@@ -640,7 +640,7 @@ namespace DashEditor.Model.DisplayObjects
 
         /// <summary>
         /// Grows the font size step by step while the next size still fits the object height and
-        /// the canvas. It then sets the width and height from the font size stored on the XapDigit,
+        /// the canvas. It then sets the width and height from the font size stored on the GalvozaDigit,
         /// and rejects positions that fall outside the canvas.
         /// </summary>
         public override bool SetSize()
@@ -665,13 +665,13 @@ namespace DashEditor.Model.DisplayObjects
                 }
             }
             //if font is how it should, get the height and sum the label length
-            h = ScreenView._doc.tableFonts[iFontFamily].pSizes[(XapParent as XapDigit).FontSizes - 1].iHeight;
-            w = ScreenView._doc.tableFonts[iFontFamily].pSizes[(XapParent as XapDigit).FontSizes - 1].iWidth * l.Content.ToString().Length;
+            h = ScreenView._doc.tableFonts[iFontFamily].pSizes[(XapParent as GalvozaDigit).FontSizes - 1].iHeight;
+            w = ScreenView._doc.tableFonts[iFontFamily].pSizes[(XapParent as GalvozaDigit).FontSizes - 1].iWidth * l.Content.ToString().Length;
 
             if (bDisplayLabel)
             {
                 lblDataName.Visibility = Visibility.Visible;
-                w += ScreenView._doc.tableFonts[iFontFamily].pSizes[(XapParent as XapDigit).FontSizes - 1].iWidth * lblDataName.Content.ToString().Length;
+                w += ScreenView._doc.tableFonts[iFontFamily].pSizes[(XapParent as GalvozaDigit).FontSizes - 1].iWidth * lblDataName.Content.ToString().Length;
                 l.BorderThickness = new Thickness(0.0, 1.0, 1.0, 1.0);
                 lblDataName.BorderThickness = new Thickness(1.0, 1.0, 0.0, 1.0);
                 lblDataName.Width = w;
@@ -691,7 +691,7 @@ namespace DashEditor.Model.DisplayObjects
             {
                 Width = w;
                 Height = h;
-                // The size is cast to ushort when stored on the XapDigit, truncating any fraction.
+                // The size is cast to ushort when stored on the GalvozaDigit, truncating any fraction.
                 XapParent.Width = (ushort)w;
                 XapParent.Height = (ushort)h;
                 OnLabelSizeChanged(w, h);

@@ -67,7 +67,7 @@ namespace DashEditor.Model.DisplayObjects
 		/// <summary>
 		/// The four path objects start empty here; subclasses rebuild them in UpdateDisplay.
 		/// </summary>
-		public DisplayDrawingObject(ScreenView _screenParam, IXapGraphicObject obj) : base(_screenParam, obj)
+		public DisplayDrawingObject(ScreenView _screenParam, IGalvozaGraphicObject obj) : base(_screenParam, obj)
 		{
 			_point_collection = new PointCollection();
 			_path_figure = new PathFigure();
@@ -105,7 +105,7 @@ namespace DashEditor.Model.DisplayObjects
 				double.TryParse(degMin, out startangle) && double.TryParse(degMax, out endangle))
 			{
 				// Only needles and gauges are checked; every other parent type returns false.
-				if (XapParent.GetType() == typeof(XapNeedle) || XapParent.GetType() == typeof(XapGauge))
+				if (XapParent.GetType() == typeof(GalvozaNeedle) || XapParent.GetType() == typeof(GalvozaGauge))
 				{
 					int startArc = (int)startangle;
 					int endArc = (int)endangle;
@@ -114,7 +114,7 @@ namespace DashEditor.Model.DisplayObjects
 					int iStrokeX = (int)width;
 					int iStrokeY = (int)height;
 
-					if (XapParent.GetType() == typeof(XapNeedle))
+					if (XapParent.GetType() == typeof(GalvozaNeedle))
 					{
 						if (bDisplayAnalogJauge)
 						{
@@ -168,7 +168,7 @@ namespace DashEditor.Model.DisplayObjects
 					}
 					if (iStrokeX > 0 && iStrokeY > 0)
 					{
-						if (XapParent.GetType() == typeof(XapNeedle))
+						if (XapParent.GetType() == typeof(GalvozaNeedle))
 						{
 							/*
 						 * Needle verification rules :
@@ -225,7 +225,7 @@ namespace DashEditor.Model.DisplayObjects
 						else
 						{
 							bool bModif = false;
-							if (XapParent.GetType() == typeof(XapGauge))
+							if (XapParent.GetType() == typeof(GalvozaGauge))
 							{
 								/*
 							 * Jauge verification rules :
@@ -401,8 +401,8 @@ namespace DashEditor.Model.DisplayObjects
 			if (double.TryParse(svalueMin, out valueMin) && double.TryParse(svalueMax, out valueMax))
 			{
 				/* only applicable on barGraph, Gauge, Needle or ProgressBar */
-				if (XapParent.GetType() == typeof(XapBarGraph) || XapParent.GetType() == typeof(XapNeedle) ||
-					XapParent.GetType() == typeof(XapGauge) || XapParent.GetType() == typeof(XapProgressBar))
+				if (XapParent.GetType() == typeof(GalvozaBarGraph) || XapParent.GetType() == typeof(GalvozaNeedle) ||
+					XapParent.GetType() == typeof(GalvozaGauge) || XapParent.GetType() == typeof(GalvozaProgressBar))
 				{
 					// When the current value is outside the new range it is clamped to the nearer
 					// bound, e.g. 150 with 0..100 becomes 100.

@@ -33,14 +33,14 @@ namespace DashEditor.Model.DisplayObjects
 		//****
 		//Constructor
 		//****
-		public DisplayFrame(ScreenView _screenParam, IXapGraphicObject obj) : base(_screenParam, obj)
+		public DisplayFrame(ScreenView _screenParam, IGalvozaGraphicObject obj) : base(_screenParam, obj)
 		{
-			// The parent must be a XapFrame; any other type makes the cast return null, and
+			// The parent must be a GalvozaFrame; any other type makes the cast return null, and
 			// reading it throws.
-			iCornerRadius = (XapParent as G.XapFrame).CornerRadius;
-			iStrokeThicknessX = (XapParent as G.XapFrame).Thickness;
-			iMarge = (XapParent as G.XapFrame).ReliefPadding;
-			bDisplayRelief = (XapParent as G.XapFrame).ReliefDisplay;
+			iCornerRadius = (XapParent as G.GalvozaFrame).CornerRadius;
+			iStrokeThicknessX = (XapParent as G.GalvozaFrame).Thickness;
+			iMarge = (XapParent as G.GalvozaFrame).ReliefPadding;
+			bDisplayRelief = (XapParent as G.GalvozaFrame).ReliefDisplay;
 
 			SetFrameFormat(iCornerRadius, iStrokeThicknessX, bDisplayRelief, iMarge);
 		}

@@ -26,15 +26,15 @@ namespace DashEditor.Model.DisplayObjects
 
         public DisplayGauge(ScreenView _screenParam, IGalvozaGraphicObject obj) : base(_screenParam, obj)
         {            
-            angleMin = (GalvozaParent as GalvozaGauge).Angle1;
-            angleMax = (GalvozaParent as GalvozaGauge).Angle2;
+            angleMin = (XapParent as GalvozaGauge).Angle1;
+            angleMax = (XapParent as GalvozaGauge).Angle2;
 
-            iEpaisseurH = (GalvozaParent as GalvozaGauge).Thickness;
-            iEpaisseurW = (GalvozaParent as GalvozaGauge).Thickness;
+            iEpaisseurH = (XapParent as GalvozaGauge).Thickness;
+            iEpaisseurW = (XapParent as GalvozaGauge).Thickness;
 
             // Direction true means bars are laid out from angleMax downward, as in the
             // trigonometric sense used by CreateArc.
-            if ((GalvozaParent as GalvozaGauge).Direction)
+            if ((XapParent as GalvozaGauge).Direction)
             {
                 bTrigo = true;
             }
@@ -43,24 +43,23 @@ namespace DashEditor.Model.DisplayObjects
                 bTrigo = false;
             }
 
-            valueNbBars = (GalvozaParent as GalvozaGauge).NbBars;
+            valueNbBars = (XapParent as GalvozaGauge).NbBars;
             radiusX = Width / 2;
             radiusY = Height / 2;
 
-            if ((GalvozaParent as GalvozaGauge).ContinuousGraph == true)
+            if ((XapParent as GalvozaGauge).ContinuousGraph == true)
                 iBarGraphType = eGraphType.ENUM_JAUGETYPE_CONTINUOUS;
             else
                 iBarGraphType = eGraphType.ENUM_JAUGETYPE_DISCRETE;
 
             // The preview shows the gauge at half of valueMax, so both the background and value
             // bands are visible.
-            valueGalvozaData = valueMax / 2;
+            valueXapData = valueMax / 2;
             oldXmax = Width;
             oldYmax = Height;
 
-            // valueNbBars is passed as iType here, so only a value of 0 or 1 selects discrete or
-            // continuous layout.
-            SetJaugeType(valueNbBars);
+            // ContinuousGraph selects the layout: 1 continuous, 0 discrete with valueNbBars bars.
+            SetJaugeType((XapParent as GalvozaGauge).ContinuousGraph ? 1 : 0, valueNbBars);
             SetColor(Colors.DimGray, Colors.Green, Colors.Yellow, Colors.Orange, Colors.OrangeRed, Colors.Red, obj);
 
             iCenterX = PosX + (Width / 2);
@@ -83,7 +82,7 @@ namespace DashEditor.Model.DisplayObjects
             int iNegCount;
             string tmpStr;
 
-            if (GalvozaParent.GetType() == typeof(GalvozaGauge) && (iType >= 0 && iType <= 1))
+            if (XapParent.GetType() == typeof(GalvozaGauge) && (iType >= 0 && iType <= 1))
             {
                 if (iType == 0)
                 {
@@ -309,7 +308,7 @@ namespace DashEditor.Model.DisplayObjects
             // degrees. The division is integer if the operands are integers.
             double t = (angleMax - angleMin) / (valueMax - valueMin);
             double offset = angleMax - (t * valueMax);
-            double calculArc = (t * valueGalvozaData) + offset;
+            double calculArc = (t * valueXapData) + offset;
 
             if (isContinuous)
             {
@@ -421,39 +420,39 @@ namespace DashEditor.Model.DisplayObjects
         /// </summary>
         private void ApplyColors(ref Color _color)
         {
-            if (valueGalvozaData < GalvozaData.ALVal)
+            if (valueXapData < XapData.ALVal)
             {
-                _color.R = (byte)((GalvozaData.AL & 0xFF0000) >> 16);
-                _color.G = (byte)((GalvozaData.AL & 0xFF00) >> 8);
-                _color.B = (byte)(GalvozaData.AL & 0xFF);
+                _color.R = (byte)((XapData.AL & 0xFF0000) >> 16);
+                _color.G = (byte)((XapData.AL & 0xFF00) >> 8);
+                _color.B = (byte)(XapData.AL & 0xFF);
                 _color.A = 0xFF;
             }
-            else if (valueGalvozaData >= GalvozaData.ALVal && valueGalvozaData < GalvozaData.WLVal)
+            else if (valueXapData >= XapData.ALVal && valueXapData < XapData.WLVal)
             {
-                _color.R = (byte)((GalvozaData.WL & 0xFF0000) >> 16);
-                _color.G = (byte)((GalvozaData.WL & 0xFF00) >> 8);
-                _color.B = (byte)(GalvozaData.WL & 0xFF);
+                _color.R = (byte)((XapData.WL & 0xFF0000) >> 16);
+                _color.G = (byte)((XapData.WL & 0xFF00) >> 8);
+                _color.B = (byte)(XapData.WL & 0xFF);
                 _color.A = 0xFF;
             }
-            else if (valueGalvozaData >= GalvozaData.WLVal && valueGalvozaData < GalvozaData.WHVal)
+            else if (valueXapData >= XapData.WLVal && valueXapData < XapData.WHVal)
             {
-                _color.R = (byte)((GalvozaData.N & 0xFF0000) >> 16);
-                _color.G = (byte)((GalvozaData.N & 0xFF00) >> 8);
-                _color.B = (byte)(GalvozaData.N & 0xFF);
+                _color.R = (byte)((XapData.N & 0xFF0000) >> 16);
+                _color.G = (byte)((XapData.N & 0xFF00) >> 8);
+                _color.B = (byte)(XapData.N & 0xFF);
                 _color.A = 0xFF;
             }
-            else if (valueGalvozaData >= GalvozaData.WHVal && valueGalvozaData < GalvozaData.ALHVal)
+            else if (valueXapData >= XapData.WHVal && valueXapData < XapData.ALHVal)
             {
-                _color.R = (byte)((GalvozaData.WH & 0xFF0000) >> 16);
-                _color.G = (byte)((GalvozaData.WH & 0xFF00) >> 8);
-                _color.B = (byte)(GalvozaData.WH & 0xFF);
+                _color.R = (byte)((XapData.WH & 0xFF0000) >> 16);
+                _color.G = (byte)((XapData.WH & 0xFF00) >> 8);
+                _color.B = (byte)(XapData.WH & 0xFF);
                 _color.A = 0xFF;
             }
             else
             {
-                _color.R = (byte)((GalvozaData.AH & 0xFF0000) >> 16);
-                _color.G = (byte)((GalvozaData.AH & 0xFF00) >> 8);
-                _color.B = (byte)(GalvozaData.AH & 0xFF);
+                _color.R = (byte)((XapData.AH & 0xFF0000) >> 16);
+                _color.G = (byte)((XapData.AH & 0xFF00) >> 8);
+                _color.B = (byte)(XapData.AH & 0xFF);
                 _color.A = 0xFF;
             }
         }

@@ -43,20 +43,20 @@ namespace DashEditor.Model.DisplayObjects
             _path = new Path();
             Color newColor = new Color();
 
-            newColor.R = (byte)((GalvozaParent.BG & 0xFF0000) >> 16);
-            newColor.G = (byte)((GalvozaParent.BG & 0xFF00) >> 8);
-            newColor.B = (byte)((GalvozaParent.BG) & 0xFF);
+            newColor.R = (byte)((XapParent.BG & 0xFF0000) >> 16);
+            newColor.G = (byte)((XapParent.BG & 0xFF00) >> 8);
+            newColor.B = (byte)((XapParent.BG) & 0xFF);
             // Unlike the gauge, these colours carry alpha in the top byte, so a value without one
             // draws fully transparent.
-            newColor.A = (byte)((GalvozaParent.BG & 0xFF000000) >> 24);
+            newColor.A = (byte)((XapParent.BG & 0xFF000000) >> 24);
 
             Color newColor2 = new Color();
 
 
-            newColor2.R = (byte)((GalvozaParent.FG & 0xFF0000) >> 16);
-            newColor2.G = (byte)((GalvozaParent.FG & 0xFF00) >> 8);
-            newColor2.B = (byte)((GalvozaParent.FG) & 0xFF);
-            newColor2.A = (byte)((GalvozaParent.FG & 0xFF000000) >> 24);
+            newColor2.R = (byte)((XapParent.FG & 0xFF0000) >> 16);
+            newColor2.G = (byte)((XapParent.FG & 0xFF00) >> 8);
+            newColor2.B = (byte)((XapParent.FG) & 0xFF);
+            newColor2.A = (byte)((XapParent.FG & 0xFF000000) >> 24);
 
             _point_collection.Add(new Point(0, Height/2));
             _point_collection.Add(new Point(Width, Height/2));
@@ -99,8 +99,8 @@ namespace DashEditor.Model.DisplayObjects
             // Both coordinates use the same value and Width, so the dot moves along the diagonal.
             // It reaches the corner when the value equals Max, and a Max of 0 gives an infinite or
             // NaN position.
-            double _valuePosX = ((double)valueGalvozaData * Width) / GalvozaData.Max;
-            double _valuePosY = ((double)valueGalvozaData * Width) / GalvozaData.Max;
+            double _valuePosX = ((double)valueXapData * Width) / XapData.Max;
+            double _valuePosY = ((double)valueXapData * Width) / XapData.Max;
 
             // The dot radius is 1/10 of the width.
             _elipse = new EllipseGeometry(new Point(_valuePosX, _valuePosY), Width / 10, Width / 10);

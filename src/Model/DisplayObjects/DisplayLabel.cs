@@ -16,7 +16,7 @@ namespace DashEditor.Model.DisplayObjects
         public DisplayLabel(ScreenView _screenParam, IGalvozaGraphicObject obj) : base(_screenParam, obj)
         {
             l = new Label();
-            l.Content = (this.GalvozaParent as GalvozaLabel).Text;
+            l.Content = (this.XapParent as GalvozaLabel).Text;
             // The font family is looked up by name among the application's packed resources.
             l.FontFamily = new FontFamily(new Uri("pack://application:,,,/"), ScreenView._doc.tableFonts[ScreenView._doc.CurrentConfigFontFamily].sName);
             l.FontWeight = FontWeights.Thin;
@@ -35,9 +35,9 @@ namespace DashEditor.Model.DisplayObjects
         public override bool SetSize()
         {
             // FontSizes is 1-based, hence the minus 1. A value of 0 would index out of range.
-            h = ScreenView._doc.tableFonts[ScreenView._doc.CurrentConfigFontFamily].pSizes[((GalvozaLabel)GalvozaParent).FontSizes - 1].iHeight;// hauteur;
+            h = ScreenView._doc.tableFonts[ScreenView._doc.CurrentConfigFontFamily].pSizes[((GalvozaLabel)XapParent).FontSizes - 1].iHeight;// hauteur;
             // Width assumes a fixed-pitch font: glyph width multiplied by the character count.
-            w = ScreenView._doc.tableFonts[ScreenView._doc.CurrentConfigFontFamily].pSizes[((GalvozaLabel)GalvozaParent).FontSizes - 1].iWidth * l.Content.ToString().Length;// largeur;
+            w = ScreenView._doc.tableFonts[ScreenView._doc.CurrentConfigFontFamily].pSizes[((GalvozaLabel)XapParent).FontSizes - 1].iWidth * l.Content.ToString().Length;// largeur;
 
             // The new size is applied only if the whole label stays inside the canvas. Otherwise
             // the user is warned, and false is returned with nothing changed.
@@ -46,8 +46,8 @@ namespace DashEditor.Model.DisplayObjects
                 Width = w;
                 Height = h;
                 // The size is truncated to ushort for the model.
-                GalvozaParent.Width = (ushort)w;
-                GalvozaParent.Height = (ushort)h;
+                XapParent.Width = (ushort)w;
+                XapParent.Height = (ushort)h;
                 OnLabelSizeChanged(w, h);//update the parent STATIC CLASS object.
             }
             else
@@ -68,16 +68,16 @@ namespace DashEditor.Model.DisplayObjects
 
             l.FontSize = ScreenView._doc.tableFonts[iFontFamily].pSizes[iFontSizeType].iHeight;
 
-            _color.R = (byte)((GalvozaParent.BG & 0xFF0000) >> 16);
-            _color.G = (byte)((GalvozaParent.BG & 0xFF00) >> 8);
-            _color.B = (byte)((GalvozaParent.BG) & 0xFF);
+            _color.R = (byte)((XapParent.BG & 0xFF0000) >> 16);
+            _color.G = (byte)((XapParent.BG & 0xFF00) >> 8);
+            _color.B = (byte)((XapParent.BG) & 0xFF);
             // The background takes alpha from the top byte of BG, while the foreground below is
             // always opaque.
-            _color.A = (byte)((GalvozaParent.BG & 0xFF000000) >> 24);
+            _color.A = (byte)((XapParent.BG & 0xFF000000) >> 24);
             l.Background = new SolidColorBrush(_color);
-            _color.R = (byte)((GalvozaParent.FG & 0xFF0000) >> 16);
-            _color.G = (byte)((GalvozaParent.FG & 0xFF00) >> 8);
-            _color.B = (byte)((GalvozaParent.FG) & 0xFF);
+            _color.R = (byte)((XapParent.FG & 0xFF0000) >> 16);
+            _color.G = (byte)((XapParent.FG & 0xFF00) >> 8);
+            _color.B = (byte)((XapParent.FG) & 0xFF);
             _color.A = 0xFF;
             l.Foreground = new SolidColorBrush(_color);
 

@@ -29,13 +29,13 @@ namespace DashEditor.Model.DisplayObjects
         {
             // The default "Logo.bmp" is first copied from the application folder into the
             // configuration folder. Every other name is expected to be there already.
-            if ((this.GalvozaParent as GalvozaLogo).imageName.Equals("Logo.bmp"))
+            if ((this.XapParent as GalvozaLogo).imageName.Equals("Logo.bmp"))
             {
-                SetMaskImage((this.GalvozaParent as GalvozaLogo).imageName, false);
+                SetMaskImage((this.XapParent as GalvozaLogo).imageName, false);
             }
             else
             {
-                SetMaskImage((this.GalvozaParent as GalvozaLogo).imageName, true);
+                SetMaskImage((this.XapParent as GalvozaLogo).imageName, true);
             }
         }
 
@@ -48,10 +48,10 @@ namespace DashEditor.Model.DisplayObjects
         {
             try
             {
-                if (GalvozaParent.GetType() == typeof(GalvozaLogo))
+                if (XapParent.GetType() == typeof(GalvozaLogo))
                 {
                     BitmapImage bi2 = new BitmapImage();
-                    (GalvozaParent as GalvozaLogo).imageName = v;
+                    (XapParent as GalvozaLogo).imageName = v;
 
                     if (SetByUserParam == false)
                     {
@@ -79,8 +79,8 @@ namespace DashEditor.Model.DisplayObjects
                         bi2.EndInit();
                     }
 
-                    GalvozaParent.Width = (ushort)bi2.Width;
-                    GalvozaParent.Height = (ushort)bi2.Height;
+                    XapParent.Width = (ushort)bi2.Width;
+                    XapParent.Height = (ushort)bi2.Height;
                     OnDrawingObjectSetsWithImage(bi2, bi2.Width, bi2.Height);
                 }
             }

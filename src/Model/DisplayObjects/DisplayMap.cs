@@ -8,7 +8,7 @@ namespace DashEditor.Model.DisplayObjects
     /// </summary>
     public class DisplayMap : DisplayDrawingObject
     {
-        public DisplayMap(ScreenView _screenParam, IXapGraphicObject obj) : base(_screenParam, obj)
+        public DisplayMap(ScreenView _screenParam, IGalvozaGraphicObject obj) : base(_screenParam, obj)
         {
            
         }

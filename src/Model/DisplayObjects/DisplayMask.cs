@@ -31,19 +31,19 @@ namespace DashEditor.Model.DisplayObjects
          /// <summary>
          /// The image is always read from the configuration folder here.
          /// </summary>
-         internal void InitBitmaps() { SetMaskImage((this.GalvozaParent as GalvozaMask).imageName, false); }
+         internal void InitBitmaps() { SetMaskImage((this.XapParent as GalvozaMask).imageName, false); }
 
         internal void SetMaskImage(string v, bool SetByUserParam)
         {
             try
             {
-                if (GalvozaParent.GetType() == typeof(GalvozaMask))
+                if (XapParent.GetType() == typeof(GalvozaMask))
                 {
-                    (GalvozaParent as GalvozaMask).imageName = v;
+                    (XapParent as GalvozaMask).imageName = v;
 
                     // An empty name means no mask: the current size is kept and null is passed as
                     // the image.
-                    if ((GalvozaParent as GalvozaMask).imageName != "")
+                    if ((XapParent as GalvozaMask).imageName != "")
                     {
                         BitmapImage bi2 = new BitmapImage();
 
@@ -52,14 +52,14 @@ namespace DashEditor.Model.DisplayObjects
                         bi2.CacheOption = BitmapCacheOption.OnLoad;
                         bi2.EndInit();
                         OnDrawingObjectSetsWithMask(bi2, bi2.Width, bi2.Height);
-                        GalvozaParent.Width = (ushort)bi2.Width;
-                        GalvozaParent.Height = (ushort)bi2.Height;
+                        XapParent.Width = (ushort)bi2.Width;
+                        XapParent.Height = (ushort)bi2.Height;
                     }
                     else
                     {
                         OnDrawingObjectSetsWithMask(null, Width, Height);
-                        GalvozaParent.Width = (ushort)Width;
-                        GalvozaParent.Height = (ushort)Height;
+                        XapParent.Width = (ushort)Width;
+                        XapParent.Height = (ushort)Height;
                     }
                     
                     // Redraws so the polygon matches the new image size.
@@ -87,16 +87,16 @@ namespace DashEditor.Model.DisplayObjects
 
             Bitmap bm = null;
 
-            if ((GalvozaParent as GalvozaMask).imageName != "")
+            if ((XapParent as GalvozaMask).imageName != "")
             {
-                if (File.Exists(GalvozaPath.PATH_CONFIGS + ScreenView._doc.Config._configName + "\\Masks\\" + (this.GalvozaParent as GalvozaMask).imageName) == true)
+                if (File.Exists(GalvozaPath.PATH_CONFIGS + ScreenView._doc.Config._configName + "\\Masks\\" + (this.XapParent as GalvozaMask).imageName) == true)
                 {
                     // The System.Drawing Bitmap is only used to read the size.
-                    bm = new Bitmap(GalvozaPath.PATH_CONFIGS + ScreenView._doc.Config._configName + "\\Masks\\" + (this.GalvozaParent as GalvozaMask).imageName);
+                    bm = new Bitmap(GalvozaPath.PATH_CONFIGS + ScreenView._doc.Config._configName + "\\Masks\\" + (this.XapParent as GalvozaMask).imageName);
                 }
-                else if (File.Exists(GalvozaPath.ROOT_PATH + "Masks\\" + (this.GalvozaParent as GalvozaMask).imageName) == true)
+                else if (File.Exists(GalvozaPath.ROOT_PATH + "Masks\\" + (this.XapParent as GalvozaMask).imageName) == true)
                 {
-                    bm = new Bitmap(GalvozaPath.ROOT_PATH + "Masks\\" + (this.GalvozaParent as GalvozaMask).imageName);
+                    bm = new Bitmap(GalvozaPath.ROOT_PATH + "Masks\\" + (this.XapParent as GalvozaMask).imageName);
                 }
             }
 
@@ -119,6 +119,8 @@ namespace DashEditor.Model.DisplayObjects
                 _point_collection.Add(new Point(Width, Height));
                 _point_collection.Add(new Point(0, Height));
             }
+            // Releases the file, which the Bitmap keeps open.
+            if (bm != null) bm.Dispose();
 
             _path_figure.StartPoint = _point_collection[0];
             for (int i = 0; i < _point_collection.Count; i++)

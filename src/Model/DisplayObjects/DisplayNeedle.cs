@@ -19,21 +19,21 @@ namespace DashEditor.Model.DisplayObjects
 
 
 
-		public DisplayNeedle(ScreenView _screenParam, IXapGraphicObject obj) : base(_screenParam, obj)
+		public DisplayNeedle(ScreenView _screenParam, IGalvozaGraphicObject obj) : base(_screenParam, obj)
 		{
 
-            // The gauge settings are copied once here. Later changes to the XapNeedle are not seen
+            // The gauge settings are copied once here. Later changes to the GalvozaNeedle are not seen
             // until a new DisplayNeedle is built.
-            iStrokeThicknessX = (XapParent as XapNeedle).GaugeWeight;
-            iMarge = (XapParent as XapNeedle).GaugePadding;
-            angleMin = (XapParent as XapNeedle).Angle1;
-            angleMax = (XapParent as XapNeedle).Angle2;
+            iStrokeThicknessX = (XapParent as GalvozaNeedle).GaugeWeight;
+            iMarge = (XapParent as GalvozaNeedle).GaugePadding;
+            angleMin = (XapParent as GalvozaNeedle).Angle1;
+            angleMax = (XapParent as GalvozaNeedle).Angle2;
 
-            iEpaisseurH = (XapParent as XapNeedle).NeedleAxeH;
-            iEpaisseurW = (XapParent as XapNeedle).NeedleAxeW;
-            if ((XapParent as XapNeedle).Direction) bTrigo = true;
-            if ((XapParent as XapNeedle).GaugeDisplay) bDisplayInternalJauge = true;
+            iEpaisseurH = (XapParent as GalvozaNeedle).NeedleAxeH;
+            iEpaisseurW = (XapParent as GalvozaNeedle).NeedleAxeW;
+            if ((XapParent as GalvozaNeedle).Direction) bTrigo = true;
             else bTrigo = false;
+            if ((XapParent as GalvozaNeedle).GaugeDisplay) bDisplayInternalJauge = true;
 
 
             // The last reported extent starts at the object size. DrawSizes raises a resize only

@@ -54,9 +54,9 @@ namespace DashEditor.Model.DisplayObjects
 
         #region properties
 
-        public IXapGraphicObject XapParent { get; set; }
+        public IGalvozaGraphicObject XapParent { get; set; }
 
-        public XapDataVals XapData { get; set; }
+        public GalvozaDataVals XapData { get; set; }
 
         public ScreenView ScreenView
         {
@@ -120,7 +120,7 @@ namespace DashEditor.Model.DisplayObjects
         #region Constructor
 
 
-        public DisplayObject(ScreenView _screenParam, IXapGraphicObject obj)
+        public DisplayObject(ScreenView _screenParam, IGalvozaGraphicObject obj)
         {
             XapParent = obj;
 
@@ -131,7 +131,7 @@ namespace DashEditor.Model.DisplayObjects
 
             // The item is bound to the data entry named by XapParent.Data. An unknown or null name
             // falls back to the first entry, and that name is written back to the item. With no
-            // entries at all, an empty XapDataVals is used, and the name is left unchanged.
+            // entries at all, an empty GalvozaDataVals is used, and the name is left unchanged.
             if (XapParent.Data != null && ScreenView._doc.Config.ListeDataTable.ListeDataTable.Any(x => x.Name == XapParent.Data))
             {
                 XapData = (from x in ScreenView._doc.Config.ListeDataTable.ListeDataTable where x.Name == XapParent.Data select x).First();
@@ -146,7 +146,7 @@ namespace DashEditor.Model.DisplayObjects
                 }
                 else
                 {
-                    XapData = new XapDataVals();
+                    XapData = new GalvozaDataVals();
                 }
 
             }
@@ -274,7 +274,7 @@ namespace DashEditor.Model.DisplayObjects
         /// Each colour is packed as opaque 0xFFRRGGBB, and the input alpha is dropped. For example,
         /// an R of 0x12, G of 0x34 and B of 0x56 packs to 0xFF123456.
         /// </summary>
-        public void SetColor(System.Windows.Media.Color colorBkg, System.Windows.Media.Color colorS0, System.Windows.Media.Color colorS1, System.Windows.Media.Color colorS2, System.Windows.Media.Color colorS3, System.Windows.Media.Color colorS4, IXapGraphicObject obj)
+        public void SetColor(System.Windows.Media.Color colorBkg, System.Windows.Media.Color colorS0, System.Windows.Media.Color colorS1, System.Windows.Media.Color colorS2, System.Windows.Media.Color colorS3, System.Windows.Media.Color colorS4, IGalvozaGraphicObject obj)
         {
 
 			UInt32 uBkg = 0x00000000;
@@ -297,7 +297,7 @@ namespace DashEditor.Model.DisplayObjects
 
 
             // Labels have no threshold colours, so S1 to S4 stay 0 for them.
-            if (!(obj.GetType() == typeof(XapLabel)))
+            if (!(obj.GetType() == typeof(GalvozaLabel)))
             {
 
                 uS1 = 0xFF000000;
@@ -343,15 +343,10 @@ namespace DashEditor.Model.DisplayObjects
         public void SetTriggers(string LLTrigger, string LTrigger, string HTrigger, string HHTrigger)
         {
 
-            if (!(XapParent.GetType() == typeof(XapLabel)))
+            if (!(XapParent.GetType() == typeof(GalvozaLabel)))
             {
-                // The dots are turned into commas before parsing with the current culture, so the
-                // strings parse only where the comma is the decimal separator. None of the
-                // arguments may be null.
-                LTrigger = LTrigger.Replace(".", ",");
-                HTrigger = HTrigger.Replace(".", ",");
-                LLTrigger = LLTrigger.Replace(".", ",");
-                HHTrigger = HHTrigger.Replace(".", ",");
+                // The strings are parsed with the current culture, the one the callers' ToString()
+                // wrote them in.
 
                 double ll, l, h, hh;
 

@@ -13,13 +13,13 @@ namespace DashEditor.Model.DisplayObjects
     public class DisplayProgressBar : DisplayDrawingObject
     {
         /// <summary>
-        /// The constructor casts XapParent to XapProgressBar, so it expects obj to give a
+        /// The constructor casts XapParent to GalvozaProgressBar, so it expects obj to give a
         /// progress-bar parent; a different parent type makes the cast null and the first access
         /// throws.
         /// </summary>
-        public DisplayProgressBar(ScreenView _screenParam, IXapGraphicObject obj) : base(_screenParam, obj)
+        public DisplayProgressBar(ScreenView _screenParam, IGalvozaGraphicObject obj) : base(_screenParam, obj)
         {
-            if ((this.XapParent as XapProgressBar).SolidColor)
+            if ((this.XapParent as GalvozaProgressBar).SolidColor)
             {
                 this.colorMode = eColorMode.ENUM_COLORMODE_CONTINUOUS;
             }
@@ -28,7 +28,7 @@ namespace DashEditor.Model.DisplayObjects
                 this.colorMode = eColorMode.ENUM_COLORMODE_DISCRETE;
             }
 
-            if ((this.XapParent as XapProgressBar).Direction == true)
+            if ((this.XapParent as GalvozaProgressBar).Direction == true)
             {
                 this.bTrigo = true;
             }
@@ -40,7 +40,7 @@ namespace DashEditor.Model.DisplayObjects
             // Horizontal bars use ENUM_JAUGETYPE_DISCRETE and vertical bars
             // ENUM_JAUGETYPE_CONTINUOUS; UpdateDisplay reads these values as an orientation, not
             // as a colour style.
-            if ((this.XapParent as XapProgressBar).Horizontal)
+            if ((this.XapParent as GalvozaProgressBar).Horizontal)
             {
                 this.iBarGraphType = eGraphType.ENUM_JAUGETYPE_DISCRETE;
             }

@@ -24,7 +24,7 @@ namespace DashEditor.Model.DisplayObjects
         internal int h;
         internal int w;
 
-        public DisplayTextObject(ScreenView _screenParam, IXapGraphicObject obj) : base(_screenParam, obj)
+        public DisplayTextObject(ScreenView _screenParam, IGalvozaGraphicObject obj) : base(_screenParam, obj)
         {
             this.iFontSizeType = 1;
             this.iFontFamily = _screenParam._doc.CurrentConfigFontFamily;

@@ -57,7 +57,7 @@ namespace DashEditor.Model.Import
             // same paths.
             File.Create(GalvozaPath.PATH_CONFIGS_DATA + "\\" + nameConfV2param + ".xml").Close();
             File.Create(GalvozaPath.PATH_CONFIGS + "\\" + nameConfV2param + "\\" + nameConfV2param + ".xml").Close();
-            File.Create(GalvozaPath.PATH_CONFIGS + "\\" + nameConfV2param + "\\" + nameConfV2param + "_situation.xml").Close();
+            File.Create(GalvozaPath.PATH_CONFIGS + "\\" + nameConfV2param + "\\" + nameConfV2param + "_Situation.xml").Close();
             File.Create(GalvozaPath.PATH_CONFIGS_LEDS + "\\" + nameConfV2param + ".xml").Close();
             File.Create(GalvozaPath.PATH_CONFIGS_DIAGS + "\\" + nameConfV2param + ".xml").Close();
             // The imported configuration is always stored unencrypted.
@@ -318,7 +318,8 @@ namespace DashEditor.Model.Import
 						// index.
 						if (ListDataDE1Name.Any(x => x == Name))
 						{
-							int nb = ListDataDE1Name.Select(x => x == Name).Count();
+							int nb = ListDataDE1Name.Count(x => x == Name);
+							while (ListDataDE1Name.Contains(Name + "_" + nb)) nb++;
 							Name = Name + "_" + nb;
 							data.Name = Name;
 							ListDataDE1Name.Add(Name);
@@ -333,6 +334,7 @@ namespace DashEditor.Model.Import
 					{
 						GalvozaLogger.Log("[GalvozaImportV1].loadDataTableDE1() : " + e.Message);
 						ListErrorImport.Add("Importation problem on Data :" + data.Name);
+						ListDataDE1Name.Add(data.Name);
 					}
 					ImportedDatas.Add(data);
 				}
@@ -436,7 +438,7 @@ namespace DashEditor.Model.Import
                                 if (_doc.tableFonts[i].sFriendlyName.Equals(string_fF))
                                 {
                                     _doc.CurrentConfigFontFamily = i;
-                                    _doc.Situation.CurrentConfigFontFamily = i;
+                                    situation.CurrentConfigFontFamily = i;
                                 }
                             }
                         }
@@ -660,11 +662,12 @@ namespace DashEditor.Model.Import
                                 string attrName = node.Attributes["Name"]?.InnerText;
                                 string nameSC = attrName;
                                 screen.Name = nameSC;
-                                // Only one "_2" suffix is added, so a third screen with the same
-                                // name gets the same "_2" name as the second.
+                                // A repeated name gets the first free suffix from "_2" on.
                                 if (situation.ScreenList.Any(x => x.Name == attrName))
                                 {
-                                    nameSC = nameSC + "_2";
+                                    int nb = 2;
+                                    while (situation.ScreenList.Any(x => x.Name == attrName + "_" + nb)) nb++;
+                                    nameSC = nameSC + "_" + nb;
                                     screen.Name = nameSC;
                                 }
                                 else
@@ -1475,12 +1478,14 @@ namespace DashEditor.Model.Import
                                 string nameSC = attrName;
                                 screen.Name = nameSC;
                                 // TypeScreen 2 marks the splash screen. The same background
-                                // copying and single "_2" renaming as normal screens apply.
+                                // copying and renaming as normal screens apply.
                                 screen.TypeScreen = 2;
 
                                 if (situation.ScreenList.Any(x => x.Name == attrName))
                                 {
-                                    nameSC = nameSC + "_2";
+                                    int nb = 2;
+                                    while (situation.ScreenList.Any(x => x.Name == attrName + "_" + nb)) nb++;
+                                    nameSC = nameSC + "_" + nb;
                                     screen.Name = nameSC;
                                 }
                                 else
@@ -1503,9 +1508,6 @@ namespace DashEditor.Model.Import
                 situation.ecuType = "No ECU";
 				situation.Name = nameConfV2param;
 				StreamWriter writer;
-				// The Situation name here uses "_Situation" while the constructor created
-				// "_situation". Windows paths ignore case by default, so both refer to the same
-				// file there.
 				writer = new StreamWriter(newPath + @"\" + nameConfV2param + "_Situation.xml", false);
 				XmlSerializer ser = new XmlSerializer(typeof(Situation));
 				ser.Serialize(writer, situation);
@@ -1646,7 +1648,8 @@ namespace DashEditor.Model.Import
 						// A duplicate name gets a numeric suffix, so no two diags share a name.
 						if (diagTable.Any(x => x.Name == attrName))
 						{
-							int nb = diagTable.Select(x => x.Name == attrName).Count();
+							int nb = diagTable.Count(x => x.Name == attrName);
+							while (diagTable.Any(x => x.Name == Name + "_" + nb)) nb++;
 							Name = Name + "_" + nb;
 							diagVal.Name = Name;
 						}

@@ -264,7 +264,7 @@ namespace DashEditor.Views.Windows
             // Row headers show the zero-based row index.
             e.Row.Header = e.Row.GetIndex().ToString();
 
-            var newItemPlaceholder = DgRxFrames.Items;
+            System.ComponentModel.IEditableCollectionView newItemPlaceholder = DgRxFrames.Items;
             // Count includes the new-item placeholder row, so maxRXFrames + 1 means the limit is
             // reached while a row is being added; the pending row is committed and adding is
             // turned off. For maxRXFrames 32 this triggers at Count 33.
@@ -307,10 +307,8 @@ namespace DashEditor.Views.Windows
 
             if (_document.Config.CanConfiguration.CanConfig != null)
             {
-                // SelectedItem is set to the Alignment value itself, while the ItemsSource entries
-                // are KeyValuePair items, so the selection relies on whatever binding the
-                // DataContext provides.
-                cbAlignment.SelectedItem = _document.Config.CanConfiguration.CanConfig.Alignment;
+                // The Alignment value is the key of one of the KeyValuePair items.
+                cbAlignment.SelectedValue = _document.Config.CanConfiguration.CanConfig.Alignment;
             }
             /******datatable *******/
             ListeData = _document.Config.ListeDataTable.ListeDataTable.Select(x => x.Name).ToList();
@@ -328,7 +326,7 @@ namespace DashEditor.Views.Windows
 
             e.Row.Header = e.Row.GetIndex().ToString();
 
-            var newItemPlaceholder = DgTXFrames.Items;
+            System.ComponentModel.IEditableCollectionView newItemPlaceholder = DgTXFrames.Items;
             // Same cap as the RX grid: Count includes the placeholder, so the limit is hit at
             // maxTXFrames + 1 (51).
             if (DgTXFrames.Items.Count == maxTXFrames + 1 && newItemPlaceholder.IsAddingNew)
@@ -357,7 +355,7 @@ namespace DashEditor.Views.Windows
 
             e.Row.Header = e.Row.GetIndex().ToString();
 
-            var newItemPlaceholder = DgRequests.Items;
+            System.ComponentModel.IEditableCollectionView newItemPlaceholder = DgRequests.Items;
             // Cap at maxRequests, counting the placeholder row as one extra.
             if (DgRequests.Items.Count == maxRequests + 1 && newItemPlaceholder.IsAddingNew)
             {

@@ -136,8 +136,8 @@ namespace DashEditor.Views.Windows
         {
             if (cbListTracks.SelectedIndex >= 0)
             {
-                // Binding the whole track lets the name and lap time fields edit the stored object
-                // directly; only the bound fields follow the selection, not the GPS boxes.
+                // Binding the whole track lets the name, GPS and lap time fields edit the stored
+                // object directly.
                 this.DataContext = _doc.Config.ListeCircuits.CircuitConfig[cbListTracks.SelectedIndex];
                 MajCheckBoxes();
                 _doc.Config.ListeCircuits.CurrentCircuit = cbListTracks.SelectedIndex;
@@ -308,12 +308,11 @@ namespace DashEditor.Views.Windows
                 // The name is not checked against existing tracks, so two tracks can share a name
                 // and the combo would show it twice.
                 Model.GalvozaCircuit newGalvozaTrack = new Model.GalvozaCircuit(tbTrackName.Text, newChrono0, newChrono1, newChrono2, newChrono3, newChrono4);
-                // Value.Value throws if an up/down box is empty. refreshCircuitTextBoxes blanks
-                // these boxes, so a new track with no lap times entered would fail at this point.
-                newGalvozaTrack.LapTimeMinMn = (ushort)tbMinMinutes.Value.Value;
-                newGalvozaTrack.LapTimeMinSec = (ushort)tbMinSeconds.Value.Value;
-                newGalvozaTrack.LapTimeMaxMn = (ushort)tbMaxMinutes.Value.Value;
-                newGalvozaTrack.LapTimeMaxSec = (ushort)tbMaxSeconds.Value.Value;
+                // An empty up/down box counts as 0.
+                newGalvozaTrack.LapTimeMinMn = (ushort)tbMinMinutes.Value.GetValueOrDefault();
+                newGalvozaTrack.LapTimeMinSec = (ushort)tbMinSeconds.Value.GetValueOrDefault();
+                newGalvozaTrack.LapTimeMaxMn = (ushort)tbMaxMinutes.Value.GetValueOrDefault();
+                newGalvozaTrack.LapTimeMaxSec = (ushort)tbMaxSeconds.Value.GetValueOrDefault();
                 _doc.Config.ListeCircuits.CircuitConfig.Add(newGalvozaTrack);
                 refreshComboTracks();
                 refreshCircuitTextBoxes();

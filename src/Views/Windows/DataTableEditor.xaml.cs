@@ -332,21 +332,21 @@ namespace DashEditor.Views.Windows
                 // Data source keys are positions in ListDataSourceItems, so reordering that list
                 // changes which source a stored key refers to.
                 ushort i = 0;
-                foreach (GalvozaDataSourceKeyValueItem keyVal in (_sender as MainWindow)._document.DataSourceItems.ListDataSourceItems)
+                foreach (XapDataSourceKeyValueItem keyVal in (_sender as MainWindow)._document.DataSourceItems.ListDataSourceItems)
                 {
                     cbDataSourceVals.Add(i, keyVal.Value);
                     i++;
                 }
 
-                GalvozaListMxItems xmlMxItems = new GalvozaListMxItems();
+                XapListMxItems xmlMxItems = new XapListMxItems();
 
                 try
                 {
                     // MxItems.xml is read as a pack resource. If it fails to load, xmlMxItems
                     // stays empty and the multiplexing combos have no entries.
                     StreamReader mxReader = new StreamReader(Application.GetResourceStream(new Uri("pack://application:,,,/MxItems.xml")).Stream);
-                    XmlSerializer mxSerializer = new XmlSerializer(typeof(GalvozaListMxItems));
-                    xmlMxItems = (GalvozaListMxItems)mxSerializer.Deserialize(mxReader);
+                    XmlSerializer mxSerializer = new XmlSerializer(typeof(XapListMxItems));
+                    xmlMxItems = (XapListMxItems)mxSerializer.Deserialize(mxReader);
                     mxReader.Close();
                 }
                 catch (Exception e)
@@ -354,7 +354,7 @@ namespace DashEditor.Views.Windows
                     DashEditor.Utils.GalvozaLogger.Log("[DataTableEditor].LoadMultiplexingItems : " + e.Message);
                 }
 
-                foreach (GalvozaMultiplexingKeyValueItem keyVal in xmlMxItems.ListMxItems)
+                foreach (XapMultiplexingKeyValueItem keyVal in xmlMxItems.ListMxItems)
                 {
                     // A repeated key in MxItems.xml throws here, and the outer catch then skips
                     // the CollectionChanged subscription below.
@@ -418,8 +418,8 @@ namespace DashEditor.Views.Windows
                 }
                 // This matches by substring, so a name contained in another name, such as "RPM"
                 // inside "RPM2", also resets that other slot unless it is the slot just chosen.
-                // While lastDataUpdated is "", every slot matches except lastindexUpdated.
-                foreach (KeyValuePair<int, string> val in GalvozaAppServices.lststring.Where(x => x.Value.Contains(lastDataUpdated)))
+                // Before any priority edit lastDataUpdated is "", and no slot is reset.
+                foreach (KeyValuePair<int, string> val in GalvozaAppServices.lststring.Where(x => lastDataUpdated != "" && x.Value.Contains(lastDataUpdated)))
                 {
                     if (val.Key != lastindexUpdated)
                     {
@@ -470,9 +470,8 @@ namespace DashEditor.Views.Windows
         }
 
         /// <summary>
-        /// The loaded file becomes a new RTCM table under the next free key and is shown at once.
-        /// currentRTCM is not changed, so Prev and Next and the close handler still use the old
-        /// index.
+        /// The loaded file becomes a new RTCM table under the next free key and is shown at once,
+        /// and currentRTCM follows it.
         /// </summary>
         private void BtnAddRTCM_Click(object sender, RoutedEventArgs e)
         {
@@ -512,6 +511,7 @@ namespace DashEditor.Views.Windows
                     fs.Close();
                     (_sender as MainWindow)._document.Config.ListeRTCMDataTable.ListeRTCMDataTable.Add(key, val);
                     DgDataTable.ItemsSource = val;
+                    currentRTCM = key;
 
                 }
             }
@@ -576,11 +576,13 @@ namespace DashEditor.Views.Windows
                 MessageBox.Show("This row-index cannot be drop");
                 return;
             }
-            // Grid indexes are used directly as ListeDataTable indexes, so they line up only while
-            // the grid shows that collection unfiltered and in its own order.
-            GalvozaDataVals dataVals = (_sender as MainWindow)._document.Config.ListeDataTable.ListeDataTable[rowIndex];
-            (_sender as MainWindow)._document.Config.ListeDataTable.ListeDataTable.RemoveAt(rowIndex);
-            (_sender as MainWindow)._document.Config.ListeDataTable.ListeDataTable.Insert(index, dataVals);
+            // Grid indexes are used directly as indexes of the table shown (ListeDataTable or the
+            // RTCM table), so they line up only while the grid shows it unfiltered and in its own
+            // order.
+            ObservableCollection<GalvozaDataVals> shownTable = DgDataTable.ItemsSource as ObservableCollection<GalvozaDataVals>;
+            GalvozaDataVals dataVals = shownTable[rowIndex];
+            shownTable.RemoveAt(rowIndex);
+            shownTable.Insert(index, dataVals);
             // The ItemsSource is reset so the row headers and cell styles are rebuilt after the
             // move.
             UpdateColor();
@@ -1366,9 +1368,10 @@ namespace DashEditor.Views.Windows
         public void UpdateColor()
         {
             // Clearing before reassigning forces a full rebuild even though it is the same
-            // collection. In RTCM mode this switches the grid back to ListeDataTable.
+            // collection, the table shown (ListeDataTable, or the RTCM table in RTCM mode).
+            System.Collections.IEnumerable shownTable = DgDataTable.ItemsSource;
             DgDataTable.ItemsSource = null;
-            DgDataTable.ItemsSource = (_sender as MainWindow)._document.Config.ListeDataTable.ListeDataTable;
+            DgDataTable.ItemsSource = shownTable;
         }
         #endregion
 
@@ -1505,7 +1508,7 @@ namespace DashEditor.Views.Windows
                 if (new List<string>() { "BG", "AL", "WL", "N", "WH", "AH", "Fault" }.Contains(DgDataTable.CurrentCell.Column.Header.ToString()))
                 {
                     DgDataTable.CommitEdit(System.Windows.Controls.DataGridEditingUnit.Row, true);
-                    GalvozaColor xColor = new GalvozaColor(((GalvozaDataVals)DgDataTable.CurrentItem), (GalvozaLedVals)null, this, DgDataTable.CurrentCell.Column.Header.ToString());
+                    XapColor xColor = new XapColor(((GalvozaDataVals)DgDataTable.CurrentItem), (GalvozaLedVals)null, this, DgDataTable.CurrentCell.Column.Header.ToString());
                     xColor.ShowDialog();
                 }
                 // Edit mode is resumed on every cell change, so selecting a cell starts editing it
@@ -1595,10 +1598,11 @@ namespace DashEditor.Views.Windows
         {
             if (CopiedData == null)
                 return;
-            // Delete and paste always act on ListeDataTable, even when an RTCM table is shown.
-            if ((_sender as MainWindow)._document.Config.ListeDataTable.ListeDataTable.Contains(CopiedData))
+            // Delete and paste act on the table shown: ListeDataTable, or the RTCM table in RTCM
+            // mode.
+            if ((DgDataTable.ItemsSource as ObservableCollection<GalvozaDataVals>).Contains(CopiedData))
             {
-                (_sender as MainWindow)._document.Config.ListeDataTable.ListeDataTable.Remove(CopiedData);
+                (DgDataTable.ItemsSource as ObservableCollection<GalvozaDataVals>).Remove(CopiedData);
             }
             CopiedData = null;
         }
@@ -1611,7 +1615,7 @@ namespace DashEditor.Views.Windows
             // in, so a pasted name can be longer.
             GalvozaDataVals newData = new GalvozaDataVals(CopiedData);
             newData.Name = newData.Name + "_Copy";
-            (_sender as MainWindow)._document.Config.ListeDataTable.ListeDataTable.Add(newData);
+            (DgDataTable.ItemsSource as ObservableCollection<GalvozaDataVals>).Add(newData);
             CopiedData = null;
         }
         #endregion
@@ -1680,7 +1684,7 @@ namespace DashEditor.Views.Windows
 
         private void DgDataTable_CellEditEnding(object sender, DataGridCellEditEndingEventArgs e)
         {
-            if (e.EditingElement.GetType() == typeof(TextBox))
+            if (e.EditingElement.GetType() == typeof(TextBox) && e.Column.Header.ToString().Equals("Name"))
             {
                 // A name that does not match letters, digits and underscores keeps focus in the
                 // editor. The edit itself is not cancelled.
@@ -1756,7 +1760,8 @@ namespace DashEditor.Views.Windows
                     }
                     else
                     {
-                        if (e.Key != Key.Decimal && e.Key != Key.Subtract && e.Key != Key.D6 && e.Key != Key.Delete && e.Key != Key.Back && !(e.Key >= Key.NumPad0 && e.Key <= Key.NumPad9))
+                        // Outside fr-FR the top-row keys give digits without Caps Lock too.
+                        if (e.Key != Key.OemPeriod && e.Key != Key.LeftShift && e.Key != Key.RightShift && e.Key != Key.Decimal && e.Key != Key.Subtract && e.Key != Key.Delete && e.Key != Key.Back && !(e.Key >= Key.D0 && e.Key <= Key.D9) && !(e.Key >= Key.NumPad0 && e.Key <= Key.NumPad9))
                         {
                             e.Handled = true;
                         }

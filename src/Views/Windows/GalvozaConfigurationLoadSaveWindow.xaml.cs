@@ -26,7 +26,7 @@ namespace DashEditor.Views.Windows
         private List<string> _listeConfigs = new List<string>();
         private readonly DirectoryInfo directory = new DirectoryInfo(GalvozaPath.PATH_CONFIGS);
         public Dictionary<ushort, string> cbECUVals = new Dictionary<ushort, string>();
-        GalvozaListECUItems ECUItems = new GalvozaListECUItems();
+        XapListECUItems ECUItems = new XapListECUItems();
         private MainWindow main;
         DirectoryInfo lastConfig;
         private int PBgrowVal;
@@ -235,7 +235,7 @@ namespace DashEditor.Views.Windows
                     return;
                 }
 
-                GalvozaECUKeyValueItem currentItemECU = new GalvozaECUKeyValueItem();
+                XapECUKeyValueItem currentItemECU = new XapECUKeyValueItem();
                 // When no ECU entry matches the chosen text, for example "No ECU", currentItemECU
                 // stays a default-constructed item and its Directory is passed as is.
                 if (ECUItems.ListECUItems.Any(x => x.Value.Equals(cbEcuType.SelectedItem.ToString())))
@@ -393,6 +393,8 @@ namespace DashEditor.Views.Windows
                     // rewrite of the situation text.
                     File.Move(newConfigurationDirectory + @"\Diags\" + oldConfigurationName + ".xml", newConfigurationDirectory + @"\Diags\" + newConfigurationName + ".xml");
                     File.Move(newConfigurationDirectory + @"\Leds\" + oldConfigurationName + ".xml", newConfigurationDirectory + @"\Leds\" + newConfigurationName + ".xml");
+                    File.Move(newConfigurationDirectory + @"\Leds\" + oldConfigurationName + "_b.xml", newConfigurationDirectory + @"\Leds\" + newConfigurationName + "_b.xml");
+                    File.Move(newConfigurationDirectory + @"\Leds\" + oldConfigurationName + "_Led_Act.xml", newConfigurationDirectory + @"\Leds\" + newConfigurationName + "_Led_Act.xml");
                     File.Move(newConfigurationDirectory + @"\" + oldConfigurationName + "_Situation" + ".xml", newConfigurationDirectory + @"\" + newConfigurationName + "_Situation" + ".xml");
                     File.Move(newConfigurationDirectory + @"\Data\" + oldConfigurationName + ".xml", newConfigurationDirectory + @"\Data\" + newConfigurationName + ".xml");
                     File.Move(newConfigurationDirectory + @"\" + oldConfigurationName + ".xml", newConfigurationDirectory + @"\" + newConfigurationName + ".xml");

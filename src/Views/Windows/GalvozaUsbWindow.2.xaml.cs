@@ -23,7 +23,6 @@ using DashEditor.Model;
 using DashEditor.Model.Graphics;
 using DashEditor.Utils;
 using Microsoft.Win32;
-using DashEditor.Views.Controls;
 using System.Diagnostics;
 using System.Reflection;
 
@@ -114,7 +113,7 @@ namespace DashEditor.Views.Windows
                                 if (fileNameSource != "" && fileNameDest != "")
                                 {
                                     // The copy runs on the UI thread; if it throws, the outer
-                                    // catch does not reset the wait cursor.
+                                    // catch resets the wait cursor.
                                     Mouse.OverrideCursor = Cursors.Wait;
 
                                     //Now Create all of the directories
@@ -166,6 +165,7 @@ namespace DashEditor.Views.Windows
             catch (Exception)
             {
                 // Any failure, including a copy error, is shown with the "no USB selected" text.
+                Mouse.OverrideCursor = null;
                 lblErrorUsbExport.Content = Application.Current.Resources["NoUSBSelectedErrorText"].ToString();
                 lblErrorUsbExport.Visibility = Visibility.Visible;
             }
@@ -264,8 +264,8 @@ namespace DashEditor.Views.Windows
                             // "abc".
                             var origName = dataOrigFile.Substring(dataOrigFile.LastIndexOf('\\') + 1, dataOrigFile.Length - dataOrigFile.LastIndexOf('\\') + 1 - 6);
 
-                            // parse situation file
-                            TextReader textReaderSit = new StreamReader(GalvozaPath.PATH_SITUATION, false);
+                            // parse the situation file of the drive
+                            TextReader textReaderSit = new StreamReader(chemin + origName + "_Situation.xml", false);
                             XmlSerializer deserial = new XmlSerializer(typeof(Situation));
                             Situation sit = (Situation)deserial.Deserialize(textReaderSit);
                             textReaderSit.Close();
@@ -342,7 +342,11 @@ namespace DashEditor.Views.Windows
                                 // These moves share one try, so the first missing file stops the
                                 // rest of the renames without any report.
                                 File.Move(newPath + "\\Diags\\" + origName + ".xml", newPath + "\\Diags\\" + newName + ".xml");
+                                File.Move(newPath + "\\Diags\\AlertMsg\\" + origName + ".xml", newPath + "\\Diags\\AlertMsg\\" + newName + ".xml");
+                                File.Move(newPath + "\\Diags\\Enumerations\\" + origName + ".xml", newPath + "\\Diags\\Enumerations\\" + newName + ".xml");
                                 File.Move(newPath + "\\Leds\\" + origName + ".xml", newPath + "\\Leds\\" + newName + ".xml");
+                                File.Move(newPath + "\\Leds\\" + origName + "_b.xml", newPath + "\\Leds\\" + newName + "_b.xml");
+                                File.Move(newPath + "\\Leds\\" + origName + "_Led_Act.xml", newPath + "\\Leds\\" + newName + "_Led_Act.xml");
                                 File.Move(newPath + "\\" + origName + "_Situation.xml", newPath + "\\" + newName + "_Situation.xml");
                                 File.Move(newPath + "\\Data\\" + origName + ".xml", newPath + "\\Data\\" + newName + ".xml");
                                 File.Move(newPath + "\\" + origName + ".xml", newPath + "\\" + newName + ".xml");
@@ -364,8 +368,8 @@ namespace DashEditor.Views.Windows
 
                             this._doc.ScreenView.RazScreenObjects();
                             this._doc.ScreenView.RemoveGraphicObjectsOfAllScreen();
-                            _doc.Config.loadConfiguration(newName, this._doc.Situation.ecuType, _doc, false);
                             this._doc.Situation.loadConfiguration();
+                            _doc.Config.loadConfiguration(newName, this._doc.Situation.ecuType, _doc, false);
 
                             // update situation
                             foreach (GalvozaScreenThumbnail screenThumb in this._doc.Situation.ScreenList)
@@ -374,12 +378,14 @@ namespace DashEditor.Views.Windows
                                 bg = bg.Replace(origName, newName);
                                 screenThumb.BackgroundImage = bg;
                             }
+                            this._doc.Situation.Name = newName;
 
                             // save situation
                             this._doc.Situation.saveConfiguration();
 
                             this._doc.Situation.loadConfiguration();
                             this._doc.Situation.loadGraphicComponents();
+                            _doc.LoadDataSourceItems();
 
                             PBProgressgrow();
 
@@ -396,6 +402,8 @@ namespace DashEditor.Views.Windows
                 // the import.
                 GalvozaLogger.Log("[GalvozaUsbWindow].SendToDashOperation() - Masks " + ex.Message);
                 GalvozaLogger.Flush();
+                lblErrorUsbExport.Visibility = Visibility.Visible;
+                Mouse.OverrideCursor = null;
             }
         }
 
@@ -466,7 +474,13 @@ namespace DashEditor.Views.Windows
 
         private void GetSetFilenames()
         {
-            CheckUSBDeviceConnected();
+            // The destinations below are built from chemin, so a drive must be chosen first.
+            if (!CheckUSBDeviceConnected())
+            {
+                lblErrorUsbExport.Content = Application.Current.Resources["NoUSBSelectedErrorText"].ToString();
+                lblErrorUsbExport.Visibility = Visibility.Visible;
+                return;
+            }
 
             // XAPSEND only accepts a folder that holds all nine dashboard subfolders; otherwise
             // the file names stay as they were and Send reports that no file is chosen.
@@ -572,9 +586,9 @@ namespace DashEditor.Views.Windows
 
                 var path = Environment.GetFolderPath(Environment.SpecialFolder.MyDocuments);
 
-                if (File.Exists(path + "\\GALVOZA DATA\\DashEditor2\\Configs\\galvoza.txt"))
+                if (File.Exists(path + "\\XAP DATA\\DashEditor2\\Configs\\galvoza.txt"))
                 {
-                    GalvozaPath.GALVOZA_EXPORT = File.ReadAllText(path + "\\GALVOZA DATA\\DashEditor2\\Configs\\galvoza.txt");
+                    GalvozaPath.GALVOZA_EXPORT = File.ReadAllText(path + "\\XAP DATA\\DashEditor2\\Configs\\galvoza.txt");
                     GalvozaPath.GALVOZA_EXPORT += "00";
                 }
 
@@ -768,10 +782,10 @@ namespace DashEditor.Views.Windows
                     {
                         var ImageFileName = mask.imageName.Replace(".png", "");
 
-                        // No separator is added between "\\Masks" and the name, so this path is
-                        // right only if imageName starts with a backslash. A failure affects that
-                        // one mask, which is logged and skipped.
-                        Bitmap srcImage = new Bitmap(GalvozaPath.PATH_CONFIGS + configName + "\\Masks" + ImageFileName + ".png");
+                        // The editor stores the bare file name and the V1 import a name starting
+                        // with a backslash; the doubled separator of the latter is accepted. A
+                        // failure affects that one mask, which is logged and skipped.
+                        Bitmap srcImage = new Bitmap(GalvozaPath.PATH_CONFIGS + configName + "\\Masks\\" + ImageFileName + ".png");
                         byte[] mask_value = { 128, 64, 32, 16, 8, 4, 2, 1 };
 
                         // The 1-bit target is filled by Floyd-Steinberg error diffusion below.

@@ -13,7 +13,6 @@ namespace DashEditor.Views.Windows
     using MahApps.Metro.Controls;
     using System.IO;
     using System.Windows.Input;
-    using DashEditor.MVVM_Galvoza.ViewModel;
     using System.Windows.Threading;
 
     /// <summary>
@@ -40,7 +39,7 @@ namespace DashEditor.Views.Windows
         /// </summary>
         private List<string> filenames = new List<string>();
         private List<string> fullfilenames = new List<string>();
-        GalvozaAcquisition Acquis;
+        XapAcquisition Acquis;
 
         /// <summary>
         /// Running progress total; PBProgressgrow limits it to below 90 until the final step.
@@ -97,10 +96,9 @@ namespace DashEditor.Views.Windows
 
                 if (result == true)
                 {
-                    // Keeps only the folder part, with trailing separator, when the default
-                    // "Acquisitions.csv" name is kept; another name makes IndexOf return -1,
-                    // Substring throws, and the empty catch leaves the previous folder.
-                    fileNameSource = dlgSource.FileName.Substring(0, dlgSource.FileName.IndexOf("Acquisitions.csv"));
+                    // Keeps only the folder part, with trailing separator, whatever file name
+                    // was typed.
+                    fileNameSource = dlgSource.FileName.Substring(0, dlgSource.FileName.LastIndexOf('\\') + 1);
                 }
             }
             catch (Exception)
@@ -119,7 +117,7 @@ namespace DashEditor.Views.Windows
             {
               
 
-                this.Acquis = new GalvozaAcquisition();
+                this.Acquis = new XapAcquisition();
                 // Every acquisition file whose path contains the prefix is added, so one session
                 // may supply several files at different rates.
                 foreach (var fname in this.filenames)
@@ -168,15 +166,15 @@ namespace DashEditor.Views.Windows
                             {
                                 samplingrate = 200;
                             }
-                            Acquis.AcquiFileList.Add(new GalvozaAcquiSrc(new FileStream(fullname, FileMode.Open, FileAccess.Read), false, samplingrate, fname));
+                            Acquis.AcquiFileList.Add(new XapAcquiSrc(new FileStream(fullname, FileMode.Open, FileAccess.Read), false, samplingrate, fname));
                         }
                     }
-                    // Takes the first file whose path contains "prefix_", and uses its folder, cut
-                    // at "acqui", to build the lap time path: .../S1_acqui_10hz.acq gives
-                    // .../S1_laptimes.lap. No match or no "acqui" throws, and the export fails.
+                    // Takes the first file whose path contains "prefix_", and cuts it at "acqui",
+                    // which keeps "prefix_", to build the lap time path: .../S1_acqui_10hz.acq
+                    // gives .../S1_laptimes.lap. No match or no "acqui" throws, and the export fails.
                     string fullnamelaptime = this.fullfilenames.Find(x => x.Contains(fname + "_")); //find the full name of the lap time file to name the new one
 
-                    string lapfilepath = fullnamelaptime.Substring(0, fullnamelaptime.IndexOf("acqui")) + fname + "_laptimes.lap";
+                    string lapfilepath = fullnamelaptime.Substring(0, fullnamelaptime.IndexOf("acqui")) + "laptimes.lap";
 
                     Acquis.LaptimeFile = new FileStream(lapfilepath, FileMode.Open, FileAccess.Read);
                     Acquis.LapTimeFileList.Add(new LapTimeSrc(Acquis.LaptimeFile, fname));

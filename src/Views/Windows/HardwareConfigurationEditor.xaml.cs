@@ -8,11 +8,9 @@ using System.Windows.Controls;
 using System.IO;
 using DashEditor.Utils;
 using System.Windows.Data;
-using DashEditor.Interfaces;
 using System.Windows.Documents;
 using System.Windows.Media;
 using System.Windows.Input;
-using c_Data;
 
 
 namespace DashEditor.Views.Windows
@@ -154,7 +152,7 @@ namespace DashEditor.Views.Windows
             cbDayNightMode.DisplayMemberPath = "Value";
             cbDayNightMode.SelectedValuePath = "Key";
             if (_document.Config.HardwareConfiguration.HardConfig!=null)
-                cbDayNightMode.SelectedItem = _document.Config.HardwareConfiguration.HardConfig.DayNightMode;
+                cbDayNightMode.SelectedValue = _document.Config.HardwareConfiguration.HardConfig.DayNightMode;
 
             // Mode index 0 picks the source from the 0–7 levels. Any other mode picks it from the
             // data names. Either way the stored DayNightSource is applied as a position in that

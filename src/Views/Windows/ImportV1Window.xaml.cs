@@ -53,7 +53,7 @@ namespace DashEditor.Views.Windows
         private void btn_Import_Click(object sender, RoutedEventArgs e)
         {
             string XML_NameV2 = tbConfigV2Text.Text;
-            // The import target is Documents\GALVOZA DATA\DashEditor2\Configs\<name>. The name is
+            // The import target is Documents\XAP DATA\DashEditor2\Configs\<name>. The name is
             // used as typed, so a name with surrounding spaces fails the pattern below.
             string PathV2 = Environment.GetFolderPath(Environment.SpecialFolder.Personal) + @"\XAP DATA\DashEditor2\Configs\" + XML_NameV2;
 

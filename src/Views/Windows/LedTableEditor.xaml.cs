@@ -219,18 +219,17 @@ namespace DashEditor.Views.Windows
                 led = (_sender as MainWindow)._document.Config.ListeLedTable.ListeLedTable.First(x => x.ID == ledNumberParam);
 
                 #region initialisation du ComboType
-                // This combo offers only three types, while the grid's Type column also offers MSG
-                // with key 3. A LED whose Type is 3 gets SelectedIndex 3, which is out of range
-                // here.
+                // The same four types as the grid's Type column, keys 0..3.
                 Dictionary<int, string> MyType = new Dictionary<int, string>();
                 MyType.Add(0, eLedType.ALERT.ToString());
                 MyType.Add(1, eLedType.DIAG.ToString());
                 MyType.Add(2, eLedType.TRIGGER.ToString());
+                MyType.Add(3, eLedType.MSG.ToString());
 
                 cbTypeLedDetail.ItemsSource = MyType;
                 cbTypeLedDetail.DisplayMemberPath = "Value";
                 cbTypeLedDetail.SelectedValuePath = "Key";
-                // SelectedIndex is used as the key because keys 0..2 match the item positions.
+                // SelectedIndex is used as the key because keys 0..3 match the item positions.
                 cbTypeLedDetail.SelectedIndex = led.Type;
                 #endregion
 
@@ -517,7 +516,7 @@ namespace DashEditor.Views.Windows
                 {
                     DgLedTable.CommitEdit(System.Windows.Controls.DataGridEditingUnit.Row, true);
 
-                    GalvozaColor colorWin = new GalvozaColor(null, DgLedTable.CurrentItem as GalvozaLedVals, this, DgLedTable.CurrentCell.Column.Header.ToString());
+                    XapColor colorWin = new XapColor(null, DgLedTable.CurrentItem as GalvozaLedVals, this, DgLedTable.CurrentCell.Column.Header.ToString());
 
                     colorWin.ShowDialog();
                 }
@@ -723,8 +722,7 @@ namespace DashEditor.Views.Windows
 
         private void DgButtonTable_CurrentCellChanged(object sender, EventArgs e)
         {
-            // This begins an edit on the LED grid, not on the button grid.
-            DgLedTable.BeginEdit();
+            DgButtonTable.BeginEdit();
         }
 
         /// <summary>
@@ -875,11 +873,12 @@ namespace DashEditor.Views.Windows
 
         private void SupprimerLigne(object sender, RoutedEventArgs e)
         {
-            // The first maxLeds rows, plus one more, cannot be deleted, so a delete is refused
-            // while 17 or fewer rows remain.
-            if (DgLedTable.Items.Count <= maxLeds + 1)
+            // The first maxLeds rows cannot be deleted, so a delete is refused on them and while 17
+            // or fewer rows (the new-item placeholder included) remain.
+            if (DgLedTable.Items.Count <= maxLeds + 1 || (CopiedLed != null && (_sender as MainWindow)._document.Config.ListeLedTable.ListeLedTable.IndexOf(CopiedLed) < maxLeds))
             {
                 MessageBox.Show("You can't delete the first sixteen LEDs");
+                CopiedLed = null;
                 return;
             }
             if (CopiedLed == null)

@@ -1,6 +1,5 @@
 namespace DashEditor.Views.Windows
 {
-    using DashEditor.MVVM_Galvoza.ViewModel;
     using DashEditor.Model;
     using DashEditor.Utils;
 
@@ -11,10 +10,8 @@ namespace DashEditor.Views.Windows
     using System.Windows;
     using System.Windows.Controls;
     using Microsoft.Win32;
-    using DashEditor.Enumerable;
     using System.Windows.Data;
     using System.Windows.Input;
-    using DashEditor.Views.Pages;
     using System.Resources;
     using MahApps.Metro.Controls;
 

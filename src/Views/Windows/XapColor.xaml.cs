@@ -16,10 +16,10 @@ namespace DashEditor.Views.Windows
 	{
 		private ObservableCollection<ColorItem> MarshallingColors = new ObservableCollection<ColorItem>();
 
-		private XapDataVals      _dataVals;
-		private XapLedVals       _ledVals;
-		private XapDiagVals      _diagVals;
-		private XapAlertMsgVals  _alertMsgVals;
+		private GalvozaDataVals      _dataVals;
+		private GalvozaLedVals       _ledVals;
+		private GalvozaDiagVals      _diagVals;
+		private GalvozaAlertMsgVals  _alertMsgVals;
 		private object _sender;
 		private string _column;
 		
@@ -27,7 +27,7 @@ namespace DashEditor.Views.Windows
 		/// Opens the editor for one column of either a data or an LED value set. The column name
 		/// selects which packed ARGB field is read now and written on each change.
 		/// </summary>
-		public XapColor(XapDataVals dataValsParam, XapLedVals ledValsParam, object senderParam, string columnParam)
+		public XapColor(GalvozaDataVals dataValsParam, GalvozaLedVals ledValsParam, object senderParam, string columnParam)
         {
 			InitializeComponent();
 
@@ -117,7 +117,7 @@ namespace DashEditor.Views.Windows
 		/// Opens the editor for the back or text colour of a diagnostic entry. The column must be
 		/// "BC" or "TC".
 		/// </summary>
-		public XapColor(XapDiagVals diagValsParam, XapDataVals dataValsParam, XapLedVals ledValsParam,
+		public XapColor(GalvozaDiagVals diagValsParam, GalvozaDataVals dataValsParam, GalvozaLedVals ledValsParam,
 			object senderParam, string columnParam)
 		{
 			InitializeComponent();
@@ -157,11 +157,11 @@ namespace DashEditor.Views.Windows
 			{
 				case "BC":
 					byte[] byteBg = BitConverter.GetBytes(_diagVals.BackColor);
-					cpColor.SelectedColor = System.Windows.Media.Color.FromArgb(byteBg[3], byteBg[2], byteBg[1], byteBg[0]);
+					cpDiagColor.SelectedColor = System.Windows.Media.Color.FromArgb(byteBg[3], byteBg[2], byteBg[1], byteBg[0]);
 					break;
 				case "TC":
 					byte[] byteAl = BitConverter.GetBytes(_diagVals.TextColor);
-					cpColor.SelectedColor = System.Windows.Media.Color.FromArgb(byteAl[3], byteAl[2], byteAl[1], byteAl[0]);
+					cpDiagColor.SelectedColor = System.Windows.Media.Color.FromArgb(byteAl[3], byteAl[2], byteAl[1], byteAl[0]);
 					break;
 			}
 		}
@@ -170,7 +170,7 @@ namespace DashEditor.Views.Windows
 		/// Opens the editor for the back or text colour of an alert message, using the diagnostic
 		/// canvas. The column must be "BC" or "TC".
 		/// </summary>
-		public XapColor(XapAlertMsgVals alertMsgValsParam, XapDataVals dataValsParam, XapLedVals ledValsParam,
+		public XapColor(GalvozaAlertMsgVals alertMsgValsParam, GalvozaDataVals dataValsParam, GalvozaLedVals ledValsParam,
 			object senderParam, string columnParam)
 		{
 			InitializeComponent();
@@ -217,11 +217,11 @@ namespace DashEditor.Views.Windows
 			{
 				case "BC":
 					byte[] byteBg = BitConverter.GetBytes(_alertMsgVals.BackColor);
-					cpColor.SelectedColor = System.Windows.Media.Color.FromArgb(byteBg[3], byteBg[2], byteBg[1], byteBg[0]);
+					cpDiagColor.SelectedColor = System.Windows.Media.Color.FromArgb(byteBg[3], byteBg[2], byteBg[1], byteBg[0]);
 					break;
 				case "TC":
 					byte[] byteAl = BitConverter.GetBytes(_alertMsgVals.TextColor);
-					cpColor.SelectedColor = System.Windows.Media.Color.FromArgb(byteAl[3], byteAl[2], byteAl[1], byteAl[0]);
+					cpDiagColor.SelectedColor = System.Windows.Media.Color.FromArgb(byteAl[3], byteAl[2], byteAl[1], byteAl[0]);
 					break;
 			}
 		}

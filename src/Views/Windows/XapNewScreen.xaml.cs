@@ -138,10 +138,10 @@ namespace DashEditor.Views.Windows
                         return;
                     }
 
-                    List<DashEditor.Model.XapScreenThumbnail> tempList = (_sender as MainWindow)._document.Situation.ScreenList.ToList<XapScreenThumbnail>(); ;
+                    List<DashEditor.Model.GalvozaScreenThumbnail> tempList = (_sender as MainWindow)._document.Situation.ScreenList.ToList<GalvozaScreenThumbnail>(); ;
                     // The regex above already rejects whitespace, so Trim does not change a name
                     // that reaches this point.
-                    XapScreenThumbnail screen = tempList.Find(x => x.Name == this.tbName.Text.Trim());
+                    GalvozaScreenThumbnail screen = tempList.Find(x => x.Name == this.tbName.Text.Trim());
 
                     //check for duplicated screen name
                     if (screen != null)
@@ -152,15 +152,15 @@ namespace DashEditor.Views.Windows
                     }
 
                     //add new screen
-                    (_sender as MainWindow)._document.Situation.ScreenList.Add(new DashEditor.Model.XapScreenThumbnail(this.tbName.Text));
+                    (_sender as MainWindow)._document.Situation.ScreenList.Add(new DashEditor.Model.GalvozaScreenThumbnail(this.tbName.Text));
                     (_sender as MainWindow).UpdateMenuItemActivationAndCurrentScreen();
                     this.Close();
                 }
                 //case of first screen
                 else
                 {
-                    (_sender as MainWindow)._document.Situation.ScreenList = new System.Collections.ObjectModel.ObservableCollection<XapScreenThumbnail>();
-                    (_sender as MainWindow)._document.Situation.ScreenList.Add(new DashEditor.Model.XapScreenThumbnail(this.tbName.Text));
+                    (_sender as MainWindow)._document.Situation.ScreenList = new System.Collections.ObjectModel.ObservableCollection<GalvozaScreenThumbnail>();
+                    (_sender as MainWindow)._document.Situation.ScreenList.Add(new DashEditor.Model.GalvozaScreenThumbnail(this.tbName.Text));
                     (_sender as MainWindow).UpdateMenuItemActivationAndCurrentScreen();
                     this.Close();
                 }
@@ -192,7 +192,7 @@ namespace DashEditor.Views.Windows
                     if ((_sender as MainWindow)._document.Situation.ScreenList != null && (_sender as MainWindow)._document.Situation.ScreenList.Any(x => x.Name.Equals(scrName)))
                     {
                         // Add and rename keep names unique, so First matches exactly one screen.
-                        XapScreenThumbnail screen = (_sender as MainWindow)._document.Situation.ScreenList.First(x => x.Name.Equals(scrName));
+                        GalvozaScreenThumbnail screen = (_sender as MainWindow)._document.Situation.ScreenList.First(x => x.Name.Equals(scrName));
 
                         //remove the selected screen
                         (_sender as MainWindow)._document.Situation.ScreenList.Remove(screen);
@@ -233,10 +233,10 @@ namespace DashEditor.Views.Windows
             // There is no try/catch here, so exceptions from this handler propagate to the caller.
             if ((_sender as MainWindow)._document.Situation.ScreenList != null && (_sender as MainWindow)._document.Situation.ScreenList.Any(x => x.Name.Equals(scrName)))
             {
-                List<DashEditor.Model.XapScreenThumbnail> tempList = (_sender as MainWindow)._document.Situation.ScreenList.ToList<XapScreenThumbnail>(); ;
+                List<DashEditor.Model.GalvozaScreenThumbnail> tempList = (_sender as MainWindow)._document.Situation.ScreenList.ToList<GalvozaScreenThumbnail>(); ;
                 // Keeping the current name matches the screen itself and is reported as a
                 // duplicate. For example, renaming "Main" to "Main" shows the existing-name error.
-                XapScreenThumbnail _screen = tempList.Find(x => x.Name == this.tbName.Text.Trim());
+                GalvozaScreenThumbnail _screen = tempList.Find(x => x.Name == this.tbName.Text.Trim());
 
                 //check for duplicated screen name
                 if (_screen != null)
@@ -246,7 +246,7 @@ namespace DashEditor.Views.Windows
                     return;
                 }
 
-                XapScreenThumbnail screen = (_sender as MainWindow)._document.Situation.ScreenList.First(x => x.Name.Equals(scrName));
+                GalvozaScreenThumbnail screen = (_sender as MainWindow)._document.Situation.ScreenList.First(x => x.Name.Equals(scrName));
 
                 //rename screen with new name
                 if (System.Text.RegularExpressions.Regex.IsMatch(tbName.Text, "^[a-zA-Z0-9_]+$"))

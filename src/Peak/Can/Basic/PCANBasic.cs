@@ -142,5 +142,108 @@ namespace Peak.Can.Basic
         PCAN_MODE_EXTENDED = 0x02
     }
 
+    /// <summary>
+    /// Represents the type of a PCAN message
+    /// </summary>
+    [Flags]
+    public enum TPCANMessageType : byte
+    {
+        /// <summary>
+        /// The PCAN message is a CAN Standard Frame (11-bit identifier)
+        /// </summary>
+        PCAN_MESSAGE_STANDARD = 0x00,
+        /// <summary>
+        /// The PCAN message is a CAN Remote-Transfer-Request Frame
+        /// </summary>
+        PCAN_MESSAGE_RTR = 0x01,
+        /// <summary>
+        /// The PCAN message is a CAN Extended Frame (29-bit identifier)
+        /// </summary>
+        PCAN_MESSAGE_EXTENDED = 0x02,
+        /// <summary>
+        /// The PCAN message represents a FD frame in terms of CiA Specs
+        /// </summary>
+        PCAN_MESSAGE_FD = 0x04,
+        /// <summary>
+        /// The PCAN message represents a FD bit rate switch (CAN data at a higher bit rate)
+        /// </summary>
+        PCAN_MESSAGE_BRS = 0x08,
+        /// <summary>
+        /// The PCAN message represents a FD error state indicator(CAN FD transmitter was error active)
+        /// </summary>
+        PCAN_MESSAGE_ESI = 0x10,
+        /// <summary>
+        /// The PCAN message represents an echo CAN Frame
+        /// </summary>
+        PCAN_MESSAGE_ECHO = 0x20,
+        /// <summary>
+        /// The PCAN message represents an error frame
+        /// </summary>
+        PCAN_MESSAGE_ERRFRAME = 0x40,
+        /// <summary>
+        /// The PCAN message represents a PCAN status message
+        /// </summary>
+        PCAN_MESSAGE_STATUS = 0x80,
+    }
+
+    /// <summary>
+    /// Represents a PCAN status/error code
+    /// </summary>
+    [Flags]
+    public enum TPCANStatus : UInt32
+    {
+        /// <summary>
+        /// No error
+        /// </summary>
+        PCAN_ERROR_OK = 0x00000,
+        /// <summary>
+        /// Receive queue is empty
+        /// </summary>
+        PCAN_ERROR_QRCVEMPTY = 0x00020,
+        /// <summary>
+        /// Channel is not initialized (or already initialized)
+        /// </summary>
+        PCAN_ERROR_INITIALIZE = 0x4000000,
+    }
+
+    /// <summary>
+    /// Represents a PCAN Baud rate register value
+    /// </summary>
+    public enum TPCANBaudrate : UInt16
+    {
+        /// <summary>
+        /// 1 MBit/s
+        /// </summary>
+        PCAN_BAUD_1M = 0x0014,
+        /// <summary>
+        /// 800 kBit/s
+        /// </summary>
+        PCAN_BAUD_800K = 0x0016,
+        /// <summary>
+        /// 500 kBit/s
+        /// </summary>
+        PCAN_BAUD_500K = 0x001C,
+        /// <summary>
+        /// 250 kBit/s
+        /// </summary>
+        PCAN_BAUD_250K = 0x011C,
+        /// <summary>
+        /// 125 kBit/s
+        /// </summary>
+        PCAN_BAUD_125K = 0x031C,
+        /// <summary>
+        /// 100 kBit/s
+        /// </summary>
+        PCAN_BAUD_100K = 0x432F,
+        /// <summary>
+        /// 50 kBit/s
+        /// </summary>
+        PCAN_BAUD_50K = 0x472F,
+        /// <summary>
+        /// 20 kBit/s
+        /// </summary>
+        PCAN_BAUD_20K = 0x532F,
+    }
+
     #endregion
 }
