@@ -984,11 +984,15 @@ namespace DashEditor.Views.Windows
 
         private void SendLapConfig()
         {
+            if (chemin.Equals(""))
+                return;
+
             Mouse.OverrideCursor = Cursors.Wait;
 
             try
             {
 
+                Directory.CreateDirectory(chemin + "\\Configs");
                 _doc.Config.ListeCircuits.ExportBinary(chemin + "Configs\\");
 
                 lblErrorUsbExport.Visibility = Visibility.Hidden;
