@@ -103,6 +103,8 @@ namespace DashEditor
                 _ScreenView.ObjReleased += _ScreenView_ObjReleased;
                 _ScreenView.ScreenChanged += _ScreenView_ScreenChanged;
                 _ScreenView.LblDoubleClicked += _ScreenView_LblDoubleClicked;
+                //once the window is shown, the configuration list is offered (first start)
+                ContentRendered += (s, ev) => showConfigWindow("FIRST");
 
                 // The slider binds to the data selected in the view. Handlers that change
                 // SelectedData reset this DataContext.
@@ -2159,6 +2161,8 @@ namespace DashEditor
             {
                 _ScreenView.RefreshGraphicObjects(screen);
             }
+            //the view shows the current screen again, the one new objects are dropped on
+            _ScreenView.RefreshGraphicObjects(currentScreen);
         }
 
         private void MUp_Click(object sender, RoutedEventArgs e)
@@ -2181,6 +2185,8 @@ namespace DashEditor
             {
                 _ScreenView.RefreshGraphicObjects(screen);
             }
+            //the view shows the current screen again, the one new objects are dropped on
+            _ScreenView.RefreshGraphicObjects(currentScreen);
         }
         #endregion Screen Tiles
 

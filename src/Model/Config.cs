@@ -45,6 +45,7 @@ namespace DashEditor.Model
         {
             try
             {
+                createFolders(nameParam);
                 setPaths(nameParam);
                 newTables();
                 for (int i = 0; i < 16; i++)
@@ -73,6 +74,7 @@ namespace DashEditor.Model
         {
             try
             {
+                createFolders(nameParam);
                 setPaths(nameParam);
                 newTables();
                 if (ecuTypeParam == "RTCM")
@@ -112,15 +114,24 @@ namespace DashEditor.Model
         }
 
         /// <summary>
-        /// Makes nameParam the current configuration: creates its folders if missing and points
-        /// the GalvozaPath file paths, which the editors save to, at its files.
+        /// Creates the folders of the configuration that are missing (a V1 import makes no
+        /// Diags\AlertMsg nor Diags\Enumerations). Saving creates none, so that saving with no
+        /// configuration open (Exit before any New or Load) adds no folder to PATH_CONFIGS.
+        /// </summary>
+        private void createFolders(string nameParam)
+        {
+            foreach (string folder in folders)
+                Directory.CreateDirectory(GalvozaPath.PATH_CONFIGS + nameParam + "\\" + folder);
+        }
+
+        /// <summary>
+        /// Makes nameParam the current configuration: points the GalvozaPath file paths, which
+        /// the editors save to, at its files.
         /// </summary>
         private void setPaths(string nameParam)
         {
             _configName = nameParam;
             string configPath = GalvozaPath.PATH_CONFIGS + nameParam + "\\";
-            foreach (string folder in folders)
-                Directory.CreateDirectory(configPath + folder);
             GalvozaPath.PATH_CONFIGS_DATA = configPath + "Data\\" + nameParam + ".xml";
             GalvozaPath.PATH_CONFIGS_LEDS = configPath + "Leds\\" + nameParam + ".xml";
             GalvozaPath.PATH_CONFIGS_DIAGS = configPath + "Diags\\" + nameParam + ".xml";

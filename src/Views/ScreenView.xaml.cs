@@ -1,4 +1,5 @@
 using DashEditor.Model;
+using DashEditor.Model.DisplayObjects;
 using DashEditor.Model.Graphics;
 using DashEditor.Utils;
 using System;
@@ -143,7 +144,11 @@ namespace DashEditor.Views
                     stream.Position = 0;
                     copy = (IGalvozaGraphicObject)serializer.Deserialize(stream);
                 }
-                _doc.addComponent(copy, this, 0, copy.PosX, copy.PosY, dstScreen, true);
+                //placed as a loaded object, which keeps its size (a drop gives some kinds a default
+                //size), then given its own Id on the destination screen
+                _doc.addComponent(copy, this, 0, copy.PosX, copy.PosY, dstScreen, false);
+                _doc.Situation.AddObject(copy);
+                dstScreen.GraphicObjectList.Add(copy.Id);
             }
         }
 
@@ -245,10 +250,12 @@ namespace DashEditor.Views
             }
         }
 
+        //only drawn objects are resized by the thumb: labels and digits size themselves from their text
         public void ShowResizeThumb()
         {
             foreach (MovableObject movObj in SelectedObjects)
-                movObj.myThumb.Visibility = Visibility.Visible;
+                if (movObj.ObjDisplayed is DisplayDrawingObject)
+                    movObj.myThumb.Visibility = Visibility.Visible;
         }
 
         public void HideResizeThumb()

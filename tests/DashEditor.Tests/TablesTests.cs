@@ -84,7 +84,7 @@ namespace DashEditor.Tests
 		}
 
 		[Fact]
-		public void DataTable_MissingOrPlainOnlyFiles_LeaveTheTableAsItWas()
+		public void DataTable_MissingOrEncryptedOnlyFile_LeavesTheTableAsItWas()
 		{
 			XapDataTableViewModel vm = new XapDataTableViewModel();
 			vm.ListeDataTable.Add(Data("Kept", 0));

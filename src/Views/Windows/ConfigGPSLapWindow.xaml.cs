@@ -465,6 +465,8 @@ namespace DashEditor.Views.Windows
 
         private void MetroWindow_Closing(object sender, CancelEventArgs e)
         {
+            // A text box still being edited has not handed its value to the binding yet.
+            (System.Windows.Input.Keyboard.FocusedElement as TextBox)?.GetBindingExpression(TextBox.TextProperty)?.UpdateSource();
             // Runs on every close, not only after Save, so additions and deletions are written out
             // even when the window is closed without confirming.
             _doc.Config.ListeCircuits.SerializeCircuitConfiguration(GalvozaPath.PATH_CONFIGS + "LapConfig.xml");

@@ -396,8 +396,6 @@ namespace DashEditor.Views.Windows
                     File.Move(newConfigurationDirectory + @"\Leds\" + oldConfigurationName + "_b.xml", newConfigurationDirectory + @"\Leds\" + newConfigurationName + "_b.xml");
                     File.Move(newConfigurationDirectory + @"\Leds\" + oldConfigurationName + "_Led_Act.xml", newConfigurationDirectory + @"\Leds\" + newConfigurationName + "_Led_Act.xml");
                     File.Move(newConfigurationDirectory + @"\" + oldConfigurationName + "_Situation" + ".xml", newConfigurationDirectory + @"\" + newConfigurationName + "_Situation" + ".xml");
-                    File.Move(newConfigurationDirectory + @"\Data\" + oldConfigurationName + ".xml", newConfigurationDirectory + @"\Data\" + newConfigurationName + ".xml");
-                    File.Move(newConfigurationDirectory + @"\" + oldConfigurationName + ".xml", newConfigurationDirectory + @"\" + newConfigurationName + ".xml");
                     File.Move(newConfigurationDirectory + @"\Diags\AlertMsg\" + oldConfigurationName + ".xml", newConfigurationDirectory + @"\Diags\AlertMsg\" + newConfigurationName + ".xml");
                     File.Move(newConfigurationDirectory + @"\Diags\Enumerations\" + oldConfigurationName + ".xml", newConfigurationDirectory + @"\Diags\Enumerations\" + newConfigurationName + ".xml");
                     String situationText = File.ReadAllText(newConfigurationDirectory + @"\" + newConfigurationName + @"_Situation.xml");
@@ -406,6 +404,8 @@ namespace DashEditor.Views.Windows
                     // "Coachy".
                     situationText = situationText.Replace(oldConfigurationName, newConfigurationName);
                     File.WriteAllText(newConfigurationDirectory + @"\" + newConfigurationName + @"_Situation.xml", situationText);
+                    File.Move(newConfigurationDirectory + @"\Data\" + oldConfigurationName + ".xml", newConfigurationDirectory + @"\Data\" + newConfigurationName + ".xml");
+                    File.Move(newConfigurationDirectory + @"\" + oldConfigurationName + ".xml", newConfigurationDirectory + @"\" + newConfigurationName + ".xml");
                 }
                 catch (Exception) { }
                 PBProgressgrow();

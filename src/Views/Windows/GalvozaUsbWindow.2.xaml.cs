@@ -710,9 +710,12 @@ namespace DashEditor.Views.Windows
                 _doc.Config.ListeCircuits.ExportBinary(chemin + "Configs\\");
                 _doc.Config.HardwareConfiguration.ExportBinary(chemin + "Configs\\");
 
-                using (FileStream sourceStream = new FileStream(GalvozaPath.PATH_CONFIGS + configName + "\\" + configName + ".xml", FileMode.Open))
+                // An encrypted configuration keeps its CAN file only as .galvoza, the name the
+                // import from the drive renames.
+                string canFile = configName + (this._doc.Situation.iscrypted ? ".galvoza" : ".xml");
+                using (FileStream sourceStream = new FileStream(GalvozaPath.PATH_CONFIGS + configName + "\\" + canFile, FileMode.Open))
                 {
-                    using (FileStream destinationStream = new FileStream(chemin + configName + ".xml", FileMode.Create))
+                    using (FileStream destinationStream = new FileStream(chemin + canFile, FileMode.Create))
                     {
                         sourceStream.CopyTo(destinationStream);
                     }

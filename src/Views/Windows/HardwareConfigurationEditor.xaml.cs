@@ -616,6 +616,8 @@ namespace DashEditor.Views.Windows
         /// </summary>
         private void MetroWindow_Closing(object sender, System.ComponentModel.CancelEventArgs e)
         {
+            // A text box still being edited has not handed its value to the binding yet.
+            (Keyboard.FocusedElement as TextBox)?.GetBindingExpression(TextBox.TextProperty)?.UpdateSource();
             _document.Config.HardwareConfiguration.SerializeHardwareConfiguration(GalvozaPath.PATH_CONFIGS_HARDWARECONFIG);
         }
     }

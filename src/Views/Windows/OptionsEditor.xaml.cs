@@ -266,6 +266,9 @@ namespace DashEditor.Views.Windows
         /// </summary>
         private void MetroWindow_Closing(object sender, CancelEventArgs e)
         {
+            // A text box still being edited has not handed its value to the binding yet.
+            (Keyboard.FocusedElement as TextBox)?.GetBindingExpression(TextBox.TextProperty)?.UpdateSource();
+
             this.DgGears.SelectedCells.Clear();
             this.DgGears.CommitEdit(DataGridEditingUnit.Row, true);
 
