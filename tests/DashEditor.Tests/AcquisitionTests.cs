@@ -81,21 +81,6 @@ namespace DashEditor.Tests
 		}
 
 		[Fact]
-		public void QuickExport_WritesTheChannelNamesThenOneScaledRowPerSample()
-		{
-			string acq = Rpm("S1_acqui_10hz.acq");
-			XapAcquisition acquis = new XapAcquisition();
-			acquis.AcquiFileList.Add(new XapAcquiSrc(Open(acq), false, 10, "S1"));
-			acquis.LaptimeFile = Open(WriteLap("S1_laptimes.lap"));
-			acquis.LapTimeFileList.Add(new LapTimeSrc(acquis.LaptimeFile, "S1"));
-
-			acquis.QuickExport("");
-
-			// value = raw * A + B; the trailing count is one more than the rows written (loops run to count - 1)
-			Assert.Equal(new[] { "RPM;SPEED", "3;5.5", "5;10" }, File.ReadAllLines(acq + ".csv"));
-		}
-
-		[Fact]
 		public void QuickExport_WritesEveryRateOfASessionThatHasALapEntry_AndNothingForOneWithout()
 		{
 			string s10 = Rpm("S1_acqui_10hz.acq");
@@ -110,6 +95,7 @@ namespace DashEditor.Tests
 
 			acquis.QuickExport("");
 
+			// value = raw * A + B; the trailing count is one more than the rows written (loops run to count - 1)
 			Assert.Equal(new[] { "RPM;SPEED", "3;5.5", "5;10" }, File.ReadAllLines(s10 + ".csv"));
 			Assert.Equal(new[] { "GEAR", "4", "5" }, File.ReadAllLines(s50 + ".csv"));
 			Assert.False(File.Exists(other + ".csv"));
