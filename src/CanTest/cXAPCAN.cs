@@ -49,25 +49,20 @@ namespace CanTest
             return status;
         }
 
-        private void ReadLoop()
-        {
-            while (m_Reading)
-            {
-                ReadMessages();
-                Thread.Sleep(1);
-            }
-        }
-
         /// <summary>
         /// Hands every frame waiting in the receive queue to ProcessMessage, until the queue is empty.
         /// </summary>
-        public void ReadMessages()
+        private void ReadLoop()
         {
             TPCANMsg msg;
             TPCANTimestamp timestamp;
-            while (PCANBasic.Read(m_PcanHandle, out msg, out timestamp) == TPCANStatus.PCAN_ERROR_OK)
+            while (m_Reading)
             {
-                ProcessMessage(msg, timestamp);
+                while (PCANBasic.Read(m_PcanHandle, out msg, out timestamp) == TPCANStatus.PCAN_ERROR_OK)
+                {
+                    ProcessMessage(msg, timestamp);
+                }
+                Thread.Sleep(1);
             }
         }
 

@@ -1,3 +1,4 @@
+using DashEditor.Model.Graphics;
 using System.Windows.Media;
 using System.Xml.Serialization;
 
@@ -11,26 +12,16 @@ namespace DashEditor.Model
     public partial class GalvozaDataVals
     {
         [XmlIgnore]
-        public Color BGColor { get { return ToColor(BG); } set { BG = ToArgb(value); } }
+        public Color BGColor { get { return GalvozaGraphicObject.ToColor(BG); } set { BG = GalvozaGraphicObject.ToArgb(value); } }
         [XmlIgnore]
-        public Color ALColor { get { return ToColor(AL); } set { AL = ToArgb(value); } }
+        public Color ALColor { get { return GalvozaGraphicObject.ToColor(AL); } set { AL = GalvozaGraphicObject.ToArgb(value); } }
         [XmlIgnore]
-        public Color WLColor { get { return ToColor(WL); } set { WL = ToArgb(value); } }
+        public Color WLColor { get { return GalvozaGraphicObject.ToColor(WL); } set { WL = GalvozaGraphicObject.ToArgb(value); } }
         [XmlIgnore]
-        public Color NColor { get { return ToColor(N); } set { N = ToArgb(value); } }
+        public Color NColor { get { return GalvozaGraphicObject.ToColor(N); } set { N = GalvozaGraphicObject.ToArgb(value); } }
         [XmlIgnore]
-        public Color WHColor { get { return ToColor(WH); } set { WH = ToArgb(value); } }
+        public Color WHColor { get { return GalvozaGraphicObject.ToColor(WH); } set { WH = GalvozaGraphicObject.ToArgb(value); } }
         [XmlIgnore]
-        public Color AHColor { get { return ToColor(AH); } set { AH = ToArgb(value); } }
-
-        private static Color ToColor(int argbParam)
-        {
-            return Color.FromArgb((byte)(argbParam >> 24), (byte)(argbParam >> 16), (byte)(argbParam >> 8), (byte)argbParam);
-        }
-
-        private static int ToArgb(Color colorParam)
-        {
-            return (colorParam.A << 24) | (colorParam.R << 16) | (colorParam.G << 8) | colorParam.B;
-        }
+        public Color AHColor { get { return GalvozaGraphicObject.ToColor(AH); } set { AH = GalvozaGraphicObject.ToArgb(value); } }
     }
 }

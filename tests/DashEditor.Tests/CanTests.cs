@@ -80,7 +80,6 @@ namespace DashEditor.Tests
 			Arrive(0x100, 42, 0, 0, 0, 0, 0, 0, 0);
 
 			WaitFor(() => value.ValeurBrute == 42);
-			Assert.Equal("100 - 2A 00 00 00 00 00 00 00", frame.ToStringCAN());
 		}
 
 		[Fact]

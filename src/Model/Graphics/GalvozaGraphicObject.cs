@@ -80,12 +80,12 @@ namespace DashEditor.Model.Graphics
             PropertyChanged?.Invoke(this, new PropertyChangedEventArgs(propertyName));
         }
 
-        private static Color ToColor(int argb)
+        internal static Color ToColor(int argb)
         {
             return Color.FromArgb((byte)(argb >> 24), (byte)(argb >> 16), (byte)(argb >> 8), (byte)argb);
         }
 
-        private static int ToArgb(Color c)
+        internal static int ToArgb(Color c)
         {
             return (c.A << 24) | (c.R << 16) | (c.G << 8) | c.B;
         }

@@ -354,8 +354,8 @@ namespace DashEditor.Views.Windows
             }
             else
             {
-                // On other layouts, Caps Lock on allows the top-row digits and the period; with it
-                // off, only the keypad and editing keys are accepted.
+                // On other layouts the top-row digits and the period are accepted with Caps Lock on
+                // or off, as are the keypad and editing keys.
                 if (capsLock)
                 {
                     if (e.Key != Key.OemPeriod && e.Key != Key.LeftShift && e.Key != Key.RightShift && e.Key != Key.Delete && e.Key != Key.Back && (e.Key < Key.D0 || e.Key > Key.D9) && (e.Key < Key.NumPad0 || e.Key > Key.NumPad9) && e.Key != Key.Left && e.Key != Key.Right)
@@ -365,12 +365,9 @@ namespace DashEditor.Views.Windows
                 }
                 else
                 {
-                    if (e.Key < Key.NumPad0 || e.Key > Key.NumPad9)
+                    if (e.Key != Key.OemPeriod && e.Key != Key.LeftShift && e.Key != Key.RightShift && e.Key != Key.Delete && e.Key != Key.Back && (e.Key < Key.D0 || e.Key > Key.D9) && (e.Key < Key.NumPad0 || e.Key > Key.NumPad9) && e.Key != Key.Left && e.Key != Key.Right)
                     {
-                        if (e.Key != Key.Delete && e.Key != Key.Back && e.Key != Key.Left && e.Key != Key.Right)
-                        {
-                            e.Handled = true;
-                        }
+                        e.Handled = true;
                     }
 
 
