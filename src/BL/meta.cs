@@ -135,7 +135,6 @@ namespace DashEditor.BL
 			in_stream.BaseStream.Seek(-4, SeekOrigin.End);
 			nb_data = in_stream.ReadUInt32();
 			debut = 0;
-			// The last sample row is never read or written, because both loops stop at fin - 1.
 			fin = (int)nb_data;
 			chanelArray = new channel_t[nb_chanels];
 			string firstString = string.Empty;
@@ -164,7 +163,7 @@ namespace DashEditor.BL
 				// 16 bytes per channel record: 8 name bytes + two 4-byte floats. Example: 3
 				// channels put the samples at offset 7 + 48 = 55.
 				in_stream.BaseStream.Seek(7 + 16 * nb_chanels, SeekOrigin.Begin);
-				for (i = debut; i < fin - 1; i++)
+				for (i = debut; i < fin; i++)
 				{
 					for (j = 0; j < nb_chanels; j++)
 					{
@@ -184,7 +183,7 @@ namespace DashEditor.BL
 				in_stream.Close();
 
 				//Write out frame data
-				for (j = debut; j < fin - 1; j++)
+				for (j = debut; j < fin; j++)
 				{
 					firstString = "";
 					for (i = 0; i < nb_chanels; i++)
@@ -268,7 +267,7 @@ namespace DashEditor.BL
 			thirdString = "indice;" + secondString;
 			ret.Append(thirdString + "|");
 			in_stream.BaseStream.Seek(7 + 16 * nb_chanels, SeekOrigin.Begin);
-			for (i = debut; i < fin - 1; i++)
+			for (i = debut; i < fin; i++)
 			{
 				for (j = 0; j < nb_chanels; j++)
 				{
@@ -283,7 +282,7 @@ namespace DashEditor.BL
 			}
 			in_stream.Close();
 
-			for (j = debut; j < fin - 1; j++)
+			for (j = debut; j < fin; j++)
 			{
 				firstString = "";
 				for (i = 0; i < nb_chanels; i++)

@@ -95,9 +95,9 @@ namespace DashEditor.Tests
 
 			acquis.QuickExport("");
 
-			// value = raw * A + B; the trailing count is one more than the rows written (loops run to count - 1)
-			Assert.Equal(new[] { "RPM;SPEED", "3;5.5", "5;10" }, File.ReadAllLines(s10 + ".csv"));
-			Assert.Equal(new[] { "GEAR", "4", "5" }, File.ReadAllLines(s50 + ".csv"));
+			// value = raw * A + B; every counted row is written
+			Assert.Equal(new[] { "RPM;SPEED", "3;5.5", "5;10", "7;15" }, File.ReadAllLines(s10 + ".csv"));
+			Assert.Equal(new[] { "GEAR", "4", "5", "0" }, File.ReadAllLines(s50 + ".csv"));
 			Assert.False(File.Exists(other + ".csv"));
 		}
 
@@ -113,7 +113,7 @@ namespace DashEditor.Tests
 
 			List<string> rows = withLaps.QuickAcquis("", laps);
 
-			Assert.Equal(new[] { "indice;RPM;SPEED|0;3;5.5|1;5;10|" }, rows);
+			Assert.Equal(new[] { "indice;RPM;SPEED|0;3;5.5|1;5;10|2;7;15|" }, rows);
 			Assert.Equal(2, laps.nbLaps);
 			Assert.Equal(new[] { 1, 2 }, laps.ListInfosLap.ConvertAll(l => l.lapNum));
 			Assert.Equal(new[] { 10000, 20000 }, laps.ListInfosLap.ConvertAll(l => l.lapTime));
@@ -127,7 +127,7 @@ namespace DashEditor.Tests
 			noLaps.LapTimeFileList.Add(new LapTimeSrc(null, "S2"));
 			AcquisListLap none = new AcquisListLap();
 
-			Assert.Equal(new[] { "indice;RPM;SPEED|0;3;5.5|1;5;10|" }, noLaps.QuickAcquis("", none));
+			Assert.Equal(new[] { "indice;RPM;SPEED|0;3;5.5|1;5;10|2;7;15|" }, noLaps.QuickAcquis("", none));
 			Assert.Equal(0, none.nbLaps);
 			Assert.Empty(none.ListInfosLap);
 		}

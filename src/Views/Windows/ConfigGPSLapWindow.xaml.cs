@@ -136,8 +136,8 @@ namespace DashEditor.Views.Windows
         {
             if (cbListTracks.SelectedIndex >= 0)
             {
-                // Binding the whole track lets the name, GPS and lap time fields edit the stored
-                // object directly.
+                // Binding the whole track lets the name and lap time fields edit the stored object
+                // directly; only the bound fields follow the selection, not the GPS boxes.
                 this.DataContext = _doc.Config.ListeCircuits.CircuitConfig[cbListTracks.SelectedIndex];
                 MajCheckBoxes();
                 _doc.Config.ListeCircuits.CurrentCircuit = cbListTracks.SelectedIndex;

@@ -610,6 +610,7 @@ namespace DashEditor.Views.Windows
             // is included in the file.
             DgLedTable.SelectedCells.Clear();
             DgLedTable.CommitEdit(DataGridEditingUnit.Row, true);
+            DgButtonTable.CommitEdit(DataGridEditingUnit.Row, true);
 
             (_sender as MainWindow)._document.Config.ListeLedTable.SerializeLedTable(GalvozaPath.PATH_CONFIGS_LEDS);
         }
