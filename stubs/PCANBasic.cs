@@ -1,7 +1,7 @@
 // Stand-in for the PCAN-Basic driver (PEAK's native PCANBasic.dll, called through the static PCANBasic class
-// of PCANBasic.cs). No adapter is needed: each initialized channel is an in-memory bus. Frames put on the bus
-// by other nodes (Queue) are returned by Read in arrival order, and Read answers PCAN_ERROR_QRCVEMPTY when
-// there are none; Write records the frame the application sends (Sent).
+// of PCANBasic.cs). No adapter is needed: each initialized channel is an in-memory bus that echoes every frame
+// written back, as the dashboard on the other end would. Read returns them in arrival order, stamped with
+// their arrival time, and answers PCAN_ERROR_QRCVEMPTY when there are none.
 // It uses the message types of src/Peak/Can/Basic/PCANBasic.cs, so it is compiled with them: linked into the
 // application and the tests, not into Stubs.dll.
 using System;
@@ -24,7 +24,6 @@ namespace Peak.Can.Basic
         {
             public Queue<TPCANMsg> Received = new Queue<TPCANMsg>();
             public Queue<TPCANTimestamp> Times = new Queue<TPCANTimestamp>();
-            public List<TPCANMsg> Sent = new List<TPCANMsg>();
             public Stopwatch Clock = Stopwatch.StartNew();
         }
 
@@ -79,7 +78,13 @@ namespace Peak.Can.Basic
                     return TPCANStatus.PCAN_ERROR_INITIALIZE;
                 TPCANMsg copy = MessageBuffer;
                 copy.DATA = (byte[])MessageBuffer.DATA.Clone();
-                bus.Sent.Add(copy);
+                long micros = bus.Clock.ElapsedTicks * 1000000 / Stopwatch.Frequency;
+                TPCANTimestamp time = new TPCANTimestamp();
+                time.millis = (UInt32)(micros / 1000);
+                time.millis_overflow = (UInt16)((micros / 1000) >> 32);
+                time.micros = (UInt16)(micros % 1000);
+                bus.Received.Enqueue(copy);
+                bus.Times.Enqueue(time);
                 return TPCANStatus.PCAN_ERROR_OK;
             }
         }
@@ -89,40 +94,6 @@ namespace Peak.Can.Basic
             Buffer.Clear();
             Buffer.Append(Error.ToString());
             return TPCANStatus.PCAN_ERROR_OK;
-        }
-
-        /// <summary>
-        /// Another node puts a frame on the bus: it waits in the channel's receive queue, stamped
-        /// with its arrival time.
-        /// </summary>
-        public static TPCANStatus Queue(TPCANHandle Channel, TPCANMsg MessageBuffer)
-        {
-            lock (buses)
-            {
-                Bus bus;
-                if (!buses.TryGetValue(Channel, out bus))
-                    return TPCANStatus.PCAN_ERROR_INITIALIZE;
-                long micros = bus.Clock.ElapsedTicks * 1000000 / Stopwatch.Frequency;
-                TPCANTimestamp time = new TPCANTimestamp();
-                time.millis = (UInt32)(micros / 1000);
-                time.millis_overflow = (UInt16)((micros / 1000) >> 32);
-                time.micros = (UInt16)(micros % 1000);
-                bus.Received.Enqueue(MessageBuffer);
-                bus.Times.Enqueue(time);
-                return TPCANStatus.PCAN_ERROR_OK;
-            }
-        }
-
-        /// <summary>
-        /// The frames written on the channel since it was initialized, oldest first.
-        /// </summary>
-        public static List<TPCANMsg> Sent(TPCANHandle Channel)
-        {
-            lock (buses)
-            {
-                Bus bus;
-                return buses.TryGetValue(Channel, out bus) ? new List<TPCANMsg>(bus.Sent) : new List<TPCANMsg>();
-            }
         }
     }
 }

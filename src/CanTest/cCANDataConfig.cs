@@ -154,20 +154,21 @@ namespace CanTest
         /// <summary>
         /// Inverse of Valeur, raw = (value - offset) / gain. Value 25 with gain 0.1 and offset -40
         /// gives 650. Convert rounds to the nearest integer and throws OverflowException when the
-        /// raw value is outside the byte or ushort range, negative values included.
+        /// raw value is outside the byte or ushort range (sbyte or short for a signed value, sent as
+        /// its two's complement).
         /// </summary>
         public byte[] GetCANVal()
         {
             if (taille == 1)
             {
-                return new byte[1] { Convert.ToByte(valConfig /gain - offset/gain) };
+                return new byte[1] { isSigned ? (byte)Convert.ToSByte(valConfig /gain - offset/gain) : Convert.ToByte(valConfig /gain - offset/gain) };
             }
             else
             {
                 byte[] bVal = new byte[2];
                 // BitConverter follows machine byte order. On a little-endian machine 650 gives {
                 // 0x8A, 0x02 }.
-                bVal = BitConverter.GetBytes(Convert.ToUInt16(valConfig /gain - offset/gain));
+                bVal = isSigned ? BitConverter.GetBytes(Convert.ToInt16(valConfig /gain - offset/gain)) : BitConverter.GetBytes(Convert.ToUInt16(valConfig /gain - offset/gain));
                 if(isBigEndian)
                 {
                     // Reversed so the high byte comes first, matching the big-endian decode.

@@ -53,7 +53,7 @@ namespace CanTest
             {
                 buffers.Add(new float[maxValues]);
             }
-            trigInitialState = Convert.ToUInt16(Trigger.ValeurBrute);
+            trigInitialState = (ushort)Trigger.ValeurBrute;
             trigLastState = trigInitialState;
             index = 0;
 
@@ -81,7 +81,7 @@ namespace CanTest
         {
             if(LogState == LoggerState.WAITING)
             {
-                if(Trigger.ValeurBrute != trigInitialState)
+                if((ushort)Trigger.ValeurBrute != trigInitialState)
                 {
                     LogState = LoggerState.RUNNING;
                 }

@@ -27,14 +27,28 @@ namespace DashEditor.Tests
 			can.Disconnect();
 		}
 
-		private static void Arrive(uint id, params byte[] data)
+		private void Arrive(uint id, params byte[] data)
 		{
 			TPCANMsg msg = new TPCANMsg();
 			msg.ID = id;
 			msg.LEN = (byte)data.Length;
 			msg.DATA = new byte[8];
 			data.CopyTo(msg.DATA, 0);
-			PCANBasic.Queue(PCANBasic.PCAN_USBBUS1, msg);
+			Assert.Equal(TPCANStatus.PCAN_ERROR_OK, can.Write(msg));
+		}
+
+		/// <summary>
+		/// As the window's Send: the value's raw bytes into its frame, then the frame on the bus.
+		/// </summary>
+		private void Send(cCANDataConfig signal, float value)
+		{
+			signal.Valeur = value;
+			byte[] raw = signal.GetCANVal();
+			for (int i = 0; i < raw.Length; i++)
+			{
+				signal.Trame.PutData(raw[i], (byte)(signal.pos + i));
+			}
+			Assert.Equal(TPCANStatus.PCAN_ERROR_OK, can.Write(signal.Trame.ToTrame()));
 		}
 
 		private static void WaitFor(Func<bool> condition)
@@ -83,35 +97,35 @@ namespace DashEditor.Tests
 		}
 
 		[Fact]
-		public void ValueSetByUserIsWrittenAsFrame()
+		public void SignedValuesWrittenComeBackDecoded()
 		{
-			cTrameCAN frame = new cTrameCAN(0x441, 4);
-			cCANDataConfig speed = new cCANDataConfig("speed", frame, 2, 2, 0.1f, -40, false, true, 0);
+			cTrameCAN rx = new cTrameCAN(0x441, 4);
+			can.TramesCAN.Add(rx);
+			cCANData gear = new cCANDataConfig("gear", rx, 1, 0, 1, 0, true, false, 0);
+			cCANData temp = new cCANDataConfig("temp", rx, 2, 2, 0.01f, 1, true, true, 0);
+			cTrameCAN tx = new cTrameCAN(0x441, 4);
+			cCANDataConfig gearTx = new cCANDataConfig("gear", tx, 1, 0, 1, 0, true, false, 0);
+			cCANDataConfig tempTx = new cCANDataConfig("temp", tx, 2, 2, 0.01f, 1, true, true, 0);
 
-			speed.Valeur = 25;
-			byte[] raw = speed.GetCANVal();
-			for (int i = 0; i < raw.Length; i++)
+			foreach (float value in new[] { 2.5f, -1.5f })
 			{
-				frame.PutData(raw[i], (byte)(speed.pos + i));
+				Send(gearTx, value * 2);
+				Send(tempTx, value);
+				WaitFor(() => Math.Abs(temp.Valeur - value) < 0.001f);
+				Assert.Equal(value * 2, gear.Valeur);
 			}
-			Assert.Equal(TPCANStatus.PCAN_ERROR_OK, can.Write(frame.ToTrame()));
-
-			TPCANMsg sent = PCANBasic.Sent(PCANBasic.PCAN_USBBUS1)[0];
-			Assert.Equal(0x441u, sent.ID);
-			Assert.Equal(4, sent.LEN);
-			Assert.Equal(new byte[] { 0, 0, 0x02, 0x8A, 0, 0, 0, 0 }, sent.DATA);
 		}
 
 		[Fact]
-		public void LoggerWaitsRunsOnTriggerRecordsTransitionsAndStops()
+		public void LoggerOnNegativeTriggerWaitsRunsRecordsTransitionsAndStops()
 		{
 			cTrameCAN f440 = new cTrameCAN(0x440, 8);
 			cTrameCAN f441 = new cTrameCAN(0x441, 8);
 			can.TramesCAN.Add(f440);
 			can.TramesCAN.Add(f441);
-			cCANData trigger = new cCANDataConfig("trigger", f440, 1, 0, 1, 0, false, false, 0);
+			cCANData trigger = new cCANDataConfig("trigger", f440, 1, 0, 1, 0, true, false, 0);
 			cCANData rpm = new cCANDataConfig("rpm", f441, 2, 0, 10, 0, false, true, 0);
-			Arrive(0x440, 5, 0, 0, 0, 0, 0, 0, 0);
+			Arrive(0x440, 0xFB, 0, 0, 0, 0, 0, 0, 0);
 			Arrive(0x441, 0, 1, 0, 0, 0, 0, 0, 0);
 			WaitFor(() => rpm.ValeurBrute == 1);
 
@@ -120,25 +134,27 @@ namespace DashEditor.Tests
 			can.Logger.InitLog();
 			Assert.Equal(cLogger.LoggerState.WAITING, can.Logger.LogState);
 
-			Arrive(0x440, 6, 0, 0, 0, 0, 0, 0, 0);
+			Arrive(0x440, 0xFB, 0, 0, 0, 0, 0, 0, 0);
 			Arrive(0x441, 0, 2, 0, 0, 0, 0, 0, 0);
+			Arrive(0x440, 0xFA, 0, 0, 0, 0, 0, 0, 0);
+			Arrive(0x441, 0, 3, 0, 0, 0, 0, 0, 0);
 			WaitFor(() => can.Logger.nbPoints() == 1);
 			Assert.Equal(cLogger.LoggerState.RUNNING, can.Logger.LogState);
 
-			Arrive(0x440, 7, 0, 0, 0, 0, 0, 0, 0);
-			Arrive(0x441, 0, 3, 0, 0, 0, 0, 0, 0);
-			Arrive(0x440, 5, 0, 0, 0, 0, 0, 0, 0);
+			Arrive(0x440, 0xF9, 0, 0, 0, 0, 0, 0, 0);
 			Arrive(0x441, 0, 4, 0, 0, 0, 0, 0, 0);
-			Arrive(0x440, 6, 0, 0, 0, 0, 0, 0, 0);
+			Arrive(0x440, 0xFB, 0, 0, 0, 0, 0, 0, 0);
 			Arrive(0x441, 0, 5, 0, 0, 0, 0, 0, 0);
-			WaitFor(() => rpm.ValeurBrute == 5);
+			Arrive(0x440, 0xFA, 0, 0, 0, 0, 0, 0, 0);
+			Arrive(0x441, 0, 6, 0, 0, 0, 0, 0, 0);
+			WaitFor(() => rpm.ValeurBrute == 6);
 
 			Assert.Equal(cLogger.LoggerState.DONE, can.Logger.LogState);
 			Assert.Equal(3, can.Logger.nbPoints());
-			Assert.Equal(new[] { 20f, 30f, 40f }, new[] { can.Logger.GetPoint(0, 0), can.Logger.GetPoint(0, 1), can.Logger.GetPoint("rpm", 2) });
+			Assert.Equal(new[] { 30f, 40f, 50f }, new[] { can.Logger.GetPoint(0, 0), can.Logger.GetPoint(0, 1), can.Logger.GetPoint("rpm", 2) });
 			Assert.Equal(2, can.Logger.Transitions.Count);
-			Assert.Equal(((ushort)5, (ushort)6, 0f), (can.Logger.Transitions[0].from_val, can.Logger.Transitions[0].act_val, can.Logger.Transitions[0].index));
-			Assert.Equal(((ushort)6, (ushort)7, 1 / 200f), (can.Logger.Transitions[1].from_val, can.Logger.Transitions[1].act_val, can.Logger.Transitions[1].index));
+			Assert.Equal(((short)-5, (short)-6, 0f), ((short)can.Logger.Transitions[0].from_val, (short)can.Logger.Transitions[0].act_val, can.Logger.Transitions[0].index));
+			Assert.Equal(((short)-6, (short)-7, 1 / 200f), ((short)can.Logger.Transitions[1].from_val, (short)can.Logger.Transitions[1].act_val, can.Logger.Transitions[1].index));
 		}
 
 		[Fact]
