@@ -37,8 +37,8 @@ namespace DashEditor.Model
         private static readonly string[] folders = { "Backgrounds", "Canvas", "Configs", "Data", "Diags", "Diags\\AlertMsg", "Diags\\Enumerations", "Fonts", "Graphics", "Leds", "Logos", "Masks" };
 
         /// <summary>
-        /// Creates the folder of a new configuration with empty tables, the 16 LEDs of the
-        /// dashboard and the default CAN configuration shipped with the editor, and writes them.
+        /// Creates the folder of a new configuration with empty tables, the 16 LEDs and 8 pull-ups
+        /// of the dashboard and the default CAN configuration shipped with the editor, and writes them.
         /// The ECU chosen is kept by the situation (ecuType).
         /// </summary>
         public void createNewConfiguration(string nameParam, string ecuNameParam, string ecuDirectoryParam, Document docParam)
@@ -50,6 +50,8 @@ namespace DashEditor.Model
                 newTables();
                 for (int i = 0; i < 16; i++)
                     ListeLedTable.ListeLedTable.Add(new GalvozaLedVals { ID = i });
+                for (int i = 0; i < 8; i++)
+                    HardwareConfiguration.HardConfig.ListePullUp.Add(new GalvozaPullUp { ID = (ushort)i });
                 using (FileStream file = new FileStream(GalvozaPath.PATH_CONFIGS + nameParam + "\\" + nameParam + ".xml", FileMode.Create))
                 {
                     Application.GetResourceStream(new Uri("pack://application:,,,/Configs/NEW/NEWCAN.xml")).Stream.CopyTo(file);

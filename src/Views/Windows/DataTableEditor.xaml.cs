@@ -1390,6 +1390,9 @@ namespace DashEditor.Views.Windows
             catch { }
             if ((_sender as MainWindow)._document.Situation.ecuType.Equals("RTCM"))
             {
+                // With no RTCM table added there is nothing to check or save.
+                if ((_sender as MainWindow)._document.Config.ListeRTCMDataTable.ListeRTCMDataTable.Count == 0)
+                    return;
                 // Names are checked for duplicates only in the RTCM table being shown. Other RTCM
                 // tables are saved without this check.
                 var duplicates = (_sender as MainWindow)._document.Config.ListeRTCMDataTable.ListeRTCMDataTable[currentRTCM].GroupBy(i => i.Name).Where(g => g.Count() > 1).Select(g => g.Key);

@@ -74,10 +74,11 @@ namespace DashEditor.Views.Windows
                 
                 List<String> listeEcus = new List<string>();
                 
-                // Index 0 is the prompt and index 1 is "No ECU". Only these two entries are ever
-                // added here.
+                // Index 0 is the prompt and index 1 is "No ECU", followed by the ECUs of ECUItems.xml.
                 listeEcus.Insert(0, Application.Current.Resources["EcuTypeChoiceText"].ToString());
                 listeEcus.Insert(1, "No ECU");
+                ECUItems = (XapListECUItems)new XmlSerializer(typeof(XapListECUItems)).Deserialize(Application.GetResourceStream(new Uri("pack://application:,,,/ECUItems.xml")).Stream);
+                listeEcus.AddRange(ECUItems.ListECUItems.Select(x => x.Value));
                 cbEcuType.ItemsSource = listeEcus;
 
                 cbEcuType.SelectedIndex = 0;

@@ -342,14 +342,14 @@ namespace DashEditor.Views.Windows
                                 // These moves share one try, so the first missing file stops the
                                 // rest of the renames without any report.
                                 File.Move(newPath + "\\Diags\\" + origName + ".xml", newPath + "\\Diags\\" + newName + ".xml");
-                                File.Move(newPath + "\\Diags\\AlertMsg\\" + origName + ".xml", newPath + "\\Diags\\AlertMsg\\" + newName + ".xml");
-                                File.Move(newPath + "\\Diags\\Enumerations\\" + origName + ".xml", newPath + "\\Diags\\Enumerations\\" + newName + ".xml");
                                 File.Move(newPath + "\\Leds\\" + origName + ".xml", newPath + "\\Leds\\" + newName + ".xml");
-                                File.Move(newPath + "\\Leds\\" + origName + "_b.xml", newPath + "\\Leds\\" + newName + "_b.xml");
-                                File.Move(newPath + "\\Leds\\" + origName + "_Led_Act.xml", newPath + "\\Leds\\" + newName + "_Led_Act.xml");
                                 File.Move(newPath + "\\" + origName + "_Situation.xml", newPath + "\\" + newName + "_Situation.xml");
                                 File.Move(newPath + "\\Data\\" + origName + ".xml", newPath + "\\Data\\" + newName + ".xml");
                                 File.Move(newPath + "\\" + origName + ".xml", newPath + "\\" + newName + ".xml");
+                                File.Move(newPath + "\\Diags\\AlertMsg\\" + origName + ".xml", newPath + "\\Diags\\AlertMsg\\" + newName + ".xml");
+                                File.Move(newPath + "\\Diags\\Enumerations\\" + origName + ".xml", newPath + "\\Diags\\Enumerations\\" + newName + ".xml");
+                                File.Move(newPath + "\\Leds\\" + origName + "_b.xml", newPath + "\\Leds\\" + newName + "_b.xml");
+                                File.Move(newPath + "\\Leds\\" + origName + "_Led_Act.xml", newPath + "\\Leds\\" + newName + "_Led_Act.xml");
                             }
                             catch (Exception)
                             { }
@@ -675,9 +675,18 @@ namespace DashEditor.Views.Windows
                 if (!_doc.CopyCompatibilityHistoryFile(chemin + "Configs\\Versions.txt"))
                 { errorSending = "Error during Versions.txt compatibility file copy"; }
 
-                _doc.Config.ListeDataTable.SerializeDataTable(chemin + "Data\\" + configName + ".xml", this._doc.Situation.iscrypted);
-                if (!_doc.Config.ListeDataTable.ExportBinary(chemin + "Data\\Data"))
-                { errorSending = "Error in datas export"; }
+                // An RTCM configuration sends its RTCM tables, whose names Situation.ExportBinary indexes.
+                if (_doc.Situation.ecuType.Equals("RTCM"))
+                {
+                    _doc.Config.ListeRTCMDataTable.SerializeDataTable(chemin + "Data\\" + configName + ".xml");
+                    _doc.Config.ListeRTCMDataTable.ExportBinary(chemin + "Data\\Data");
+                }
+                else
+                {
+                    _doc.Config.ListeDataTable.SerializeDataTable(chemin + "Data\\" + configName + ".xml", this._doc.Situation.iscrypted);
+                    if (!_doc.Config.ListeDataTable.ExportBinary(chemin + "Data\\Data"))
+                    { errorSending = "Error in datas export"; }
+                }
 
                 _doc.Config.ListeDiagTable.SerializeDiagTable(chemin + "Diags\\" + configName + ".xml");
                 if (!_doc.Config.ListeDiagTable.ExportBinary(chemin + "Diags\\Diags"))
@@ -708,6 +717,7 @@ namespace DashEditor.Views.Windows
                 _doc.ExportFontsToBinary(chemin + "Fonts\\");
 
                 _doc.Config.ListeCircuits.ExportBinary(chemin + "Configs\\");
+                _doc.Config.HardwareConfiguration.SerializeHardwareConfiguration(chemin + "Configs\\HardwareConfig.xml");
                 _doc.Config.HardwareConfiguration.ExportBinary(chemin + "Configs\\");
 
                 // An encrypted configuration keeps its CAN file only as .galvoza, the name the
