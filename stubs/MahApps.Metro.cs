@@ -33,9 +33,9 @@ namespace MahApps.Metro.Controls.Dialogs
 
     public class MetroDialogSettings
     {
-        public string AffirmativeButtonText { get; set; } = "OK";
-        public string NegativeButtonText { get; set; } = "Cancel";
-        public string FirstAuxiliaryButtonText { get; set; } = "Cancel";
+        public string AffirmativeButtonText { get; set; }
+        public string NegativeButtonText { get; set; }
+        public string FirstAuxiliaryButtonText { get; set; }
     }
 
     public static class DialogManager
@@ -46,9 +46,8 @@ namespace MahApps.Metro.Controls.Dialogs
         /// closing the window without a button gives Canceled.
         /// </summary>
         public static Task<MessageDialogResult> ShowMessageAsync(this MetroWindow window, string title, string message,
-            MessageDialogStyle style = MessageDialogStyle.Affirmative, MetroDialogSettings settings = null)
+            MessageDialogStyle style, MetroDialogSettings settings)
         {
-            settings = settings ?? new MetroDialogSettings();
             MessageDialogResult result = MessageDialogResult.Canceled;
             Window dialog = new Window
             {

@@ -1,12 +1,11 @@
 // Stand-in for the PCAN-Basic driver (PEAK's native PCANBasic.dll, called through the static PCANBasic class
 // of PCANBasic.cs). No adapter is needed: each initialized channel is an in-memory bus that echoes every frame
-// written back, as the dashboard on the other end would. Read returns them in arrival order, stamped with
-// their arrival time, and answers PCAN_ERROR_QRCVEMPTY when there are none.
+// written back, as the dashboard on the other end would. Read returns them in arrival order (with no
+// timestamp) and answers PCAN_ERROR_QRCVEMPTY when there are none.
 // It uses the message types of src/Peak/Can/Basic/PCANBasic.cs, so it is compiled with them: linked into the
 // application and the tests, not into Stubs.dll.
 using System;
 using System.Collections.Generic;
-using System.Diagnostics;
 using System.Text;
 
 using TPCANHandle = System.UInt16;
@@ -23,8 +22,6 @@ namespace Peak.Can.Basic
         private class Bus
         {
             public Queue<TPCANMsg> Received = new Queue<TPCANMsg>();
-            public Queue<TPCANTimestamp> Times = new Queue<TPCANTimestamp>();
-            public Stopwatch Clock = Stopwatch.StartNew();
         }
 
         private static Dictionary<TPCANHandle, Bus> buses = new Dictionary<TPCANHandle, Bus>();
@@ -60,7 +57,6 @@ namespace Peak.Can.Basic
                 if (bus.Received.Count == 0)
                     return TPCANStatus.PCAN_ERROR_QRCVEMPTY;
                 MessageBuffer = bus.Received.Dequeue();
-                TimestampBuffer = bus.Times.Dequeue();
                 return TPCANStatus.PCAN_ERROR_OK;
             }
         }
@@ -78,13 +74,7 @@ namespace Peak.Can.Basic
                     return TPCANStatus.PCAN_ERROR_INITIALIZE;
                 TPCANMsg copy = MessageBuffer;
                 copy.DATA = (byte[])MessageBuffer.DATA.Clone();
-                long micros = bus.Clock.ElapsedTicks * 1000000 / Stopwatch.Frequency;
-                TPCANTimestamp time = new TPCANTimestamp();
-                time.millis = (UInt32)(micros / 1000);
-                time.millis_overflow = (UInt16)((micros / 1000) >> 32);
-                time.micros = (UInt16)(micros % 1000);
                 bus.Received.Enqueue(copy);
-                bus.Times.Enqueue(time);
                 return TPCANStatus.PCAN_ERROR_OK;
             }
         }

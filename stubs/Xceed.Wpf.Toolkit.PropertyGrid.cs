@@ -1,5 +1,5 @@
 // Stand-in for the Xceed Extended WPF Toolkit PropertyGrid (not served by the package registry): only what
-// Dash Editor uses. Lists the browsable public properties of SelectedObject by category and name, one row
+// Dash Editor uses. Lists the browsable public properties of SelectedObject by name, one row
 // (PropertyItem) each: a check box for bool, a drop-down for enums and [ItemsSource] properties, a colour
 // picker for colours, else a text box converted through the property's TypeConverter.
 using System;
@@ -62,7 +62,6 @@ namespace Xceed.Wpf.Toolkit.PropertyGrid
 
         private readonly StackPanel _rows = new StackPanel();
         private readonly List<PropertyItem> _properties = new List<PropertyItem>();
-        private PropertyItem _selectedProperty;
 
         public PropertyGrid() => Child = new ScrollViewer { Content = _rows, VerticalScrollBarVisibility = ScrollBarVisibility.Auto };
 
@@ -86,12 +85,10 @@ namespace Xceed.Wpf.Toolkit.PropertyGrid
 
         public object SelectedProperty
         {
-            get { return _selectedProperty; }
             set
             {
-                _selectedProperty = value as PropertyItem;
                 foreach (PropertyItem item in _properties)
-                    item.IsSelected = item == _selectedProperty;
+                    item.IsSelected = item == value;
             }
         }
 
@@ -100,18 +97,11 @@ namespace Xceed.Wpf.Toolkit.PropertyGrid
         {
             _rows.Children.Clear();
             _properties.Clear();
-            _selectedProperty = null;
             if (newValue != null)
             {
-                string category = null;
                 foreach (PropertyDescriptor descriptor in TypeDescriptor.GetProperties(newValue, new Attribute[] { BrowsableAttribute.Yes })
-                    .Cast<PropertyDescriptor>().OrderBy(p => p.Category).ThenBy(p => p.DisplayName))
+                    .Cast<PropertyDescriptor>().OrderBy(p => p.DisplayName))
                 {
-                    if (descriptor.Category != category)
-                    {
-                        category = descriptor.Category;
-                        _rows.Children.Add(new TextBlock { Text = category, FontWeight = FontWeights.Bold, Background = SystemColors.ControlBrush, Padding = new Thickness(2) });
-                    }
                     PropertyItem item = new PropertyItem(this, newValue, descriptor);
                     _properties.Add(item);
                     _rows.Children.Add(item);
@@ -129,7 +119,6 @@ namespace Xceed.Wpf.Toolkit.PropertyGrid
         private readonly PropertyGrid _grid;
         private readonly TextBlock _label = new TextBlock { Padding = new Thickness(2), VerticalAlignment = VerticalAlignment.Center, TextTrimming = TextTrimming.CharacterEllipsis };
         private readonly Control _editor;
-        private bool _isSelected;
 
         internal PropertyItem(PropertyGrid grid, object instance, PropertyDescriptor descriptor)
         {
@@ -181,16 +170,14 @@ namespace Xceed.Wpf.Toolkit.PropertyGrid
 
         public string PropertyName { get; }
 
-        public string DisplayName { get => _label.Text; set => _label.Text = value; }
+        public string DisplayName { set => _label.Text = value; }
 
         public object Value { get => GetValue(ValueProperty); set => SetValue(ValueProperty, value); }
 
         public bool IsSelected
         {
-            get { return _isSelected; }
             set
             {
-                _isSelected = value;
                 _label.Background = value ? SystemColors.HighlightBrush : null;
                 _label.Foreground = value ? SystemColors.HighlightTextBrush : SystemColors.ControlTextBrush;
             }

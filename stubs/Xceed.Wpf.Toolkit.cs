@@ -98,16 +98,15 @@ namespace Xceed.Wpf.Toolkit
             Name = name;
         }
 
-        public Color? Color { get; set; }
-        public string Name { get; set; }
+        public Color? Color { get; }
+        public string Name { get; }
     }
 
-    /// <summary>Edits a colour with one slider per channel (A, R, G, B) and a #AARRGGBB text box.</summary>
+    /// <summary>Edits a colour with one slider per channel (A, R, G, B).</summary>
     public class ColorCanvas : ColorControl
     {
         private readonly Slider[] _channels = new Slider[4];
         private readonly Rectangle _preview = new Rectangle { Height = 24, Stroke = Brushes.Gray, Margin = new Thickness(2) };
-        private readonly TextBox _text = new TextBox { Margin = new Thickness(2) };
         private bool _showing;
 
         public ColorCanvas()
@@ -116,7 +115,7 @@ namespace Xceed.Wpf.Toolkit
             grid.ColumnDefinitions.Add(new ColumnDefinition { Width = GridLength.Auto });
             grid.ColumnDefinitions.Add(new ColumnDefinition());
             grid.ColumnDefinitions.Add(new ColumnDefinition { Width = new GridLength(30) });
-            for (int i = 0; i < 6; i++)
+            for (int i = 0; i < 5; i++)
                 grid.RowDefinitions.Add(new RowDefinition { Height = GridLength.Auto });
             for (int i = 0; i < 4; i++)
             {
@@ -134,9 +133,6 @@ namespace Xceed.Wpf.Toolkit
                 Place(grid, number, i, 2, 1);
             }
             Place(grid, _preview, 4, 0, 3);
-            Place(grid, _text, 5, 0, 3);
-            _text.LostFocus += (s, e) => ReadText();
-            _text.KeyDown += (s, e) => { if (e.Key == Key.Enter) ReadText(); };
             Child = grid;
         }
 
@@ -146,18 +142,6 @@ namespace Xceed.Wpf.Toolkit
             Grid.SetColumn(element, column);
             Grid.SetColumnSpan(element, span);
             grid.Children.Add(element);
-        }
-
-        private void ReadText()
-        {
-            try
-            {
-                SelectedColor = (Color)ColorConverter.ConvertFromString(_text.Text);
-            }
-            catch (Exception)
-            {
-                ShowColor(SelectedColor);
-            }
         }
 
         protected override void ShowColor(Color? color)
@@ -172,7 +156,6 @@ namespace Xceed.Wpf.Toolkit
                 _channels[3].Value = c.B;
             }
             _preview.Fill = color.HasValue ? new SolidColorBrush(color.Value) : null;
-            _text.Text = color?.ToString() ?? "";
             _showing = false;
         }
     }
@@ -188,7 +171,6 @@ namespace Xceed.Wpf.Toolkit
         private readonly ToggleButton _more = new ToggleButton { Content = "...", Width = 22, Visibility = Visibility.Collapsed };
         private readonly ColorCanvas _canvas = new ColorCanvas();
         private ObservableCollection<ColorItem> _availableColors;
-        private ColorMode _colorMode;
         private bool _displayColorAndName;
 
         public ColorPicker()
@@ -216,7 +198,6 @@ namespace Xceed.Wpf.Toolkit
 
         public ObservableCollection<ColorItem> AvailableColors
         {
-            get { return _availableColors; }
             set
             {
                 if (_availableColors != null)
@@ -229,17 +210,14 @@ namespace Xceed.Wpf.Toolkit
 
         public ColorMode ColorMode
         {
-            get { return _colorMode; }
             set
             {
-                _colorMode = value;
                 _more.Visibility = value == ColorMode.ColorCanvas ? Visibility.Visible : Visibility.Collapsed;
             }
         }
 
         public bool DisplayColorAndName
         {
-            get { return _displayColorAndName; }
             set
             {
                 _displayColorAndName = value;
@@ -302,11 +280,11 @@ namespace Xceed.Wpf.Toolkit
 
         public int? Value { get => (int?)GetValue(ValueProperty); set => SetValue(ValueProperty, value); }
 
-        public int Minimum { get => _minimum; set { _minimum = value; CoerceValue(ValueProperty); } }
+        public int Minimum { set { _minimum = value; CoerceValue(ValueProperty); } }
 
-        public int Maximum { get => _maximum; set { _maximum = value; CoerceValue(ValueProperty); } }
+        public int Maximum { set { _maximum = value; CoerceValue(ValueProperty); } }
 
-        public string Text { get => _text.Text; set { _text.Text = value; ReadText(); } }
+        public string Text { set { _text.Text = value; ReadText(); } }
 
         private object Clamp(int? value) => value.HasValue ? Math.Max(_minimum, Math.Min(_maximum, value.Value)) : value;
 
