@@ -551,6 +551,9 @@ namespace DashEditor
             if (ScreenViewGrid.Height + 200 > 705.0)
                 Height = ScreenViewGrid.Height + 200;
 
+            //with no screen, there is no current screen
+            currentScreen = null;
+            _ScreenView.SelectedScreen = null;
             //if no screen in the current situation => return
             if (_document.Situation.ScreenList == null || _document.Situation.ScreenList.Count == 0) return;
 
@@ -1314,7 +1317,7 @@ namespace DashEditor
 
         private void AboutBtn_Click(object sender, RoutedEventArgs e)
         {
-            HelpWindow abouttWindow = new HelpWindow("test");
+            HelpWindow abouttWindow = new HelpWindow("Dash Editor   " + FileVersionInfo.GetVersionInfo(System.Reflection.Assembly.GetExecutingAssembly().Location).FileVersion);
             abouttWindow.Show();
         }
 
@@ -1937,17 +1940,6 @@ namespace DashEditor
             // Get the selected file name and display in a TextBox 
             if (result == true)
             {
-                switch (_propertyGrid.SelectedObject.GetType().ToString())
-                {
-                    // SafeFileName is the name without its folder. The object keeps only that, and
-                    // the file is looked up in the configuration's folders.
-                    case "DashEditor.Model.Graphics.GalvozaLogo":
-                        ((GalvozaLogo)_propertyGrid.SelectedObject).imageName = dlg.SafeFileName;
-                        break;
-                    case "DashEditor.Model.Graphics.GalvozaMask":
-                        ((GalvozaMask)_propertyGrid.SelectedObject).imageName = dlg.SafeFileName;
-                        break;
-                }
                 (_propertyGrid.SelectedObject as GalvozaGraphicObject).Control.UpdateDisplay();
 
                 try
@@ -2161,7 +2153,8 @@ namespace DashEditor
             {
                 _ScreenView.RefreshGraphicObjects(screen);
             }
-            //the view shows the current screen again, the one new objects are dropped on
+            //the moved screen, selected above, is the current screen shown
+            currentScreen = scrT;
             _ScreenView.RefreshGraphicObjects(currentScreen);
         }
 
@@ -2185,7 +2178,8 @@ namespace DashEditor
             {
                 _ScreenView.RefreshGraphicObjects(screen);
             }
-            //the view shows the current screen again, the one new objects are dropped on
+            //the moved screen, selected above, is the current screen shown
+            currentScreen = scrT;
             _ScreenView.RefreshGraphicObjects(currentScreen);
         }
         #endregion Screen Tiles

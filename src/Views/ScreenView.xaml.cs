@@ -176,8 +176,6 @@ namespace DashEditor.Views
         //after a screen is deleted, the whole document display is refreshed
         public void LoadRefreshScreensConfig()
         {
-            if (SelectedScreen != null && !_doc.Situation.ScreenList.Contains(SelectedScreen))
-                SelectedScreen = null;
             _doc.Situation.UpdateDocument();
         }
 
@@ -239,7 +237,6 @@ namespace DashEditor.Views
             foreach (MovableObject item in ObjectsCanvas.Children.OfType<MovableObject>())
             {
                 item.HideMovableObjectBorderWhenSelected();
-                item.myThumb.Visibility = Visibility.Hidden;
             }
             SelectedObjects.Clear();
             DraggingObject = movObj;
@@ -260,7 +257,7 @@ namespace DashEditor.Views
 
         public void HideResizeThumb()
         {
-            foreach (MovableObject movObj in SelectedObjects)
+            foreach (MovableObject movObj in ObjectsCanvas.Children.OfType<MovableObject>())
                 movObj.myThumb.Visibility = Visibility.Hidden;
         }
 

@@ -432,7 +432,8 @@ namespace DashEditor.Views.Windows
                 foreach (GalvozaScreenThumbnail screen in this._document.Situation.ScreenList)
                 {
                     String imagePath = screen.BackgroundImage;
-                    imagePath = imagePath.Replace(oldConfigurationName, newConfigurationName);
+                    if (imagePath.StartsWith(oldConfigurationName + @"\"))
+                        imagePath = imagePath.Replace(oldConfigurationName, newConfigurationName);
                     screen.BackgroundImage = imagePath;
                 }
 
@@ -459,6 +460,8 @@ namespace DashEditor.Views.Windows
                     // CreateFromDirectory throws if the target file already exists. All exceptions
                     // here are swallowed and the window closes either way, so a failed export
                     // gives no message.
+                    // The dialog has already asked to replace an existing file, so that file goes first.
+                    File.Delete(saveFileDialog1.FileName);
                     ZipFile.CreateFromDirectory(
                              GalvozaPath.PATH_CONFIGS + _document.Config._configName,
                              saveFileDialog1.FileName);
