@@ -22,9 +22,10 @@ namespace DashEditor.Model.DisplayObjects
 
         public DisplayBarGraph(ScreenView _screenParam, IGalvozaGraphicObject obj) : base(_screenParam, obj)
         {
-            // The bar count is read before the type checks because SetBarGraphFormat at the end of
-            // the constructor validates it against the width or height.
-            valueNbBars = (XapParent as GalvozaBarGraph).NbBars;
+            // The count starts at one bar, which fits any bar graph of 2 pixels or more;
+            // SetBarGraphFormat at the end of the constructor replaces it with NbBars only when
+            // that count fits the width or height.
+            valueNbBars = 1;
 
             // "Vertical" maps to the CONTINUOUS type and "Horizontal" to DISCRETE; UpdateDisplay
             // relies on this mapping, so vertical bars are laid along Height and horizontal ones
@@ -46,7 +47,7 @@ namespace DashEditor.Model.DisplayObjects
             // UpdateDisplay, which reads valueMin, valueMax and the colours.
             SetGraphScale("0", "100");
             SetColor(Colors.DimGray, Colors.Green, Colors.Yellow, Colors.Orange, Colors.OrangeRed, Colors.Red, obj);
-            SetBarGraphFormat(valueNbBars);
+            SetBarGraphFormat((XapParent as GalvozaBarGraph).NbBars);
         }
 
         /// <summary>

@@ -209,6 +209,9 @@ namespace DashEditor.Model.DisplayObjects
 							{
 								angleMin = startArc;
 								angleMax = endArc;
+								iEpaisseurW = iStrokeX;
+								iEpaisseurH = iStrokeY;
+								this.bTrigo = bTrigo;
 								this.bDisplayInternalJauge = bDisplayAnalogJauge;
 								this.iStrokeThicknessX = analogJaugeStrokeTemp;
 								this.iMarge = analogJaugeMargeTemp;
@@ -355,7 +358,7 @@ namespace DashEditor.Model.DisplayObjects
 								// A box reduced by twice the stroke must keep more than 1 pixel
 								// each way. Amber gauges also need at least 3 degrees per bar,
 								// e.g. 90° with 30 bars passes and 90° with 31 bars fails.
-								if (!bModif && PosX >= 0 && PosX <= Width && PosY >= 0 && PosY <= Height &&
+								if (!bModif && PosX >= 0 && PosX <= ScreenView.ObjectsCanvas.Width && PosY >= 0 && PosY <= ScreenView.ObjectsCanvas.Height &&
 								   Width - (iStrokeX) * 2 > 1 && Height - (iStrokeY) * 2 > 1 &&
 								   endValue - startValue <= 360 && endValue > startValue &&
 								   (iBarGraphType == eGraphType.ENUM_JAUGETYPE_CONTINUOUS || ((iBarGraphType == eGraphType.ENUM_JAUGETYPE_AMBER) && ((endValue - startValue) / valueNbBars >= 3))))
@@ -367,6 +370,9 @@ namespace DashEditor.Model.DisplayObjects
 									{
 										angleMin = startArc;
 										angleMax = endArc;
+										iEpaisseurW = iStrokeX;
+										iEpaisseurH = iStrokeY;
+										this.bTrigo = bTrigo;
 
 										iCenterX = PosX + Width / 2 - this.iWidthNegativeCorrectionMarge;
 										iCenterY = PosY + Height / 2 - this.iHeightNegativeCorrectionMarge;

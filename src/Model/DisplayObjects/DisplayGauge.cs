@@ -172,8 +172,9 @@ namespace DashEditor.Model.DisplayObjects
                 else
                 {
                     // Each bar is shortened by 4 degrees to leave a gap. For example, a 100-degree
-                    // sweep with 10 bars gives 6-degree bars spaced 10 degrees apart.
-                    int value_angle_marge = 4;
+                    // sweep with 10 bars gives 6-degree bars spaced 10 degrees apart. Bars spaced
+                    // 3 or 4 degrees apart get a smaller gap, so each keeps at least 1 degree.
+                    int value_angle_marge = Math.Min(4, (angleMax - angleMin) / valueNbBars - 1);
                     int iDiff = 0;
                     int iEnd_angle = 0;
                     // This is integer division before the margin is subtracted, so any remainder
@@ -359,12 +360,13 @@ namespace DashEditor.Model.DisplayObjects
             }
             else
             {
-                if (!isContinuous && ((calculArc < (angleMax - aMax)) && calculArc != angleMax))
+                // The band grows down from angleMax, so a discrete bar is filled once the value
+                // angle reaches its start mirrored across the range.
+                if (!isContinuous && ((calculArc < (angleMax + angleMin - aMin)) && calculArc != angleMax))
                     return;
 
-                // Walks i down from nb_line to 1 so the band starts from the same end as before.
-                // poly[0] is never written, which is why the figure starts at poly[1].
-                for (int i = parc.nb_line; i > 0; i--)
+                // Point i lies at aMax - smax * i, so poly[0] is at aMax and every slot is written.
+                for (int i = parc.nb_line - 1; i >= 0; i--)
                 {//flemme de réfléchir ça nous permet de garder le même point d'ou l'on part dans l'arc
                     double s = (aMax - smax * i) * 0.01745329251994;
                     double cs = Math.Cos(s);
@@ -396,9 +398,9 @@ namespace DashEditor.Model.DisplayObjects
                 }
             }
 
-            _path_figure.StartPoint = parc.poly[1];
+            _path_figure.StartPoint = parc.poly[0];
 
-            for (int w = 0; w < parc.poly.Count - 1; w++)
+            for (int w = 1; w < parc.poly.Count; w++)
             {
                 _path_figure.Segments.Add(new LineSegment(parc.poly[w], true));
             }
