@@ -601,35 +601,30 @@ namespace DashEditor.Model
                     m.Write(this._GaugeLayer.Count);
                     foreach (var obj in _GaugeLayer)
                     {
-                        // Gauges without a Control are skipped, but the count above already
-                        // included them.
-                        if (obj.Control != null)
-                        {
-                            m.Write(Convert.ToInt32(obj.PosX));
-                            m.Write(Convert.ToInt32(obj.PosY));
-                            m.Write(Convert.ToInt32(obj.Height));
-                            m.Write(Convert.ToInt32(obj.Width));
-                            m.Write(obj.BG);
-                            m.Write(obj.FG);
-                            m.Write(Convert.ToInt32(obj.SourceTable));
-                            m.Write(canDataInfos.ListeData.FindIndex(x => x.Equals(obj.Data)));
-                            ((obj.Control.ObjDisplayed as DisplayDrawingObject).iCenterX) = ((obj.Control.ObjDisplayed as DisplayDrawingObject).PosX + (obj.Control.ObjDisplayed as DisplayDrawingObject).Width / 2);
-                            (obj.Control.ObjDisplayed as DisplayDrawingObject).iCenterY = ((obj.Control.ObjDisplayed as DisplayDrawingObject).PosY + (obj.Control.ObjDisplayed as DisplayDrawingObject).Height / 2);
-                            if (obj.Control != null) { m.Write((obj.Control.ObjDisplayed as DisplayDrawingObject).iCenterX); } else { m.Write(0); }
-                            if (obj.Control != null) { m.Write((obj.Control.ObjDisplayed as DisplayDrawingObject).iCenterY); } else { m.Write(0); }
-                            if (obj.Control != null) { m.Write((obj.Control.ObjDisplayed as DisplayDrawingObject).radiusX); } else { m.Write(0); }
-                            if (obj.Control != null) { m.Write((obj.Control.ObjDisplayed as DisplayDrawingObject).radiusY); } else { m.Write(0); }
-                            // Thickness is written twice, filling two consecutive int fields of
-                            // the record.
-                            m.Write(obj.Thickness);
-                            m.Write(obj.Thickness);
-                            m.Write(obj.Angle1);
-                            m.Write(obj.Angle2);
-                            m.Write(Convert.ToInt32(obj.Direction));
-                            m.Write(Convert.ToInt32(obj.ContinuousGraph));
-                            m.Write(Convert.ToInt32(obj.SolidColor));
-                            m.Write(obj.NbBars);
-                        }
+                        m.Write(Convert.ToInt32(obj.PosX));
+                        m.Write(Convert.ToInt32(obj.PosY));
+                        m.Write(Convert.ToInt32(obj.Height));
+                        m.Write(Convert.ToInt32(obj.Width));
+                        m.Write(obj.BG);
+                        m.Write(obj.FG);
+                        m.Write(Convert.ToInt32(obj.SourceTable));
+                        m.Write(canDataInfos.ListeData.FindIndex(x => x.Equals(obj.Data)));
+                        if (obj.Control != null) { ((obj.Control.ObjDisplayed as DisplayDrawingObject).iCenterX) = ((obj.Control.ObjDisplayed as DisplayDrawingObject).PosX + (obj.Control.ObjDisplayed as DisplayDrawingObject).Width / 2); }
+                        if (obj.Control != null) { (obj.Control.ObjDisplayed as DisplayDrawingObject).iCenterY = ((obj.Control.ObjDisplayed as DisplayDrawingObject).PosY + (obj.Control.ObjDisplayed as DisplayDrawingObject).Height / 2); }
+                        if (obj.Control != null) { m.Write((obj.Control.ObjDisplayed as DisplayDrawingObject).iCenterX); } else { m.Write(0); }
+                        if (obj.Control != null) { m.Write((obj.Control.ObjDisplayed as DisplayDrawingObject).iCenterY); } else { m.Write(0); }
+                        if (obj.Control != null) { m.Write((obj.Control.ObjDisplayed as DisplayDrawingObject).radiusX); } else { m.Write(0); }
+                        if (obj.Control != null) { m.Write((obj.Control.ObjDisplayed as DisplayDrawingObject).radiusY); } else { m.Write(0); }
+                        // Thickness is written twice, filling two consecutive int fields of
+                        // the record.
+                        m.Write(obj.Thickness);
+                        m.Write(obj.Thickness);
+                        m.Write(obj.Angle1);
+                        m.Write(obj.Angle2);
+                        m.Write(Convert.ToInt32(obj.Direction));
+                        m.Write(Convert.ToInt32(obj.ContinuousGraph));
+                        m.Write(Convert.ToInt32(obj.SolidColor));
+                        m.Write(obj.NbBars);
                     }
                     m.Close();
                 }
@@ -653,8 +648,8 @@ namespace DashEditor.Model
                         m.Write(obj.FG);
                         m.Write(Convert.ToInt32(obj.SourceTable));
                         m.Write(canDataInfos.ListeData.FindIndex(x => x.Equals(obj.Data)));
-                        ((obj.Control.ObjDisplayed as DisplayDrawingObject).iCenterX) = ((obj.Control.ObjDisplayed as DisplayDrawingObject).PosX + (obj.Control.ObjDisplayed as DisplayDrawingObject).Width / 2);
-                        (obj.Control.ObjDisplayed as DisplayDrawingObject).iCenterY = ((obj.Control.ObjDisplayed as DisplayDrawingObject).PosY + (obj.Control.ObjDisplayed as DisplayDrawingObject).Height / 2);
+                        if (obj.Control != null) { ((obj.Control.ObjDisplayed as DisplayDrawingObject).iCenterX) = ((obj.Control.ObjDisplayed as DisplayDrawingObject).PosX + (obj.Control.ObjDisplayed as DisplayDrawingObject).Width / 2); }
+                        if (obj.Control != null) { (obj.Control.ObjDisplayed as DisplayDrawingObject).iCenterY = ((obj.Control.ObjDisplayed as DisplayDrawingObject).PosY + (obj.Control.ObjDisplayed as DisplayDrawingObject).Height / 2); }
                         if (obj.Control != null) { m.Write((obj.Control.ObjDisplayed as DisplayDrawingObject).iCenterX); } else { m.Write(0); }
                         if (obj.Control != null) { m.Write((obj.Control.ObjDisplayed as DisplayDrawingObject).iCenterY); } else { m.Write(0); }
                         if (obj.Control != null) { m.Write((obj.Control.ObjDisplayed as DisplayDrawingObject).radiusX); } else { m.Write(0); }

@@ -417,11 +417,13 @@ namespace DashEditor.Model.DisplayObjects
                     {
                         int integer_part = (int)v;
 
+                        // More integer digits than IntPart show as all nines, as in SetFormat;
+                        // IntPart 0 sets no limit.
                         string str_bentiers = "";
                         if (integer_part >= 0)
-                            str_bentiers = integer_part.ToString().Substring(0, Math.Min(XapData.IntPart, integer_part.ToString().Length));
+                            str_bentiers = (XapData.IntPart > 0 && integer_part.ToString().Length > XapData.IntPart) ? new string('9', XapData.IntPart) : integer_part.ToString();
                         else
-                            str_bentiers = integer_part.ToString().Substring(0, Math.Min((XapData.IntPart + 1), integer_part.ToString().Length));
+                            str_bentiers = (XapData.IntPart > 0 && integer_part.ToString().Length > (XapData.IntPart + 1)) ? "-" + new string('9', XapData.IntPart) : integer_part.ToString();
                         int bentiers = int.Parse(str_bentiers);
                         // Rounding to FloatPart can give 1.0, for example 2.999 to two places.
                         // That case is handled below by appending zeros.
@@ -475,10 +477,10 @@ namespace DashEditor.Model.DisplayObjects
                         if (XapData.FloatPart > 0)
                             str += ".";
                         if ((Float_partie > 0) & (Float_partie.ToString().Length >= 2)) //for positive number, left space of the dot. The "0" is not counted 
-                            str += Float_partie.ToString().Substring(2);
+                            str += Float_partie.ToString().Substring(2).PadRight(XapData.FloatPart, '0');
 
                         if ((Float_partie < 0) & (Float_partie.ToString().Length >= 2)) //for negative number, left space of the dot is reduced by one. The "0." is not counted
-                            str += Float_partie.ToString().Substring(3);
+                            str += Float_partie.ToString().Substring(3).PadRight(XapData.FloatPart, '0');
 
                         if (XapData.FloatPart > 0)
                         {

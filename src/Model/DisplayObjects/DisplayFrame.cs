@@ -146,7 +146,7 @@ namespace DashEditor.Model.DisplayObjects
 			{
 				// The inner corner radius is the outer radius minus the thickness, e.g. 10 and 3
 				// give 7. When the result is zero or negative, the inner corners are square.
-				rayon = rayon - iEpaisseur;
+				rayon = Math.Max(rayon - iEpaisseur, 0);
 			}
 			else
 			{
@@ -298,7 +298,7 @@ namespace DashEditor.Model.DisplayObjects
 
 				if (rayon > 0)
 				{
-					rayon = rayon - iEpaisseur;
+					rayon = Math.Max(rayon - iEpaisseur, 0);
 				}
 				else
 				{

@@ -96,16 +96,15 @@ namespace DashEditor.Model.DisplayObjects
 
         /// <summary>
         /// Switches the font to table entry valueParam and clamps the size index to the sizes
-        /// available. The emptiness checks and the size list still use the old iFontFamily, because
-        /// it is only updated afterwards.
+        /// that font has.
         /// </summary>
         internal void SetFont(int valueParam)
         {
             if (this.ScreenView._doc.tableFonts != null)
             {
-                if (this.ScreenView._doc.tableFonts[this.iFontFamily].pSizes != null)
+                if (this.ScreenView._doc.tableFonts[valueParam].pSizes != null)
                 {
-                    if (this.ScreenView._doc.tableFonts[this.iFontFamily].pSizes.GetLength(0) > 0)
+                    if (this.ScreenView._doc.tableFonts[valueParam].pSizes.GetLength(0) > 0)
                     {
                         this.l.FontFamily = new FontFamily(new System.Uri("pack://application:,,,/"), this.ScreenView._doc.tableFonts[valueParam].sName);
                         if (this.lblDataName != null)
@@ -114,11 +113,11 @@ namespace DashEditor.Model.DisplayObjects
                         }
                         // Steps iFontSizeType down to the last valid index. With 3 sizes, an index
                         // of 5 becomes 2.
-                        while (this.iFontSizeType >= this.ScreenView._doc.tableFonts[this.iFontFamily].pSizes.GetLength(0))
+                        while (this.iFontSizeType >= this.ScreenView._doc.tableFonts[valueParam].pSizes.GetLength(0))
                         {
                             this.iFontSizeType--;
                         }
-                        this.l.FontSize = this.ScreenView._doc.tableFonts[this.iFontFamily].pSizes[this.iFontSizeType].iHeight;
+                        this.l.FontSize = this.ScreenView._doc.tableFonts[valueParam].pSizes[this.iFontSizeType].iHeight;
                         if (this.lblDataName != null)
                         {
                             this.lblDataName.FontSize = this.l.FontSize;

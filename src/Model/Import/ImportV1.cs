@@ -908,9 +908,9 @@ namespace DashEditor.Model.Import
                                             ushort.TryParse(string_posy, out poy);
                                             maskIm.PosY = poy;
                                             // The first child node holds the data binding.
-                                            // "Source" is a 0-based index into ListDataDE1Name, so
-                                            // it points at the right data only while no data entry
-                                            // failed to load. A missing child or an index out of
+                                            // "Source" is a 0-based index into ListDataDE1Name,
+                                            // which holds one name per data entry, failed ones
+                                            // included. A missing child or an index out of
                                             // range throws and fails this element alone.
                                             string string_dataconv = graph.FirstChild.Attributes["Source"]?.InnerText;
                                             int Dataconv = 0;
