@@ -1047,19 +1047,18 @@ namespace DashEditor.Views
                     {
                         newPosX = 0;
                     }
-                    // In the queued path, the bounds come from this object's own canvas size
-                    // rather than the screen.
-                    if (newPosX + ObjDisplayed.Width > graphicObjectCanvas.Width)
+                    // The bounds are the screen's objects canvas, as on the UI thread.
+                    if (newPosX + ObjDisplayed.Width > ObjDisplayed.ScreenView.ObjectsCanvas.Width)
                     {
-                        newPosX = (int)(graphicObjectCanvas.Width - ObjDisplayed.Width - 1);
+                        newPosX = (int)(ObjDisplayed.ScreenView.ObjectsCanvas.Width - ObjDisplayed.Width - 1);
                     }
                     if (newPosY < 0)
                     {
                         newPosY = 0;
                     }
-                    if (newPosY + ObjDisplayed.Height > graphicObjectCanvas.Height)
+                    if (newPosY + ObjDisplayed.Height > ObjDisplayed.ScreenView.ObjectsCanvas.Height)
                     {
-                        newPosY = (int)(graphicObjectCanvas.Height - ObjDisplayed.Height - 1);
+                        newPosY = (int)(ObjDisplayed.ScreenView.ObjectsCanvas.Height - ObjDisplayed.Height - 1);
                     }
 
                     ObjDisplayed.PosX = newPosX;

@@ -207,7 +207,7 @@ namespace DashEditor.Views.Windows
                 lblExistingName.Visibility = Visibility.Hidden;
                 lblSelectConfigTypeError.Visibility = Visibility.Hidden;
             }
-            else if (_listeConfigs.Contains(tbNewConfigText.Text.Trim()))
+            else if (_listeConfigs.Contains(tbNewConfigText.Text.Trim(), StringComparer.OrdinalIgnoreCase))
             {
                 lblExistingName.Visibility = Visibility.Visible;
                 lblErrorEmptyName.Visibility = Visibility.Hidden;
@@ -339,7 +339,7 @@ namespace DashEditor.Views.Windows
                 lblExistingName.Visibility = Visibility.Hidden;
                 lblSelectConfigTypeError.Visibility = Visibility.Hidden;
             }
-            else if (_listeConfigs.Contains(tbNewConfigText.Text.Trim()))
+            else if (_listeConfigs.Contains(tbNewConfigText.Text.Trim(), StringComparer.OrdinalIgnoreCase))
             {
                 lblExistingName.Visibility = Visibility.Visible;
                 lblErrorEmptyName.Visibility = Visibility.Hidden;
@@ -387,26 +387,31 @@ namespace DashEditor.Views.Windows
                     File.Copy(newPath, newPath.Replace(oldConfigurationDirectory, newConfigurationDirectory), true);
 
                 PBProgressgrow();
+                // Copied files still carry the old name and are renamed one by one. A file the
+                // configuration lacks (an encrypted one has its data and CAN files as .galvoza
+                // only) is left out, so the other renames and the rewrite of the situation text
+                // still run.
+                void RenameIfThere(string fromParam, string toParam)
+                {
+                    if (File.Exists(fromParam))
+                        File.Move(fromParam, toParam);
+                }
                 try
                 {
-                    // Copied files still carry the old name and are renamed one by one. The first
-                    // missing file throws, which skips the remaining renames in this block and the
-                    // rewrite of the situation text.
-                    File.Move(newConfigurationDirectory + @"\Diags\" + oldConfigurationName + ".xml", newConfigurationDirectory + @"\Diags\" + newConfigurationName + ".xml");
-                    File.Move(newConfigurationDirectory + @"\Leds\" + oldConfigurationName + ".xml", newConfigurationDirectory + @"\Leds\" + newConfigurationName + ".xml");
-                    File.Move(newConfigurationDirectory + @"\Leds\" + oldConfigurationName + "_b.xml", newConfigurationDirectory + @"\Leds\" + newConfigurationName + "_b.xml");
-                    File.Move(newConfigurationDirectory + @"\Leds\" + oldConfigurationName + "_Led_Act.xml", newConfigurationDirectory + @"\Leds\" + newConfigurationName + "_Led_Act.xml");
-                    File.Move(newConfigurationDirectory + @"\" + oldConfigurationName + "_Situation" + ".xml", newConfigurationDirectory + @"\" + newConfigurationName + "_Situation" + ".xml");
-                    File.Move(newConfigurationDirectory + @"\Diags\AlertMsg\" + oldConfigurationName + ".xml", newConfigurationDirectory + @"\Diags\AlertMsg\" + newConfigurationName + ".xml");
-                    File.Move(newConfigurationDirectory + @"\Diags\Enumerations\" + oldConfigurationName + ".xml", newConfigurationDirectory + @"\Diags\Enumerations\" + newConfigurationName + ".xml");
+                    RenameIfThere(newConfigurationDirectory + @"\Diags\" + oldConfigurationName + ".xml", newConfigurationDirectory + @"\Diags\" + newConfigurationName + ".xml");
+                    RenameIfThere(newConfigurationDirectory + @"\Leds\" + oldConfigurationName + ".xml", newConfigurationDirectory + @"\Leds\" + newConfigurationName + ".xml");
+                    RenameIfThere(newConfigurationDirectory + @"\Leds\" + oldConfigurationName + "_b.xml", newConfigurationDirectory + @"\Leds\" + newConfigurationName + "_b.xml");
+                    RenameIfThere(newConfigurationDirectory + @"\Leds\" + oldConfigurationName + "_Led_Act.xml", newConfigurationDirectory + @"\Leds\" + newConfigurationName + "_Led_Act.xml");
+                    RenameIfThere(newConfigurationDirectory + @"\" + oldConfigurationName + "_Situation" + ".xml", newConfigurationDirectory + @"\" + newConfigurationName + "_Situation" + ".xml");
+                    RenameIfThere(newConfigurationDirectory + @"\Diags\AlertMsg\" + oldConfigurationName + ".xml", newConfigurationDirectory + @"\Diags\AlertMsg\" + newConfigurationName + ".xml");
+                    RenameIfThere(newConfigurationDirectory + @"\Diags\Enumerations\" + oldConfigurationName + ".xml", newConfigurationDirectory + @"\Diags\Enumerations\" + newConfigurationName + ".xml");
                     String situationText = File.ReadAllText(newConfigurationDirectory + @"\" + newConfigurationName + @"_Situation.xml");
-                    // Every occurrence of the old name in the situation XML is replaced as plain
-                    // text. For example, renaming "Bus" to "Coach" also turns "Busy" into
-                    // "Coachy".
-                    situationText = situationText.Replace(oldConfigurationName, newConfigurationName);
+                    // Only the situation's own name is replaced: it is the last <Name> of the file,
+                    // written after the screens. The background paths are renamed below.
+                    situationText = new Regex("<Name>" + Regex.Escape(oldConfigurationName) + "</Name>", RegexOptions.RightToLeft).Replace(situationText, "<Name>" + newConfigurationName + "</Name>", 1);
                     File.WriteAllText(newConfigurationDirectory + @"\" + newConfigurationName + @"_Situation.xml", situationText);
-                    File.Move(newConfigurationDirectory + @"\Data\" + oldConfigurationName + ".xml", newConfigurationDirectory + @"\Data\" + newConfigurationName + ".xml");
-                    File.Move(newConfigurationDirectory + @"\" + oldConfigurationName + ".xml", newConfigurationDirectory + @"\" + newConfigurationName + ".xml");
+                    RenameIfThere(newConfigurationDirectory + @"\Data\" + oldConfigurationName + ".xml", newConfigurationDirectory + @"\Data\" + newConfigurationName + ".xml");
+                    RenameIfThere(newConfigurationDirectory + @"\" + oldConfigurationName + ".xml", newConfigurationDirectory + @"\" + newConfigurationName + ".xml");
                 }
                 catch (Exception) { }
                 PBProgressgrow();
@@ -414,8 +419,8 @@ namespace DashEditor.Views.Windows
                 {
                     // This is a separate try block, so the .galvoza renames are still attempted
                     // when an XML rename above has failed.
-                    File.Move(newConfigurationDirectory + @"\Data\" + oldConfigurationName + ".galvoza", newConfigurationDirectory + @"\Data\" + newConfigurationName + ".galvoza");
-                    File.Move(newConfigurationDirectory + @"\" + oldConfigurationName + ".galvoza", newConfigurationDirectory + @"\" + newConfigurationName + ".galvoza");
+                    RenameIfThere(newConfigurationDirectory + @"\Data\" + oldConfigurationName + ".galvoza", newConfigurationDirectory + @"\Data\" + newConfigurationName + ".galvoza");
+                    RenameIfThere(newConfigurationDirectory + @"\" + oldConfigurationName + ".galvoza", newConfigurationDirectory + @"\" + newConfigurationName + ".galvoza");
                 }
                 catch (Exception) { }
 
@@ -434,7 +439,7 @@ namespace DashEditor.Views.Windows
                 {
                     String imagePath = screen.BackgroundImage;
                     if (imagePath.StartsWith(oldConfigurationName + @"\"))
-                        imagePath = imagePath.Replace(oldConfigurationName, newConfigurationName);
+                        imagePath = newConfigurationName + imagePath.Substring(oldConfigurationName.Length);
                     screen.BackgroundImage = imagePath;
                 }
 
@@ -458,17 +463,19 @@ namespace DashEditor.Views.Windows
                 saveFileDialog1.DefaultExt = ".zip";
                 if (saveFileDialog1.ShowDialog() == true)
                 {
-                    // CreateFromDirectory throws if the target file already exists. All exceptions
-                    // here are swallowed and the window closes either way, so a failed export
-                    // gives no message.
-                    // The dialog has already asked to replace an existing file, so that file goes first.
+                    // CreateFromDirectory throws if the target file already exists. The dialog has
+                    // already asked to replace an existing file, so that file goes first.
                     File.Delete(saveFileDialog1.FileName);
                     ZipFile.CreateFromDirectory(
                              GalvozaPath.PATH_CONFIGS + _document.Config._configName,
                              saveFileDialog1.FileName);
                 }
             }
-            catch (Exception) { }
+            catch (Exception)
+            {
+                Mouse.OverrideCursor = null;
+                MessageBox.Show(Application.Current.Resources["ErrorExportText"].ToString());
+            }
             Mouse.OverrideCursor = null;
             this.Close();
         }
@@ -476,12 +483,20 @@ namespace DashEditor.Views.Windows
         private void cbConfigList_SelectionChanged(object sender, SelectionChangedEventArgs e)
         {
             // This shows the type of the selected configuration by reading its situation file. A
-            // missing or malformed file throws out of this handler.
-            XmlSerializer SerializerSituation = new XmlSerializer(typeof(Situation));
-            StreamReader reader = new StreamReader(GalvozaPath.PATH_CONFIGS + this.cbConfigList.SelectedItem + @"\" + this.cbConfigList.SelectedItem + "_Situation.xml", false);
-            Situation situation = (Situation)SerializerSituation.Deserialize(reader);
-            reader.Close();
-            lblCurrentConfigType.Content = situation.Type;
+            // missing or malformed file shows no type.
+            try
+            {
+                XmlSerializer SerializerSituation = new XmlSerializer(typeof(Situation));
+                StreamReader reader = new StreamReader(GalvozaPath.PATH_CONFIGS + this.cbConfigList.SelectedItem + @"\" + this.cbConfigList.SelectedItem + "_Situation.xml", false);
+                Situation situation = (Situation)SerializerSituation.Deserialize(reader);
+                reader.Close();
+                lblCurrentConfigType.Content = situation.Type;
+            }
+            catch (Exception ex)
+            {
+                lblCurrentConfigType.Content = "";
+                GalvozaLogger.Log("[GalvozaConfigurationLoadSaveWindow].cbConfigList_SelectionChanged() : " + ex.Message);
+            }
         }
 
         private void PBProgressgrow()

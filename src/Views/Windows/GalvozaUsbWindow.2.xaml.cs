@@ -164,10 +164,11 @@ namespace DashEditor.Views.Windows
             }
             catch (Exception)
             {
-                // Any failure, including a copy error, is shown with the "no USB selected" text.
+                // A failed copy to the drive is shown as a failed export.
                 Mouse.OverrideCursor = null;
-                lblErrorUsbExport.Content = Application.Current.Resources["NoUSBSelectedErrorText"].ToString();
+                lblErrorUsbExport.Content = Application.Current.Resources["ErrorUsbExportText"].ToString();
                 lblErrorUsbExport.Visibility = Visibility.Visible;
+                lblSuccessUsbExport.Visibility = Visibility.Hidden;
             }
         }
 
@@ -207,7 +208,7 @@ namespace DashEditor.Views.Windows
 
                     // The duplicate check uses the trimmed text, but the regex and the stored name
                     // use the raw text, so a leading or trailing space fails the regex instead.
-                    if (oldNameList.Contains(tbNewConfigText.Text.Trim()))
+                    if (oldNameList.Contains(tbNewConfigText.Text.Trim(), StringComparer.OrdinalIgnoreCase))
                     {
                         this.lblNewConfigText.Content = Application.Current.Resources["AlreadyUsedNameText"].ToString();
                         this.lblNewConfigText.Visibility = System.Windows.Visibility.Visible;
@@ -337,19 +338,24 @@ namespace DashEditor.Views.Windows
                             PBProgressgrow();
 
                             // renomer les fichier .xml
+                            // A file the configuration lacks is left out, so the other renames
+                            // still run.
+                            void RenameIfThere(string fromParam, string toParam)
+                            {
+                                if (File.Exists(fromParam))
+                                    File.Move(fromParam, toParam);
+                            }
                             try
                             {
-                                // These moves share one try, so the first missing file stops the
-                                // rest of the renames without any report.
-                                File.Move(newPath + "\\Diags\\" + origName + ".xml", newPath + "\\Diags\\" + newName + ".xml");
-                                File.Move(newPath + "\\Leds\\" + origName + ".xml", newPath + "\\Leds\\" + newName + ".xml");
-                                File.Move(newPath + "\\" + origName + "_Situation.xml", newPath + "\\" + newName + "_Situation.xml");
-                                File.Move(newPath + "\\Data\\" + origName + ".xml", newPath + "\\Data\\" + newName + ".xml");
-                                File.Move(newPath + "\\" + origName + ".xml", newPath + "\\" + newName + ".xml");
-                                File.Move(newPath + "\\Diags\\AlertMsg\\" + origName + ".xml", newPath + "\\Diags\\AlertMsg\\" + newName + ".xml");
-                                File.Move(newPath + "\\Diags\\Enumerations\\" + origName + ".xml", newPath + "\\Diags\\Enumerations\\" + newName + ".xml");
-                                File.Move(newPath + "\\Leds\\" + origName + "_b.xml", newPath + "\\Leds\\" + newName + "_b.xml");
-                                File.Move(newPath + "\\Leds\\" + origName + "_Led_Act.xml", newPath + "\\Leds\\" + newName + "_Led_Act.xml");
+                                RenameIfThere(newPath + "\\Diags\\" + origName + ".xml", newPath + "\\Diags\\" + newName + ".xml");
+                                RenameIfThere(newPath + "\\Leds\\" + origName + ".xml", newPath + "\\Leds\\" + newName + ".xml");
+                                RenameIfThere(newPath + "\\" + origName + "_Situation.xml", newPath + "\\" + newName + "_Situation.xml");
+                                RenameIfThere(newPath + "\\Data\\" + origName + ".xml", newPath + "\\Data\\" + newName + ".xml");
+                                RenameIfThere(newPath + "\\" + origName + ".xml", newPath + "\\" + newName + ".xml");
+                                RenameIfThere(newPath + "\\Diags\\AlertMsg\\" + origName + ".xml", newPath + "\\Diags\\AlertMsg\\" + newName + ".xml");
+                                RenameIfThere(newPath + "\\Diags\\Enumerations\\" + origName + ".xml", newPath + "\\Diags\\Enumerations\\" + newName + ".xml");
+                                RenameIfThere(newPath + "\\Leds\\" + origName + "_b.xml", newPath + "\\Leds\\" + newName + "_b.xml");
+                                RenameIfThere(newPath + "\\Leds\\" + origName + "_Led_Act.xml", newPath + "\\Leds\\" + newName + "_Led_Act.xml");
                             }
                             catch (Exception)
                             { }
@@ -357,8 +363,8 @@ namespace DashEditor.Views.Windows
                             // renommer les fichiers .galvoza
                             try
                             {
-                                File.Move(newPath + "\\Data\\" + origName + ".galvoza", newPath + "\\Data\\" + newName + ".galvoza");
-                                File.Move(newPath + "\\" + origName + ".galvoza", newPath + "\\" + newName + ".galvoza");
+                                RenameIfThere(newPath + "\\Data\\" + origName + ".galvoza", newPath + "\\Data\\" + newName + ".galvoza");
+                                RenameIfThere(newPath + "\\" + origName + ".galvoza", newPath + "\\" + newName + ".galvoza");
                             }
                             catch (Exception)
                             { }
@@ -375,7 +381,8 @@ namespace DashEditor.Views.Windows
                             foreach (GalvozaScreenThumbnail screenThumb in this._doc.Situation.ScreenList)
                             {
                                 var bg = screenThumb.BackgroundImage;
-                                bg = bg.Replace(origName, newName);
+                                if (bg.StartsWith(origName + "\\"))
+                                    bg = newName + bg.Substring(origName.Length);
                                 screenThumb.BackgroundImage = bg;
                             }
                             this._doc.Situation.Name = newName;

@@ -118,7 +118,7 @@ namespace DashEditor.Views.Windows
               
 
                 this.Acquis = new XapAcquisition();
-                // Every acquisition file whose path contains the prefix is added, so one session
+                // Every acquisition file whose name starts with "prefix_" is added, so one session
                 // may supply several files at different rates.
                 foreach (var fname in this.filenames)
                 {
@@ -127,7 +127,7 @@ namespace DashEditor.Views.Windows
                     foreach (string fullname in this.fullfilenames)
                     {
                         PBProgressgrow(1);
-                        if (fullname.Contains(fname))
+                        if (Path.GetFileName(fullname).StartsWith(fname + "_"))
                         {
                             PBProgressgrow(1);
                             int samplingrate = 0;
@@ -169,10 +169,10 @@ namespace DashEditor.Views.Windows
                             Acquis.AcquiFileList.Add(new XapAcquiSrc(new FileStream(fullname, FileMode.Open, FileAccess.Read), false, samplingrate, fname));
                         }
                     }
-                    // Takes the first file whose path contains "prefix_", and cuts it at "acqui",
+                    // Takes the first file whose name starts with "prefix_", and cuts it at "acqui",
                     // which keeps "prefix_", to build the lap time path: .../S1_acqui_10hz.acq
                     // gives .../S1_laptimes.lap. No match or no "acqui" throws, and the export fails.
-                    string fullnamelaptime = this.fullfilenames.Find(x => x.Contains(fname + "_")); //find the full name of the lap time file to name the new one
+                    string fullnamelaptime = this.fullfilenames.Find(x => Path.GetFileName(x).StartsWith(fname + "_")); //find the full name of the lap time file to name the new one
 
                     string lapfilepath = fullnamelaptime.Substring(0, fullnamelaptime.IndexOf("acqui")) + "laptimes.lap";
 

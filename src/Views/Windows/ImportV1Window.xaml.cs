@@ -183,6 +183,10 @@ namespace DashEditor.Views.Windows
                 Mouse.OverrideCursor = null;
                 this.Close();
             }
+            else
+            {
+                Mouse.OverrideCursor = null;
+            }
         }
         /// <summary>
         /// Activation de la fermeture de l'interface
