@@ -818,8 +818,9 @@ namespace DashEditor.Views.Windows
         {
 
             // Every column except the one headed "ID" takes hex-only keys. Header text must match
-            // exactly, so renaming a header changes which column is filtered.
-            if(!(DgRequests.CurrentCell.Column.Header.ToString().Equals("ID")))
+            // exactly, so renaming a header changes which column is filtered. Without a current
+            // cell no key is filtered.
+            if(DgRequests.CurrentCell.Column != null && !(DgRequests.CurrentCell.Column.Header.ToString().Equals("ID")))
             {
                 // Four branches handle Caps Lock and Shift. Top-row digits are allowed only when
                 // exactly one of Caps Lock or Shift is active, and Shift itself is allowed in
@@ -1355,12 +1356,8 @@ namespace DashEditor.Views.Windows
                 if (rowIndex < 0)
                     return;
 
-                // CopiedTX is set only when empty, so a menu dismissed without clicking keeps the
-                // first row, and a later right-click on another row still deletes that first one.
-                if (CopiedTX == null)
-                {
-                    CopiedTX = DgTXTable.Items[rowIndex] as GalvozaTxTable;
-                }
+                // The row under the pointer is taken on each right-click, so Delete removes that row.
+                CopiedTX = DgTXTable.Items[rowIndex] as GalvozaTxTable;
 
                 // A new handler is attached to a new menu each time, so one click removes one row.
                 item.Click += SupprimerLigne;
@@ -1375,12 +1372,12 @@ namespace DashEditor.Views.Windows
         private int GetCurrentRowIndex(GetPosition pos, DataGrid dgParam)
         {
             int curIndex = -1;
-            // Rows are tested in order and the first whose bounds contain the pointer wins; -1
-            // means no row.
+            // Rows are tested in order and the first whose bounds contain the pointer wins; rows
+            // without a container are skipped; -1 means no row.
             for (int i = 0; i < dgParam.Items.Count; i++)
             {
                 DataGridRow itm = GetRowItem(i, dgParam);
-                if (GetMouseTargetRow(itm, pos))
+                if (itm != null && GetMouseTargetRow(itm, pos))
                 {
                     curIndex = i;
                     break;
@@ -1438,12 +1435,8 @@ namespace DashEditor.Views.Windows
                 if (rowIndex < 0)
                     return;
 
-                // Same rule as the TX table: the stored frame is only replaced after a delete
-                // clears it.
-                if (CopiedTXFrame == null)
-                {
-                    CopiedTXFrame = DgTXFrames.Items[rowIndex] as GalvozaTxFrame;
-                }
+                // Same rule as the TX table: the frame under the pointer is taken on each right-click.
+                CopiedTXFrame = DgTXFrames.Items[rowIndex] as GalvozaTxFrame;
 
                 item.Click += SupprimerLigneTXFrame;
 
@@ -1461,12 +1454,19 @@ namespace DashEditor.Views.Windows
 
             if (_document.Config.CanConfiguration.CanConfig.ListeTxFrames.Contains(CopiedTXFrame))
             {
+                int removedIndex = _document.Config.CanConfiguration.CanConfig.ListeTxFrames.IndexOf(CopiedTXFrame);
                 _document.Config.CanConfiguration.CanConfig.ListeTxFrames.Remove(CopiedTXFrame);
 
+                // IDTx is a frame position, so table rows pointing past the removed frame move
+                // down one and keep their frame.
+                foreach (GalvozaTxTable t in _document.Config.CanConfiguration.CanConfig.ListeTxTable)
+                {
+                    if (t.IDTx > removedIndex)
+                        t.IDTx--;
+                }
             }
 
-            // After a frame is removed the IDTx keys are rebuilt from the new positions, so table
-            // rows keep their old numeric key and may now point at a different frame ID.
+            // After a frame is removed the IDTx keys are rebuilt from the new positions.
             ListeIDTx.Clear();
             cbIdTx.Clear();
 
