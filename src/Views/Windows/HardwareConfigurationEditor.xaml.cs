@@ -371,6 +371,10 @@ namespace DashEditor.Views.Windows
 
         private void DgTcpDevices_PreviewKeyDown(object sender, System.Windows.Input.KeyEventArgs e)
         {
+            // Without a current cell no key is filtered.
+            if (this.DgTcpDevices.CurrentCell.Column == null)
+                return;
+
             if (this.DgTcpDevices.CurrentCell.Column.Header.ToString().Equals("IP"))
             {
 
@@ -453,8 +457,8 @@ namespace DashEditor.Views.Windows
                 //###############################################################################################
                 else
                 {
-                    // On other layouts this branch takes Caps Lock as the state that allows
-                    // top-row digits and the period.
+                    // On other layouts the top-row digits and the period are accepted with Caps Lock
+                    // on or off, as are the keypad, Decimal and editing keys.
                     if (CAPSLOCK_STATE)
                     {
                         if (e.Key != Key.OemPeriod && e.Key != Key.LeftShift && e.Key != Key.RightShift && e.Key != Key.Delete && e.Key != Key.Back &&
@@ -467,12 +471,10 @@ namespace DashEditor.Views.Windows
                     }
                     else
                     {
-                        // Without Caps Lock only the numeric keypad, Decimal, Delete, Back and the
-                        // arrows are accepted.
-                        if (e.Key != Key.Decimal &&
+                        if (e.Key != Key.OemPeriod && e.Key != Key.LeftShift && e.Key != Key.RightShift && e.Key != Key.Delete && e.Key != Key.Back &&
+                                 e.Key != Key.Decimal && ((int)e.Key < (int)Key.D0 || (int)e.Key > (int)Key.D9) &&
                                  ((int)e.Key < (int)Key.NumPad0 || (int)e.Key > (int)Key.NumPad9) &&
-                                 (e.Key != Key.Delete && e.Key != Key.Back &&
-                                  e.Key != Key.Left && e.Key != Key.Right))
+                                 (e.Key != Key.Left && e.Key != Key.Right))
                         {
                             e.Handled = true;
                         }
@@ -573,9 +575,10 @@ namespace DashEditor.Views.Windows
                     }
                     else
                     {
-                        if (((int)e.Key < (int)Key.NumPad0 || (int)e.Key > (int)Key.NumPad9) &&
-                                 (e.Key != Key.Delete && e.Key != Key.Back &&
-                                  e.Key != Key.Left && e.Key != Key.Right))
+                        if (e.Key != Key.OemPeriod && e.Key != Key.LeftShift && e.Key != Key.RightShift && e.Key != Key.Delete && e.Key != Key.Back &&
+                                 ((int)e.Key < (int)Key.D0 || (int)e.Key > (int)Key.D9) &&
+                                 ((int)e.Key < (int)Key.NumPad0 || (int)e.Key > (int)Key.NumPad9) &&
+                                 (e.Key != Key.Left && e.Key != Key.Right))
                         {
                             e.Handled = true;
                         }
