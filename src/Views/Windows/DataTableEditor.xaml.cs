@@ -576,13 +576,14 @@ namespace DashEditor.Views.Windows
                 MessageBox.Show("This row-index cannot be drop");
                 return;
             }
-            // Grid indexes are used directly as indexes of the table shown (ListeDataTable or the
-            // RTCM table), so they line up only while the grid shows it unfiltered and in its own
-            // order.
+            // Grid indexes count only the rows the grid shows (rows with an empty name are hidden
+            // by the filter), so the dragged row and the drop row are found by item in the table
+            // shown (ListeDataTable or the RTCM table).
             ObservableCollection<GalvozaDataVals> shownTable = DgDataTable.ItemsSource as ObservableCollection<GalvozaDataVals>;
-            GalvozaDataVals dataVals = shownTable[rowIndex];
-            shownTable.RemoveAt(rowIndex);
-            shownTable.Insert(index, dataVals);
+            GalvozaDataVals dataVals = DgDataTable.Items[rowIndex] as GalvozaDataVals;
+            int target = shownTable.IndexOf(DgDataTable.Items[index] as GalvozaDataVals);
+            shownTable.Remove(dataVals);
+            shownTable.Insert(target, dataVals);
             // The ItemsSource is reset so the row headers and cell styles are rebuilt after the
             // move.
             UpdateColor();
@@ -615,9 +616,7 @@ namespace DashEditor.Views.Windows
             for (int i = 0; i < DgDataTable.Items.Count; i++)
             {
                 DataGridRow itm = GetRowItem(i);
-                // When itm is null, GetDescendantBounds throws, and the callers' catch blocks
-                // absorb it.
-                if (GetMouseTargetRow(itm, pos))
+                if (itm != null && GetMouseTargetRow(itm, pos))
                 {
                     curIndex = i;
                     break;
@@ -1398,10 +1397,9 @@ namespace DashEditor.Views.Windows
                 var duplicates = (_sender as MainWindow)._document.Config.ListeRTCMDataTable.ListeRTCMDataTable[currentRTCM].GroupBy(i => i.Name).Where(g => g.Count() > 1).Select(g => g.Key);
                 if (duplicates.Count() > 0)
                 {
-                    // Only the first duplicate group is checked. If empty names are repeated,
-                    // those rows are removed and the table is saved right away, even if real names
-                    // are also duplicated.
-                    if (duplicates.First().Equals(""))
+                    // When the empty name is the only one repeated, those rows are removed and
+                    // the table is saved right away. A repeated real name is always reported.
+                    if (duplicates.Count() == 1 && duplicates.First().Equals(""))
                     {
                         ((_sender as MainWindow)._document.Config.ListeRTCMDataTable.ListeRTCMDataTable[currentRTCM]).ToList().Where(l => l.Name.Equals("")).All(i => ((_sender as MainWindow)._document.Config.ListeRTCMDataTable.ListeRTCMDataTable[currentRTCM]).Remove(i));
                         DgDataTable.CommitEdit();
@@ -1421,7 +1419,7 @@ namespace DashEditor.Views.Windows
                     }
                     else
                     {
-                        AfficherMessageDonnéeDupliquée(duplicates.First().ToString());
+                        AfficherMessageDonnéeDupliquée(duplicates.First(x => !x.Equals("")).ToString());
                         // Closing is cancelled so the user can rename the duplicate. The steps
                         // below still run, so empty rows are removed and the tables are saved even
                         // while the window stays open.
@@ -1456,7 +1454,8 @@ namespace DashEditor.Views.Windows
                 }
                 catch (Exception ex)
                 {
-
+                    GalvozaLogger.Log("[DataTableEditor].MetroWindow_Closing() : " + ex.Message);
+                    GalvozaLogger.Flush();
                 }
 
             }
@@ -1465,7 +1464,7 @@ namespace DashEditor.Views.Windows
                 var duplicates = (_sender as MainWindow)._document.Config.ListeDataTable.ListeDataTable.GroupBy(i => i.Name).Where(g => g.Count() > 1).Select(g => g.Key);
                 if (duplicates.Count() > 0)
                 {
-                    if (duplicates.First().Equals(""))
+                    if (duplicates.Count() == 1 && duplicates.First().Equals(""))
                     {
                         (_sender as MainWindow)._document.Config.ListeDataTable.ListeDataTable.ToList().Where(l => l.Name.Equals("")).All(i => (_sender as MainWindow)._document.Config.ListeDataTable.ListeDataTable.Remove(i));
                         DgDataTable.CommitEdit();
@@ -1476,7 +1475,7 @@ namespace DashEditor.Views.Windows
                     }
                     else
                     {
-                        AfficherMessageDonnéeDupliquée(duplicates.First().ToString());
+                        AfficherMessageDonnéeDupliquée(duplicates.First(x => !x.Equals("")).ToString());
                         e.Cancel = true;
                     }
                 }
@@ -1495,7 +1494,8 @@ namespace DashEditor.Views.Windows
                 }
                 catch (Exception ex)
                 {
-
+                    GalvozaLogger.Log("[DataTableEditor].MetroWindow_Closing() : " + ex.Message);
+                    GalvozaLogger.Flush();
                 }
             }
         }
@@ -1579,9 +1579,10 @@ namespace DashEditor.Views.Windows
                 rowIndex = GetCurrentRowIndex(e.GetPosition);
                 if (rowIndex < 0)
                     return;
-                // The row under the pointer is kept only when nothing is copied yet. A row that
-                // was copied earlier stays the target of Delete and Paste until one of them clears
-                // it.
+                // The row under the pointer is the target of Delete. It is kept as the copied row
+                // only when nothing is copied yet; a row copied earlier stays the source of Paste
+                // until Delete or Paste clears it.
+                SelectedData = DgDataTable.Items[rowIndex] as GalvozaDataVals;
                 if (CopiedData == null)
                 {
                     CopiedData = DgDataTable.Items[rowIndex] as GalvozaDataVals;
@@ -1599,13 +1600,13 @@ namespace DashEditor.Views.Windows
 
         private void SupprimerLigne(object sender, RoutedEventArgs e)
         {
-            if (CopiedData == null)
+            if (SelectedData == null)
                 return;
             // Delete and paste act on the table shown: ListeDataTable, or the RTCM table in RTCM
             // mode.
-            if ((DgDataTable.ItemsSource as ObservableCollection<GalvozaDataVals>).Contains(CopiedData))
+            if ((DgDataTable.ItemsSource as ObservableCollection<GalvozaDataVals>).Contains(SelectedData))
             {
-                (DgDataTable.ItemsSource as ObservableCollection<GalvozaDataVals>).Remove(CopiedData);
+                (DgDataTable.ItemsSource as ObservableCollection<GalvozaDataVals>).Remove(SelectedData);
             }
             CopiedData = null;
         }
