@@ -116,13 +116,13 @@ namespace DashEditor.Views.Windows
                 }
 
                 // IndexOf returns the first match, so a name that appears twice maps to the same
-                // key and Add throws on the second copy, ending the constructor through the outer
-                // catch. Empty names are skipped, which leaves a gap in the keys.
+                // key and only its first copy is added. Empty names are skipped, which leaves a
+                // gap in the keys.
                 foreach (string data in ListeData)
                 {
                     if (data != "")
                     {
-                        cbSrcValueVals.Add((ushort)(ListeData.IndexOf(data)), data);
+                        cbSrcValueVals.TryAdd((ushort)(ListeData.IndexOf(data)), data);
                     }
                 }
 
@@ -138,7 +138,7 @@ namespace DashEditor.Views.Windows
                 {
                     if (diag != "")
                     {
-                        cbDiagVals.Add((ushort)(ListeDiag.IndexOf(diag)), diag);
+                        cbDiagVals.TryAdd((ushort)(ListeDiag.IndexOf(diag)), diag);
                     }
                 }
 
@@ -159,7 +159,7 @@ namespace DashEditor.Views.Windows
                     {
                         if (msg != "")
                         {
-                            cbMsgVals.Add((ushort)(ListeMsg.IndexOf(msg)), msg);
+                            cbMsgVals.TryAdd((ushort)(ListeMsg.IndexOf(msg)), msg);
                         }
                     }
                 }
@@ -183,7 +183,7 @@ namespace DashEditor.Views.Windows
                 {
                     if (actParam != "")
                     {
-                        cbActParam.Add((ushort)(ListeActParam.IndexOf(actParam)), actParam);
+                        cbActParam.TryAdd((ushort)(ListeActParam.IndexOf(actParam)), actParam);
                     }
                 }
                 #endregion
@@ -249,16 +249,16 @@ namespace DashEditor.Views.Windows
                 {
                     if (data != "")
                     {
-                        cbSrcValueVals.Add((ushort)(ListeData.IndexOf(data)), data);
+                        cbSrcValueVals.TryAdd((ushort)(ListeData.IndexOf(data)), data);
                     }
                 }
 
                 cbBindingDataLedDetail.ItemsSource = cbSrcValueVals;
                 cbBindingDataLedDetail.DisplayMemberPath = "Value";
                 cbBindingDataLedDetail.SelectedValuePath = "Key";
-                // Selecting by index relies on no empty names being skipped; an empty name before
-                // the stored position would shift the displayed item by one.
-                cbBindingDataLedDetail.SelectedIndex = (int)led.BindingData;
+                // Selecting by key, so an empty name skipped before the stored position does not
+                // shift the displayed item.
+                cbBindingDataLedDetail.SelectedValue = led.BindingData;
                 #endregion  
 
                 #region initialisation du combobox de BindingDiag
@@ -274,14 +274,14 @@ namespace DashEditor.Views.Windows
                     if (diag != "")
                     {
                         // cbDiagVals is the field, not a local, and this constructor fills it only
-                        // once, so duplicate keys are not a concern unless a diag name repeats.
-                        cbDiagVals.Add((ushort)(ListeDiag.IndexOf(diag)), diag);
+                        // once; a diag name that repeats keeps its first key.
+                        cbDiagVals.TryAdd((ushort)(ListeDiag.IndexOf(diag)), diag);
                     }
                 }
                 cbBindingDiagLedDetail.ItemsSource = cbDiagVals;
                 cbBindingDiagLedDetail.DisplayMemberPath = "Value";
                 cbBindingDiagLedDetail.SelectedValuePath = "Key";
-                cbBindingDiagLedDetail.SelectedIndex = (int)led.BindingDiag;
+                cbBindingDiagLedDetail.SelectedValue = led.BindingDiag;
                 #endregion
 
                 tbID.Text = led.ID.ToString();
@@ -556,18 +556,19 @@ namespace DashEditor.Views.Windows
                       select g.Key;
             if (grp.Count() > 0)
             {
-                // Only the first duplicated name is checked. When it is the empty name, the blank
-                // rows are removed and the table is saved, and the method returns without checking
-                // any other duplicates.
-                if (grp.First().Equals(""))
+                // When the empty name is the only one repeated, the blank rows are removed and the
+                // table is saved, and the method returns. A repeated real name is always reported.
+                if (grp.Count() == 1 && grp.First().Equals(""))
                 {
                     (from l in (_sender as MainWindow)._document.Config.ListeLedTable.ListeLedActivationTable
                      where l.Name.Equals("")
                      select l).ToList().All(i => (_sender as MainWindow)._document.Config.ListeLedTable.ListeLedActivationTable.Remove(i));
                     // Committing and then cancelling closes any pending edit on rows that were
-                    // just removed.
+                    // just removed. Pending LED and button grid edits are committed before saving.
                     DgLedActivationTable.CommitEdit();
                     DgLedActivationTable.CancelEdit();
+                    DgLedTable.CommitEdit(DataGridEditingUnit.Row, true);
+                    DgButtonTable.CommitEdit(DataGridEditingUnit.Row, true);
                     (_sender as MainWindow)._document.Config.ListeLedTable.SerializeLedTable(GalvozaPath.PATH_CONFIGS_LEDS);
                     return;
                 }
@@ -575,7 +576,7 @@ namespace DashEditor.Views.Windows
                 {
                     // Cancelling the close keeps the window open so the user can rename the
                     // duplicate. The code below still runs and saves the table anyway.
-                    AfficherMessageDonnéeDupliquée(grp.First().ToString(), Application.Current.Resources["GroupLedActParamText"].ToString());
+                    AfficherMessageDonnéeDupliquée(grp.First(x => !x.Equals("")).ToString(), Application.Current.Resources["GroupLedActParamText"].ToString());
                     e.Cancel = true;
                 }
             }
@@ -621,11 +622,11 @@ namespace DashEditor.Views.Windows
         /// <param name="e"></param>
         private void btnOK_Click(object sender, RoutedEventArgs e)
         {
-            // Type, BindingData and BindingDiag take the combo position, which equals the key only
-            // while the keys run 0, 1, 2 with no gaps.
+            // Type takes the combo position, which equals its key 0..3. BindingData and
+            // BindingDiag take the selected key, and keep their value when nothing is selected.
             this.led.Type = cbTypeLedDetail.SelectedIndex;
-            this.led.BindingData = (ushort)cbBindingDataLedDetail.SelectedIndex;
-            this.led.BindingDiag = (ushort)cbBindingDiagLedDetail.SelectedIndex;
+            this.led.BindingData = (ushort)(cbBindingDataLedDetail.SelectedValue ?? this.led.BindingData);
+            this.led.BindingDiag = (ushort)(cbBindingDiagLedDetail.SelectedValue ?? this.led.BindingDiag);
 
             // Any text that fails to parse stores 0, because TryParse sets the out value to 0 on
             // failure.
@@ -796,7 +797,7 @@ namespace DashEditor.Views.Windows
                 {
                     if (actParam != "")
                     {
-                        cbActParam.Add((ushort)(ListeActParam.IndexOf(actParam)), actParam);
+                        cbActParam.TryAdd((ushort)(ListeActParam.IndexOf(actParam)), actParam);
                     }
                 }
             }
@@ -823,12 +824,8 @@ namespace DashEditor.Views.Windows
                 if (this.rowIndex < 0)
                     return;
 
-                // The row is captured only when nothing is pending, so a second right-click before
-                // deleting keeps the first row.
-                if (CopiedLed == null)
-                {
-                    CopiedLed = DgLedTable.Items[rowIndex] as GalvozaLedVals;
-                }
+                // The row under the pointer is taken on every right-click, so Delete acts on it.
+                CopiedLed = DgLedTable.Items[rowIndex] as GalvozaLedVals;
 
                 mi.Click += new RoutedEventHandler(SupprimerLigne);
             }
@@ -842,12 +839,11 @@ namespace DashEditor.Views.Windows
         {
             int curIndex = -1;
             // Only rows that already have containers are tested; with virtualization, rows off
-            // screen give null, and GetMouseTargetRow then throws, which ends the handler through
-            // its catch.
+            // screen give null and are skipped.
             for (int i = 0; i < dgParam.Items.Count; i++)
             {
                 DataGridRow itm = GetRowItem(i, dgParam);
-                if (this.GetMouseTargetRow(itm, pos))
+                if (itm != null && this.GetMouseTargetRow(itm, pos))
                 {
                     curIndex = i;
                     break;
@@ -889,7 +885,7 @@ namespace DashEditor.Views.Windows
 
             DgLedTable.CommitEdit(DataGridEditingUnit.Row, true);
             DgLedTable.BeginEdit();
-            // The captured row is released so that the next right-click can capture another row.
+            // The deleted row is released.
             CopiedLed = null;
         }
 
@@ -908,10 +904,7 @@ namespace DashEditor.Views.Windows
                 if (this.rowIndex < 0)
                     return;
 
-                if (CopiedLedActivation == null)
-                {
-                    CopiedLedActivation = DgLedActivationTable.Items[rowIndex] as GalvozaLedActivationParam;
-                }
+                CopiedLedActivation = DgLedActivationTable.Items[rowIndex] as GalvozaLedActivationParam;
 
                 mi.Click += new RoutedEventHandler(SupprimerLigneLedParam);
             }
@@ -948,7 +941,7 @@ namespace DashEditor.Views.Windows
             {
                 if (actParam != "")
                 {
-                    cbActParam.Add((ushort)(ListeActParam.IndexOf(actParam)), actParam);
+                    cbActParam.TryAdd((ushort)(ListeActParam.IndexOf(actParam)), actParam);
                 }
             }
         }
