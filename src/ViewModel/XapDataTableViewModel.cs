@@ -59,9 +59,9 @@ namespace DashEditor.ViewModel
 
                 if (isEncrypted)
                 {
-                    // Replace changes every ".xml" in the path, not just the extension.
-                    // LoadDataTable applies the same replacement, so the pair still matches.
-                    var filePathParamFinal = filePathParam.Replace(".xml", ".galvoza");
+                    // Only the extension changes. LoadDataTable builds the same name, so the pair
+                    // still matches.
+                    var filePathParamFinal = Path.ChangeExtension(filePathParam, ".galvoza");
                     GalvozaEncryption.EncryptFile(filePathParam, filePathParamFinal);
                     File.Delete(filePathParam);
                 }
@@ -86,14 +86,14 @@ namespace DashEditor.ViewModel
             try
             {
                 if (filePathParam.Equals("")) return;
-                var filePathParamFinal = filePathParam.Replace(".xml", ".galvoza");
+                var filePathParamFinal = Path.ChangeExtension(filePathParam, ".galvoza");
 
                 if(isEncrypted && File.Exists(filePathParamFinal))
                 {
                     // The old plain copy is removed first, so the data loaded comes from the
                     // decrypted .galvoza.
                     File.Delete(filePathParam);
-                    GalvozaEncryption.DecryptFile(filePathParam.Replace(".xml", ".galvoza"), filePathParam);
+                    GalvozaEncryption.DecryptFile(filePathParamFinal, filePathParam);
                 }
                 else if (!isEncrypted && File.Exists(filePathParamFinal) && !File.Exists(filePathParam))
                 {
@@ -115,7 +115,8 @@ namespace DashEditor.ViewModel
 
                 sr.Close();
 
-                if (isEncrypted)
+                // A plain file with no .galvoza beside it is the only copy, so it stays.
+                if (isEncrypted && File.Exists(filePathParamFinal))
                 {
                     File.Delete(filePathParam);
                 }
@@ -162,7 +163,8 @@ namespace DashEditor.ViewModel
                     foreach (var item in ListeDataTable)
                     {
                         //Write each value
-                        System.Text.Encoding.UTF8.GetBytes(item.Name).CopyTo(string_buffer, 0);
+                        // A longer name is cut to the whole characters that fit in its 16 bytes.
+                        System.Text.Encoding.UTF8.GetEncoder().Convert(item.Name.ToCharArray(), 0, item.Name.Length, string_buffer, 0, string_buffer.Length, true, out _, out _, out _);
                         writer.Write(string_buffer);
                         Array.Clear(string_buffer, 0, string_buffer.Length);
 

@@ -48,7 +48,7 @@ namespace DashEditor.ViewModel
                 sw.Close();
 
                 //Serialize Button Table
-                string names_append = filePathParam.Substring(0, filePathParam.IndexOf(".xml"));
+                string names_append = Path.ChangeExtension(filePathParam, null);
 
                 StreamWriter swB = new StreamWriter(names_append + "_b.xml", false);
 
@@ -90,7 +90,7 @@ namespace DashEditor.ViewModel
                 sr.Close();
 
                 //Load Button Table
-                string names_append = filePathParam.Substring(0, filePathParam.IndexOf(".xml"));
+                string names_append = Path.ChangeExtension(filePathParam, null);
 
                 // If the button file is missing, the read throws and is only logged. At that point
                 // ListeLedTable has already been replaced, and the activation table is not loaded.

@@ -96,8 +96,8 @@ namespace DashEditor.ViewModel
         /// </summary>
         public void ExportBinary(string filePathParam)
         {
-            // Names occupy a fixed 16 bytes, zero-padded. A UTF-8 name longer than 16 bytes makes
-            // CopyTo throw, and the export stops with only a log entry.
+            // Names occupy a fixed 16 bytes, zero-padded; a longer channel name is cut to the
+            // whole characters that fit.
             var string_buffer = new byte[16];
 
 
@@ -142,7 +142,7 @@ namespace DashEditor.ViewModel
                         foreach (var item in kv.Value)
                         {
                             //Write Name
-                            System.Text.Encoding.UTF8.GetBytes(item.Name).CopyTo(string_buffer, 0);
+                            System.Text.Encoding.UTF8.GetEncoder().Convert(item.Name.ToCharArray(), 0, item.Name.Length, string_buffer, 0, string_buffer.Length, true, out _, out _, out _);
                             writer.Write(string_buffer);
                             Array.Clear(string_buffer, 0, string_buffer.Length);
 

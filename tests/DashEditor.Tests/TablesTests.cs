@@ -81,6 +81,34 @@ namespace DashEditor.Tests
 			r.BaseStream.Position = 24 + 217 - 3;
 			Assert.Equal(3, r.ReadUInt16());
 			Assert.Equal(2, r.ReadByte());
+
+			// A name longer than its 16-byte field is cut to the whole characters that fit.
+			vm.ListeDataTable[1].Name = "Température Huile";
+			Assert.True(vm.ExportBinary(P("Data")));
+			r = Bin(P("Data.bin"), 0x504058, 2, 24 + 2 * 217);
+			r.BaseStream.Position = 24 + 217;
+			Assert.Equal("Température Hui", System.Text.Encoding.UTF8.GetString(r.ReadBytes(16)));
+		}
+
+		[Fact]
+		public void DataTable_EncryptedSaveAndLoad_KeepTheOnlyCopy()
+		{
+			XapDataTableViewModel vm = new XapDataTableViewModel();
+			vm.ListeDataTable.Add(Data("RPM", 0));
+
+			// Upper-case extension: the encrypted file is written beside the plain one and loads back.
+			Assert.True(vm.SerializeDataTable(P("up.XML"), true));
+			Assert.True(File.Exists(P("up.galvoza")));
+			XapDataTableViewModel loaded = new XapDataTableViewModel();
+			loaded.LoadDataTable(P("up.XML"), true);
+			Assert.Equal("RPM", loaded.ListeDataTable.Single().Name);
+
+			// Encrypted load when the data file is still plain: it is read and kept.
+			Assert.True(vm.SerializeDataTable(P("plain.xml"), false));
+			loaded = new XapDataTableViewModel();
+			loaded.LoadDataTable(P("plain.xml"), true);
+			Assert.Equal("RPM", loaded.ListeDataTable.Single().Name);
+			Assert.True(File.Exists(P("plain.xml")));
 		}
 
 		[Fact]
@@ -116,6 +144,13 @@ namespace DashEditor.Tests
 
 			loaded.ExportBinary(P("RTCM"));
 			Bin(P("RTCM.bin"), 0x504058, 3, 24 + 3 * 218).Dispose();
+
+			// A name longer than its 16-byte field is cut to the whole characters that fit.
+			loaded.ListeRTCMDataTable[1][0].Name = "Température Huile";
+			loaded.ExportBinary(P("RTCM"));
+			BinaryReader r = Bin(P("RTCM.bin"), 0x504058, 3, 24 + 3 * 218);
+			r.BaseStream.Position = 24 + 2 * 218;
+			Assert.Equal("Température Hui", System.Text.Encoding.UTF8.GetString(r.ReadBytes(16)));
 		}
 
 		private static XapLedTableViewModel Leds()
@@ -142,6 +177,14 @@ namespace DashEditor.Tests
 			Assert.Equal(3, loaded.ListeLedTable[15].Type);
 			Assert.Equal(100, loaded.ListeButtonTable.Single().Trigger1);
 			Assert.Equal(255, loaded.ListeLedActivationTable.Single().Led16);
+
+			// Upper-case extension: the button and activation files are saved and read beside it.
+			vm.SerializeLedTable(P("up.XML"));
+			XapLedTableViewModel upper = new XapLedTableViewModel();
+			upper.LoadLedTable(P("up.XML"));
+			Assert.Equal(100, upper.ListeButtonTable.Single().Trigger1);
+			Assert.Equal(255, upper.ListeLedActivationTable.Single().Led16);
+			Assert.True(File.Exists(P("up_b.xml")));
 
 			Assert.True(loaded.ExportBinary(P("Leds")));
 			BinaryReader r = Bin(P("Leds.bin"), 0x504058, 16, 24 + 16 * 48 + 4 + 16 + 4 + 40);
