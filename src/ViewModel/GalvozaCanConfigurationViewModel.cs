@@ -47,8 +47,8 @@ namespace DashEditor.ViewModel
                 //Encrypt current configuration
                 if (isEncrypted)
                 {
-                    // Every ".xml" in the path is replaced to form the encrypted file's name.
-                    string encryptedPathMsg = filePathParam.Replace(".xml", ".galvoza");
+                    // Only the extension is replaced to form the encrypted file's name.
+                    string encryptedPathMsg = Path.ChangeExtension(filePathParam, ".galvoza");
 
                     GalvozaEncryption.EncryptFile(filePathParam, encryptedPathMsg);// reencrypt
 
@@ -80,7 +80,7 @@ namespace DashEditor.ViewModel
                 // not encrypted and only .galvoza exists, the method returns with CanConfig
                 // unchanged. Otherwise, if both exist, .galvoza is deleted and the plain file is
                 // read.
-                string encryptedPathMsg = filePathParam.Replace(".xml", ".galvoza");
+                string encryptedPathMsg = Path.ChangeExtension(filePathParam, ".galvoza");
 
                 //Decrypt configuration file in order for the serializer to work
                 if (isEncrypted && File.Exists(encryptedPathMsg))
@@ -90,7 +90,7 @@ namespace DashEditor.ViewModel
 
                     // decrypt back to file
                     GalvozaEncryption.DecryptFile(
-                        filePathParam.Replace(".xml", ".galvoza"),
+                        encryptedPathMsg,
                         filePathParam);
                 }
                 //No need to decrypt if there is no encrypted file and Normal message selected
@@ -116,10 +116,9 @@ namespace DashEditor.ViewModel
                 r.Close();
 
                 //Remove decrypted file for privacy reason
-                if(isEncrypted)
+                if(isEncrypted && File.Exists(encryptedPathMsg))
                 {
-                    // When isEncrypted, the plain file read above is deleted, however it came to
-                    // exist.
+                    // A plain file with no .galvoza beside it is the only copy, so it stays.
                     File.Delete(filePathParam);
                 }
 

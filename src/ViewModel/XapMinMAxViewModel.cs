@@ -37,9 +37,9 @@ namespace DashEditor.ViewModel
 						venmax = BitConverter.ToSingle(tamponlect, 4);
 						tenmin = BitConverter.ToInt32(tamponlect, 8);
 						tenmax = BitConverter.ToInt32(tamponlect, 12);
+						// Appends to the existing list, so calling this twice duplicates every entry.
+						ListeMinMax.Add(new XapValsMinMAx(venmin, venmax, tenmin, tenmax));
 					}
-					// Appends to the existing list, so calling this twice duplicates every entry.
-					ListeMinMax.Add(new XapValsMinMAx(venmin, venmax, tenmin, tenmax));
 				}
 				streaminput.Close();
 			}
