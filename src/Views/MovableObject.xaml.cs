@@ -788,7 +788,8 @@ namespace DashEditor.Views
                 }
                 if(sender.GetType()== typeof(GalvozaBarGraph))
                 {
-                    (ObjDisplayed as DisplayDrawingObject).valueNbBars = (sender as GalvozaBarGraph).NbBars;
+                    // The count is kept only when it fits the bar graph, as in its constructor.
+                    (ObjDisplayed as DisplayBarGraph).SetBarGraphFormat((sender as GalvozaBarGraph).NbBars);
                     CleanCanvas();
                     ObjDisplayed.UpdateDisplay();
                 }
