@@ -415,6 +415,9 @@ namespace DashEditor.Model.DisplayObjects
                     }
                     else
                     {
+                        // Rounded to FloatPart first, so 2.999 to two places carries into the
+                        // integer part and shows 3.00.
+                        v = Math.Round(v, XapData.FloatPart);
                         int integer_part = (int)v;
 
                         // More integer digits than IntPart show as all nines, as in SetFormat;
@@ -425,8 +428,6 @@ namespace DashEditor.Model.DisplayObjects
                         else
                             str_bentiers = (XapData.IntPart > 0 && integer_part.ToString().Length > (XapData.IntPart + 1)) ? "-" + new string('9', XapData.IntPart) : integer_part.ToString();
                         int bentiers = int.Parse(str_bentiers);
-                        // Rounding to FloatPart can give 1.0, for example 2.999 to two places.
-                        // That case is handled below by appending zeros.
                         double Float_partie = Math.Round(v - Math.Truncate(v), XapData.FloatPart);
                         string str = "";
 
