@@ -7,7 +7,7 @@ namespace CanTest
         public cTabTrames TramesCAN;
         public cLogger Logger;
         public bool ConfigReceived;
-        private byte tr = 0;
+        private byte framesReceived = 0;
         public cCANInterface()
         {
             InitializeBasicComponents();
@@ -33,15 +33,15 @@ namespace CanTest
                         // frames.
                         if (CANMsg.ID == 0x441)
                         {
-                            tr |= 1;
+                            framesReceived |= 1;
                         }
                         if (CANMsg.ID == 0x440)
                         {
-                            tr |= 2;
+                            framesReceived |= 2;
                         }
-                        if (tr == 3)
+                        if (framesReceived == 3)
                         {
-                            tr = 0;
+                            framesReceived = 0;
                             Logger.Log();
                         }
                     }
