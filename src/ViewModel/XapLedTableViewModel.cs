@@ -110,12 +110,12 @@ namespace DashEditor.ViewModel
                     return;
                 }
 
-                StreamReader geg = new StreamReader(names_append + "_Led_Act.xml", false);
+                StreamReader srC = new StreamReader(names_append + "_Led_Act.xml", false);
 
                 XmlSerializer serializerC = new XmlSerializer(typeof(ObservableCollection<GalvozaLedActivationParam>));
-                ListeLedActivationTable = (ObservableCollection<GalvozaLedActivationParam>)serializerC.Deserialize(geg);
+                ListeLedActivationTable = (ObservableCollection<GalvozaLedActivationParam>)serializerC.Deserialize(srC);
 
-                geg.Close();
+                srC.Close();
 
             }
             catch (Exception e)
