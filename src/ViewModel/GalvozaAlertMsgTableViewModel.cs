@@ -117,7 +117,7 @@ namespace DashEditor.ViewModel
                     Array.Clear(desc2, 0, desc2.Length);
 
                     //Write Number of entries
-                    writer.Write((int)(ListeAlertMsgTable.Count));
+                    writer.Write(ListeAlertMsgTable.Count);
 
                     //Write descriptors of bindID
                     foreach (GalvozaAlertMsgVals a in ListeAlertMsgTable)
@@ -151,16 +151,16 @@ namespace DashEditor.ViewModel
                         writer.Write(Convert.ToInt16(a.Line2Data));
 
                         //Text Color
-                        writer.Write((int)(a.TextColor));
+                        writer.Write(a.TextColor);
 
                         //Background mode
                         writer.Write(Convert.ToByte(a.BackColorMode));
 
                         //Background Color
-                        writer.Write((int)(a.BackColor));
+                        writer.Write(a.BackColor);
 
                         //Blink Period
-                        writer.Write((int)(a.BlinkPeriod));
+                        writer.Write(a.BlinkPeriod);
                     }
                     writer.Close();
                 }

@@ -123,7 +123,7 @@ namespace DashEditor.ViewModel
                     writer.Write(0x504158);
 
                     //Write Number of entries
-                    writer.Write((int)(CircuitConfig.Count));
+                    writer.Write(CircuitConfig.Count);
 
                     //Write descriptors of Circuit
                     foreach (GalvozaCircuit circuit in CircuitConfig)

@@ -124,13 +124,13 @@ namespace DashEditor.ViewModel
                     Array.Clear(desc2, 0, desc2.Length);
 
                     //Write Number of entries
-                    writer.Write((int)(ListeEnumerationTable.Count));
+                    writer.Write(ListeEnumerationTable.Count);
 
                     //Write descriptors of bindID
                     foreach (GalvozaEnumerationVals e in ListeEnumerationTable)
                     {
                         //Value1
-                        writer.Write((int)(e.Value1));
+                        writer.Write(e.Value1);
                         // Each text is copied into the zeroed 16-byte buffer. A null text, or one
                         // over 16 UTF-8 bytes, throws, and the export returns false.
                         Encoding.UTF8.GetBytes(e.Text1).CopyTo(desc, 0);
@@ -140,55 +140,55 @@ namespace DashEditor.ViewModel
                         Array.Clear(desc, 0, desc.Length);
 
                         //Value2
-                        writer.Write((int)(e.Value2));
+                        writer.Write(e.Value2);
                         Encoding.UTF8.GetBytes(e.Text2).CopyTo(desc, 0);
                         writer.Write(desc);
                         Array.Clear(desc, 0, desc.Length);
 
                         //Value3
-                        writer.Write((int)(e.Value3));
+                        writer.Write(e.Value3);
                         Encoding.UTF8.GetBytes(e.Text3).CopyTo(desc, 0);
                         writer.Write(desc);
                         Array.Clear(desc, 0, desc.Length);
 
                         //Value4
-                        writer.Write((int)(e.Value4));
+                        writer.Write(e.Value4);
                         Encoding.UTF8.GetBytes(e.Text4).CopyTo(desc, 0);
                         writer.Write(desc);
                         Array.Clear(desc, 0, desc.Length);
 
                         //Value5
-                        writer.Write((int)(e.Value5));
+                        writer.Write(e.Value5);
                         Encoding.UTF8.GetBytes(e.Text5).CopyTo(desc, 0);
                         writer.Write(desc);
                         Array.Clear(desc, 0, desc.Length);
 
                         //Value6
-                        writer.Write((int)(e.Value6));
+                        writer.Write(e.Value6);
                         Encoding.UTF8.GetBytes(e.Text6).CopyTo(desc, 0);
                         writer.Write(desc);
                         Array.Clear(desc, 0, desc.Length);
 
                         //Value7
-                        writer.Write((int)(e.Value7));
+                        writer.Write(e.Value7);
                         Encoding.UTF8.GetBytes(e.Text7).CopyTo(desc, 0);
                         writer.Write(desc);
                         Array.Clear(desc, 0, desc.Length);
 
                         //Value8
-                        writer.Write((int)(e.Value8));
+                        writer.Write(e.Value8);
                         Encoding.UTF8.GetBytes(e.Text8).CopyTo(desc, 0);
                         writer.Write(desc);
                         Array.Clear(desc, 0, desc.Length);
 
                         //Value9
-                        writer.Write((int)(e.Value9));
+                        writer.Write(e.Value9);
                         Encoding.UTF8.GetBytes(e.Text9).CopyTo(desc, 0);
                         writer.Write(desc);
                         Array.Clear(desc, 0, desc.Length);
 
                         //Value10
-                        writer.Write((int)(e.Value10));
+                        writer.Write(e.Value10);
                         Encoding.UTF8.GetBytes(e.Text10).CopyTo(desc, 0);
                         writer.Write(desc);
                         Array.Clear(desc, 0, desc.Length);

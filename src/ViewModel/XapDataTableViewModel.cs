@@ -242,7 +242,7 @@ namespace DashEditor.ViewModel
                         {
                             // DataSource is an index into the source list, and the device receives
                             // that entry's Code, not the index.
-                            writer.Write(Convert.ToUInt16(DataSourceItems.ListDataSourceItems[(int)item.DataSource].Code));
+                            writer.Write(Convert.ToUInt16(DataSourceItems.ListDataSourceItems[item.DataSource].Code));
                         }
                         catch (Exception)
                         {
