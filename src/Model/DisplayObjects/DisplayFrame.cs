@@ -97,7 +97,7 @@ namespace DashEditor.Model.DisplayObjects
 			_point_collection.Add(new Point(0, rayon));
 			if (rayon > 0)
 			{
-				for (double i = (double)180.0; i <= 270; i++)
+				for (double i = 180.0; i <= 270; i++)
 				{
 					x = rayon * Math.Cos(Math.PI * i / 180) + rayon;
 					y = rayon * Math.Sin(Math.PI * i / 180) + rayon;
@@ -108,7 +108,7 @@ namespace DashEditor.Model.DisplayObjects
 			_point_collection.Add(new Point(Width - rayon, 0));
 			if (rayon > 0)
 			{
-				for (double i = (double)270; i <= 360; i++)
+				for (double i = 270; i <= 360; i++)
 				{
 					x = rayon * Math.Cos(Math.PI * i / 180) + Width - rayon;
 					y = rayon * Math.Sin(Math.PI * i / 180) + rayon;
@@ -119,7 +119,7 @@ namespace DashEditor.Model.DisplayObjects
 			_point_collection.Add(new Point(Width, Height - rayon));
 			if (rayon > 0)
 			{
-				for (double i = (double)0; i <= 90; i++)
+				for (double i = 0; i <= 90; i++)
 				{
 					x = rayon * Math.Cos(Math.PI * i / 180) + Width - rayon;
 					y = rayon * Math.Sin(Math.PI * i / 180) + Height - rayon;
@@ -130,7 +130,7 @@ namespace DashEditor.Model.DisplayObjects
 			_point_collection.Add(new Point(rayon, Height));
 			if (rayon > 0)
 			{
-				for (double i = (double)90; i <= 180; i++)
+				for (double i = 90; i <= 180; i++)
 				{
 					x = rayon * Math.Cos(Math.PI * i / 180) + rayon;
 					y = rayon * Math.Sin(Math.PI * i / 180) + Height - rayon;
@@ -157,7 +157,7 @@ namespace DashEditor.Model.DisplayObjects
 			_point_collection.Add(new Point(iEpaisseur, rayon + iEpaisseur));
 			if (rayon > 0)
 			{
-				for (double i = (double)180.0; i <= 270; i++)
+				for (double i = 180.0; i <= 270; i++)
 				{
 					x = (rayon) * Math.Cos(Math.PI * i / 180) + (rayon) + iEpaisseur;
 					y = (rayon) * Math.Sin(Math.PI * i / 180) + (rayon) + iEpaisseur;
@@ -168,7 +168,7 @@ namespace DashEditor.Model.DisplayObjects
 			_point_collection.Add(new Point(Width - rayon - iEpaisseur, iEpaisseur));
 			if (rayon > 0)
 			{
-				for (double i = (double)270; i <= 360; i++)
+				for (double i = 270; i <= 360; i++)
 				{
 					x = rayon * Math.Cos(Math.PI * i / 180) + Width - rayon - iEpaisseur;
 					y = rayon * Math.Sin(Math.PI * i / 180) + (rayon) + iEpaisseur;
@@ -179,7 +179,7 @@ namespace DashEditor.Model.DisplayObjects
 			_point_collection.Add(new Point(Width - iEpaisseur, Height - rayon - iEpaisseur));
 			if (rayon > 0)
 			{
-				for (double i = (double)0; i <= 90; i++)
+				for (double i = 0; i <= 90; i++)
 				{
 					x = rayon * Math.Cos(Math.PI * i / 180) + Width - rayon - iEpaisseur;
 					y = rayon * Math.Sin(Math.PI * i / 180) + Height - rayon - iEpaisseur;
@@ -190,7 +190,7 @@ namespace DashEditor.Model.DisplayObjects
 			_point_collection.Add(new Point(rayon + iEpaisseur, Height - iEpaisseur));
 			if (rayon > 0)
 			{
-				for (double i = (double)90; i <= 180; i++)
+				for (double i = 90; i <= 180; i++)
 				{
 					x = rayon * Math.Cos(Math.PI * i / 180) + (rayon) + iEpaisseur;
 					y = rayon * Math.Sin(Math.PI * i / 180) + Height - (rayon) - iEpaisseur;
@@ -249,7 +249,7 @@ namespace DashEditor.Model.DisplayObjects
 				_point_collection.Add(new Point(iMarge, rayon + iMarge));
 				if (rayon > 0)
 				{
-					for (double i = (double)180.0; i <= 270; i++)
+					for (double i = 180.0; i <= 270; i++)
 					{
 						x = (rayon - iMarge) * Math.Cos(Math.PI * i / 180) + rayon;
 						y = (rayon - iMarge) * Math.Sin(Math.PI * i / 180) + rayon;
@@ -260,7 +260,7 @@ namespace DashEditor.Model.DisplayObjects
 				_point_collection.Add(new Point(Width - rayon - iMarge, iMarge));
 				if (rayon > 0)
 				{
-					for (double i = (double)270; i <= 360; i++)
+					for (double i = 270; i <= 360; i++)
 					{
 						x = (rayon - iMarge) * Math.Cos(Math.PI * i / 180) + Width - rayon;
 						y = (rayon - iMarge) * Math.Sin(Math.PI * i / 180) + rayon;
@@ -273,7 +273,7 @@ namespace DashEditor.Model.DisplayObjects
 				// radius.
 				if (rayon - iMarge > 0)
 				{
-					for (double i = (double)0; i <= 90; i++)
+					for (double i = 0; i <= 90; i++)
 					{
 						x = (rayon - iMarge) * Math.Cos(Math.PI * i / 180) + Width - rayon;
 						y = (rayon - iMarge) * Math.Sin(Math.PI * i / 180) + Height - rayon;
@@ -284,7 +284,7 @@ namespace DashEditor.Model.DisplayObjects
 				_point_collection.Add(new Point(rayon + iMarge, Height - iMarge));
 				if (rayon > 0)
 				{
-					for (double i = (double)90; i <= 180; i++)
+					for (double i = 90; i <= 180; i++)
 					{
 						x = (rayon - iMarge) * Math.Cos(Math.PI * i / 180) + rayon;
 						y = (rayon - iMarge) * Math.Sin(Math.PI * i / 180) + Height - rayon;
@@ -307,7 +307,7 @@ namespace DashEditor.Model.DisplayObjects
 				_point_collection.Add(new Point(iEpaisseur, rayon + iEpaisseur));
 				if (rayon > 0)
 				{
-					for (double i = (double)180.0; i <= 270; i++)
+					for (double i = 180.0; i <= 270; i++)
 					{
 						x = (rayon) * Math.Cos(Math.PI * i / 180) + (rayon) + iEpaisseur;
 						y = (rayon) * Math.Sin(Math.PI * i / 180) + (rayon) + iEpaisseur;
@@ -318,7 +318,7 @@ namespace DashEditor.Model.DisplayObjects
 				_point_collection.Add(new Point(Width - rayon - iEpaisseur, iEpaisseur));
 				if (rayon > 0)
 				{
-					for (double i = (double)270; i <= 360; i++)
+					for (double i = 270; i <= 360; i++)
 					{
 						x = rayon * Math.Cos(Math.PI * i / 180) + Width - rayon - iEpaisseur;
 						y = rayon * Math.Sin(Math.PI * i / 180) + (rayon) + iEpaisseur;
@@ -329,7 +329,7 @@ namespace DashEditor.Model.DisplayObjects
 				_point_collection.Add(new Point(Width - iEpaisseur, Height - rayon - iEpaisseur));
 				if (rayon > 0)
 				{
-					for (double i = (double)0; i <= 90; i++)
+					for (double i = 0; i <= 90; i++)
 					{
 						x = rayon * Math.Cos(Math.PI * i / 180) + Width - rayon - iEpaisseur;
 						y = rayon * Math.Sin(Math.PI * i / 180) + Height - rayon - iEpaisseur;
@@ -340,7 +340,7 @@ namespace DashEditor.Model.DisplayObjects
 				_point_collection.Add(new Point(rayon + iEpaisseur, Height - iEpaisseur));
 				if (rayon > 0)
 				{
-					for (double i = (double)90; i <= 180; i++)
+					for (double i = 90; i <= 180; i++)
 					{
 						x = rayon * Math.Cos(Math.PI * i / 180) + (rayon) + iEpaisseur;
 						y = rayon * Math.Sin(Math.PI * i / 180) + Height - (rayon) - iEpaisseur;

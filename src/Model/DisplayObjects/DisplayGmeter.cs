@@ -99,8 +99,8 @@ namespace DashEditor.Model.DisplayObjects
             // Both coordinates use the same value and Width, so the dot moves along the diagonal.
             // It reaches the corner when the value equals Max, and a Max of 0 gives an infinite or
             // NaN position.
-            double _valuePosX = ((double)valueXapData * Width) / XapData.Max;
-            double _valuePosY = ((double)valueXapData * Width) / XapData.Max;
+            double _valuePosX = (valueXapData * Width) / XapData.Max;
+            double _valuePosY = (valueXapData * Width) / XapData.Max;
 
             // The dot radius is 1/10 of the width.
             _elipse = new EllipseGeometry(new Point(_valuePosX, _valuePosY), Width / 10, Width / 10);

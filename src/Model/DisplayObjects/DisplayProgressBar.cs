@@ -127,27 +127,27 @@ namespace DashEditor.Model.DisplayObjects
             color.R = (byte)((this.XapData.AL & 0x00FF0000) >> 16);
             color.G = (byte)((this.XapData.AL & 0x0000FF00) >> 8);
             color.B = (byte)((this.XapData.AL & 0x000000FF) >> 0);
-            color.A = (byte)((255));
+            color.A = 255;
 
             color2.R = (byte)((this.XapData.WL & 0x00FF0000) >> 16);
             color2.G = (byte)((this.XapData.WL & 0x0000FF00) >> 8);
             color2.B = (byte)((this.XapData.WL & 0x000000FF) >> 0);
-            color2.A = (byte)((255));
+            color2.A = 255;
 
             color3.R = (byte)((this.XapData.N & 0x00FF0000) >> 16);
             color3.G = (byte)((this.XapData.N & 0x0000FF00) >> 8);
             color3.B = (byte)((this.XapData.N & 0x000000FF) >> 0);
-            color3.A = (byte)((255));
+            color3.A = 255;
 
             color4.R = (byte)((this.XapData.WH & 0x00FF0000) >> 16);
             color4.G = (byte)((this.XapData.WH & 0x0000FF00) >> 8);
             color4.B = (byte)((this.XapData.WH & 0x000000FF) >> 0);
-            color4.A = (byte)((255));
+            color4.A = 255;
 
             color5.R = (byte)((this.XapData.AH & 0x00FF0000) >> 16);
             color5.G = (byte)((this.XapData.AH & 0x0000FF00) >> 8);
             color5.B = (byte)((this.XapData.AH & 0x000000FF) >> 0);
-            color5.A = (byte)((255));
+            color5.A = 255;
 
 
             double max = 0;
@@ -440,35 +440,35 @@ namespace DashEditor.Model.DisplayObjects
                     _Color.R = (byte)((this.XapData.AL & 0x00FF0000) >> 16);
                     _Color.G = (byte)((this.XapData.AL & 0x0000FF00) >> 8);
                     _Color.B = (byte)((this.XapData.AL & 0x000000FF) >> 0);
-                    _Color.A = (byte)(255);
+                    _Color.A = 255;
                 }
                 else if (this.valueXapData >= this.XapData.ALVal && this.valueXapData < this.XapData.WLVal)
                 {
                     _Color.R = (byte)((this.XapData.WL & 0x00FF0000) >> 16);
                     _Color.G = (byte)((this.XapData.WL & 0x0000FF00) >> 8);
                     _Color.B = (byte)((this.XapData.WL & 0x000000FF) >> 0);
-                    _Color.A = (byte)(255);
+                    _Color.A = 255;
                 }
                 else if (this.valueXapData >= this.XapData.WLVal && this.valueXapData < this.XapData.WHVal)
                 {
                     _Color.R = (byte)((this.XapData.N & 0x00FF0000) >> 16);
                     _Color.G = (byte)((this.XapData.N & 0x0000FF00) >> 8);
                     _Color.B = (byte)((this.XapData.N & 0x000000FF) >> 0);
-                    _Color.A = (byte)(255);
+                    _Color.A = 255;
                 }
                 else if (this.valueXapData >= this.XapData.WHVal && this.valueXapData < this.XapData.ALHVal)
                 {
                     _Color.R = (byte)((this.XapData.WH & 0x00FF0000) >> 16);
                     _Color.G = (byte)((this.XapData.WH & 0x0000FF00) >> 8);
                     _Color.B = (byte)((this.XapData.WH & 0x000000FF) >> 0);
-                    _Color.A = (byte)(255);
+                    _Color.A = 255;
                 }
                 else
                 {
                     _Color.R = (byte)((this.XapData.AH & 0x00FF0000) >> 16);
                     _Color.G = (byte)((this.XapData.AH & 0x0000FF00) >> 8);
                     _Color.B = (byte)((this.XapData.AH & 0x000000FF) >> 0);
-                    _Color.A = (byte)(255);
+                    _Color.A = 255;
                 }
             }
             else
@@ -476,7 +476,7 @@ namespace DashEditor.Model.DisplayObjects
                 _Color.R = (byte)((this.XapParent.BG & 0x00FF0000) >> 16);
                 _Color.G = (byte)((this.XapParent.BG & 0x0000FF00) >> 8);
                 _Color.B = (byte)((this.XapParent.BG & 0x000000FF) >> 0);
-                _Color.A = (byte)(255);
+                _Color.A = 255;
             }
 
             _path.StrokeThickness = 0;

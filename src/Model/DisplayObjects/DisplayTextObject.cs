@@ -54,35 +54,35 @@ namespace DashEditor.Model.DisplayObjects
                 _color.R = (byte)((this.XapData.AL & 0x00FF0000) >> 16);
                 _color.G = (byte)((this.XapData.AL & 0x0000FF00) >> 8);
                 _color.B = (byte)((this.XapData.AL & 0x000000FF) >> 0);
-                _color.A = (byte)((255));
+                _color.A = 255;
             }
             else if (valueXapData >= this.XapData.ALVal && valueXapData < this.XapData.WLVal)
             {
                 _color.R = (byte)((this.XapData.WL & 0x00FF0000) >> 16);
                 _color.G = (byte)((this.XapData.WL & 0x0000FF00) >> 8);
                 _color.B = (byte)((this.XapData.WL & 0x000000FF) >> 0);
-                _color.A = (byte)((255));
+                _color.A = 255;
             }
             else if (valueXapData >= this.XapData.WLVal && valueXapData < this.XapData.WHVal)
             {
                 _color.R = (byte)((this.XapData.N & 0x00FF0000) >> 16);
                 _color.G = (byte)((this.XapData.N & 0x0000FF00) >> 8);
                 _color.B = (byte)((this.XapData.N & 0x000000FF) >> 0);
-                _color.A = (byte)((255));
+                _color.A = 255;
             }
             else if (valueXapData >= this.XapData.WHVal && valueXapData < this.XapData.ALHVal)
             {
                 _color.R = (byte)((this.XapData.WH & 0x00FF0000) >> 16);
                 _color.G = (byte)((this.XapData.WH & 0x0000FF00) >> 8);
                 _color.B = (byte)((this.XapData.WH & 0x000000FF) >> 0);
-                _color.A = (byte)((255));
+                _color.A = 255;
             }
             else
             {
                 _color.R = (byte)((this.XapData.AH & 0x00FF0000) >> 16);
                 _color.G = (byte)((this.XapData.AH & 0x0000FF00) >> 8);
                 _color.B = (byte)((this.XapData.AH & 0x000000FF) >> 0);
-                _color.A = (byte)((255));
+                _color.A = 255;
             }
 
             this.l.Foreground = new System.Windows.Media.SolidColorBrush(_color);
