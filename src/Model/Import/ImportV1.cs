@@ -93,8 +93,7 @@ namespace DashEditor.Model.Import
 						// the catch. For the TryParse calls, null or bad text just leaves the
 						// default 0 or false.
 						string Name = node.Attributes["Name"]?.InnerText;
-						string NameConv = Name;
-						data.Name = NameConv;
+						data.Name = Name;
 						float conversion;
 						// InvariantCulture is required because the source file always uses "." as
 						// the decimal separator; with a French or German culture "12.5" would fail
