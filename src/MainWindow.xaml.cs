@@ -110,7 +110,7 @@ namespace DashEditor
                 // SelectedData reset this DataContext.
                 sliderValue.DataContext = _ScreenView.SelectedData;
 
-                sourceTypeDatasInfos.setListeSizes();
+                sourceTypeDatasInfos.setListeSourcesTypes();
                 digitFormatDatasInfos.setListeFormat();
                 graphTypeDatasInfos.setListeType();
             }

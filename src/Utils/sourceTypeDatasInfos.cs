@@ -6,7 +6,7 @@ namespace DashEditor.Utils
     {
         public static List<string> ListeSourcesTypes = new List<string>();
 
-        public static void setListeSizes()
+        public static void setListeSourcesTypes()
         {
             ListeSourcesTypes.Clear();
             ListeSourcesTypes.Add("ACTUAL");
