@@ -188,11 +188,11 @@ namespace DashEditor.Model
                 ? ListeRTCMDataTable.ListeRTCMDataTable.SelectMany(x => x.Value).ToList()
                 : ListeDataTable.ListeDataTable.ToList();
             canDataInfos.setListeData(datas.Select(x => x.Name).ToList());
-            GalvozaAppServices.lststring.Clear();
+            GalvozaAppServices.priorityLabels.Clear();
             for (int i = 0; i <= GalvozaAppServices.maxPriority; i++)
-                GalvozaAppServices.lststring.Add(i, i.ToString());
+                GalvozaAppServices.priorityLabels.Add(i, i.ToString());
             foreach (GalvozaDataVals item in ListeDataTable.ListeDataTable.Where(x => x.PriorA != 0))
-                GalvozaAppServices.lststring[item.PriorA] = item.PriorA.ToString() + " A: " + item.Name;
+                GalvozaAppServices.priorityLabels[item.PriorA] = item.PriorA.ToString() + " A: " + item.Name;
             OnDocumentUpdated?.Invoke();
         }
     }

@@ -5,6 +5,6 @@ namespace DashEditor.Utils
     public static class GalvozaAppServices
     {
         public static int maxPriority = 200;
-        public static Dictionary<int, string> lststring = new Dictionary<int, string>();
+        public static Dictionary<int, string> priorityLabels = new Dictionary<int, string>();
     }
 }

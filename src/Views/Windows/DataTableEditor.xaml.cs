@@ -388,10 +388,10 @@ namespace DashEditor.Views.Windows
                     {
                         if (item.PriorA == 0)
                         {
-                            if (GalvozaAppServices.lststring.Values.Any(x => x.Contains(item.Name)))
-                                foreach (KeyValuePair<int, string> val in GalvozaAppServices.lststring.Where(x => x.Value.Contains(item.Name)))
+                            if (GalvozaAppServices.priorityLabels.Values.Any(x => x.Contains(item.Name)))
+                                foreach (KeyValuePair<int, string> val in GalvozaAppServices.priorityLabels.Where(x => x.Value.Contains(item.Name)))
                                 {
-                                    GalvozaAppServices.lststring[val.Key] = val.Key.ToString();
+                                    GalvozaAppServices.priorityLabels[val.Key] = val.Key.ToString();
                                 }
                         }
                         else
@@ -402,13 +402,13 @@ namespace DashEditor.Views.Windows
                             if ((_sender as MainWindow)._document.Config.ListeDiagTable.ListeDiagTable.Any(x => x.Priority == item.PriorA))
                             {
                                 GalvozaDiagVals dv = (_sender as MainWindow)._document.Config.ListeDiagTable.ListeDiagTable.First(x => x.Priority == item.PriorA);
-                                GalvozaAppServices.lststring[item.PriorA] = item.PriorA.ToString();
+                                GalvozaAppServices.priorityLabels[item.PriorA] = item.PriorA.ToString();
                                 dv.Priority = 0;
                             }
                             // The slot label becomes "<priority> A: <name>", for example "5 A:
                             // RPM". The cleanup pass below finds rows by a Contains match on the
                             // name.
-                            GalvozaAppServices.lststring[item.PriorA] = item.PriorA.ToString() + " A: " + item.Name;
+                            GalvozaAppServices.priorityLabels[item.PriorA] = item.PriorA.ToString() + " A: " + item.Name;
                         }
                     }
                     catch (Exception)
@@ -419,12 +419,12 @@ namespace DashEditor.Views.Windows
                 // This matches by substring, so a name contained in another name, such as "RPM"
                 // inside "RPM2", also resets that other slot unless it is the slot just chosen.
                 // Before any priority edit lastDataUpdated is "", and no slot is reset.
-                foreach (KeyValuePair<int, string> val in GalvozaAppServices.lststring.Where(x => lastDataUpdated != "" && x.Value.Contains(lastDataUpdated)))
+                foreach (KeyValuePair<int, string> val in GalvozaAppServices.priorityLabels.Where(x => lastDataUpdated != "" && x.Value.Contains(lastDataUpdated)))
                 {
                     if (val.Key != lastindexUpdated)
                     {
                         // A freed slot goes back to showing only its number.
-                        GalvozaAppServices.lststring[val.Key] = val.Key.ToString();
+                        GalvozaAppServices.priorityLabels[val.Key] = val.Key.ToString();
                     }
                 }
             }
@@ -1174,9 +1174,9 @@ namespace DashEditor.Views.Windows
             {
                 AutoCommitComboBoxColumn comboBoxColumn = new AutoCommitComboBoxColumn();
                 e.Column = comboBoxColumn;
-                // PriorA uses the shared lststring from GalvozaAppServices, so label changes made
+                // PriorA uses the shared priorityLabels from GalvozaAppServices, so label changes made
                 // by UpdatePriorityList appear in every grid bound to it.
-                comboBoxColumn.ItemsSource = GalvozaAppServices.lststring;
+                comboBoxColumn.ItemsSource = GalvozaAppServices.priorityLabels;
                 comboBoxColumn.DisplayMemberPath = "Value";
                 comboBoxColumn.SelectedValuePath = "Key";
                 comboBoxColumn.SelectedValueBinding = new Binding("PriorA");
@@ -1300,7 +1300,7 @@ namespace DashEditor.Views.Windows
                     return;
                 }
                 // The selected index is compared with diagnostic priorities as if it were a
-                // priority number. This holds only while the lststring entries are laid out so
+                // priority number. This holds only while the priorityLabels entries are laid out so
                 // that position and key agree.
                 if ((_sender as MainWindow)._document.Config.ListeDiagTable.ListeDiagTable.Any(x => x.Priority == (e.Source as ComboBox).SelectedIndex))
                 {
@@ -1320,7 +1320,7 @@ namespace DashEditor.Views.Windows
                     {
                         isCancelled = false;
                         // lastDataUpdated and lastindexUpdated let UpdatePriorityList clear any
-                        // older lststring label that still mentions this row's name, apart from
+                        // older priorityLabels label that still mentions this row's name, apart from
                         // the slot just chosen.
                         lastDataUpdated = ((sender as DataGridCell).DataContext as GalvozaDataVals).Name;
                         lastindexUpdated = (e.Source as ComboBox).SelectedIndex;
