@@ -1095,7 +1095,7 @@ namespace DashEditor
         }
 
 
-        private void M_Click(object sender, RoutedEventArgs e)
+        private void CopyScreen_Click(object sender, RoutedEventArgs e)
         {
             DuplicateScreen();
         }
@@ -1119,12 +1119,12 @@ namespace DashEditor
             screenToDelete = null;
         }
 
-        private void M4_Click(object sender, RoutedEventArgs e)
+        private void AddNewScreen_Click(object sender, RoutedEventArgs e)
         {
             getNewScreenWindow(false, "NEW");
         }
 
-        private void M3_Click(object sender, RoutedEventArgs e)
+        private void DeleteScreen_Click(object sender, RoutedEventArgs e)
         {
             if (screenToDelete == null)
                 return;
@@ -2121,9 +2121,9 @@ namespace DashEditor
                 // it afterwards. Move up and move down keep it.
                 screenToDelete = (GalvozaScreenThumbnail)((StackPanel)sender).DataContext;
 
-                CopieItem.Click += new RoutedEventHandler(M_Click);
-                item1.Click += new RoutedEventHandler(M3_Click);
-                item2.Click += new RoutedEventHandler(M4_Click);
+                CopieItem.Click += new RoutedEventHandler(CopyScreen_Click);
+                item1.Click += new RoutedEventHandler(DeleteScreen_Click);
+                item2.Click += new RoutedEventHandler(AddNewScreen_Click);
                 item3.Click += new RoutedEventHandler(MUp_Click);
                 item4.Click += new RoutedEventHandler(MDown_Click);
                 GalvozaLogger.Log("[MainWindow].tuile_PreviewMouseRightButtonDown() : ");
