@@ -2096,23 +2096,23 @@ namespace DashEditor
                 MenuItem CopieItem = new MenuItem();
                 CopieItem.Header = Application.Current.Resources["CopyText"].ToString();
 
-                MenuItem item1 = new MenuItem();
-                item1.Header = Application.Current.Resources["DeleteText"].ToString();
+                MenuItem deleteItem = new MenuItem();
+                deleteItem.Header = Application.Current.Resources["DeleteText"].ToString();
 
-                MenuItem item2 = new MenuItem();
-                item2.Header = Application.Current.Resources["AddNewText"].ToString();
+                MenuItem addNewItem = new MenuItem();
+                addNewItem.Header = Application.Current.Resources["AddNewText"].ToString();
 
-                MenuItem item3 = new MenuItem();
-                item3.Header = Application.Current.Resources["MoveUpText"].ToString();
+                MenuItem moveUpItem = new MenuItem();
+                moveUpItem.Header = Application.Current.Resources["MoveUpText"].ToString();
 
-                MenuItem item4 = new MenuItem();
-                item4.Header = Application.Current.Resources["MoveDownText"].ToString();
+                MenuItem moveDownItem = new MenuItem();
+                moveDownItem.Header = Application.Current.Resources["MoveDownText"].ToString();
 
                 contextMenu.Items.Add(CopieItem);
-                contextMenu.Items.Add(item1);
-                contextMenu.Items.Add(item2);
-                contextMenu.Items.Add(item3);
-                contextMenu.Items.Add(item4);
+                contextMenu.Items.Add(deleteItem);
+                contextMenu.Items.Add(addNewItem);
+                contextMenu.Items.Add(moveUpItem);
+                contextMenu.Items.Add(moveDownItem);
 
                 contextMenu.PlacementTarget = sender as Button;
                 contextMenu.IsOpen = true;
@@ -2122,10 +2122,10 @@ namespace DashEditor
                 screenToDelete = (GalvozaScreenThumbnail)((StackPanel)sender).DataContext;
 
                 CopieItem.Click += new RoutedEventHandler(CopyScreen_Click);
-                item1.Click += new RoutedEventHandler(DeleteScreen_Click);
-                item2.Click += new RoutedEventHandler(AddNewScreen_Click);
-                item3.Click += new RoutedEventHandler(MUp_Click);
-                item4.Click += new RoutedEventHandler(MDown_Click);
+                deleteItem.Click += new RoutedEventHandler(DeleteScreen_Click);
+                addNewItem.Click += new RoutedEventHandler(AddNewScreen_Click);
+                moveUpItem.Click += new RoutedEventHandler(MUp_Click);
+                moveDownItem.Click += new RoutedEventHandler(MDown_Click);
                 GalvozaLogger.Log("[MainWindow].tuile_PreviewMouseRightButtonDown() : ");
                 GalvozaLogger.Flush();
             }
