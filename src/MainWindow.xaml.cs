@@ -2124,15 +2124,15 @@ namespace DashEditor
                 CopieItem.Click += new RoutedEventHandler(CopyScreen_Click);
                 deleteItem.Click += new RoutedEventHandler(DeleteScreen_Click);
                 addNewItem.Click += new RoutedEventHandler(AddNewScreen_Click);
-                moveUpItem.Click += new RoutedEventHandler(MUp_Click);
-                moveDownItem.Click += new RoutedEventHandler(MDown_Click);
+                moveUpItem.Click += new RoutedEventHandler(MoveScreenUp_Click);
+                moveDownItem.Click += new RoutedEventHandler(MoveScreenDown_Click);
                 GalvozaLogger.Log("[MainWindow].tuile_PreviewMouseRightButtonDown() : ");
                 GalvozaLogger.Flush();
             }
             catch (Exception ex) { GalvozaLogger.Log("[MainWindow].tuile_PreviewMouseRightButtonDown() : " + ex.Message); GalvozaLogger.Flush(); }
         }
         
-        private void MDown_Click(object sender, RoutedEventArgs e)
+        private void MoveScreenDown_Click(object sender, RoutedEventArgs e)
         {
             if (screenToDelete == null)
                 return;
@@ -2158,7 +2158,7 @@ namespace DashEditor
             _ScreenView.RefreshGraphicObjects(currentScreen);
         }
 
-        private void MUp_Click(object sender, RoutedEventArgs e)
+        private void MoveScreenUp_Click(object sender, RoutedEventArgs e)
         {
             if (screenToDelete == null)
                 return;
