@@ -42,7 +42,7 @@ namespace DashEditor
         public Document _document;
         public ScreenView _ScreenView = new ScreenView();
 
-        private GalvozaScreenThumbnail screenToDelete;
+        private GalvozaScreenThumbnail rightClickedScreen;
         private GalvozaScreenThumbnail currentScreen = null;
         //this variable will store the clicked element type (label, digit, barGraph, ProgressBar, gauge, logo, frame, mask, needle)
         //this variable is modified by the mouse left DOWN event registered on the GalvozaComponentControl
@@ -1102,21 +1102,21 @@ namespace DashEditor
 
         private void DuplicateScreen()
         {
-            if (screenToDelete == null || _document.Situation.ScreenList.Count >= 30 || _document.Situation.ScreenList.Any(x => x.Name == screenToDelete.Name + "_Copy"))
+            if (rightClickedScreen == null || _document.Situation.ScreenList.Count >= 30 || _document.Situation.ScreenList.Any(x => x.Name == rightClickedScreen.Name + "_Copy"))
                 return;
 
             // The copy is named after the source plus "_Copy". It shares the same BackgroundImage
             // reference, and its graphic objects are duplicated by the view.
-            GalvozaScreenThumbnail newScreen = new GalvozaScreenThumbnail(screenToDelete.Name + "_Copy");
+            GalvozaScreenThumbnail newScreen = new GalvozaScreenThumbnail(rightClickedScreen.Name + "_Copy");
 
-            newScreen.BackgroundImage = screenToDelete.BackgroundImage;
+            newScreen.BackgroundImage = rightClickedScreen.BackgroundImage;
 
             _document.Situation.ScreenList.Add(newScreen);
-            _ScreenView.DuplicateGraphicObjectsFromScreen(screenToDelete, newScreen);
+            _ScreenView.DuplicateGraphicObjectsFromScreen(rightClickedScreen, newScreen);
 
             UpdateMenuItemActivationAndCurrentScreen();
 
-            screenToDelete = null;
+            rightClickedScreen = null;
         }
 
         private void AddNewScreen_Click(object sender, RoutedEventArgs e)
@@ -1126,17 +1126,17 @@ namespace DashEditor
 
         private void DeleteScreen_Click(object sender, RoutedEventArgs e)
         {
-            if (screenToDelete == null)
+            if (rightClickedScreen == null)
                 return;
 
             // The screen is removed from the list before its objects are removed from the view,
             // then the refresh selects the first remaining screen.
-            _document.Situation.ScreenList.Remove(screenToDelete);
-            _document.ScreenView.RemoveGraphicObjectsOfDeletedScreen(screenToDelete);
+            _document.Situation.ScreenList.Remove(rightClickedScreen);
+            _document.ScreenView.RemoveGraphicObjectsOfDeletedScreen(rightClickedScreen);
 
             UpdateMenuItemActivationAndCurrentScreen();
 
-            screenToDelete = null;
+            rightClickedScreen = null;
         }
 
         private void NewScreenBtn_Click(object sender, RoutedEventArgs e)
@@ -2119,7 +2119,7 @@ namespace DashEditor
 
                 // The right-clicked screen is stored for the menu handlers. Copy and delete clear
                 // it afterwards. Move up and move down keep it.
-                screenToDelete = (GalvozaScreenThumbnail)((StackPanel)sender).DataContext;
+                rightClickedScreen = (GalvozaScreenThumbnail)((StackPanel)sender).DataContext;
 
                 CopieItem.Click += new RoutedEventHandler(CopyScreen_Click);
                 deleteItem.Click += new RoutedEventHandler(DeleteScreen_Click);
@@ -2134,15 +2134,15 @@ namespace DashEditor
         
         private void MoveScreenDown_Click(object sender, RoutedEventArgs e)
         {
-            if (screenToDelete == null)
+            if (rightClickedScreen == null)
                 return;
 
-            int index = _document.Situation.ScreenList.IndexOf(screenToDelete);
+            int index = _document.Situation.ScreenList.IndexOf(rightClickedScreen);
             // The last screen cannot move down. Example: with 4 screens, index 3 returns here.
             if (index >= _document.Situation.ScreenList.Count - 1)
                 return;
 
-            GalvozaScreenThumbnail scrT = screenToDelete;
+            GalvozaScreenThumbnail scrT = rightClickedScreen;
             // Removing and then inserting at the next index swaps the screen with its neighbour.
             // Selection follows the moved screen.
             _document.Situation.ScreenList.RemoveAt(index);
@@ -2160,16 +2160,16 @@ namespace DashEditor
 
         private void MoveScreenUp_Click(object sender, RoutedEventArgs e)
         {
-            if (screenToDelete == null)
+            if (rightClickedScreen == null)
                 return;
 
-            int index = _document.Situation.ScreenList.IndexOf(screenToDelete);
+            int index = _document.Situation.ScreenList.IndexOf(rightClickedScreen);
             // The first screen cannot move up. A screen not found in the list (index -1) also
             // stops here.
             if (index <= 0)
                 return;
 
-            GalvozaScreenThumbnail scrT = screenToDelete;
+            GalvozaScreenThumbnail scrT = rightClickedScreen;
             _document.Situation.ScreenList.RemoveAt(index);
             _document.Situation.ScreenList.Insert(index - 1, scrT);
             lbScreens.SelectedIndex = index - 1;
