@@ -164,9 +164,6 @@ namespace DashEditor
                 // instead. This depends on a WPF internal field name.
                 if (Application.Current.MainWindow.WindowState == WindowState.Maximized)
                 {
-                    //access private variable "_actualLeft"
-                    FieldInfo _actualLeftField = typeof(Window).GetField("_actualLeft", BindingFlags.Instance | BindingFlags.NonPublic);
-
                     //place your window within the app main window screen
                     openConfigWindow.Left = MenuFile.PointToScreen(new System.Windows.Point(0, 0)).X;
 
@@ -1165,9 +1162,6 @@ namespace DashEditor
                 //if the mainWindow is maximized
                 if (Application.Current.MainWindow.WindowState == WindowState.Maximized)
                 {
-                    //access private variable "_actualLeft"
-                    FieldInfo _actualLeftField = typeof(Window).GetField("_actualLeft", BindingFlags.Instance | BindingFlags.NonPublic);
-
                     //place the window within the app main window screen
                     newScreenWin.Left = MenuScreen.PointToScreen(new System.Windows.Point(0, 0)).X;
 
@@ -2275,8 +2269,6 @@ namespace DashEditor
 
             if (Application.Current.MainWindow.WindowState == WindowState.Maximized)
             {
-                //access private variable "_actualLeft"
-                FieldInfo _actualLeftField = typeof(Window).GetField("_actualLeft", BindingFlags.Instance | BindingFlags.NonPublic);
                 double virtualWidth = SystemParameters.VirtualScreenWidth;
                 //keep the window inside the virtual screen
                 if (MenuUSB.PointToScreen(new Point(0, 0)).X > virtualWidth - 300) GalvozaUsbWindow.Left = virtualWidth - 300;
@@ -2309,9 +2301,6 @@ namespace DashEditor
 
             if (Application.Current.MainWindow.WindowState == WindowState.Maximized)
             {
-                //access private variable "_actualLeft"
-                FieldInfo _actualLeftField = typeof(Window).GetField("_actualLeft", BindingFlags.Instance | BindingFlags.NonPublic);
-
                 //place the window within the app main window screen
                 GalvozaExportToCsvWindow.Left = MenuUSB.PointToScreen(new Point(0, 0)).X;
 
