@@ -485,36 +485,36 @@ namespace DashEditor
                     // name makes FindName return null, and the catch skips only that setting.
                     if (!setting.IsActive)
                     {
-                        var finde = FindName(setting.Name);
+                        var element = FindName(setting.Name);
                         // Exact type checks are used, so a subclass of MenuItem, Button or Label
                         // is not hidden or shown.
-                        if (finde.GetType() == typeof(System.Windows.Controls.MenuItem))
+                        if (element.GetType() == typeof(System.Windows.Controls.MenuItem))
                         {
-                            (finde as System.Windows.Controls.MenuItem).Visibility = Visibility.Collapsed;
+                            (element as System.Windows.Controls.MenuItem).Visibility = Visibility.Collapsed;
                         }
-                        if (finde.GetType() == typeof(System.Windows.Controls.Button))
+                        if (element.GetType() == typeof(System.Windows.Controls.Button))
                         {
-                            (finde as System.Windows.Controls.Button).Visibility = Visibility.Collapsed;
+                            (element as System.Windows.Controls.Button).Visibility = Visibility.Collapsed;
                         }
-                        if (finde.GetType() == typeof(System.Windows.Controls.Label))
+                        if (element.GetType() == typeof(System.Windows.Controls.Label))
                         {
-                            (finde as System.Windows.Controls.Label).Visibility = Visibility.Collapsed;
+                            (element as System.Windows.Controls.Label).Visibility = Visibility.Collapsed;
                         }
                     }
                     else
                     {
-                        var finde = FindName(setting.Name);
-                        if (finde.GetType() == typeof(System.Windows.Controls.MenuItem))
+                        var element = FindName(setting.Name);
+                        if (element.GetType() == typeof(System.Windows.Controls.MenuItem))
                         {
-                            (finde as System.Windows.Controls.MenuItem).Visibility = Visibility.Visible;
+                            (element as System.Windows.Controls.MenuItem).Visibility = Visibility.Visible;
                         }
-                        if (finde.GetType() == typeof(System.Windows.Controls.Button))
+                        if (element.GetType() == typeof(System.Windows.Controls.Button))
                         {
-                            (finde as System.Windows.Controls.Button).Visibility = Visibility.Visible;
+                            (element as System.Windows.Controls.Button).Visibility = Visibility.Visible;
                         }
-                        if (finde.GetType() == typeof(System.Windows.Controls.Label))
+                        if (element.GetType() == typeof(System.Windows.Controls.Label))
                         {
-                            (finde as System.Windows.Controls.Label).Visibility = Visibility.Visible;
+                            (element as System.Windows.Controls.Label).Visibility = Visibility.Visible;
                         }
                     }
 
@@ -526,14 +526,14 @@ namespace DashEditor
                 try
                 {
                     // Led settings only move the ellipses and labels, through their margins.
-                    var finde = FindName(setting.Name);
-                    if (finde.GetType() == typeof(System.Windows.Shapes.Ellipse))
+                    var element = FindName(setting.Name);
+                    if (element.GetType() == typeof(System.Windows.Shapes.Ellipse))
                     {
-                        (finde as System.Windows.Shapes.Ellipse).Margin = new Thickness(setting.MarginLeft, setting.MarginTop, setting.MarginRight, setting.MarginBottom);
+                        (element as System.Windows.Shapes.Ellipse).Margin = new Thickness(setting.MarginLeft, setting.MarginTop, setting.MarginRight, setting.MarginBottom);
                     }
-                    if (finde.GetType() == typeof(System.Windows.Controls.Label))
+                    if (element.GetType() == typeof(System.Windows.Controls.Label))
                     {
-                        (finde as System.Windows.Controls.Label).Margin = new Thickness(setting.MarginLeft, setting.MarginTop, setting.MarginRight, setting.MarginBottom);
+                        (element as System.Windows.Controls.Label).Margin = new Thickness(setting.MarginLeft, setting.MarginTop, setting.MarginRight, setting.MarginBottom);
                     }
                 }
                 catch (Exception) { }
