@@ -2221,8 +2221,7 @@ namespace DashEditor
             // Containers not yet generated are skipped.
             if (lbScreens.SelectedItem != null)
             {
-                object myItem = lbScreens.SelectedItem;
-                ListBoxItem currentContainer = (ListBoxItem)lbScreens.ItemContainerGenerator.ContainerFromItem(myItem);
+                ListBoxItem currentContainer = (ListBoxItem)lbScreens.ItemContainerGenerator.ContainerFromItem(lbScreens.SelectedItem);
                 if (currentContainer != null)
                 {
                     currentContainer.Foreground = new SolidColorBrush(System.Windows.Media.Colors.Blue);
