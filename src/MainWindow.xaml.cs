@@ -570,14 +570,14 @@ namespace DashEditor
         #endregion Config's configuration changed event
 
         //set the document font from its friendly name
-        private void SetFont(string v)
+        private void SetFont(string friendlyName)
         {
 
             // Every font with this friendly name is applied. If names repeat, the last one is
             // kept.
             for (int i = 0; i < _document.tableFonts.Count(); i++)
             {
-                if (_document.tableFonts[i].sFriendlyName.Equals(v))
+                if (_document.tableFonts[i].sFriendlyName.Equals(friendlyName))
                 {
                     _document.SetFont(i);
                 }
