@@ -58,10 +58,10 @@ namespace DashEditor.Views
             ObjDisplayed.XapParent.PropertyChanged += XapParent_PropertyChanged;
             ObjDisplayed.XapData.PropertyChanged += XapData_PropertyChanged;
 
-            graphicObjectViewBox.Width = (double)ObjDisplayed.Width;
-            graphicObjectViewBox.Height = (double)ObjDisplayed.Height;
-            graphicObjectCanvas.Width = (double)ObjDisplayed.Width;
-            graphicObjectCanvas.Height = (double)ObjDisplayed.Height;
+            graphicObjectViewBox.Width = ObjDisplayed.Width;
+            graphicObjectViewBox.Height = ObjDisplayed.Height;
+            graphicObjectCanvas.Width = ObjDisplayed.Width;
+            graphicObjectCanvas.Height = ObjDisplayed.Height;
 
             // The 10x10 resize thumb sits in the bottom-right corner. Every size change below
             // repeats these two lines to keep it there.
@@ -445,7 +445,7 @@ namespace DashEditor.Views
                         // can run before the new width is applied.
                         if (Application.Current.Dispatcher.CheckAccess())
                         {
-                            this.Width = (double)(sender as GalvozaGraphicObject).Width;
+                            this.Width = (sender as GalvozaGraphicObject).Width;
                             CanvasBorder.Width = Width;
                             graphicObjectViewBox.Width = Width;
                             graphicObjectCanvas.Width = Width;
@@ -456,7 +456,7 @@ namespace DashEditor.Views
                         {
                             Application.Current.Dispatcher.BeginInvoke(DispatcherPriority.Background, (Action)(() =>
                             {
-                                this.Width = (double)(sender as GalvozaGraphicObject).Width;
+                                this.Width = (sender as GalvozaGraphicObject).Width;
                                 CanvasBorder.Width = Width;
                                 graphicObjectViewBox.Width = Width;
                                 graphicObjectCanvas.Width = Width;
@@ -488,7 +488,7 @@ namespace DashEditor.Views
 
                         if (Application.Current.Dispatcher.CheckAccess())
                         {
-                            this.Height = (double)(sender as GalvozaGraphicObject).Height;
+                            this.Height = (sender as GalvozaGraphicObject).Height;
                             CanvasBorder.Height = Height;
                             graphicObjectViewBox.Height = Height;
                             graphicObjectCanvas.Height = Height;
@@ -499,7 +499,7 @@ namespace DashEditor.Views
                         {
                             Application.Current.Dispatcher.BeginInvoke(DispatcherPriority.Background, (Action)(() =>
                             {
-                                this.Height = (double)(sender as GalvozaGraphicObject).Height;
+                                this.Height = (sender as GalvozaGraphicObject).Height;
                                 CanvasBorder.Height = Height;
                                 graphicObjectViewBox.Height = Height;
                                 graphicObjectCanvas.Height = Height;
@@ -1026,8 +1026,8 @@ namespace DashEditor.Views
 
                 if (_CanBeMoved)
                 {
-                    Canvas.SetLeft(this, (double)newPosX);
-                    Canvas.SetTop(this, (double)newPosY);
+                    Canvas.SetLeft(this, newPosX);
+                    Canvas.SetTop(this, newPosY);
                 }
 
                 // Listeners are notified on a worker thread here but on the UI thread in the
@@ -1070,8 +1070,8 @@ namespace DashEditor.Views
 
                     if (_CanBeMoved)
                     {
-                        Canvas.SetLeft(this, (double)newPosX);
-                        Canvas.SetTop(this, (double)newPosY);
+                        Canvas.SetLeft(this, newPosX);
+                        Canvas.SetTop(this, newPosY);
                     }
 
                     OnObjectTranslating((ushort)newPosX, (ushort)newPosY);
@@ -1105,7 +1105,7 @@ namespace DashEditor.Views
                     _ImageControl = new Image();
                     ControlLayout.Children.Add(_ImageControl);
                 }
-                _ImageControl.Source = (ImageSource)value;
+                _ImageControl.Source = value;
             }
         }
         public Canvas ParentCanvas

@@ -1117,7 +1117,7 @@ namespace DashEditor.Views.Windows
             int curX;
             int curY;
 
-            System.Drawing.Bitmap bitmap = new System.Drawing.Bitmap((int)bitmap_565.width, (int)bitmap_565.height);
+            System.Drawing.Bitmap bitmap = new System.Drawing.Bitmap(bitmap_565.width, bitmap_565.height);
 
             curX = 0;
             curY = 0;
