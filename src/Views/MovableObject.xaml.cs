@@ -115,7 +115,7 @@ namespace DashEditor.Views
             if (obj.GetType() == typeof(GalvozaGauge))
             {
                 ObjDisplayed = new DisplayGauge(_screenParam, obj);
-                (ObjDisplayed as DisplayGauge).OnDrawingObjectNeedsResize += DisplauGauge_OnDrawingObjectNeedsResize;
+                (ObjDisplayed as DisplayGauge).OnDrawingObjectNeedsResize += DisplayGauge_OnDrawingObjectNeedsResize;
                 (ObjDisplayed as DisplayGauge).OnGraphicPathNeedsUpdate += DisplayGauge_OnGraphicPathNeedsUpdate;
                 (ObjDisplayed as DisplayGauge).oldWidth = obj.Width;
                 (ObjDisplayed as DisplayGauge).oldHeight = obj.Height;
@@ -259,7 +259,7 @@ namespace DashEditor.Views
             graphicObjectCanvas.Children.Add(PathParam);
         }
 
-        private void DisplauGauge_OnDrawingObjectNeedsResize(double XadjustParam, double YadjustParam, bool UserResizedParam)
+        private void DisplayGauge_OnDrawingObjectNeedsResize(double XadjustParam, double YadjustParam, bool UserResizedParam)
         {
             ResizeControl(XadjustParam, YadjustParam, UserResizedParam);
         }
