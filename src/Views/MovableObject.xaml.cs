@@ -103,7 +103,7 @@ namespace DashEditor.Views
             if (obj.GetType() == typeof(GalvozaBarGraph))
             {
                 ObjDisplayed = new DisplayBarGraph(_screenParam, obj);
-                (ObjDisplayed as DisplayBarGraph).OnGraphicPathNeedsUpdate += DisplayBarGraph_OnGraphicPathNeedsUpdate1;
+                (ObjDisplayed as DisplayBarGraph).OnGraphicPathNeedsUpdate += DisplayBarGraph_OnGraphicPathNeedsUpdate;
             }
 
             if(obj.GetType() == typeof(GalvozaProgressBar))
@@ -264,7 +264,7 @@ namespace DashEditor.Views
             ResizeControl(XadjustParam, YadjustParam, UserResizedParam);
         }
 
-        private void DisplayBarGraph_OnGraphicPathNeedsUpdate1(Path PathParam)
+        private void DisplayBarGraph_OnGraphicPathNeedsUpdate(Path PathParam)
         {
             graphicObjectCanvas.Children.Add(PathParam);
         }
