@@ -15,7 +15,7 @@ namespace DashEditor.Views.Windows
     {
         private DashEditor.Model.Document _document;
         private string _fromParam;
-        int i;
+        int PBImportVal;
         MainWindow main;
         string PathV1 = "";
         string nameConfV1 = "";
@@ -254,10 +254,10 @@ namespace DashEditor.Views.Windows
         /// </summary>
         private void PBImportgrow()
         {
-            this.i = i + 10;
+            this.PBImportVal = PBImportVal + 10;
             // Invoking at Background priority on the UI thread lets the bar repaint between steps
             // of the long synchronous import.
-            PBImport.Dispatcher.Invoke(() => PBImport.Value = i, System.Windows.Threading.DispatcherPriority.Background);
+            PBImport.Dispatcher.Invoke(() => PBImport.Value = PBImportVal, System.Windows.Threading.DispatcherPriority.Background);
         }
     }
 }
