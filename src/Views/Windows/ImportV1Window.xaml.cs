@@ -135,22 +135,22 @@ namespace DashEditor.Views.Windows
                 Mouse.OverrideCursor = Cursors.Wait;
                 // The conversions run in this order: data, screen and CAN, LEDs, diagnostics. The
                 // editor is reloaded only after all four files are written under PathV2.
-                ImportV1 ic1v1 = new ImportV1(XML_NameV2, _document);
+                ImportV1 importV1 = new ImportV1(XML_NameV2, _document);
 
                 PBImportgrow();
-                ic1v1.LoadDataTableDE1(PathV1 + @"\Data\" + nameConfV1 + ".xml", PathV2 + @"\Data\" + XML_NameV2 + ".xml");
-
-                PBImportgrow();
-
-                ic1v1.LoadScreenAndCanConfigurationDE1(PathV1 + @"\" + nameConfV1 + ".xml", nameConfV1, XML_NameV2);
+                importV1.LoadDataTableDE1(PathV1 + @"\Data\" + nameConfV1 + ".xml", PathV2 + @"\Data\" + XML_NameV2 + ".xml");
 
                 PBImportgrow();
 
-                ic1v1.LoadLedTableDE1(PathV1 + @"\Leds\" + nameConfV1 + ".xml", PathV2 + @"\Leds\" + XML_NameV2 + ".xml");
+                importV1.LoadScreenAndCanConfigurationDE1(PathV1 + @"\" + nameConfV1 + ".xml", nameConfV1, XML_NameV2);
 
                 PBImportgrow();
 
-                ic1v1.LoadDiagTableDE1(PathV1 + @"\Diags\" + nameConfV1 + ".xml", PathV2 + @"\Diags\" + XML_NameV2 + ".xml");
+                importV1.LoadLedTableDE1(PathV1 + @"\Leds\" + nameConfV1 + ".xml", PathV2 + @"\Leds\" + XML_NameV2 + ".xml");
+
+                PBImportgrow();
+
+                importV1.LoadDiagTableDE1(PathV1 + @"\Diags\" + nameConfV1 + ".xml", PathV2 + @"\Diags\" + XML_NameV2 + ".xml");
 
                 PBImportgrow();
                 // The situation path has to point at the new configuration before
@@ -175,7 +175,7 @@ namespace DashEditor.Views.Windows
                 _document.LoadDataSourceItems();
 
                 // Conversion errors are reported only after the editor has been reloaded.
-                ic1v1.ErrorDisplay();
+                importV1.ErrorDisplay();
 
 
                 PBImportgrow();
