@@ -66,20 +66,20 @@ namespace DashEditor.Views.Windows
             {
                 if (Directory.Exists(PathV1))
                 {
-                    string newPath = GalvozaPath.PATH_CONFIGS+_document.Config._configName;
-                    string actualPath = PathV1+@"\"+ _document.Config._configName;
+                    string configPath = GalvozaPath.PATH_CONFIGS+_document.Config._configName;
+                    string archivePath = PathV1+@"\"+ _document.Config._configName;
                     // Directories are created before the files are copied, because File.Copy does
                     // not create missing target folders.
-                    foreach (string dirPath in Directory.GetDirectories(newPath, "*", SearchOption.AllDirectories))
+                    foreach (string dirPath in Directory.GetDirectories(configPath, "*", SearchOption.AllDirectories))
                     {
-                        // Replace swaps every occurrence of newPath inside the string, not only
+                        // Replace swaps every occurrence of configPath inside the string, not only
                         // the leading prefix.
-                        Directory.CreateDirectory(dirPath.Replace(newPath, actualPath));
+                        Directory.CreateDirectory(dirPath.Replace(configPath, archivePath));
                     }
 
-                    foreach (string newPath2 in Directory.GetFiles(newPath, "*.*", SearchOption.AllDirectories))
+                    foreach (string filePath in Directory.GetFiles(configPath, "*.*", SearchOption.AllDirectories))
                     {
-                        File.Copy(newPath2, newPath2.Replace(newPath, actualPath), true);
+                        File.Copy(filePath, filePath.Replace(configPath, archivePath), true);
                     }
                 }
                 Mouse.OverrideCursor = null;
