@@ -1136,9 +1136,9 @@ namespace DashEditor.Views.Windows
 
             // Replace acts on every ".dat" in the full path, including folder names, not only on
             // the extension.
-            string aa = fileParam.Replace(".dat", ".bmp");
+            string bmpPath = fileParam.Replace(".dat", ".bmp");
 
-            bitmap.Save(aa);
+            bitmap.Save(bmpPath);
         }
 
         /// <summary>
