@@ -252,12 +252,12 @@ namespace DashEditor.Views.Windows
                             string dataPath = chemin + "\\Data";
                             string dataOrigFile = "";
 
-                            DirectoryInfo info = new DirectoryInfo(dataPath);
+                            DirectoryInfo dataDir = new DirectoryInfo(dataPath);
 
                             // If several .xml files are in Data, the last one listed wins; if
                             // there is none, dataOrigFile stays empty and the Substring below
                             // throws.
-                            foreach (var file in info.GetFiles("*.xml"))
+                            foreach (var file in dataDir.GetFiles("*.xml"))
                                 dataOrigFile = file.FullName;
 
                             // Meant to take the file name without ".xml"; for example
@@ -315,11 +315,11 @@ namespace DashEditor.Views.Windows
                             PBProgressgrow();
 
                             // convertir les .dat en .bmp
-                            DirectoryInfo info1 = new DirectoryInfo(GalvozaPath.PATH_CONFIGS + newName + "\\Backgrounds");
+                            DirectoryInfo backgroundsDir = new DirectoryInfo(GalvozaPath.PATH_CONFIGS + newName + "\\Backgrounds");
 
                             // Files are converted and then deleted, so the imported folder keeps
                             // only .bmp images, the form the editor reads.
-                            foreach (var file in info1.GetFiles("*.dat", SearchOption.AllDirectories))
+                            foreach (var file in backgroundsDir.GetFiles("*.dat", SearchOption.AllDirectories))
                             {
                                 convert565ToBMP(file.FullName);
                                 File.Delete(file.FullName);
@@ -327,9 +327,9 @@ namespace DashEditor.Views.Windows
 
                             PBProgressgrow();
 
-                            DirectoryInfo info2 = new DirectoryInfo(GalvozaPath.PATH_CONFIGS + newName + "\\Logos");
+                            DirectoryInfo logosDir = new DirectoryInfo(GalvozaPath.PATH_CONFIGS + newName + "\\Logos");
 
-                            foreach (var file in info2.GetFiles("*.dat", SearchOption.AllDirectories))
+                            foreach (var file in logosDir.GetFiles("*.dat", SearchOption.AllDirectories))
                             {
                                 convert565ToBMP(file.FullName);
                                 File.Delete(file.FullName);
@@ -747,12 +747,12 @@ namespace DashEditor.Views.Windows
 
                 PBProgressgrow();
 
-                DirectoryInfo info = new DirectoryInfo(GalvozaPath.PATH_CONFIGS + configName + "\\Backgrounds");
+                DirectoryInfo backgroundsDir = new DirectoryInfo(GalvozaPath.PATH_CONFIGS + configName + "\\Backgrounds");
 
                 // The BitmapImage is decoded and then unused. The 565 .dat file gets a UInt16
                 // width and height, then width*height UInt16 pixels, which convert565ToBMP reads
                 // back on import.
-                foreach (var file in info.GetFiles("*.bmp", SearchOption.AllDirectories))
+                foreach (var file in backgroundsDir.GetFiles("*.bmp", SearchOption.AllDirectories))
                 {
                     BitmapImage bitmap = new BitmapImage();
                     bitmap.BeginInit();
@@ -779,9 +779,9 @@ namespace DashEditor.Views.Windows
 
                 PBProgressgrow();
 
-                DirectoryInfo info1 = new DirectoryInfo(GalvozaPath.PATH_CONFIGS + configName + "\\Masks");
+                DirectoryInfo masksDir = new DirectoryInfo(GalvozaPath.PATH_CONFIGS + configName + "\\Masks");
 
-                foreach (var file in info1.GetFiles("*.png", SearchOption.AllDirectories))
+                foreach (var file in masksDir.GetFiles("*.png", SearchOption.AllDirectories))
                 {
                     try
                     {
@@ -894,11 +894,11 @@ namespace DashEditor.Views.Windows
 
                 PBProgressgrow();
 
-                DirectoryInfo info2 = new DirectoryInfo(GalvozaPath.PATH_CONFIGS + configName + "\\Logos");
+                DirectoryInfo logosDir = new DirectoryInfo(GalvozaPath.PATH_CONFIGS + configName + "\\Logos");
 
                 // Every file in Logos goes through the bitmap converter; a file that
                 // System.Drawing cannot open throws and ends the whole export in the outer catch.
-                foreach (var file in info2.GetFiles("*.*", SearchOption.AllDirectories))
+                foreach (var file in logosDir.GetFiles("*.*", SearchOption.AllDirectories))
                 {
                     BitmapImage bitmap = new BitmapImage();
                     bitmap.BeginInit();
