@@ -252,20 +252,20 @@ namespace DashEditor.Views.Windows
         {
             DriveInfo[] listDrives = DriveInfo.GetDrives();
 
-            bool temp = false;
+            bool available = false;
             foreach (DriveInfo drive in listDrives)
             {
                 
                 if (this.comboBoxUsbDevices.SelectedItem != null && drive.DriveType == DriveType.Removable && drive.RootDirectory.Root.ToString() == this.comboBoxUsbDevices.SelectedItem.ToString().Split(new string[] { " mounted on " }, StringSplitOptions.None)[1])
                 {
-                    temp = true;
+                    available = true;
                     // The search root is the Acquis folder at the drive root, e.g. "E:\Acquis".
                     chemin = drive.RootDirectory.Root.ToString() + "Acquis";
                     break;
                 }
 
             }
-            return temp;
+            return available;
         }
 
         private void PBProgressgrow(int growFactor)
