@@ -42,7 +42,7 @@ namespace DashEditor
         public Document _document;
         public ScreenView _ScreenView = new ScreenView();
 
-        private GalvozaScreenThumbnail screenToDelete;
+        private GalvozaScreenThumbnail rightClickedScreen;
         private GalvozaScreenThumbnail currentScreen = null;
         //this variable will store the clicked element type (label, digit, barGraph, ProgressBar, gauge, logo, frame, mask, needle)
         //this variable is modified by the mouse left DOWN event registered on the GalvozaComponentControl
@@ -164,9 +164,6 @@ namespace DashEditor
                 // instead. This depends on a WPF internal field name.
                 if (Application.Current.MainWindow.WindowState == WindowState.Maximized)
                 {
-                    //access private variable "_actualLeft"
-                    FieldInfo _actualLeftField = typeof(Window).GetField("_actualLeft", BindingFlags.Instance | BindingFlags.NonPublic);
-
                     //place your window within the app main window screen
                     openConfigWindow.Left = MenuFile.PointToScreen(new System.Windows.Point(0, 0)).X;
 
@@ -488,36 +485,36 @@ namespace DashEditor
                     // name makes FindName return null, and the catch skips only that setting.
                     if (!setting.IsActive)
                     {
-                        var finde = FindName(setting.Name);
+                        var element = FindName(setting.Name);
                         // Exact type checks are used, so a subclass of MenuItem, Button or Label
                         // is not hidden or shown.
-                        if (finde.GetType() == typeof(System.Windows.Controls.MenuItem))
+                        if (element.GetType() == typeof(System.Windows.Controls.MenuItem))
                         {
-                            (finde as System.Windows.Controls.MenuItem).Visibility = Visibility.Collapsed;
+                            (element as System.Windows.Controls.MenuItem).Visibility = Visibility.Collapsed;
                         }
-                        if (finde.GetType() == typeof(System.Windows.Controls.Button))
+                        if (element.GetType() == typeof(System.Windows.Controls.Button))
                         {
-                            (finde as System.Windows.Controls.Button).Visibility = Visibility.Collapsed;
+                            (element as System.Windows.Controls.Button).Visibility = Visibility.Collapsed;
                         }
-                        if (finde.GetType() == typeof(System.Windows.Controls.Label))
+                        if (element.GetType() == typeof(System.Windows.Controls.Label))
                         {
-                            (finde as System.Windows.Controls.Label).Visibility = Visibility.Collapsed;
+                            (element as System.Windows.Controls.Label).Visibility = Visibility.Collapsed;
                         }
                     }
                     else
                     {
-                        var finde = FindName(setting.Name);
-                        if (finde.GetType() == typeof(System.Windows.Controls.MenuItem))
+                        var element = FindName(setting.Name);
+                        if (element.GetType() == typeof(System.Windows.Controls.MenuItem))
                         {
-                            (finde as System.Windows.Controls.MenuItem).Visibility = Visibility.Visible;
+                            (element as System.Windows.Controls.MenuItem).Visibility = Visibility.Visible;
                         }
-                        if (finde.GetType() == typeof(System.Windows.Controls.Button))
+                        if (element.GetType() == typeof(System.Windows.Controls.Button))
                         {
-                            (finde as System.Windows.Controls.Button).Visibility = Visibility.Visible;
+                            (element as System.Windows.Controls.Button).Visibility = Visibility.Visible;
                         }
-                        if (finde.GetType() == typeof(System.Windows.Controls.Label))
+                        if (element.GetType() == typeof(System.Windows.Controls.Label))
                         {
-                            (finde as System.Windows.Controls.Label).Visibility = Visibility.Visible;
+                            (element as System.Windows.Controls.Label).Visibility = Visibility.Visible;
                         }
                     }
 
@@ -529,14 +526,14 @@ namespace DashEditor
                 try
                 {
                     // Led settings only move the ellipses and labels, through their margins.
-                    var finde = FindName(setting.Name);
-                    if (finde.GetType() == typeof(System.Windows.Shapes.Ellipse))
+                    var element = FindName(setting.Name);
+                    if (element.GetType() == typeof(System.Windows.Shapes.Ellipse))
                     {
-                        (finde as System.Windows.Shapes.Ellipse).Margin = new Thickness(setting.MarginLeft, setting.MarginTop, setting.MarginRight, setting.MarginBottom);
+                        (element as System.Windows.Shapes.Ellipse).Margin = new Thickness(setting.MarginLeft, setting.MarginTop, setting.MarginRight, setting.MarginBottom);
                     }
-                    if (finde.GetType() == typeof(System.Windows.Controls.Label))
+                    if (element.GetType() == typeof(System.Windows.Controls.Label))
                     {
-                        (finde as System.Windows.Controls.Label).Margin = new Thickness(setting.MarginLeft, setting.MarginTop, setting.MarginRight, setting.MarginBottom);
+                        (element as System.Windows.Controls.Label).Margin = new Thickness(setting.MarginLeft, setting.MarginTop, setting.MarginRight, setting.MarginBottom);
                     }
                 }
                 catch (Exception) { }
@@ -573,14 +570,14 @@ namespace DashEditor
         #endregion Config's configuration changed event
 
         //set the document font from its friendly name
-        private void SetFont(string v)
+        private void SetFont(string friendlyName)
         {
 
             // Every font with this friendly name is applied. If names repeat, the last one is
             // kept.
             for (int i = 0; i < _document.tableFonts.Count(); i++)
             {
-                if (_document.tableFonts[i].sFriendlyName.Equals(v))
+                if (_document.tableFonts[i].sFriendlyName.Equals(friendlyName))
                 {
                     _document.SetFont(i);
                 }
@@ -1095,48 +1092,48 @@ namespace DashEditor
         }
 
 
-        private void M_Click(object sender, RoutedEventArgs e)
+        private void CopyScreen_Click(object sender, RoutedEventArgs e)
         {
             DuplicateScreen();
         }
 
         private void DuplicateScreen()
         {
-            if (screenToDelete == null || _document.Situation.ScreenList.Count >= 30 || _document.Situation.ScreenList.Any(x => x.Name == screenToDelete.Name + "_Copy"))
+            if (rightClickedScreen == null || _document.Situation.ScreenList.Count >= 30 || _document.Situation.ScreenList.Any(x => x.Name == rightClickedScreen.Name + "_Copy"))
                 return;
 
             // The copy is named after the source plus "_Copy". It shares the same BackgroundImage
             // reference, and its graphic objects are duplicated by the view.
-            GalvozaScreenThumbnail newScreen = new GalvozaScreenThumbnail(screenToDelete.Name + "_Copy");
+            GalvozaScreenThumbnail newScreen = new GalvozaScreenThumbnail(rightClickedScreen.Name + "_Copy");
 
-            newScreen.BackgroundImage = screenToDelete.BackgroundImage;
+            newScreen.BackgroundImage = rightClickedScreen.BackgroundImage;
 
             _document.Situation.ScreenList.Add(newScreen);
-            _ScreenView.DuplicateGraphicObjectsFromScreen(screenToDelete, newScreen);
+            _ScreenView.DuplicateGraphicObjectsFromScreen(rightClickedScreen, newScreen);
 
             UpdateMenuItemActivationAndCurrentScreen();
 
-            screenToDelete = null;
+            rightClickedScreen = null;
         }
 
-        private void M4_Click(object sender, RoutedEventArgs e)
+        private void AddNewScreen_Click(object sender, RoutedEventArgs e)
         {
             getNewScreenWindow(false, "NEW");
         }
 
-        private void M3_Click(object sender, RoutedEventArgs e)
+        private void DeleteScreen_Click(object sender, RoutedEventArgs e)
         {
-            if (screenToDelete == null)
+            if (rightClickedScreen == null)
                 return;
 
             // The screen is removed from the list before its objects are removed from the view,
             // then the refresh selects the first remaining screen.
-            _document.Situation.ScreenList.Remove(screenToDelete);
-            _document.ScreenView.RemoveGraphicObjectsOfDeletedScreen(screenToDelete);
+            _document.Situation.ScreenList.Remove(rightClickedScreen);
+            _document.ScreenView.RemoveGraphicObjectsOfDeletedScreen(rightClickedScreen);
 
             UpdateMenuItemActivationAndCurrentScreen();
 
-            screenToDelete = null;
+            rightClickedScreen = null;
         }
 
         private void NewScreenBtn_Click(object sender, RoutedEventArgs e)
@@ -1165,9 +1162,6 @@ namespace DashEditor
                 //if the mainWindow is maximized
                 if (Application.Current.MainWindow.WindowState == WindowState.Maximized)
                 {
-                    //access private variable "_actualLeft"
-                    FieldInfo _actualLeftField = typeof(Window).GetField("_actualLeft", BindingFlags.Instance | BindingFlags.NonPublic);
-
                     //place the window within the app main window screen
                     newScreenWin.Left = MenuScreen.PointToScreen(new System.Windows.Point(0, 0)).X;
 
@@ -2096,53 +2090,53 @@ namespace DashEditor
                 MenuItem CopieItem = new MenuItem();
                 CopieItem.Header = Application.Current.Resources["CopyText"].ToString();
 
-                MenuItem item1 = new MenuItem();
-                item1.Header = Application.Current.Resources["DeleteText"].ToString();
+                MenuItem deleteItem = new MenuItem();
+                deleteItem.Header = Application.Current.Resources["DeleteText"].ToString();
 
-                MenuItem item2 = new MenuItem();
-                item2.Header = Application.Current.Resources["AddNewText"].ToString();
+                MenuItem addNewItem = new MenuItem();
+                addNewItem.Header = Application.Current.Resources["AddNewText"].ToString();
 
-                MenuItem item3 = new MenuItem();
-                item3.Header = Application.Current.Resources["MoveUpText"].ToString();
+                MenuItem moveUpItem = new MenuItem();
+                moveUpItem.Header = Application.Current.Resources["MoveUpText"].ToString();
 
-                MenuItem item4 = new MenuItem();
-                item4.Header = Application.Current.Resources["MoveDownText"].ToString();
+                MenuItem moveDownItem = new MenuItem();
+                moveDownItem.Header = Application.Current.Resources["MoveDownText"].ToString();
 
                 contextMenu.Items.Add(CopieItem);
-                contextMenu.Items.Add(item1);
-                contextMenu.Items.Add(item2);
-                contextMenu.Items.Add(item3);
-                contextMenu.Items.Add(item4);
+                contextMenu.Items.Add(deleteItem);
+                contextMenu.Items.Add(addNewItem);
+                contextMenu.Items.Add(moveUpItem);
+                contextMenu.Items.Add(moveDownItem);
 
                 contextMenu.PlacementTarget = sender as Button;
                 contextMenu.IsOpen = true;
 
                 // The right-clicked screen is stored for the menu handlers. Copy and delete clear
                 // it afterwards. Move up and move down keep it.
-                screenToDelete = (GalvozaScreenThumbnail)((StackPanel)sender).DataContext;
+                rightClickedScreen = (GalvozaScreenThumbnail)((StackPanel)sender).DataContext;
 
-                CopieItem.Click += new RoutedEventHandler(M_Click);
-                item1.Click += new RoutedEventHandler(M3_Click);
-                item2.Click += new RoutedEventHandler(M4_Click);
-                item3.Click += new RoutedEventHandler(MUp_Click);
-                item4.Click += new RoutedEventHandler(MDown_Click);
+                CopieItem.Click += new RoutedEventHandler(CopyScreen_Click);
+                deleteItem.Click += new RoutedEventHandler(DeleteScreen_Click);
+                addNewItem.Click += new RoutedEventHandler(AddNewScreen_Click);
+                moveUpItem.Click += new RoutedEventHandler(MoveScreenUp_Click);
+                moveDownItem.Click += new RoutedEventHandler(MoveScreenDown_Click);
                 GalvozaLogger.Log("[MainWindow].tuile_PreviewMouseRightButtonDown() : ");
                 GalvozaLogger.Flush();
             }
             catch (Exception ex) { GalvozaLogger.Log("[MainWindow].tuile_PreviewMouseRightButtonDown() : " + ex.Message); GalvozaLogger.Flush(); }
         }
         
-        private void MDown_Click(object sender, RoutedEventArgs e)
+        private void MoveScreenDown_Click(object sender, RoutedEventArgs e)
         {
-            if (screenToDelete == null)
+            if (rightClickedScreen == null)
                 return;
 
-            int index = _document.Situation.ScreenList.IndexOf(screenToDelete);
+            int index = _document.Situation.ScreenList.IndexOf(rightClickedScreen);
             // The last screen cannot move down. Example: with 4 screens, index 3 returns here.
             if (index >= _document.Situation.ScreenList.Count - 1)
                 return;
 
-            GalvozaScreenThumbnail scrT = screenToDelete;
+            GalvozaScreenThumbnail scrT = rightClickedScreen;
             // Removing and then inserting at the next index swaps the screen with its neighbour.
             // Selection follows the moved screen.
             _document.Situation.ScreenList.RemoveAt(index);
@@ -2158,18 +2152,18 @@ namespace DashEditor
             _ScreenView.RefreshGraphicObjects(currentScreen);
         }
 
-        private void MUp_Click(object sender, RoutedEventArgs e)
+        private void MoveScreenUp_Click(object sender, RoutedEventArgs e)
         {
-            if (screenToDelete == null)
+            if (rightClickedScreen == null)
                 return;
 
-            int index = _document.Situation.ScreenList.IndexOf(screenToDelete);
+            int index = _document.Situation.ScreenList.IndexOf(rightClickedScreen);
             // The first screen cannot move up. A screen not found in the list (index -1) also
             // stops here.
             if (index <= 0)
                 return;
 
-            GalvozaScreenThumbnail scrT = screenToDelete;
+            GalvozaScreenThumbnail scrT = rightClickedScreen;
             _document.Situation.ScreenList.RemoveAt(index);
             _document.Situation.ScreenList.Insert(index - 1, scrT);
             lbScreens.SelectedIndex = index - 1;
@@ -2227,8 +2221,7 @@ namespace DashEditor
             // Containers not yet generated are skipped.
             if (lbScreens.SelectedItem != null)
             {
-                object myItem = lbScreens.SelectedItem;
-                ListBoxItem currentContainer = (ListBoxItem)lbScreens.ItemContainerGenerator.ContainerFromItem(myItem);
+                ListBoxItem currentContainer = (ListBoxItem)lbScreens.ItemContainerGenerator.ContainerFromItem(lbScreens.SelectedItem);
                 if (currentContainer != null)
                 {
                     currentContainer.Foreground = new SolidColorBrush(System.Windows.Media.Colors.Blue);
@@ -2275,8 +2268,6 @@ namespace DashEditor
 
             if (Application.Current.MainWindow.WindowState == WindowState.Maximized)
             {
-                //access private variable "_actualLeft"
-                FieldInfo _actualLeftField = typeof(Window).GetField("_actualLeft", BindingFlags.Instance | BindingFlags.NonPublic);
                 double virtualWidth = SystemParameters.VirtualScreenWidth;
                 //keep the window inside the virtual screen
                 if (MenuUSB.PointToScreen(new Point(0, 0)).X > virtualWidth - 300) GalvozaUsbWindow.Left = virtualWidth - 300;
@@ -2309,9 +2300,6 @@ namespace DashEditor
 
             if (Application.Current.MainWindow.WindowState == WindowState.Maximized)
             {
-                //access private variable "_actualLeft"
-                FieldInfo _actualLeftField = typeof(Window).GetField("_actualLeft", BindingFlags.Instance | BindingFlags.NonPublic);
-
                 //place the window within the app main window screen
                 GalvozaExportToCsvWindow.Left = MenuUSB.PointToScreen(new Point(0, 0)).X;
 

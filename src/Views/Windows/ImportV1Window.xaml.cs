@@ -15,7 +15,7 @@ namespace DashEditor.Views.Windows
     {
         private DashEditor.Model.Document _document;
         private string _fromParam;
-        int i;
+        int PBImportVal;
         MainWindow main;
         string PathV1 = "";
         string nameConfV1 = "";
@@ -66,20 +66,20 @@ namespace DashEditor.Views.Windows
             {
                 if (Directory.Exists(PathV1))
                 {
-                    string newPath = GalvozaPath.PATH_CONFIGS+_document.Config._configName;
-                    string actualPath = PathV1+@"\"+ _document.Config._configName;
+                    string configPath = GalvozaPath.PATH_CONFIGS+_document.Config._configName;
+                    string archivePath = PathV1+@"\"+ _document.Config._configName;
                     // Directories are created before the files are copied, because File.Copy does
                     // not create missing target folders.
-                    foreach (string dirPath in Directory.GetDirectories(newPath, "*", SearchOption.AllDirectories))
+                    foreach (string dirPath in Directory.GetDirectories(configPath, "*", SearchOption.AllDirectories))
                     {
-                        // Replace swaps every occurrence of newPath inside the string, not only
+                        // Replace swaps every occurrence of configPath inside the string, not only
                         // the leading prefix.
-                        Directory.CreateDirectory(dirPath.Replace(newPath, actualPath));
+                        Directory.CreateDirectory(dirPath.Replace(configPath, archivePath));
                     }
 
-                    foreach (string newPath2 in Directory.GetFiles(newPath, "*.*", SearchOption.AllDirectories))
+                    foreach (string filePath in Directory.GetFiles(configPath, "*.*", SearchOption.AllDirectories))
                     {
-                        File.Copy(newPath2, newPath2.Replace(newPath, actualPath), true);
+                        File.Copy(filePath, filePath.Replace(configPath, archivePath), true);
                     }
                 }
                 Mouse.OverrideCursor = null;
@@ -135,22 +135,22 @@ namespace DashEditor.Views.Windows
                 Mouse.OverrideCursor = Cursors.Wait;
                 // The conversions run in this order: data, screen and CAN, LEDs, diagnostics. The
                 // editor is reloaded only after all four files are written under PathV2.
-                ImportV1 ic1v1 = new ImportV1(XML_NameV2, _document);
+                ImportV1 importV1 = new ImportV1(XML_NameV2, _document);
 
                 PBImportgrow();
-                ic1v1.LoadDataTableDE1(PathV1 + @"\Data\" + nameConfV1 + ".xml", PathV2 + @"\Data\" + XML_NameV2 + ".xml");
-
-                PBImportgrow();
-
-                ic1v1.LoadScreenAndCanConfigurationDE1(PathV1 + @"\" + nameConfV1 + ".xml", nameConfV1, XML_NameV2);
+                importV1.LoadDataTableDE1(PathV1 + @"\Data\" + nameConfV1 + ".xml", PathV2 + @"\Data\" + XML_NameV2 + ".xml");
 
                 PBImportgrow();
 
-                ic1v1.LoadLedTableDE1(PathV1 + @"\Leds\" + nameConfV1 + ".xml", PathV2 + @"\Leds\" + XML_NameV2 + ".xml");
+                importV1.LoadScreenAndCanConfigurationDE1(PathV1 + @"\" + nameConfV1 + ".xml", nameConfV1, XML_NameV2);
 
                 PBImportgrow();
 
-                ic1v1.LoadDiagTableDE1(PathV1 + @"\Diags\" + nameConfV1 + ".xml", PathV2 + @"\Diags\" + XML_NameV2 + ".xml");
+                importV1.LoadLedTableDE1(PathV1 + @"\Leds\" + nameConfV1 + ".xml", PathV2 + @"\Leds\" + XML_NameV2 + ".xml");
+
+                PBImportgrow();
+
+                importV1.LoadDiagTableDE1(PathV1 + @"\Diags\" + nameConfV1 + ".xml", PathV2 + @"\Diags\" + XML_NameV2 + ".xml");
 
                 PBImportgrow();
                 // The situation path has to point at the new configuration before
@@ -175,7 +175,7 @@ namespace DashEditor.Views.Windows
                 _document.LoadDataSourceItems();
 
                 // Conversion errors are reported only after the editor has been reloaded.
-                ic1v1.ErrorDisplay();
+                importV1.ErrorDisplay();
 
 
                 PBImportgrow();
@@ -254,10 +254,10 @@ namespace DashEditor.Views.Windows
         /// </summary>
         private void PBImportgrow()
         {
-            this.i = i + 10;
+            this.PBImportVal = PBImportVal + 10;
             // Invoking at Background priority on the UI thread lets the bar repaint between steps
             // of the long synchronous import.
-            PBImport.Dispatcher.Invoke(() => PBImport.Value = i, System.Windows.Threading.DispatcherPriority.Background);
+            PBImport.Dispatcher.Invoke(() => PBImport.Value = PBImportVal, System.Windows.Threading.DispatcherPriority.Background);
         }
     }
 }
