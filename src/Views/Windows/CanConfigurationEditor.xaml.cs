@@ -45,9 +45,9 @@ namespace DashEditor.Views.Windows
         private int maxValuesBinding = 5;
         private int maxTXFrames = 50;
         private int maxRequests = 50;
-        private GalvozaTxTable CopiedTX;
+        private GalvozaTxTable SelectedTX;
         private int rowIndex = -1;
-        private GalvozaTxFrame CopiedTXFrame;
+        private GalvozaTxFrame SelectedTXFrame;
         /// <summary>
         /// Constructeur de l'éditeur CAN
         /// </summary>
@@ -1357,7 +1357,7 @@ namespace DashEditor.Views.Windows
                     return;
 
                 // The row under the pointer is taken on each right-click, so Delete removes that row.
-                CopiedTX = DgTXTable.Items[rowIndex] as GalvozaTxTable;
+                SelectedTX = DgTXTable.Items[rowIndex] as GalvozaTxTable;
 
                 // A new handler is attached to a new menu each time, so one click removes one row.
                 item.Click += SupprimerLigne;
@@ -1406,17 +1406,17 @@ namespace DashEditor.Views.Windows
 
         private void SupprimerLigne(object sender, RoutedEventArgs e)
         {
-            if (CopiedTX == null)
+            if (SelectedTX == null)
                 return;
 
-            if (_document.Config.CanConfiguration.CanConfig.ListeTxTable.Contains(CopiedTX))
+            if (_document.Config.CanConfiguration.CanConfig.ListeTxTable.Contains(SelectedTX))
             {
-                _document.Config.CanConfiguration.CanConfig.ListeTxTable.Remove(CopiedTX);
+                _document.Config.CanConfiguration.CanConfig.ListeTxTable.Remove(SelectedTX);
 
             }
 
             // Reset so the next right-click picks a new row.
-            CopiedTX = null;
+            SelectedTX = null;
         }
 
         private void DgTXFrames_PreviewMouseRightButtonDown(object sender, MouseButtonEventArgs e)
@@ -1436,7 +1436,7 @@ namespace DashEditor.Views.Windows
                     return;
 
                 // Same rule as the TX table: the frame under the pointer is taken on each right-click.
-                CopiedTXFrame = DgTXFrames.Items[rowIndex] as GalvozaTxFrame;
+                SelectedTXFrame = DgTXFrames.Items[rowIndex] as GalvozaTxFrame;
 
                 item.Click += SupprimerLigneTXFrame;
 
@@ -1449,13 +1449,13 @@ namespace DashEditor.Views.Windows
 
         private void SupprimerLigneTXFrame(object sender, RoutedEventArgs e)
         {
-            if (CopiedTXFrame == null)
+            if (SelectedTXFrame == null)
                 return;
 
-            if (_document.Config.CanConfiguration.CanConfig.ListeTxFrames.Contains(CopiedTXFrame))
+            if (_document.Config.CanConfiguration.CanConfig.ListeTxFrames.Contains(SelectedTXFrame))
             {
-                int removedIndex = _document.Config.CanConfiguration.CanConfig.ListeTxFrames.IndexOf(CopiedTXFrame);
-                _document.Config.CanConfiguration.CanConfig.ListeTxFrames.Remove(CopiedTXFrame);
+                int removedIndex = _document.Config.CanConfiguration.CanConfig.ListeTxFrames.IndexOf(SelectedTXFrame);
+                _document.Config.CanConfiguration.CanConfig.ListeTxFrames.Remove(SelectedTXFrame);
 
                 // IDTx is a frame position, so table rows pointing past the removed frame move
                 // down one and keep their frame.
@@ -1477,7 +1477,7 @@ namespace DashEditor.Views.Windows
                 cbIdTx.Add((ushort)ListeIDTx.IndexOf(item), item);
             }
 
-            CopiedTXFrame = null;
+            SelectedTXFrame = null;
         }
     }
 }
