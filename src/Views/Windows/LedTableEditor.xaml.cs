@@ -75,8 +75,8 @@ namespace DashEditor.Views.Windows
         int rowIndex = -1;
 
         GalvozaLedVals led;
-        GalvozaLedVals CopiedLed;
-        GalvozaLedActivationParam CopiedLedActivation;
+        GalvozaLedVals SelectedLed;
+        GalvozaLedActivationParam SelectedLedActivation;
         #region ctor des classes
         /// <summary>
         /// Constructeur generique
@@ -825,7 +825,7 @@ namespace DashEditor.Views.Windows
                     return;
 
                 // The row under the pointer is taken on every right-click, so Delete acts on it.
-                CopiedLed = DgLedTable.Items[rowIndex] as GalvozaLedVals;
+                SelectedLed = DgLedTable.Items[rowIndex] as GalvozaLedVals;
 
                 mi.Click += new RoutedEventHandler(SupprimerLigne);
             }
@@ -872,21 +872,21 @@ namespace DashEditor.Views.Windows
         {
             // The first maxLeds rows cannot be deleted, so a delete is refused on them and while 17
             // or fewer rows (the new-item placeholder included) remain.
-            if (DgLedTable.Items.Count <= maxLeds + 1 || (CopiedLed != null && (_sender as MainWindow)._document.Config.ListeLedTable.ListeLedTable.IndexOf(CopiedLed) < maxLeds))
+            if (DgLedTable.Items.Count <= maxLeds + 1 || (SelectedLed != null && (_sender as MainWindow)._document.Config.ListeLedTable.ListeLedTable.IndexOf(SelectedLed) < maxLeds))
             {
                 MessageBox.Show("You can't delete the first sixteen LEDs");
-                CopiedLed = null;
+                SelectedLed = null;
                 return;
             }
-            if (CopiedLed == null)
+            if (SelectedLed == null)
                 return;
-            if ((_sender as MainWindow)._document.Config.ListeLedTable.ListeLedTable.Contains(CopiedLed))
-                (_sender as MainWindow)._document.Config.ListeLedTable.ListeLedTable.Remove(CopiedLed);
+            if ((_sender as MainWindow)._document.Config.ListeLedTable.ListeLedTable.Contains(SelectedLed))
+                (_sender as MainWindow)._document.Config.ListeLedTable.ListeLedTable.Remove(SelectedLed);
 
             DgLedTable.CommitEdit(DataGridEditingUnit.Row, true);
             DgLedTable.BeginEdit();
             // The deleted row is released.
-            CopiedLed = null;
+            SelectedLed = null;
         }
 
         private void DgLedActivationTable_PreviewMouseRightButtonDown(object sender, MouseButtonEventArgs e)
@@ -904,7 +904,7 @@ namespace DashEditor.Views.Windows
                 if (this.rowIndex < 0)
                     return;
 
-                CopiedLedActivation = DgLedActivationTable.Items[rowIndex] as GalvozaLedActivationParam;
+                SelectedLedActivation = DgLedActivationTable.Items[rowIndex] as GalvozaLedActivationParam;
 
                 mi.Click += new RoutedEventHandler(SupprimerLigneLedParam);
             }
@@ -916,14 +916,14 @@ namespace DashEditor.Views.Windows
 
         private void SupprimerLigneLedParam(object sender, RoutedEventArgs e)
         {
-            if (CopiedLedActivation == null)
+            if (SelectedLedActivation == null)
                 return;
-            if ((_sender as MainWindow)._document.Config.ListeLedTable.ListeLedActivationTable.Contains(CopiedLedActivation))
-                (_sender as MainWindow)._document.Config.ListeLedTable.ListeLedActivationTable.Remove(CopiedLedActivation);
+            if ((_sender as MainWindow)._document.Config.ListeLedTable.ListeLedActivationTable.Contains(SelectedLedActivation))
+                (_sender as MainWindow)._document.Config.ListeLedTable.ListeLedActivationTable.Remove(SelectedLedActivation);
 
             DgLedActivationTable.CommitEdit(DataGridEditingUnit.Row, true);
             DgLedActivationTable.BeginEdit();
-            CopiedLedActivation = null;
+            SelectedLedActivation = null;
 
             // The combo entries are rebuilt because deleting a row shifts every later name to a
             // smaller key.
