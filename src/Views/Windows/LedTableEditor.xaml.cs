@@ -367,7 +367,7 @@ namespace DashEditor.Views.Windows
         /// </summary>
         /// <param name="sender"></param>
         /// <param name="e"></param>
-        private void btn1_Click(object sender, RoutedEventArgs e)
+        private void btnSave_Click(object sender, RoutedEventArgs e)
         {
             (_sender as MainWindow)._document.Config.ListeLedTable.SerializeLedTable(GalvozaPath.PATH_CONFIGS_LEDS);
         }
