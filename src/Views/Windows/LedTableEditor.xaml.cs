@@ -858,7 +858,7 @@ namespace DashEditor.Views.Windows
             // reported as not found.
             if (dgParam.ItemContainerGenerator.Status != System.Windows.Controls.Primitives.GeneratorStatus.ContainersGenerated)
                 return null;
-            return dgParam.ItemContainerGenerator.ContainerFromIndex(index) as DataGridRow; ;
+            return dgParam.ItemContainerGenerator.ContainerFromIndex(index) as DataGridRow;
         }
 
         private bool GetMouseTargetRow(Visual theTarget, GetPosition position)
