@@ -1557,9 +1557,9 @@ namespace DashEditor.Views.Windows
             try
             {
                 var contextmenu = new ContextMenu();
-                var semicolon = new MenuItem();
-                semicolon.Header = Application.Current.Resources["CopyText"].ToString();
-                contextmenu.Items.Add(semicolon);
+                var copy = new MenuItem();
+                copy.Header = Application.Current.Resources["CopyText"].ToString();
+                contextmenu.Items.Add(copy);
                 contextmenu.PlacementTarget = (sender as Button);
                 var delete = new MenuItem();
                 delete.Header = Application.Current.Resources["DeleteText"].ToString();
