@@ -1310,8 +1310,8 @@ namespace DashEditor.Views.Windows
                         // A No answer restores the key of the entry shown in the selection box.
                         // isCancelled is set first, so the SelectionChanged raised by this
                         // reassignment returns early and does not reopen the conflict prompt.
-                        int type0 = (int)((dynamic)(e.Source as ComboBox).SelectionBoxItem).Key;
-                        (e.Source as ComboBox).SelectedIndex = type0;
+                        int shownKey = (int)((dynamic)(e.Source as ComboBox).SelectionBoxItem).Key;
+                        (e.Source as ComboBox).SelectedIndex = shownKey;
                         e.AddedItems[0] = e.RemovedItems[0];
                         e.Handled = true;
                         return;
