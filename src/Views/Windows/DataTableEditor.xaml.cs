@@ -1511,7 +1511,7 @@ namespace DashEditor.Views.Windows
                 if (new List<string>() { "BG", "AL", "WL", "N", "WH", "AH", "Fault" }.Contains(DgDataTable.CurrentCell.Column.Header.ToString()))
                 {
                     DgDataTable.CommitEdit(System.Windows.Controls.DataGridEditingUnit.Row, true);
-                    XapColor xColor = new XapColor(((GalvozaDataVals)DgDataTable.CurrentItem), (GalvozaLedVals)null, this, DgDataTable.CurrentCell.Column.Header.ToString());
+                    XapColor xColor = new XapColor((GalvozaDataVals)DgDataTable.CurrentItem, null, this, DgDataTable.CurrentCell.Column.Header.ToString());
                     xColor.ShowDialog();
                 }
                 // Edit mode is resumed on every cell change, so selecting a cell starts editing it
