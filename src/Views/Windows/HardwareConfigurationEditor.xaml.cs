@@ -166,7 +166,7 @@ namespace DashEditor.Views.Windows
                 cbDayNightSrc.DisplayMemberPath = "Value";
                 cbDayNightSrc.SelectedValuePath = "Key";
                 if(_document.Config.HardwareConfiguration.HardConfig != null)
-                    cbDayNightSrc.SelectedIndex = (int)_document.Config.HardwareConfiguration.HardConfig.DayNightSource;
+                    cbDayNightSrc.SelectedIndex = _document.Config.HardwareConfiguration.HardConfig.DayNightSource;
             }
             else
             {
@@ -175,7 +175,7 @@ namespace DashEditor.Views.Windows
                 cbDayNightSrc.DisplayMemberPath = "Value";
                 cbDayNightSrc.SelectedValuePath = "Key";
                 if (_document.Config.HardwareConfiguration.HardConfig != null)
-                    cbDayNightSrc.SelectedIndex = (int)_document.Config.HardwareConfiguration.HardConfig.DayNightSource;
+                    cbDayNightSrc.SelectedIndex = _document.Config.HardwareConfiguration.HardConfig.DayNightSource;
             }
             // The dimming pair is shown only for mode index 2. Otherwise the constructor's Hidden
             // state stays.
@@ -206,7 +206,7 @@ namespace DashEditor.Views.Windows
                 cbDayNightSrc.DisplayMemberPath = "Value";
                 cbDayNightSrc.SelectedValuePath = "Key";
                 if (_document.Config.HardwareConfiguration.HardConfig!=null)
-                    cbDayNightSrc.SelectedIndex = (int)_document.Config.HardwareConfiguration.HardConfig.DayNightSource;
+                    cbDayNightSrc.SelectedIndex = _document.Config.HardwareConfiguration.HardConfig.DayNightSource;
             }
             else
             {
@@ -215,7 +215,7 @@ namespace DashEditor.Views.Windows
                 cbDayNightSrc.DisplayMemberPath = "Value";
                 cbDayNightSrc.SelectedValuePath = "Key";
                 if (_document.Config.HardwareConfiguration.HardConfig != null)
-                    cbDayNightSrc.SelectedIndex = (int)_document.Config.HardwareConfiguration.HardConfig.DayNightSource;
+                    cbDayNightSrc.SelectedIndex = _document.Config.HardwareConfiguration.HardConfig.DayNightSource;
             }
 
             // Unlike Loaded, this handler also hides the dimming controls again when the mode
