@@ -396,7 +396,7 @@ namespace DashEditor.Views.Windows
                         if (System.Windows.Input.Keyboard.IsKeyDown(System.Windows.Input.Key.LeftShift) || System.Windows.Input.Keyboard.IsKeyDown(System.Windows.Input.Key.RightShift))
                         {
                             if (e.Key != Key.Decimal &&
-                                 ((int)e.Key < (int)Key.NumPad0 || (int)e.Key > (int)Key.NumPad9) &&
+                                 (e.Key < Key.NumPad0 || e.Key > Key.NumPad9) &&
                                  (e.Key != Key.Delete && e.Key != Key.Back &&
                                   e.Key != Key.Left && e.Key != Key.Right))
                             {
@@ -409,8 +409,8 @@ namespace DashEditor.Views.Windows
                             // Caps Lock alone gives top-row digits, so D0–D9, the period and the
                             // Shift keys themselves are accepted alongside the keypad.
                             if (e.Key != Key.OemPeriod && e.Key != Key.LeftShift && e.Key != Key.RightShift && e.Key != Key.Delete && e.Key != Key.Back &&
-                                 e.Key != Key.Decimal && ((int)e.Key < (int)Key.D0 || (int)e.Key > (int)Key.D9) &&
-                                 ((int)e.Key < (int)Key.NumPad0 || (int)e.Key > (int)Key.NumPad9) &&
+                                 e.Key != Key.Decimal && (e.Key < Key.D0 || e.Key > Key.D9) &&
+                                 (e.Key < Key.NumPad0 || e.Key > Key.NumPad9) &&
                                  (e.Key != Key.Left && e.Key != Key.Right))
                             {
                                 e.Handled = true;
@@ -429,8 +429,8 @@ namespace DashEditor.Views.Windows
                                 return;
                             }
                             if (e.Key != Key.OemPeriod && e.Key != Key.LeftShift && e.Key != Key.RightShift && e.Key != Key.Delete && e.Key != Key.Back &&
-                               e.Key != Key.Decimal && ((int)e.Key < (int)Key.D0 || (int)e.Key > (int)Key.D9) &&
-                               ((int)e.Key < (int)Key.NumPad0 || (int)e.Key > (int)Key.NumPad9) &&
+                               e.Key != Key.Decimal && (e.Key < Key.D0 || e.Key > Key.D9) &&
+                               (e.Key < Key.NumPad0 || e.Key > Key.NumPad9) &&
                                (e.Key != Key.Left && e.Key != Key.Right))
                             {
                                 e.Handled = true;
@@ -442,7 +442,7 @@ namespace DashEditor.Views.Windows
                             // No modifier: top-row keys would give letters or symbols, so only
                             // keypad digits, Decimal and editing or arrow keys pass.
                             if (e.Key != Key.Decimal &&
-                                 ((int)e.Key < (int)Key.NumPad0 || (int)e.Key > (int)Key.NumPad9) &&
+                                 (e.Key < Key.NumPad0 || e.Key > Key.NumPad9) &&
                                  (e.Key != Key.Delete && e.Key != Key.Back &&
                                   e.Key != Key.Left && e.Key != Key.Right))
                             {
@@ -462,8 +462,8 @@ namespace DashEditor.Views.Windows
                     if (CAPSLOCK_STATE)
                     {
                         if (e.Key != Key.OemPeriod && e.Key != Key.LeftShift && e.Key != Key.RightShift && e.Key != Key.Delete && e.Key != Key.Back &&
-                                 e.Key != Key.Decimal && ((int)e.Key < (int)Key.D0 || (int)e.Key > (int)Key.D9) &&
-                                 ((int)e.Key < (int)Key.NumPad0 || (int)e.Key > (int)Key.NumPad9) &&
+                                 e.Key != Key.Decimal && (e.Key < Key.D0 || e.Key > Key.D9) &&
+                                 (e.Key < Key.NumPad0 || e.Key > Key.NumPad9) &&
                                  (e.Key != Key.Left && e.Key != Key.Right))
                         {
                             e.Handled = true;
@@ -472,8 +472,8 @@ namespace DashEditor.Views.Windows
                     else
                     {
                         if (e.Key != Key.OemPeriod && e.Key != Key.LeftShift && e.Key != Key.RightShift && e.Key != Key.Delete && e.Key != Key.Back &&
-                                 e.Key != Key.Decimal && ((int)e.Key < (int)Key.D0 || (int)e.Key > (int)Key.D9) &&
-                                 ((int)e.Key < (int)Key.NumPad0 || (int)e.Key > (int)Key.NumPad9) &&
+                                 e.Key != Key.Decimal && (e.Key < Key.D0 || e.Key > Key.D9) &&
+                                 (e.Key < Key.NumPad0 || e.Key > Key.NumPad9) &&
                                  (e.Key != Key.Left && e.Key != Key.Right))
                         {
                             e.Handled = true;
@@ -504,7 +504,7 @@ namespace DashEditor.Views.Windows
                         {
                             // Shift with Caps Lock on AZERTY: only keypad digits and editing or
                             // arrow keys pass.
-                            if (((int)e.Key < (int)Key.NumPad0 || (int)e.Key > (int)Key.NumPad9) &&
+                            if ((e.Key < Key.NumPad0 || e.Key > Key.NumPad9) &&
                                  (e.Key != Key.Delete && e.Key != Key.Back &&
                                   e.Key != Key.Left && e.Key != Key.Right))
                             {
@@ -516,7 +516,7 @@ namespace DashEditor.Views.Windows
                         else
                         {
                             if (e.Key != Key.OemPeriod && e.Key != Key.LeftShift && e.Key != Key.RightShift && e.Key != Key.Delete && e.Key != Key.Back &&
-                                ((int)e.Key < (int)Key.D0 || (int)e.Key > (int)Key.D9) && ((int)e.Key < (int)Key.NumPad0 || (int)e.Key > (int)Key.NumPad9) &&
+                                (e.Key < Key.D0 || e.Key > Key.D9) && (e.Key < Key.NumPad0 || e.Key > Key.NumPad9) &&
                                  (e.Key != Key.Left && e.Key != Key.Right))
                             {
                                 e.Handled = true;
@@ -534,7 +534,7 @@ namespace DashEditor.Views.Windows
                                 return;
                             }
                             if (e.Key != Key.OemPeriod && e.Key != Key.LeftShift && e.Key != Key.RightShift && e.Key != Key.Delete && e.Key != Key.Back &&
-                                ((int)e.Key < (int)Key.D0 || (int)e.Key > (int)Key.D9) && ((int)e.Key < (int)Key.NumPad0 || (int)e.Key > (int)Key.NumPad9) &&
+                                (e.Key < Key.D0 || e.Key > Key.D9) && (e.Key < Key.NumPad0 || e.Key > Key.NumPad9) &&
                                  (e.Key != Key.Left && e.Key != Key.Right))
                             {
                                 e.Handled = true;
@@ -546,7 +546,7 @@ namespace DashEditor.Views.Windows
                         {
                             // No modifier on AZERTY: only keypad digits and editing or arrow keys
                             // pass.
-                            if (((int)e.Key < (int)Key.NumPad0 || (int)e.Key > (int)Key.NumPad9) &&
+                            if ((e.Key < Key.NumPad0 || e.Key > Key.NumPad9) &&
                                  (e.Key != Key.Delete && e.Key != Key.Back &&
                                   e.Key != Key.Left && e.Key != Key.Right))
                             {
@@ -565,8 +565,8 @@ namespace DashEditor.Views.Windows
                     if (CAPSLOCK_STATE)
                     {
                         if (e.Key != Key.OemPeriod && e.Key != Key.LeftShift && e.Key != Key.RightShift && e.Key != Key.Delete && e.Key != Key.Back &&
-                                 ((int)e.Key < (int)Key.D0 || (int)e.Key > (int)Key.D9) &&
-                                 ((int)e.Key < (int)Key.NumPad0 || (int)e.Key > (int)Key.NumPad9) &&
+                                 (e.Key < Key.D0 || e.Key > Key.D9) &&
+                                 (e.Key < Key.NumPad0 || e.Key > Key.NumPad9) &&
                                  (e.Key != Key.Left && e.Key != Key.Right))
                         {
                             e.Handled = true;
@@ -576,8 +576,8 @@ namespace DashEditor.Views.Windows
                     else
                     {
                         if (e.Key != Key.OemPeriod && e.Key != Key.LeftShift && e.Key != Key.RightShift && e.Key != Key.Delete && e.Key != Key.Back &&
-                                 ((int)e.Key < (int)Key.D0 || (int)e.Key > (int)Key.D9) &&
-                                 ((int)e.Key < (int)Key.NumPad0 || (int)e.Key > (int)Key.NumPad9) &&
+                                 (e.Key < Key.D0 || e.Key > Key.D9) &&
+                                 (e.Key < Key.NumPad0 || e.Key > Key.NumPad9) &&
                                  (e.Key != Key.Left && e.Key != Key.Right))
                         {
                             e.Handled = true;
