@@ -144,25 +144,25 @@ namespace DashEditor.Views.Windows
 
                 // Keys 0 to 7 are stored positions; the Hz text is only the display, and the steps
                 // are not linear (key 3 is 5 Hz, key 6 is 50 Hz).
-                cbCanFreqAcquiVals.Add((ushort)0, "OFF");
-                cbCanFreqAcquiVals.Add((ushort)1, "1 Hz");
-                cbCanFreqAcquiVals.Add((ushort)2, "2 Hz");
-                cbCanFreqAcquiVals.Add((ushort)3, "5 Hz");
-                cbCanFreqAcquiVals.Add((ushort)4, "10 Hz");
-                cbCanFreqAcquiVals.Add((ushort)5, "20 Hz");
-                cbCanFreqAcquiVals.Add((ushort)6, "50 Hz");
-                cbCanFreqAcquiVals.Add((ushort)7, "100 Hz");
+                cbCanFreqAcquiVals.Add(0, "OFF");
+                cbCanFreqAcquiVals.Add(1, "1 Hz");
+                cbCanFreqAcquiVals.Add(2, "2 Hz");
+                cbCanFreqAcquiVals.Add(3, "5 Hz");
+                cbCanFreqAcquiVals.Add(4, "10 Hz");
+                cbCanFreqAcquiVals.Add(5, "20 Hz");
+                cbCanFreqAcquiVals.Add(6, "50 Hz");
+                cbCanFreqAcquiVals.Add(7, "100 Hz");
 
                 // A CAN classic data field holds 0 to 8 bytes, so the Length choices stop at 8.
-                cbLengthVals.Add((ushort)0, "0");
-                cbLengthVals.Add((ushort)1, "1");
-                cbLengthVals.Add((ushort)2, "2");
-                cbLengthVals.Add((ushort)3, "3");
-                cbLengthVals.Add((ushort)4, "4");
-                cbLengthVals.Add((ushort)5, "5");
-                cbLengthVals.Add((ushort)6, "6");
-                cbLengthVals.Add((ushort)7, "7");
-                cbLengthVals.Add((ushort)8, "8");
+                cbLengthVals.Add(0, "0");
+                cbLengthVals.Add(1, "1");
+                cbLengthVals.Add(2, "2");
+                cbLengthVals.Add(3, "3");
+                cbLengthVals.Add(4, "4");
+                cbLengthVals.Add(5, "5");
+                cbLengthVals.Add(6, "6");
+                cbLengthVals.Add(7, "7");
+                cbLengthVals.Add(8, "8");
 
                 cbSource.Add((ushort)eCan_TableTxSource.Actual, "Actual");
                 cbSource.Add((ushort)eCan_TableTxSource.Min, "Min");
