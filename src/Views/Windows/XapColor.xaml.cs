@@ -160,8 +160,8 @@ namespace DashEditor.Views.Windows
 					cpDiagColor.SelectedColor = System.Windows.Media.Color.FromArgb(byteBg[3], byteBg[2], byteBg[1], byteBg[0]);
 					break;
 				case "TC":
-					byte[] byteAl = BitConverter.GetBytes(_diagVals.TextColor);
-					cpDiagColor.SelectedColor = System.Windows.Media.Color.FromArgb(byteAl[3], byteAl[2], byteAl[1], byteAl[0]);
+					byte[] byteTc = BitConverter.GetBytes(_diagVals.TextColor);
+					cpDiagColor.SelectedColor = System.Windows.Media.Color.FromArgb(byteTc[3], byteTc[2], byteTc[1], byteTc[0]);
 					break;
 			}
 		}
@@ -220,8 +220,8 @@ namespace DashEditor.Views.Windows
 					cpDiagColor.SelectedColor = System.Windows.Media.Color.FromArgb(byteBg[3], byteBg[2], byteBg[1], byteBg[0]);
 					break;
 				case "TC":
-					byte[] byteAl = BitConverter.GetBytes(_alertMsgVals.TextColor);
-					cpDiagColor.SelectedColor = System.Windows.Media.Color.FromArgb(byteAl[3], byteAl[2], byteAl[1], byteAl[0]);
+					byte[] byteTc = BitConverter.GetBytes(_alertMsgVals.TextColor);
+					cpDiagColor.SelectedColor = System.Windows.Media.Color.FromArgb(byteTc[3], byteTc[2], byteTc[1], byteTc[0]);
 					break;
 			}
 		}
