@@ -1310,8 +1310,8 @@ namespace DashEditor.Views.Windows
                         // A No answer restores the key of the entry shown in the selection box.
                         // isCancelled is set first, so the SelectionChanged raised by this
                         // reassignment returns early and does not reopen the conflict prompt.
-                        int type0 = (int)((dynamic)(e.Source as ComboBox).SelectionBoxItem).Key;
-                        (e.Source as ComboBox).SelectedIndex = type0;
+                        int shownKey = (int)((dynamic)(e.Source as ComboBox).SelectionBoxItem).Key;
+                        (e.Source as ComboBox).SelectedIndex = shownKey;
                         e.AddedItems[0] = e.RemovedItems[0];
                         e.Handled = true;
                         return;
@@ -1511,7 +1511,7 @@ namespace DashEditor.Views.Windows
                 if (new List<string>() { "BG", "AL", "WL", "N", "WH", "AH", "Fault" }.Contains(DgDataTable.CurrentCell.Column.Header.ToString()))
                 {
                     DgDataTable.CommitEdit(System.Windows.Controls.DataGridEditingUnit.Row, true);
-                    XapColor xColor = new XapColor(((GalvozaDataVals)DgDataTable.CurrentItem), (GalvozaLedVals)null, this, DgDataTable.CurrentCell.Column.Header.ToString());
+                    XapColor xColor = new XapColor((GalvozaDataVals)DgDataTable.CurrentItem, null, this, DgDataTable.CurrentCell.Column.Header.ToString());
                     xColor.ShowDialog();
                 }
                 // Edit mode is resumed on every cell change, so selecting a cell starts editing it
@@ -1557,9 +1557,9 @@ namespace DashEditor.Views.Windows
             try
             {
                 var contextmenu = new ContextMenu();
-                var semicolon = new MenuItem();
-                semicolon.Header = Application.Current.Resources["CopyText"].ToString();
-                contextmenu.Items.Add(semicolon);
+                var copy = new MenuItem();
+                copy.Header = Application.Current.Resources["CopyText"].ToString();
+                contextmenu.Items.Add(copy);
                 contextmenu.PlacementTarget = (sender as Button);
                 var delete = new MenuItem();
                 delete.Header = Application.Current.Resources["DeleteText"].ToString();
