@@ -264,14 +264,14 @@ namespace DashEditor.Views.Windows
             // Row headers show the zero-based row index.
             e.Row.Header = e.Row.GetIndex().ToString();
 
-            System.ComponentModel.IEditableCollectionView newItemPlaceholder = DgRxFrames.Items;
+            System.ComponentModel.IEditableCollectionView items = DgRxFrames.Items;
             // Count includes the new-item placeholder row, so maxRXFrames + 1 means the limit is
             // reached while a row is being added; the pending row is committed and adding is
             // turned off. For maxRXFrames 32 this triggers at Count 33.
-            if (DgRxFrames.Items.Count == maxRXFrames + 1 && newItemPlaceholder.IsAddingNew)
+            if (DgRxFrames.Items.Count == maxRXFrames + 1 && items.IsAddingNew)
             {
 
-                newItemPlaceholder.CommitNew();
+                items.CommitNew();
                 DgRxFrames.CanUserAddRows = false;
             }
 
@@ -326,13 +326,13 @@ namespace DashEditor.Views.Windows
 
             e.Row.Header = e.Row.GetIndex().ToString();
 
-            System.ComponentModel.IEditableCollectionView newItemPlaceholder = DgTXFrames.Items;
+            System.ComponentModel.IEditableCollectionView items = DgTXFrames.Items;
             // Same cap as the RX grid: Count includes the placeholder, so the limit is hit at
             // maxTXFrames + 1 (51).
-            if (DgTXFrames.Items.Count == maxTXFrames + 1 && newItemPlaceholder.IsAddingNew)
+            if (DgTXFrames.Items.Count == maxTXFrames + 1 && items.IsAddingNew)
             {
 
-                newItemPlaceholder.CommitNew();
+                items.CommitNew();
                 DgTXFrames.CanUserAddRows = false;
             }
 
@@ -355,12 +355,12 @@ namespace DashEditor.Views.Windows
 
             e.Row.Header = e.Row.GetIndex().ToString();
 
-            System.ComponentModel.IEditableCollectionView newItemPlaceholder = DgRequests.Items;
+            System.ComponentModel.IEditableCollectionView items = DgRequests.Items;
             // Cap at maxRequests, counting the placeholder row as one extra.
-            if (DgRequests.Items.Count == maxRequests + 1 && newItemPlaceholder.IsAddingNew)
+            if (DgRequests.Items.Count == maxRequests + 1 && items.IsAddingNew)
             {
 
-                newItemPlaceholder.CommitNew();
+                items.CommitNew();
                 DgRequests.CanUserAddRows = false;
             }
 
