@@ -97,7 +97,7 @@ namespace DashEditor.Views.Windows
                     cbSrcValueVals.Add((ushort)ListeData.IndexOf(item), item);
                     // cbDataAck carries the same positions as cbSrcValueVals but with uint keys,
                     // so it must be filled in the same loop to keep both lists aligned.
-                    cbDataAck.Add((uint)(ushort)ListeData.IndexOf(item), item);
+                    cbDataAck.Add((ushort)ListeData.IndexOf(item), item);
 
                 }
 
