@@ -139,7 +139,7 @@ namespace DashEditor.Views.Windows
                 // Binding the whole track lets the name and lap time fields edit the stored object
                 // directly; only the bound fields follow the selection, not the GPS boxes.
                 this.DataContext = _doc.Config.ListeCircuits.CircuitConfig[cbListTracks.SelectedIndex];
-                MajCheckBoxes();
+                EnableTrackFields();
                 _doc.Config.ListeCircuits.CurrentCircuit = cbListTracks.SelectedIndex;
             }
 
@@ -149,7 +149,7 @@ namespace DashEditor.Views.Windows
         /// Enables and darkens the name and start line fields when a track is selected; it does not
         /// fill the boxes or touch the split checkboxes, which stay disabled until New is pressed.
         /// </summary>
-        private void MajCheckBoxes()
+        private void EnableTrackFields()
         {
             try
             {
@@ -424,7 +424,7 @@ namespace DashEditor.Views.Windows
                         // agree here because nothing between showing the dialog and this line
                         // changes either.
                         _doc.Config.ListeCircuits.CircuitConfig.RemoveAt(cbListTracks.SelectedIndex);
-                        MajCheckBoxes();
+                        EnableTrackFields();
                         refreshComboTracks();
                         refreshCircuitTextBoxes();
                     }
