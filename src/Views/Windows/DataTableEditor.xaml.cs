@@ -1563,18 +1563,18 @@ namespace DashEditor.Views.Windows
                 contextmenu.PlacementTarget = (sender as Button);
                 var delete = new MenuItem();
                 delete.Header = Application.Current.Resources["DeleteText"].ToString();
-                var sibling = new MenuItem();
-                sibling.Header = Application.Current.Resources["CreateNewText"].ToString();
+                var paste = new MenuItem();
+                paste.Header = Application.Current.Resources["CreateNewText"].ToString();
                 if (CopiedData == null)
                 {
-                    sibling.IsEnabled = false;
+                    paste.IsEnabled = false;
                 }
                 else
                 {
-                    sibling.IsEnabled = true;
+                    paste.IsEnabled = true;
                 }
                 contextmenu.Items.Add(delete);
-                contextmenu.Items.Add(sibling);
+                contextmenu.Items.Add(paste);
                 contextmenu.IsOpen = true;
                 rowIndex = GetCurrentRowIndex(e.GetPosition);
                 if (rowIndex < 0)
@@ -1590,7 +1590,7 @@ namespace DashEditor.Views.Windows
                 // The handlers are attached after the menu opens. A new menu is built on each
                 // right-click, so handlers do not pile up on one item.
                 delete.Click += SupprimerLigne;
-                sibling.Click += CollerNouveau;
+                paste.Click += CollerNouveau;
             }
             catch (Exception ex)
             {
