@@ -88,16 +88,16 @@ namespace DashEditor.Views.Windows
                     TextBox rtcmIndex = new TextBox();
                     rtcmIndex.IsEnabled = false;
                     rtcmIndex.Width = 50;
-                    int rtcmIndexes = 0;
+                    int nextRtcmIndex = 0;
                     if ((_sender as MainWindow)._document.Config.ListeRTCMDataTable.ListeRTCMDataTable != null)
                     {
                         // The next RTCM key is the highest key plus one, so gaps left by removed
                         // tables are never reused.
                         if ((_sender as MainWindow)._document.Config.ListeRTCMDataTable.ListeRTCMDataTable.Count == 0)
-                            rtcmIndexes = 0;
+                            nextRtcmIndex = 0;
                         else
-                            rtcmIndexes = (_sender as MainWindow)._document.Config.ListeRTCMDataTable.ListeRTCMDataTable.Max(x => x.Key) + 1;
-                        rtcmIndex.Text = rtcmIndexes.ToString();
+                            nextRtcmIndex = (_sender as MainWindow)._document.Config.ListeRTCMDataTable.ListeRTCMDataTable.Max(x => x.Key) + 1;
+                        rtcmIndex.Text = nextRtcmIndex.ToString();
                     }
                     else
                     {
