@@ -545,10 +545,9 @@ namespace DashEditor.Views.Windows
                     GalvozaDataVals selectedDatas = DgDataTable.Items[rowIndex] as GalvozaDataVals;
                     if (selectedDatas == null)
                         return;
-                    DragDropEffects dragdropeffects = DragDropEffects.Move;
                     // DoDragDrop blocks until the drop ends, so Drop runs while rowIndex still
                     // holds the source row.
-                    if (DragDrop.DoDragDrop(DgDataTable, selectedDatas, dragdropeffects)
+                    if (DragDrop.DoDragDrop(DgDataTable, selectedDatas, DragDropEffects.Move)
                                         != DragDropEffects.None)
                     {
                         DgDataTable.SelectedItem = selectedDatas;
@@ -1670,11 +1669,10 @@ namespace DashEditor.Views.Windows
                 {
                     if (rowIndex < 0)
                         return;
-                    object obj = DgDataTable.SelectedItem;
                     // Enter is swallowed when the selected cell's text box is empty, so an empty
                     // value is not committed by moving to the next row. A cell that is not a text
                     // box throws, and focus moves to column 2 of the current row.
-                    if ((DgDataTable.SelectedCells[0].Column.GetCellContent(obj) as TextBox).Text.Equals(""))
+                    if ((DgDataTable.SelectedCells[0].Column.GetCellContent(DgDataTable.SelectedItem) as TextBox).Text.Equals(""))
                         e.Handled = true;
                 }
                 catch (Exception ex)
