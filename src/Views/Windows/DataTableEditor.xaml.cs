@@ -358,7 +358,7 @@ namespace DashEditor.Views.Windows
                 {
                     // A repeated key in MxItems.xml throws here, and the outer catch then skips
                     // the CollectionChanged subscription below.
-                    cbMxValues.Add((uint)keyVal.Key, keyVal.Value);
+                    cbMxValues.Add(keyVal.Key, keyVal.Value);
                 }
 
                 (_sender as MainWindow)._document.Config.ListeDataTable.ListeDataTable.CollectionChanged += ListeDataTable_CollectionChanged;
@@ -1337,7 +1337,7 @@ namespace DashEditor.Views.Windows
                     // two rows with the same name would both keep it.
                     if ((_sender as MainWindow)._document.Config.ListeDataTable.ListeDataTable.Any(x => x.PriorA == (e.Source as ComboBox).SelectedIndex))
                     {
-                        DependencyObject cur = VisualTreeHelper.GetParent(((DataGridCell)(e.Source as ComboBox).Parent));
+                        DependencyObject cur = VisualTreeHelper.GetParent((DataGridCell)(e.Source as ComboBox).Parent);
                         // This raises the guard while other rows' PriorA values are being reset,
                         // so any combo changes they trigger are ignored.
                         isCancelled = true;
