@@ -220,13 +220,13 @@ namespace DashEditor.Views.Windows
 
                 #region initialisation du ComboType
                 // The same four types as the grid's Type column, keys 0..3.
-                Dictionary<int, string> MyType = new Dictionary<int, string>();
-                MyType.Add(0, eLedType.ALERT.ToString());
-                MyType.Add(1, eLedType.DIAG.ToString());
-                MyType.Add(2, eLedType.TRIGGER.ToString());
-                MyType.Add(3, eLedType.MSG.ToString());
+                Dictionary<int, string> ledTypes = new Dictionary<int, string>();
+                ledTypes.Add(0, eLedType.ALERT.ToString());
+                ledTypes.Add(1, eLedType.DIAG.ToString());
+                ledTypes.Add(2, eLedType.TRIGGER.ToString());
+                ledTypes.Add(3, eLedType.MSG.ToString());
 
-                cbTypeLedDetail.ItemsSource = MyType;
+                cbTypeLedDetail.ItemsSource = ledTypes;
                 cbTypeLedDetail.DisplayMemberPath = "Value";
                 cbTypeLedDetail.SelectedValuePath = "Key";
                 // SelectedIndex is used as the key because keys 0..3 match the item positions.
