@@ -88,16 +88,16 @@ namespace DashEditor.Views.Windows
                     TextBox rtcmIndex = new TextBox();
                     rtcmIndex.IsEnabled = false;
                     rtcmIndex.Width = 50;
-                    int rtcmIndexes = 0;
+                    int nextRtcmIndex = 0;
                     if ((_sender as MainWindow)._document.Config.ListeRTCMDataTable.ListeRTCMDataTable != null)
                     {
                         // The next RTCM key is the highest key plus one, so gaps left by removed
                         // tables are never reused.
                         if ((_sender as MainWindow)._document.Config.ListeRTCMDataTable.ListeRTCMDataTable.Count == 0)
-                            rtcmIndexes = 0;
+                            nextRtcmIndex = 0;
                         else
-                            rtcmIndexes = (_sender as MainWindow)._document.Config.ListeRTCMDataTable.ListeRTCMDataTable.Max(x => x.Key) + 1;
-                        rtcmIndex.Text = rtcmIndexes.ToString();
+                            nextRtcmIndex = (_sender as MainWindow)._document.Config.ListeRTCMDataTable.ListeRTCMDataTable.Max(x => x.Key) + 1;
+                        rtcmIndex.Text = nextRtcmIndex.ToString();
                     }
                     else
                     {
@@ -358,7 +358,7 @@ namespace DashEditor.Views.Windows
                 {
                     // A repeated key in MxItems.xml throws here, and the outer catch then skips
                     // the CollectionChanged subscription below.
-                    cbMxValues.Add((uint)keyVal.Key, keyVal.Value);
+                    cbMxValues.Add(keyVal.Key, keyVal.Value);
                 }
 
                 (_sender as MainWindow)._document.Config.ListeDataTable.ListeDataTable.CollectionChanged += ListeDataTable_CollectionChanged;
@@ -545,10 +545,9 @@ namespace DashEditor.Views.Windows
                     GalvozaDataVals selectedDatas = DgDataTable.Items[rowIndex] as GalvozaDataVals;
                     if (selectedDatas == null)
                         return;
-                    DragDropEffects dragdropeffects = DragDropEffects.Move;
                     // DoDragDrop blocks until the drop ends, so Drop runs while rowIndex still
                     // holds the source row.
-                    if (DragDrop.DoDragDrop(DgDataTable, selectedDatas, dragdropeffects)
+                    if (DragDrop.DoDragDrop(DgDataTable, selectedDatas, DragDropEffects.Move)
                                         != DragDropEffects.None)
                     {
                         DgDataTable.SelectedItem = selectedDatas;
@@ -1338,7 +1337,7 @@ namespace DashEditor.Views.Windows
                     // two rows with the same name would both keep it.
                     if ((_sender as MainWindow)._document.Config.ListeDataTable.ListeDataTable.Any(x => x.PriorA == (e.Source as ComboBox).SelectedIndex))
                     {
-                        DependencyObject cur = VisualTreeHelper.GetParent(((DataGridCell)(e.Source as ComboBox).Parent));
+                        DependencyObject cur = VisualTreeHelper.GetParent((DataGridCell)(e.Source as ComboBox).Parent);
                         // This raises the guard while other rows' PriorA values are being reset,
                         // so any combo changes they trigger are ignored.
                         isCancelled = true;
@@ -1563,18 +1562,18 @@ namespace DashEditor.Views.Windows
                 contextmenu.PlacementTarget = (sender as Button);
                 var delete = new MenuItem();
                 delete.Header = Application.Current.Resources["DeleteText"].ToString();
-                var sibling = new MenuItem();
-                sibling.Header = Application.Current.Resources["CreateNewText"].ToString();
+                var paste = new MenuItem();
+                paste.Header = Application.Current.Resources["CreateNewText"].ToString();
                 if (CopiedData == null)
                 {
-                    sibling.IsEnabled = false;
+                    paste.IsEnabled = false;
                 }
                 else
                 {
-                    sibling.IsEnabled = true;
+                    paste.IsEnabled = true;
                 }
                 contextmenu.Items.Add(delete);
-                contextmenu.Items.Add(sibling);
+                contextmenu.Items.Add(paste);
                 contextmenu.IsOpen = true;
                 rowIndex = GetCurrentRowIndex(e.GetPosition);
                 if (rowIndex < 0)
@@ -1590,7 +1589,7 @@ namespace DashEditor.Views.Windows
                 // The handlers are attached after the menu opens. A new menu is built on each
                 // right-click, so handlers do not pile up on one item.
                 delete.Click += SupprimerLigne;
-                sibling.Click += CollerNouveau;
+                paste.Click += CollerNouveau;
             }
             catch (Exception ex)
             {
@@ -1670,11 +1669,10 @@ namespace DashEditor.Views.Windows
                 {
                     if (rowIndex < 0)
                         return;
-                    object obj = DgDataTable.SelectedItem;
                     // Enter is swallowed when the selected cell's text box is empty, so an empty
                     // value is not committed by moving to the next row. A cell that is not a text
                     // box throws, and focus moves to column 2 of the current row.
-                    if ((DgDataTable.SelectedCells[0].Column.GetCellContent(obj) as TextBox).Text.Equals(""))
+                    if ((DgDataTable.SelectedCells[0].Column.GetCellContent(DgDataTable.SelectedItem) as TextBox).Text.Equals(""))
                         e.Handled = true;
                 }
                 catch (Exception ex)
