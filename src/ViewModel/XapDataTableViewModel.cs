@@ -179,7 +179,7 @@ namespace DashEditor.ViewModel
                         writer.Write(Convert.ToByte(item.Sign));
                         writer.Write(Convert.ToByte(item.IntPart));
                         writer.Write(Convert.ToByte(item.FloatPart));
-                        writer.Write(Convert.ToUInt16((item.ExtColor)));
+                        writer.Write(Convert.ToUInt16(item.ExtColor));
                         writer.Write(item.AL);
                         writer.Write(item.WL);
                         writer.Write(item.N);
@@ -248,7 +248,7 @@ namespace DashEditor.ViewModel
                         {
                             // Any lookup failure writes code 0, which keeps the record length
                             // intact so the export can continue.
-                            writer.Write((Convert.ToUInt16(0)));
+                            writer.Write(Convert.ToUInt16(0));
                         }
                         writer.Write(Convert.ToUInt16(item.Mx0));
                         writer.Write(Convert.ToUInt16(item.Mx1));
