@@ -198,7 +198,7 @@ namespace DashEditor.ViewModel
             //Add all the new backages that are not present in the default
             for (int j = i; j < c.ListeBindValues.Count; j++)
             {
-                CanConfig.ListeBindValues.Add(new GalvozaBindValue(c.ListeBindValues[j].BindId, (ushort)0));
+                CanConfig.ListeBindValues.Add(new GalvozaBindValue(c.ListeBindValues[j].BindId, 0));
             }
 
 
