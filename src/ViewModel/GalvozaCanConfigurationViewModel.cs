@@ -149,7 +149,7 @@ namespace DashEditor.ViewModel
         private void CheckForNewBindIds()
         {
             StreamReader r;
-            CanConfiguration c;
+            CanConfiguration defaultConfig;
 
             //Save the binary NEWCAN.xml file into the configs folder in order to serialize it
             //using the same process as anothe configuration file
@@ -169,7 +169,7 @@ namespace DashEditor.ViewModel
             XmlSerializer serializer = new XmlSerializer(typeof(CanConfiguration));
 
             //Convert the xml file into a c# structure
-            c = (CanConfiguration)serializer.Deserialize(r);
+            defaultConfig = (CanConfiguration)serializer.Deserialize(r);
 
             //Close the file
             r.Close();
@@ -182,11 +182,11 @@ namespace DashEditor.ViewModel
             int i = 0;
             // An exception from indexing past the loaded list stops the loop, leaving i at the
             // first missing index.
-            for (; i < c.ListeBindValues.Count; i++)
+            for (; i < defaultConfig.ListeBindValues.Count; i++)
             {
                 try
                 {
-                    CanConfig.ListeBindValues[i].BindId = c.ListeBindValues[i].BindId;
+                    CanConfig.ListeBindValues[i].BindId = defaultConfig.ListeBindValues[i].BindId;
                 }
                 catch (Exception)
                 {
@@ -196,19 +196,19 @@ namespace DashEditor.ViewModel
                 }
             }
             //Add all the new backages that are not present in the default
-            for (int j = i; j < c.ListeBindValues.Count; j++)
+            for (int j = i; j < defaultConfig.ListeBindValues.Count; j++)
             {
-                CanConfig.ListeBindValues.Add(new GalvozaBindValue(c.ListeBindValues[j].BindId, 0));
+                CanConfig.ListeBindValues.Add(new GalvozaBindValue(defaultConfig.ListeBindValues[j].BindId, 0));
             }
 
 
             //Check if the configurations contains the new actions
             i = 0;
-            for (; i < c.ListeActions.Count; i++)
+            for (; i < defaultConfig.ListeActions.Count; i++)
             {
                 try
                 {
-                    CanConfig.ListeActions[i].Name = c.ListeActions[i].Name;
+                    CanConfig.ListeActions[i].Name = defaultConfig.ListeActions[i].Name;
                 }
                 catch (Exception)
                 {
@@ -218,10 +218,10 @@ namespace DashEditor.ViewModel
                 }
             }
             //Add all the new backages that are not present in the default
-            for (int j = i; j < c.ListeActions.Count; j++)
+            for (int j = i; j < defaultConfig.ListeActions.Count; j++)
             {
                 // Appended actions keep the default channel.
-                CanConfig.ListeActions.Add(new GalvozaAction(c.ListeActions[j].Name, c.ListeActions[j].Channel));
+                CanConfig.ListeActions.Add(new GalvozaAction(defaultConfig.ListeActions[j].Name, defaultConfig.ListeActions[j].Channel));
             }
         }
 
