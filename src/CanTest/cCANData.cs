@@ -27,11 +27,11 @@ namespace CanTest
 
         public event PropertyChangedEventHandler PropertyChanged;
 
-        public cCANData(string N, cTrameCAN T, byte type, byte P, float g, float o, bool signed, bool bigendian, DataType dt)
+        public cCANData(string N, cTrameCAN T, byte size, byte P, float g, float o, bool signed, bool bigendian, DataType dt)
         {
             name = N;
             Trame = T;
-            taille = type;
+            taille = size;
             pos = P;
             gain = g;
             offset = o;

@@ -127,12 +127,12 @@ namespace CanTest
         }
 
 
-        public cCANDataConfig(string N, cTrameCAN T, byte type, byte P, float g, float o, bool signed, bool bigendian, byte transp)
-            :base(N,T,type,P, g,o,signed,bigendian,cCANData.DataType.Type_Float)
+        public cCANDataConfig(string N, cTrameCAN T, byte size, byte P, float g, float o, bool signed, bool bigendian, byte transp)
+            :base(N,T,size,P, g,o,signed,bigendian,cCANData.DataType.Type_Float)
         {
             name = N;
             Trame = T;
-            taille=type;
+            taille=size;
             pos = P;
             gain = g;
             offset = o;
