@@ -52,7 +52,7 @@ namespace DashEditor.ViewModel
 			sw.Close();
 		}
 
-		public void LoadMinMaxBinFile()
+		public void SaveMinMaxBinFile()
 		{
 			MemoryStream ms = new MemoryStream();
 			BinaryWriter writer = new BinaryWriter(ms);
