@@ -289,17 +289,17 @@ namespace DashEditor
                     // The container for an item can be null when it has not been generated yet,
                     // for example when it is scrolled out of view. UpdateLayout forces generation
                     // before the second try.
-                    ListBoxItem sw = lbScreens.ItemContainerGenerator.ContainerFromIndex(index) as ListBoxItem;
-                    if (sw == null)
+                    ListBoxItem container = lbScreens.ItemContainerGenerator.ContainerFromIndex(index) as ListBoxItem;
+                    if (container == null)
                     {
                         lbScreens.UpdateLayout();
-                        sw = lbScreens.ItemContainerGenerator.ContainerFromIndex(index) as ListBoxItem;
+                        container = lbScreens.ItemContainerGenerator.ContainerFromIndex(index) as ListBoxItem;
                     }
 
                     // The thumbnail image is painted as the background of the first StackPanel in
                     // the item's template, the tile declared in the XAML.
-                    StackPanel st = sw == null ? null : this.FindFirstElementInVisualTree<StackPanel>(sw);
-                    if (st != null) st.Background = new ImageBrush(image);
+                    StackPanel tile = container == null ? null : this.FindFirstElementInVisualTree<StackPanel>(container);
+                    if (tile != null) tile.Background = new ImageBrush(image);
                     break;
                 }
                 index++;
