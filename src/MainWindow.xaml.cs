@@ -2136,11 +2136,11 @@ namespace DashEditor
             if (index >= _document.Situation.ScreenList.Count - 1)
                 return;
 
-            GalvozaScreenThumbnail scrT = rightClickedScreen;
+            GalvozaScreenThumbnail movedScreen = rightClickedScreen;
             // Removing and then inserting at the next index swaps the screen with its neighbour.
             // Selection follows the moved screen.
             _document.Situation.ScreenList.RemoveAt(index);
-            _document.Situation.ScreenList.Insert(index + 1, scrT);
+            _document.Situation.ScreenList.Insert(index + 1, movedScreen);
             lbScreens.SelectedIndex = index + 1;
 
             foreach (GalvozaScreenThumbnail screen in _document.Situation.ScreenList)
@@ -2148,7 +2148,7 @@ namespace DashEditor
                 _ScreenView.RefreshGraphicObjects(screen);
             }
             //the moved screen, selected above, is the current screen shown
-            currentScreen = scrT;
+            currentScreen = movedScreen;
             _ScreenView.RefreshGraphicObjects(currentScreen);
         }
 
@@ -2163,9 +2163,9 @@ namespace DashEditor
             if (index <= 0)
                 return;
 
-            GalvozaScreenThumbnail scrT = rightClickedScreen;
+            GalvozaScreenThumbnail movedScreen = rightClickedScreen;
             _document.Situation.ScreenList.RemoveAt(index);
-            _document.Situation.ScreenList.Insert(index - 1, scrT);
+            _document.Situation.ScreenList.Insert(index - 1, movedScreen);
             lbScreens.SelectedIndex = index - 1;
 
             foreach (GalvozaScreenThumbnail screen in _document.Situation.ScreenList)
@@ -2173,7 +2173,7 @@ namespace DashEditor
                 _ScreenView.RefreshGraphicObjects(screen);
             }
             //the moved screen, selected above, is the current screen shown
-            currentScreen = scrT;
+            currentScreen = movedScreen;
             _ScreenView.RefreshGraphicObjects(currentScreen);
         }
         #endregion Screen Tiles
