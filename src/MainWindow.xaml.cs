@@ -1311,8 +1311,8 @@ namespace DashEditor
 
         private void AboutBtn_Click(object sender, RoutedEventArgs e)
         {
-            HelpWindow abouttWindow = new HelpWindow("Dash Editor   " + FileVersionInfo.GetVersionInfo(System.Reflection.Assembly.GetExecutingAssembly().Location).FileVersion);
-            abouttWindow.Show();
+            HelpWindow aboutWindow = new HelpWindow("Dash Editor   " + FileVersionInfo.GetVersionInfo(System.Reflection.Assembly.GetExecutingAssembly().Location).FileVersion);
+            aboutWindow.Show();
         }
 
         private void OtherBtn_Click(object sender, RoutedEventArgs e)
