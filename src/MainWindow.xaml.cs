@@ -2345,8 +2345,8 @@ namespace DashEditor
         {
             try
             {
-                CanTest.eRaceWindow eRace = new CanTest.eRaceWindow(_document);
-                eRace.ShowDialog();
+                CanTest.eRaceWindow eRaceWin = new CanTest.eRaceWindow(_document);
+                eRaceWin.ShowDialog();
             }
             catch (Exception exc) { GalvozaLogger.Log("[MainWindow].eRace_Click() : " + exc.Message); GalvozaLogger.Flush(); }
         }
