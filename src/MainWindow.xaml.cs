@@ -2454,8 +2454,8 @@ namespace DashEditor
         private void showImportExportWindow(String fromParam)
         {
             // The window is shown without blocking, unlike the other dialogs.
-            var ImportV1Window = new ImportV1Window(this._document, this, fromParam);
-            ImportV1Window.Show();
+            var importV1Window = new ImportV1Window(this._document, this, fromParam);
+            importV1Window.Show();
         }
     }
 }
