@@ -345,14 +345,14 @@ namespace DashEditor
 
                 foreach (KeyValuePair<int, ObservableCollection<GalvozaDataVals>> item in _document.Config.ListeRTCMDataTable.ListeRTCMDataTable)
                 {
-                    if (item.Value.Any(x => x.Name == (_ScreenView.DraggingObject.ObjDisplayed.XapParent).Data))
+                    if (item.Value.Any(x => x.Name == _ScreenView.DraggingObject.ObjDisplayed.XapParent.Data))
                     {
-                        datas = item.Value.First(x => x.Name == (_ScreenView.DraggingObject.ObjDisplayed.XapParent).Data);
+                        datas = item.Value.First(x => x.Name == _ScreenView.DraggingObject.ObjDisplayed.XapParent.Data);
                     }
                 }
                 // The simulation slider is only shown when the object has a data name that exists
                 // in the tables. Otherwise the "No Data" label replaces it.
-                if (((_ScreenView.DraggingObject.ObjDisplayed.XapParent).Data != null && datas != null))
+                if (_ScreenView.DraggingObject.ObjDisplayed.XapParent.Data != null && datas != null)
                 {
                     sliderValue.Visibility = Visibility.Visible;
                     lblValueSlideBar.Visibility = Visibility.Visible;
@@ -366,7 +366,7 @@ namespace DashEditor
                 }
             }
             else
-            if ((_ScreenView.DraggingObject.ObjDisplayed.XapParent).Data != null && _document.Config.ListeDataTable.ListeDataTable.Any(x => x.Name == (_ScreenView.DraggingObject.ObjDisplayed.XapParent).Data))
+            if (_ScreenView.DraggingObject.ObjDisplayed.XapParent.Data != null && _document.Config.ListeDataTable.ListeDataTable.Any(x => x.Name == _ScreenView.DraggingObject.ObjDisplayed.XapParent.Data))
             {
                 sliderValue.Visibility = Visibility.Visible;
                 lblValueSlideBar.Visibility = Visibility.Visible;
