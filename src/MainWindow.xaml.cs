@@ -63,8 +63,7 @@ namespace DashEditor
         public MainWindow()
         {
             // The title shows the file version of the running assembly.
-            string appVersionPatch = FileVersionInfo.GetVersionInfo(System.Reflection.Assembly.GetExecutingAssembly().Location).FileVersion;
-            Title = "Dash Editor   " + appVersionPatch;
+            Title = "Dash Editor   " + FileVersionInfo.GetVersionInfo(System.Reflection.Assembly.GetExecutingAssembly().Location).FileVersion;
 
             try
             {
