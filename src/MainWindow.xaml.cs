@@ -2378,7 +2378,6 @@ namespace DashEditor
         {
             try
             {
-                String ctx;
                 string applicationDirectory = AppDomain.CurrentDomain.BaseDirectory;
                 string url = "";
                 // Any language other than "US" opens the French help page.
@@ -2390,8 +2389,7 @@ namespace DashEditor
                 // The false argument turns off encoding detection from a byte-order mark.
                 using (StreamReader file = new StreamReader(url, false))
                 {
-                    ctx = file.ReadToEnd();
-                    ContextualHelpWindow helpWindow = new ContextualHelpWindow(ctx);
+                    ContextualHelpWindow helpWindow = new ContextualHelpWindow(file.ReadToEnd());
                     helpWindow.Show();
                 }
             }
@@ -2402,7 +2400,6 @@ namespace DashEditor
         {
             try
             {
-                String ctx;
                 string applicationDirectory = AppDomain.CurrentDomain.BaseDirectory;
                 string url = "";
                 if (GalvozaPath.LangueSelected.Equals("US"))
@@ -2412,8 +2409,7 @@ namespace DashEditor
 				
                 using (StreamReader file = new StreamReader(url, false))
                 {
-                    ctx = file.ReadToEnd();
-                    ContextualHelpWindow helpWindow = new ContextualHelpWindow(ctx);
+                    ContextualHelpWindow helpWindow = new ContextualHelpWindow(file.ReadToEnd());
                     helpWindow.Show();
                 }
             }
@@ -2424,7 +2420,6 @@ namespace DashEditor
         {
             try
             {
-                String ctx;
                 string applicationDirectory = AppDomain.CurrentDomain.BaseDirectory;
                 string url = "";
                 if (GalvozaPath.LangueSelected.Equals("US"))
@@ -2433,8 +2428,7 @@ namespace DashEditor
                     url = System.IO.Path.Combine(applicationDirectory, "documentation\\doc_fr\\screen_help_fr.html");
                 using (StreamReader file = new StreamReader(url, false))
                 {
-                    ctx = file.ReadToEnd();
-                    ContextualHelpWindow helpWindow = new ContextualHelpWindow(ctx);
+                    ContextualHelpWindow helpWindow = new ContextualHelpWindow(file.ReadToEnd());
                     helpWindow.Show();
                 }
             }
