@@ -63,8 +63,7 @@ namespace DashEditor
         public MainWindow()
         {
             // The title shows the file version of the running assembly.
-            string appVersionPatch = FileVersionInfo.GetVersionInfo(System.Reflection.Assembly.GetExecutingAssembly().Location).FileVersion;
-            Title = "Dash Editor   " + appVersionPatch;
+            Title = "Dash Editor   " + FileVersionInfo.GetVersionInfo(System.Reflection.Assembly.GetExecutingAssembly().Location).FileVersion;
 
             try
             {
@@ -289,17 +288,17 @@ namespace DashEditor
                     // The container for an item can be null when it has not been generated yet,
                     // for example when it is scrolled out of view. UpdateLayout forces generation
                     // before the second try.
-                    ListBoxItem sw = lbScreens.ItemContainerGenerator.ContainerFromIndex(index) as ListBoxItem;
-                    if (sw == null)
+                    ListBoxItem container = lbScreens.ItemContainerGenerator.ContainerFromIndex(index) as ListBoxItem;
+                    if (container == null)
                     {
                         lbScreens.UpdateLayout();
-                        sw = lbScreens.ItemContainerGenerator.ContainerFromIndex(index) as ListBoxItem;
+                        container = lbScreens.ItemContainerGenerator.ContainerFromIndex(index) as ListBoxItem;
                     }
 
                     // The thumbnail image is painted as the background of the first StackPanel in
                     // the item's template, the tile declared in the XAML.
-                    StackPanel st = sw == null ? null : this.FindFirstElementInVisualTree<StackPanel>(sw);
-                    if (st != null) st.Background = new ImageBrush(image);
+                    StackPanel tile = container == null ? null : this.FindFirstElementInVisualTree<StackPanel>(container);
+                    if (tile != null) tile.Background = new ImageBrush(image);
                     break;
                 }
                 index++;
@@ -345,14 +344,14 @@ namespace DashEditor
 
                 foreach (KeyValuePair<int, ObservableCollection<GalvozaDataVals>> item in _document.Config.ListeRTCMDataTable.ListeRTCMDataTable)
                 {
-                    if (item.Value.Any(x => x.Name == (_ScreenView.DraggingObject.ObjDisplayed.XapParent).Data))
+                    if (item.Value.Any(x => x.Name == _ScreenView.DraggingObject.ObjDisplayed.XapParent.Data))
                     {
-                        datas = item.Value.First(x => x.Name == (_ScreenView.DraggingObject.ObjDisplayed.XapParent).Data);
+                        datas = item.Value.First(x => x.Name == _ScreenView.DraggingObject.ObjDisplayed.XapParent.Data);
                     }
                 }
                 // The simulation slider is only shown when the object has a data name that exists
                 // in the tables. Otherwise the "No Data" label replaces it.
-                if (((_ScreenView.DraggingObject.ObjDisplayed.XapParent).Data != null && datas != null))
+                if (_ScreenView.DraggingObject.ObjDisplayed.XapParent.Data != null && datas != null)
                 {
                     sliderValue.Visibility = Visibility.Visible;
                     lblValueSlideBar.Visibility = Visibility.Visible;
@@ -366,7 +365,7 @@ namespace DashEditor
                 }
             }
             else
-            if ((_ScreenView.DraggingObject.ObjDisplayed.XapParent).Data != null && _document.Config.ListeDataTable.ListeDataTable.Any(x => x.Name == (_ScreenView.DraggingObject.ObjDisplayed.XapParent).Data))
+            if (_ScreenView.DraggingObject.ObjDisplayed.XapParent.Data != null && _document.Config.ListeDataTable.ListeDataTable.Any(x => x.Name == _ScreenView.DraggingObject.ObjDisplayed.XapParent.Data))
             {
                 sliderValue.Visibility = Visibility.Visible;
                 lblValueSlideBar.Visibility = Visibility.Visible;
@@ -1311,8 +1310,8 @@ namespace DashEditor
 
         private void AboutBtn_Click(object sender, RoutedEventArgs e)
         {
-            HelpWindow abouttWindow = new HelpWindow("Dash Editor   " + FileVersionInfo.GetVersionInfo(System.Reflection.Assembly.GetExecutingAssembly().Location).FileVersion);
-            abouttWindow.Show();
+            HelpWindow aboutWindow = new HelpWindow("Dash Editor   " + FileVersionInfo.GetVersionInfo(System.Reflection.Assembly.GetExecutingAssembly().Location).FileVersion);
+            aboutWindow.Show();
         }
 
         private void OtherBtn_Click(object sender, RoutedEventArgs e)
@@ -2136,11 +2135,11 @@ namespace DashEditor
             if (index >= _document.Situation.ScreenList.Count - 1)
                 return;
 
-            GalvozaScreenThumbnail scrT = rightClickedScreen;
+            GalvozaScreenThumbnail movedScreen = rightClickedScreen;
             // Removing and then inserting at the next index swaps the screen with its neighbour.
             // Selection follows the moved screen.
             _document.Situation.ScreenList.RemoveAt(index);
-            _document.Situation.ScreenList.Insert(index + 1, scrT);
+            _document.Situation.ScreenList.Insert(index + 1, movedScreen);
             lbScreens.SelectedIndex = index + 1;
 
             foreach (GalvozaScreenThumbnail screen in _document.Situation.ScreenList)
@@ -2148,7 +2147,7 @@ namespace DashEditor
                 _ScreenView.RefreshGraphicObjects(screen);
             }
             //the moved screen, selected above, is the current screen shown
-            currentScreen = scrT;
+            currentScreen = movedScreen;
             _ScreenView.RefreshGraphicObjects(currentScreen);
         }
 
@@ -2163,9 +2162,9 @@ namespace DashEditor
             if (index <= 0)
                 return;
 
-            GalvozaScreenThumbnail scrT = rightClickedScreen;
+            GalvozaScreenThumbnail movedScreen = rightClickedScreen;
             _document.Situation.ScreenList.RemoveAt(index);
-            _document.Situation.ScreenList.Insert(index - 1, scrT);
+            _document.Situation.ScreenList.Insert(index - 1, movedScreen);
             lbScreens.SelectedIndex = index - 1;
 
             foreach (GalvozaScreenThumbnail screen in _document.Situation.ScreenList)
@@ -2173,7 +2172,7 @@ namespace DashEditor
                 _ScreenView.RefreshGraphicObjects(screen);
             }
             //the moved screen, selected above, is the current screen shown
-            currentScreen = scrT;
+            currentScreen = movedScreen;
             _ScreenView.RefreshGraphicObjects(currentScreen);
         }
         #endregion Screen Tiles
@@ -2345,8 +2344,8 @@ namespace DashEditor
         {
             try
             {
-                CanTest.eRaceWindow eRace = new CanTest.eRaceWindow(_document);
-                eRace.ShowDialog();
+                CanTest.eRaceWindow eRaceWin = new CanTest.eRaceWindow(_document);
+                eRaceWin.ShowDialog();
             }
             catch (Exception exc) { GalvozaLogger.Log("[MainWindow].eRace_Click() : " + exc.Message); GalvozaLogger.Flush(); }
         }
@@ -2379,7 +2378,6 @@ namespace DashEditor
         {
             try
             {
-                String ctx;
                 string applicationDirectory = AppDomain.CurrentDomain.BaseDirectory;
                 string url = "";
                 // Any language other than "US" opens the French help page.
@@ -2391,8 +2389,7 @@ namespace DashEditor
                 // The false argument turns off encoding detection from a byte-order mark.
                 using (StreamReader file = new StreamReader(url, false))
                 {
-                    ctx = file.ReadToEnd();
-                    ContextualHelpWindow helpWindow = new ContextualHelpWindow(ctx);
+                    ContextualHelpWindow helpWindow = new ContextualHelpWindow(file.ReadToEnd());
                     helpWindow.Show();
                 }
             }
@@ -2403,7 +2400,6 @@ namespace DashEditor
         {
             try
             {
-                String ctx;
                 string applicationDirectory = AppDomain.CurrentDomain.BaseDirectory;
                 string url = "";
                 if (GalvozaPath.LangueSelected.Equals("US"))
@@ -2413,8 +2409,7 @@ namespace DashEditor
 				
                 using (StreamReader file = new StreamReader(url, false))
                 {
-                    ctx = file.ReadToEnd();
-                    ContextualHelpWindow helpWindow = new ContextualHelpWindow(ctx);
+                    ContextualHelpWindow helpWindow = new ContextualHelpWindow(file.ReadToEnd());
                     helpWindow.Show();
                 }
             }
@@ -2425,7 +2420,6 @@ namespace DashEditor
         {
             try
             {
-                String ctx;
                 string applicationDirectory = AppDomain.CurrentDomain.BaseDirectory;
                 string url = "";
                 if (GalvozaPath.LangueSelected.Equals("US"))
@@ -2434,8 +2428,7 @@ namespace DashEditor
                     url = System.IO.Path.Combine(applicationDirectory, "documentation\\doc_fr\\screen_help_fr.html");
                 using (StreamReader file = new StreamReader(url, false))
                 {
-                    ctx = file.ReadToEnd();
-                    ContextualHelpWindow helpWindow = new ContextualHelpWindow(ctx);
+                    ContextualHelpWindow helpWindow = new ContextualHelpWindow(file.ReadToEnd());
                     helpWindow.Show();
                 }
             }
@@ -2454,8 +2447,8 @@ namespace DashEditor
         private void showImportExportWindow(String fromParam)
         {
             // The window is shown without blocking, unlike the other dialogs.
-            var ImportV1Window = new ImportV1Window(this._document, this, fromParam);
-            ImportV1Window.Show();
+            var importV1Window = new ImportV1Window(this._document, this, fromParam);
+            importV1Window.Show();
         }
     }
 }
