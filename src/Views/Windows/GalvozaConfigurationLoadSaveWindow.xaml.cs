@@ -31,7 +31,7 @@ namespace DashEditor.Views.Windows
         DirectoryInfo lastConfig;
         private int PBgrowVal;
 
-        public GalvozaConfigurationLoadSaveWindow(Document docParam, String fromParan, MainWindow mainParam)
+        public GalvozaConfigurationLoadSaveWindow(Document docParam, String fromParam, MainWindow mainParam)
         {
             try
             {
@@ -83,7 +83,7 @@ namespace DashEditor.Views.Windows
 
                 cbEcuType.SelectedIndex = 0;
 
-                if (fromParan.Equals("NEW"))
+                if (fromParam.Equals("NEW"))
                 {
                     this.tbNewConfigText.Visibility = Visibility.Visible;
                     this.btnCreate.Visibility = Visibility.Visible;
@@ -99,7 +99,7 @@ namespace DashEditor.Views.Windows
                     this.lblConfigSelection.Visibility = Visibility.Hidden;
                     tbNewConfigText.Focus();
                 }
-                else if (fromParan.Equals("LOAD") || fromParan.Equals("FIRST"))
+                else if (fromParam.Equals("LOAD") || fromParam.Equals("FIRST"))
                 {
                     this.tbNewConfigText.Visibility = Visibility.Hidden;
                     this.btnCreate.Visibility = Visibility.Hidden;
@@ -121,7 +121,7 @@ namespace DashEditor.Views.Windows
                         cbConfigList.SelectedItem = lastConfig.Name;
                     }
                 }
-                else if (fromParan.Equals("SAVE"))
+                else if (fromParam.Equals("SAVE"))
                 {
                     this.tbNewConfigText.Visibility = Visibility.Hidden;
                     this.btnCreate.Visibility = Visibility.Hidden;
@@ -147,7 +147,7 @@ namespace DashEditor.Views.Windows
                         }
                     }
                 }
-                else if (fromParan.Equals("SAVEAS"))
+                else if (fromParam.Equals("SAVEAS"))
                 {
                     this.tbNewConfigText.Visibility = Visibility.Visible;
                     this.btnSaveAs.Visibility = Visibility.Visible;
@@ -161,7 +161,7 @@ namespace DashEditor.Views.Windows
                     this.btnExportTo.Visibility = Visibility.Hidden;
                     this.lblConfigSelection.Visibility = Visibility.Hidden;
                 }
-                else if (fromParan.Equals("EXPORT"))
+                else if (fromParam.Equals("EXPORT"))
                 {
                     this.tbNewConfigText.Visibility = Visibility.Hidden;
                     this.btnExportTo.Visibility = Visibility.Visible;
