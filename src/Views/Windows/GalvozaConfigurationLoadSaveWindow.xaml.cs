@@ -383,8 +383,8 @@ namespace DashEditor.Views.Windows
                     Directory.CreateDirectory(dirPath.Replace(oldConfigurationDirectory, newConfigurationDirectory));
                 PBProgressgrow();
                 //Copy all the files & Replaces any files with the same name
-                foreach (string newPath in Directory.GetFiles(oldConfigurationDirectory, "*.*", SearchOption.AllDirectories))
-                    File.Copy(newPath, newPath.Replace(oldConfigurationDirectory, newConfigurationDirectory), true);
+                foreach (string filePath in Directory.GetFiles(oldConfigurationDirectory, "*.*", SearchOption.AllDirectories))
+                    File.Copy(filePath, filePath.Replace(oldConfigurationDirectory, newConfigurationDirectory), true);
 
                 PBProgressgrow();
                 // Copied files still carry the old name and are renamed one by one. A file the

@@ -122,9 +122,9 @@ namespace DashEditor.Views.Windows
                                         Directory.CreateDirectory(dirPath.Replace(fileNameSource, fileNameDest));
 
                                     //Copy all the files & Replaces any files with the same name
-                                    foreach (string newPath in Directory.GetFiles(fileNameSource, "*.*",
+                                    foreach (string filePath in Directory.GetFiles(fileNameSource, "*.*",
                                         SearchOption.AllDirectories))
-                                        File.Copy(newPath, newPath.Replace(fileNameSource, fileNameDest), true);
+                                        File.Copy(filePath, filePath.Replace(fileNameSource, fileNameDest), true);
 
                                     lblErrorUsbExport.Visibility = Visibility.Hidden;
                                     lblSuccessUsbExport.Visibility = Visibility.Visible;
@@ -298,12 +298,12 @@ namespace DashEditor.Views.Windows
                             PBProgressgrow();
 
                             //Copy all the files & Replaces any files with the same name
-                            foreach (string newFile in Directory.GetFiles(chemin, "*.*",
+                            foreach (string filePath in Directory.GetFiles(chemin, "*.*",
                                 SearchOption.AllDirectories))
                             {
                                 try
                                 {
-                                    File.Copy(newFile, newFile.Replace(chemin, newPath), true);
+                                    File.Copy(filePath, filePath.Replace(chemin, newPath), true);
                                 }
                                 catch (Exception)
                                 {
