@@ -138,7 +138,7 @@ namespace DashEditor.Views.Windows
                         return;
                     }
 
-                    List<DashEditor.Model.GalvozaScreenThumbnail> tempList = (_sender as MainWindow)._document.Situation.ScreenList.ToList<GalvozaScreenThumbnail>(); ;
+                    List<DashEditor.Model.GalvozaScreenThumbnail> tempList = (_sender as MainWindow)._document.Situation.ScreenList.ToList<GalvozaScreenThumbnail>();
                     // The regex above already rejects whitespace, so Trim does not change a name
                     // that reaches this point.
                     GalvozaScreenThumbnail screen = tempList.Find(x => x.Name == this.tbName.Text.Trim());
@@ -233,7 +233,7 @@ namespace DashEditor.Views.Windows
             // There is no try/catch here, so exceptions from this handler propagate to the caller.
             if ((_sender as MainWindow)._document.Situation.ScreenList != null && (_sender as MainWindow)._document.Situation.ScreenList.Any(x => x.Name.Equals(scrName)))
             {
-                List<DashEditor.Model.GalvozaScreenThumbnail> tempList = (_sender as MainWindow)._document.Situation.ScreenList.ToList<GalvozaScreenThumbnail>(); ;
+                List<DashEditor.Model.GalvozaScreenThumbnail> tempList = (_sender as MainWindow)._document.Situation.ScreenList.ToList<GalvozaScreenThumbnail>();
                 // Keeping the current name matches the screen itself and is reported as a
                 // duplicate. For example, renaming "Main" to "Main" shows the existing-name error.
                 GalvozaScreenThumbnail _screen = tempList.Find(x => x.Name == this.tbName.Text.Trim());
