@@ -236,10 +236,10 @@ namespace DashEditor.Views.Windows
                 List<DashEditor.Model.GalvozaScreenThumbnail> tempList = (_sender as MainWindow)._document.Situation.ScreenList.ToList<GalvozaScreenThumbnail>();
                 // Keeping the current name matches the screen itself and is reported as a
                 // duplicate. For example, renaming "Main" to "Main" shows the existing-name error.
-                GalvozaScreenThumbnail _screen = tempList.Find(x => x.Name == this.tbName.Text.Trim());
+                GalvozaScreenThumbnail existingScreen = tempList.Find(x => x.Name == this.tbName.Text.Trim());
 
                 //check for duplicated screen name
-                if (_screen != null)
+                if (existingScreen != null)
                 {
                     this.lblExistingName.Visibility = Visibility.Visible;
                     this.lblErrorEmptyName.Visibility = Visibility.Hidden;
