@@ -205,11 +205,11 @@ namespace DashEditor.Views.Windows
 
         private void comboBoxUsbDevices_SelectionChanged(object sender, SelectionChangedEventArgs e)
         {
-            var res = CheckUSBDeviceConnected();
+            var available = CheckUSBDeviceConnected();
 
             // Non-short-circuit &: the drive check above has already run, so both conditions are
             // always evaluated.
-            if (comboBoxUsbDevices.SelectedItem != null & res)
+            if (comboBoxUsbDevices.SelectedItem != null & available)
             {
                 DirectoryInfo dir = new DirectoryInfo(chemin);
 
@@ -242,7 +242,7 @@ namespace DashEditor.Views.Windows
                     Close();
                 }
             }
-            else if (!res)
+            else if (!available)
             {
                 MessageBox.Show("Can't find Usb Drive");
             }
