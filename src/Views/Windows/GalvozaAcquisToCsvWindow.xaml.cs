@@ -214,7 +214,7 @@ namespace DashEditor.Views.Windows
                 DirectoryInfo dir = new DirectoryInfo(chemin);
 
 
-                string tempname = "";
+                string prefix = "";
 
                 filenames.Clear();
                 fullfilenames.Clear();
@@ -225,9 +225,9 @@ namespace DashEditor.Views.Windows
 
                         // A file name without '_' makes IndexOf return -1 and Substring throw,
                         // which ends the scan with the "can't find" message.
-                        tempname = f.Name.Substring(0, f.Name.IndexOf('_'));
+                        prefix = f.Name.Substring(0, f.Name.IndexOf('_'));
 
-                        if (!filenames.Contains(tempname))
+                        if (!filenames.Contains(prefix))
                         {
                             filenames.Add(f.Name.Substring(0, f.Name.IndexOf('_')));
                         }
