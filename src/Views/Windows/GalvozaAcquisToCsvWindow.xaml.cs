@@ -235,7 +235,7 @@ namespace DashEditor.Views.Windows
 
                     }
                 }
-                catch (Exception e1)
+                catch (Exception)
                 {
                     MessageBox.Show("Can't find acquisition files");
                     e.Handled = true;
