@@ -458,17 +458,17 @@ namespace DashEditor.Views.Windows
             try
             {
                 Mouse.OverrideCursor = Cursors.Wait;
-                Microsoft.Win32.SaveFileDialog saveFileDialog1 = new Microsoft.Win32.SaveFileDialog();
+                Microsoft.Win32.SaveFileDialog saveFileDialog = new Microsoft.Win32.SaveFileDialog();
                 // DefaultExt only adds ".zip" when the user types a name without an extension.
-                saveFileDialog1.DefaultExt = ".zip";
-                if (saveFileDialog1.ShowDialog() == true)
+                saveFileDialog.DefaultExt = ".zip";
+                if (saveFileDialog.ShowDialog() == true)
                 {
                     // CreateFromDirectory throws if the target file already exists. The dialog has
                     // already asked to replace an existing file, so that file goes first.
-                    File.Delete(saveFileDialog1.FileName);
+                    File.Delete(saveFileDialog.FileName);
                     ZipFile.CreateFromDirectory(
                              GalvozaPath.PATH_CONFIGS + _document.Config._configName,
-                             saveFileDialog1.FileName);
+                             saveFileDialog.FileName);
                 }
             }
             catch (Exception)
