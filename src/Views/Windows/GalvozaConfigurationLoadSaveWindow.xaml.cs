@@ -203,7 +203,6 @@ namespace DashEditor.Views.Windows
             {
                 lblErrorEmptyName.Content = Application.Current.Resources["EmptyNameText"].ToString();
                 lblErrorEmptyName.Visibility = Visibility.Visible;
-                lblErrorEmptyName.Visibility = Visibility.Visible;
                 lblExistingName.Visibility = Visibility.Hidden;
                 lblSelectConfigTypeError.Visibility = Visibility.Hidden;
             }
@@ -334,7 +333,6 @@ namespace DashEditor.Views.Windows
             if (tbNewConfigText.Text.Equals(""))
             {
                 lblErrorEmptyName.Content = Application.Current.Resources["EmptyNameText"].ToString();
-                lblErrorEmptyName.Visibility = Visibility.Visible;
                 lblErrorEmptyName.Visibility = Visibility.Visible;
                 lblExistingName.Visibility = Visibility.Hidden;
                 lblSelectConfigTypeError.Visibility = Visibility.Hidden;
