@@ -222,7 +222,7 @@ namespace DashEditor.Views.Windows
             {
                 // Only ASCII letters, digits and underscore are allowed, because the name becomes
                 // a folder name and part of file names.
-                if ((Regex.IsMatch(tbNewConfigText.Text, "^[a-zA-Z0-9_]+$")))
+                if (Regex.IsMatch(tbNewConfigText.Text, "^[a-zA-Z0-9_]+$"))
                 {
                     _document.Situation.Name = tbNewConfigText.Text;
                 }
@@ -345,7 +345,7 @@ namespace DashEditor.Views.Windows
             }
             else
             {
-                if ((Regex.IsMatch(tbNewConfigText.Text, "^[a-zA-Z0-9_]+$")))
+                if (Regex.IsMatch(tbNewConfigText.Text, "^[a-zA-Z0-9_]+$"))
                 {
                     _document.Situation.Name = tbNewConfigText.Text;
                 }
