@@ -830,7 +830,7 @@ namespace DashEditor.Views.Windows
                                     // 0 and white 1.0 becomes 32. Only the first three bytes of
                                     // each pixel are read as B, G, R, which matches
                                     // Format24bppRgb.
-                                    imageLevel[x, y] = (sbyte)(64 * (Convert.ToDouble(GetGreyLevel(pixelValues[x * 3 + 2], pixelValues[x * 3 + 1], pixelValues[x * 3 + 0])) - 0.5));
+                                    imageLevel[x, y] = (sbyte)(64 * (GetGreyLevel(pixelValues[x * 3 + 2], pixelValues[x * 3 + 1], pixelValues[x * 3 + 0]) - 0.5));
                                 }
                                 ptr += srcData.Stride;
                             }
@@ -1037,7 +1037,7 @@ namespace DashEditor.Views.Windows
         /// </summary>
         public static double GetGreyLevel(byte r, byte g, byte b)
         {
-            return ((Convert.ToDouble(r) * 0.299 + Convert.ToDouble(g) * 0.587 + Convert.ToDouble(b) * 0.114) / 255);
+            return ((r * 0.299 + g * 0.587 + b * 0.114) / 255);
         }
 
         private void btnCloseScreen_Click(object sender, RoutedEventArgs e)
