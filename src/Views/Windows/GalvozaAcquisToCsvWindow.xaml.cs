@@ -63,7 +63,7 @@ namespace DashEditor.Views.Windows
                 {
                     // CheckUSBDeviceConnected splits this text on " mounted on " to get the root
                     // back, so the two formats must stay identical.
-                    comboBoxUsbDevices.Items.Add(drive.VolumeLabel.ToString() + " mounted on " + drive.RootDirectory.Root.ToString());
+                    comboBoxUsbDevices.Items.Add(drive.VolumeLabel + " mounted on " + drive.RootDirectory.Root.ToString());
                 }
 
             }

@@ -60,7 +60,7 @@ namespace DashEditor.Views.Windows
                 {
                     // The " mounted on " separator is parsed back in CheckUSBDeviceConnected, so
                     // both places must use the same text.
-                    comboBoxUsbDevices.Items.Add(d.VolumeLabel.ToString() + " mounted on " + d.RootDirectory.Root.ToString());
+                    comboBoxUsbDevices.Items.Add(d.VolumeLabel + " mounted on " + d.RootDirectory.Root.ToString());
                 }
             }
 
