@@ -1214,9 +1214,9 @@ namespace DashEditor.Views
             CanvasBorder.BorderBrush = Brushes.Transparent;
         }
 
-        public void valueChanged(int v)
+        public void valueChanged(int value)
         {
-            ObjDisplayed.valueXapData = v;
+            ObjDisplayed.valueXapData = value;
             UpdateDisplay();
         }
 
