@@ -63,7 +63,7 @@ namespace DashEditor.Views.Windows
                 {
                     // CheckUSBDeviceConnected splits this text on " mounted on " to get the root
                     // back, so the two formats must stay identical.
-                    comboBoxUsbDevices.Items.Add(drive.VolumeLabel.ToString() + " mounted on " + drive.RootDirectory.Root.ToString());
+                    comboBoxUsbDevices.Items.Add(drive.VolumeLabel + " mounted on " + drive.RootDirectory.Root.ToString());
                 }
 
             }
@@ -205,16 +205,16 @@ namespace DashEditor.Views.Windows
 
         private void comboBoxUsbDevices_SelectionChanged(object sender, SelectionChangedEventArgs e)
         {
-            var res = CheckUSBDeviceConnected();
+            var available = CheckUSBDeviceConnected();
 
             // Non-short-circuit &: the drive check above has already run, so both conditions are
             // always evaluated.
-            if (comboBoxUsbDevices.SelectedItem != null & res)
+            if (comboBoxUsbDevices.SelectedItem != null & available)
             {
                 DirectoryInfo dir = new DirectoryInfo(chemin);
 
 
-                string tempname = "";
+                string prefix = "";
 
                 filenames.Clear();
                 fullfilenames.Clear();
@@ -225,9 +225,9 @@ namespace DashEditor.Views.Windows
 
                         // A file name without '_' makes IndexOf return -1 and Substring throw,
                         // which ends the scan with the "can't find" message.
-                        tempname = f.Name.Substring(0, f.Name.IndexOf('_'));
+                        prefix = f.Name.Substring(0, f.Name.IndexOf('_'));
 
-                        if (!filenames.Contains(tempname))
+                        if (!filenames.Contains(prefix))
                         {
                             filenames.Add(f.Name.Substring(0, f.Name.IndexOf('_')));
                         }
@@ -235,14 +235,14 @@ namespace DashEditor.Views.Windows
 
                     }
                 }
-                catch (Exception e1)
+                catch (Exception)
                 {
                     MessageBox.Show("Can't find acquisition files");
                     e.Handled = true;
                     Close();
                 }
             }
-            else if (!res)
+            else if (!available)
             {
                 MessageBox.Show("Can't find Usb Drive");
             }

@@ -31,7 +31,7 @@ namespace DashEditor.Views.Windows
         DirectoryInfo lastConfig;
         private int PBgrowVal;
 
-        public GalvozaConfigurationLoadSaveWindow(Document docParam, String fromParan, MainWindow mainParam)
+        public GalvozaConfigurationLoadSaveWindow(Document docParam, String fromParam, MainWindow mainParam)
         {
             try
             {
@@ -83,7 +83,7 @@ namespace DashEditor.Views.Windows
 
                 cbEcuType.SelectedIndex = 0;
 
-                if (fromParan.Equals("NEW"))
+                if (fromParam.Equals("NEW"))
                 {
                     this.tbNewConfigText.Visibility = Visibility.Visible;
                     this.btnCreate.Visibility = Visibility.Visible;
@@ -99,7 +99,7 @@ namespace DashEditor.Views.Windows
                     this.lblConfigSelection.Visibility = Visibility.Hidden;
                     tbNewConfigText.Focus();
                 }
-                else if (fromParan.Equals("LOAD") || fromParan.Equals("FIRST"))
+                else if (fromParam.Equals("LOAD") || fromParam.Equals("FIRST"))
                 {
                     this.tbNewConfigText.Visibility = Visibility.Hidden;
                     this.btnCreate.Visibility = Visibility.Hidden;
@@ -121,7 +121,7 @@ namespace DashEditor.Views.Windows
                         cbConfigList.SelectedItem = lastConfig.Name;
                     }
                 }
-                else if (fromParan.Equals("SAVE"))
+                else if (fromParam.Equals("SAVE"))
                 {
                     this.tbNewConfigText.Visibility = Visibility.Hidden;
                     this.btnCreate.Visibility = Visibility.Hidden;
@@ -147,7 +147,7 @@ namespace DashEditor.Views.Windows
                         }
                     }
                 }
-                else if (fromParan.Equals("SAVEAS"))
+                else if (fromParam.Equals("SAVEAS"))
                 {
                     this.tbNewConfigText.Visibility = Visibility.Visible;
                     this.btnSaveAs.Visibility = Visibility.Visible;
@@ -161,7 +161,7 @@ namespace DashEditor.Views.Windows
                     this.btnExportTo.Visibility = Visibility.Hidden;
                     this.lblConfigSelection.Visibility = Visibility.Hidden;
                 }
-                else if (fromParan.Equals("EXPORT"))
+                else if (fromParam.Equals("EXPORT"))
                 {
                     this.tbNewConfigText.Visibility = Visibility.Hidden;
                     this.btnExportTo.Visibility = Visibility.Visible;
@@ -203,7 +203,6 @@ namespace DashEditor.Views.Windows
             {
                 lblErrorEmptyName.Content = Application.Current.Resources["EmptyNameText"].ToString();
                 lblErrorEmptyName.Visibility = Visibility.Visible;
-                lblErrorEmptyName.Visibility = Visibility.Visible;
                 lblExistingName.Visibility = Visibility.Hidden;
                 lblSelectConfigTypeError.Visibility = Visibility.Hidden;
             }
@@ -223,7 +222,7 @@ namespace DashEditor.Views.Windows
             {
                 // Only ASCII letters, digits and underscore are allowed, because the name becomes
                 // a folder name and part of file names.
-                if ((Regex.IsMatch(tbNewConfigText.Text, "^[a-zA-Z0-9_]+$")))
+                if (Regex.IsMatch(tbNewConfigText.Text, "^[a-zA-Z0-9_]+$"))
                 {
                     _document.Situation.Name = tbNewConfigText.Text;
                 }
@@ -335,7 +334,6 @@ namespace DashEditor.Views.Windows
             {
                 lblErrorEmptyName.Content = Application.Current.Resources["EmptyNameText"].ToString();
                 lblErrorEmptyName.Visibility = Visibility.Visible;
-                lblErrorEmptyName.Visibility = Visibility.Visible;
                 lblExistingName.Visibility = Visibility.Hidden;
                 lblSelectConfigTypeError.Visibility = Visibility.Hidden;
             }
@@ -347,7 +345,7 @@ namespace DashEditor.Views.Windows
             }
             else
             {
-                if ((Regex.IsMatch(tbNewConfigText.Text, "^[a-zA-Z0-9_]+$")))
+                if (Regex.IsMatch(tbNewConfigText.Text, "^[a-zA-Z0-9_]+$"))
                 {
                     _document.Situation.Name = tbNewConfigText.Text;
                 }
@@ -383,8 +381,8 @@ namespace DashEditor.Views.Windows
                     Directory.CreateDirectory(dirPath.Replace(oldConfigurationDirectory, newConfigurationDirectory));
                 PBProgressgrow();
                 //Copy all the files & Replaces any files with the same name
-                foreach (string newPath in Directory.GetFiles(oldConfigurationDirectory, "*.*", SearchOption.AllDirectories))
-                    File.Copy(newPath, newPath.Replace(oldConfigurationDirectory, newConfigurationDirectory), true);
+                foreach (string filePath in Directory.GetFiles(oldConfigurationDirectory, "*.*", SearchOption.AllDirectories))
+                    File.Copy(filePath, filePath.Replace(oldConfigurationDirectory, newConfigurationDirectory), true);
 
                 PBProgressgrow();
                 // Copied files still carry the old name and are renamed one by one. A file the
@@ -458,17 +456,17 @@ namespace DashEditor.Views.Windows
             try
             {
                 Mouse.OverrideCursor = Cursors.Wait;
-                Microsoft.Win32.SaveFileDialog saveFileDialog1 = new Microsoft.Win32.SaveFileDialog();
+                Microsoft.Win32.SaveFileDialog saveFileDialog = new Microsoft.Win32.SaveFileDialog();
                 // DefaultExt only adds ".zip" when the user types a name without an extension.
-                saveFileDialog1.DefaultExt = ".zip";
-                if (saveFileDialog1.ShowDialog() == true)
+                saveFileDialog.DefaultExt = ".zip";
+                if (saveFileDialog.ShowDialog() == true)
                 {
                     // CreateFromDirectory throws if the target file already exists. The dialog has
                     // already asked to replace an existing file, so that file goes first.
-                    File.Delete(saveFileDialog1.FileName);
+                    File.Delete(saveFileDialog.FileName);
                     ZipFile.CreateFromDirectory(
                              GalvozaPath.PATH_CONFIGS + _document.Config._configName,
-                             saveFileDialog1.FileName);
+                             saveFileDialog.FileName);
                 }
             }
             catch (Exception)

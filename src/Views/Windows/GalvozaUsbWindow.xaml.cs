@@ -60,7 +60,7 @@ namespace DashEditor.Views.Windows
                 {
                     // The " mounted on " separator is parsed back in CheckUSBDeviceConnected, so
                     // both places must use the same text.
-                    comboBoxUsbDevices.Items.Add(d.VolumeLabel.ToString() + " mounted on " + d.RootDirectory.Root.ToString());
+                    comboBoxUsbDevices.Items.Add(d.VolumeLabel + " mounted on " + d.RootDirectory.Root.ToString());
                 }
             }
 
@@ -122,9 +122,9 @@ namespace DashEditor.Views.Windows
                                         Directory.CreateDirectory(dirPath.Replace(fileNameSource, fileNameDest));
 
                                     //Copy all the files & Replaces any files with the same name
-                                    foreach (string newPath in Directory.GetFiles(fileNameSource, "*.*",
+                                    foreach (string filePath in Directory.GetFiles(fileNameSource, "*.*",
                                         SearchOption.AllDirectories))
-                                        File.Copy(newPath, newPath.Replace(fileNameSource, fileNameDest), true);
+                                        File.Copy(filePath, filePath.Replace(fileNameSource, fileNameDest), true);
 
                                     lblErrorUsbExport.Visibility = Visibility.Hidden;
                                     lblSuccessUsbExport.Visibility = Visibility.Visible;
@@ -298,12 +298,12 @@ namespace DashEditor.Views.Windows
                             PBProgressgrow();
 
                             //Copy all the files & Replaces any files with the same name
-                            foreach (string newFile in Directory.GetFiles(chemin, "*.*",
+                            foreach (string filePath in Directory.GetFiles(chemin, "*.*",
                                 SearchOption.AllDirectories))
                             {
                                 try
                                 {
-                                    File.Copy(newFile, newFile.Replace(chemin, newPath), true);
+                                    File.Copy(filePath, filePath.Replace(chemin, newPath), true);
                                 }
                                 catch (Exception)
                                 {
@@ -830,7 +830,7 @@ namespace DashEditor.Views.Windows
                                     // 0 and white 1.0 becomes 32. Only the first three bytes of
                                     // each pixel are read as B, G, R, which matches
                                     // Format24bppRgb.
-                                    imageLevel[x, y] = (sbyte)(64 * (Convert.ToDouble(GetGreyLevel(pixelValues[x * 3 + 2], pixelValues[x * 3 + 1], pixelValues[x * 3 + 0])) - 0.5));
+                                    imageLevel[x, y] = (sbyte)(64 * (GetGreyLevel(pixelValues[x * 3 + 2], pixelValues[x * 3 + 1], pixelValues[x * 3 + 0]) - 0.5));
                                 }
                                 ptr += srcData.Stride;
                             }
@@ -1037,7 +1037,7 @@ namespace DashEditor.Views.Windows
         /// </summary>
         public static double GetGreyLevel(byte r, byte g, byte b)
         {
-            return ((Convert.ToDouble(r) * 0.299 + Convert.ToDouble(g) * 0.587 + Convert.ToDouble(b) * 0.114) / 255);
+            return ((r * 0.299 + g * 0.587 + b * 0.114) / 255);
         }
 
         private void btnCloseScreen_Click(object sender, RoutedEventArgs e)
