@@ -321,7 +321,7 @@ namespace DashEditor.Model.DisplayObjects
                                 sValue = " ";
                             }
                             else
-                                sValue = new string((char)((ushort)((valueXapData) % 128)), 1); ;
+                                sValue = new string((char)((ushort)((valueXapData) % 128)), 1);
                         }
 
                         if (iCharWidth > 0)
@@ -405,7 +405,7 @@ namespace DashEditor.Model.DisplayObjects
                             buffer = " ";
                         }
                         else
-                            buffer = new string((char)((ushort)((valueXapData) % 128)), 1); ;
+                            buffer = new string((char)((ushort)((valueXapData) % 128)), 1);
 
                         for (int j = 0; j < iNbOctets; j++)
                         {
@@ -565,7 +565,7 @@ namespace DashEditor.Model.DisplayObjects
                                 buffer = " ";
                             }
                             else
-                                buffer = new string((char)((ushort)((valueXapData) % 128)), 1); ;
+                                buffer = new string((char)((ushort)((valueXapData) % 128)), 1);
 
                             l.Content = buffer;
                             return;

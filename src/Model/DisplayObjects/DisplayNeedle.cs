@@ -99,7 +99,7 @@ namespace DashEditor.Model.DisplayObjects
             if (valueXapData < XapData.ALVal)
             {
                 //On est en basse alaram
-                _color.R = (byte)((XapData.AL & 0xFF0000) >> 16); ;
+                _color.R = (byte)((XapData.AL & 0xFF0000) >> 16);
                 _color.G = (byte)((XapData.AL & 0x00FF00) >> 8);
                 _color.B = (byte)(XapData.AL & 0x0000FF);
                 _color.A = 255;
