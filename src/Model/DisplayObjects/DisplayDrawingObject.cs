@@ -179,12 +179,9 @@ namespace DashEditor.Model.DisplayObjects
 						 *
 						 *
 						 */
-							int min = startArc;
-							int max = endArc;
-
 							//repositionne le point de druide si il est sur la mauvaise case
-							int mMin = min;
-							int mMax = max;
+							int mMin = startArc;
+							int mMax = endArc;
 							int tt = 0;
 							// Normalizes the arc: the start is lifted to non-negative and the end
 							// is raised by 360 until it lies past the start, at least as many
@@ -243,13 +240,11 @@ namespace DashEditor.Model.DisplayObjects
 							 *
 							 */
 
-								int min = angleMin;
-								int max = angleMax;
 								int endValue = endArc;
 								int startValue = startArc;
 
-								int mMin = min;
-								int mMax = max;
+								int mMin = angleMin;
+								int mMax = angleMax;
 								//repositionne le point de druide si il est sur la mauvaise case
 								int temp = 0;
 								while (mMin < 0)

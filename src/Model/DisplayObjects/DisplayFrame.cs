@@ -239,7 +239,6 @@ namespace DashEditor.Model.DisplayObjects
 				_path = new System.Windows.Shapes.Path();
 
 				rayon = iCornerRadius;
-				iEpaisseur = iStrokeThicknessX;
 
 				// The relief ring runs from iMarge out to the thickness, so its inner edge sits at
 				// thickness minus margin. Example: thickness 8 and margin 3 give an inner offset

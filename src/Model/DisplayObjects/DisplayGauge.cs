@@ -80,7 +80,6 @@ namespace DashEditor.Model.DisplayObjects
             int iAngleMin = saveMin;
             int iAngleMax = saveMax;
             int iNegCount;
-            string tmpStr;
 
             if (XapParent.GetType() == typeof(GalvozaGauge) && (iType >= 0 && iType <= 1))
             {
