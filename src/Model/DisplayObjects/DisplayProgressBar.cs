@@ -116,38 +116,38 @@ namespace DashEditor.Model.DisplayObjects
                     break;
             }
 
-            var color = new System.Windows.Media.Color();
-            var color2 = new System.Windows.Media.Color();
-            var color3 = new System.Windows.Media.Color();
-            var color4 = new System.Windows.Media.Color();
-            var color5 = new System.Windows.Media.Color();
+            var colorAL = new System.Windows.Media.Color();
+            var colorWL = new System.Windows.Media.Color();
+            var colorN = new System.Windows.Media.Color();
+            var colorWH = new System.Windows.Media.Color();
+            var colorAH = new System.Windows.Media.Color();
 
             // The threshold colours keep RGB only and are always made opaque, whatever the top
             // byte holds.
-            color.R = (byte)((this.XapData.AL & 0x00FF0000) >> 16);
-            color.G = (byte)((this.XapData.AL & 0x0000FF00) >> 8);
-            color.B = (byte)((this.XapData.AL & 0x000000FF) >> 0);
-            color.A = 255;
+            colorAL.R = (byte)((this.XapData.AL & 0x00FF0000) >> 16);
+            colorAL.G = (byte)((this.XapData.AL & 0x0000FF00) >> 8);
+            colorAL.B = (byte)((this.XapData.AL & 0x000000FF) >> 0);
+            colorAL.A = 255;
 
-            color2.R = (byte)((this.XapData.WL & 0x00FF0000) >> 16);
-            color2.G = (byte)((this.XapData.WL & 0x0000FF00) >> 8);
-            color2.B = (byte)((this.XapData.WL & 0x000000FF) >> 0);
-            color2.A = 255;
+            colorWL.R = (byte)((this.XapData.WL & 0x00FF0000) >> 16);
+            colorWL.G = (byte)((this.XapData.WL & 0x0000FF00) >> 8);
+            colorWL.B = (byte)((this.XapData.WL & 0x000000FF) >> 0);
+            colorWL.A = 255;
 
-            color3.R = (byte)((this.XapData.N & 0x00FF0000) >> 16);
-            color3.G = (byte)((this.XapData.N & 0x0000FF00) >> 8);
-            color3.B = (byte)((this.XapData.N & 0x000000FF) >> 0);
-            color3.A = 255;
+            colorN.R = (byte)((this.XapData.N & 0x00FF0000) >> 16);
+            colorN.G = (byte)((this.XapData.N & 0x0000FF00) >> 8);
+            colorN.B = (byte)((this.XapData.N & 0x000000FF) >> 0);
+            colorN.A = 255;
 
-            color4.R = (byte)((this.XapData.WH & 0x00FF0000) >> 16);
-            color4.G = (byte)((this.XapData.WH & 0x0000FF00) >> 8);
-            color4.B = (byte)((this.XapData.WH & 0x000000FF) >> 0);
-            color4.A = 255;
+            colorWH.R = (byte)((this.XapData.WH & 0x00FF0000) >> 16);
+            colorWH.G = (byte)((this.XapData.WH & 0x0000FF00) >> 8);
+            colorWH.B = (byte)((this.XapData.WH & 0x000000FF) >> 0);
+            colorWH.A = 255;
 
-            color5.R = (byte)((this.XapData.AH & 0x00FF0000) >> 16);
-            color5.G = (byte)((this.XapData.AH & 0x0000FF00) >> 8);
-            color5.B = (byte)((this.XapData.AH & 0x000000FF) >> 0);
-            color5.A = 255;
+            colorAH.R = (byte)((this.XapData.AH & 0x00FF0000) >> 16);
+            colorAH.G = (byte)((this.XapData.AH & 0x0000FF00) >> 8);
+            colorAH.B = (byte)((this.XapData.AH & 0x000000FF) >> 0);
+            colorAH.A = 255;
 
 
             double max = 0;
@@ -196,43 +196,43 @@ namespace DashEditor.Model.DisplayObjects
                     if (bColorClipOnValues)
                     {
                         // Offsets are measured from max for the reversed direction. On 0..100 with
-                        // S4=90, color5 stops at (100-90)/100 = 0.1.
-                        _gradient.GradientStops.Add(new GradientStop(color5, (max - valueS4) / valueMaximum));
-                        _gradient.GradientStops.Add(new GradientStop(color4, (max - valueS3) / valueMaximum));
-                        _gradient.GradientStops.Add(new GradientStop(color3, (max - valueS2) / valueMaximum));
-                        _gradient.GradientStops.Add(new GradientStop(color2, (max - valueS1) / valueMaximum));
-                        _gradient.GradientStops.Add(new GradientStop(color, 1));
+                        // S4=90, colorAH stops at (100-90)/100 = 0.1.
+                        _gradient.GradientStops.Add(new GradientStop(colorAH, (max - valueS4) / valueMaximum));
+                        _gradient.GradientStops.Add(new GradientStop(colorWH, (max - valueS3) / valueMaximum));
+                        _gradient.GradientStops.Add(new GradientStop(colorN, (max - valueS2) / valueMaximum));
+                        _gradient.GradientStops.Add(new GradientStop(colorWL, (max - valueS1) / valueMaximum));
+                        _gradient.GradientStops.Add(new GradientStop(colorAL, 1));
                     }
                     else
                     {
                         // Without clipping on values the five colours are placed at evenly spaced
                         // offsets, regardless of the thresholds.
-                        _gradient.GradientStops.Add(new GradientStop(color5, 0.2));
-                        _gradient.GradientStops.Add(new GradientStop(color4, 0.4));
-                        _gradient.GradientStops.Add(new GradientStop(color3, 0.6));
-                        _gradient.GradientStops.Add(new GradientStop(color2, 0.8));
-                        _gradient.GradientStops.Add(new GradientStop(color, 1));
+                        _gradient.GradientStops.Add(new GradientStop(colorAH, 0.2));
+                        _gradient.GradientStops.Add(new GradientStop(colorWH, 0.4));
+                        _gradient.GradientStops.Add(new GradientStop(colorN, 0.6));
+                        _gradient.GradientStops.Add(new GradientStop(colorWL, 0.8));
+                        _gradient.GradientStops.Add(new GradientStop(colorAL, 1));
                     }
                 }
                 else
                 {
                     if (bColorClipOnValues)
                     {
-                        _gradient.GradientStops.Add(new GradientStop(color, 0));
-                        // Offsets are measured from min. On 0..100 with S1=20, color2 stops at
+                        _gradient.GradientStops.Add(new GradientStop(colorAL, 0));
+                        // Offsets are measured from min. On 0..100 with S1=20, colorWL stops at
                         // 0.2.
-                        _gradient.GradientStops.Add(new GradientStop(color2, (valueS1 - min) / valueMaximum));
-                        _gradient.GradientStops.Add(new GradientStop(color3, (valueS2 - min) / valueMaximum));
-                        _gradient.GradientStops.Add(new GradientStop(color4, (valueS3 - min) / valueMaximum));
-                        _gradient.GradientStops.Add(new GradientStop(color5, (valueS4 - min) / valueMaximum));
+                        _gradient.GradientStops.Add(new GradientStop(colorWL, (valueS1 - min) / valueMaximum));
+                        _gradient.GradientStops.Add(new GradientStop(colorN, (valueS2 - min) / valueMaximum));
+                        _gradient.GradientStops.Add(new GradientStop(colorWH, (valueS3 - min) / valueMaximum));
+                        _gradient.GradientStops.Add(new GradientStop(colorAH, (valueS4 - min) / valueMaximum));
                     }
                     else
                     {
-                        _gradient.GradientStops.Add(new GradientStop(color, 0.2));
-                        _gradient.GradientStops.Add(new GradientStop(color2, 0.4));
-                        _gradient.GradientStops.Add(new GradientStop(color3, 0.6));
-                        _gradient.GradientStops.Add(new GradientStop(color4, 0.8));
-                        _gradient.GradientStops.Add(new GradientStop(color5, 1));
+                        _gradient.GradientStops.Add(new GradientStop(colorAL, 0.2));
+                        _gradient.GradientStops.Add(new GradientStop(colorWL, 0.4));
+                        _gradient.GradientStops.Add(new GradientStop(colorN, 0.6));
+                        _gradient.GradientStops.Add(new GradientStop(colorWH, 0.8));
+                        _gradient.GradientStops.Add(new GradientStop(colorAH, 1));
                     }
                 }
             }
@@ -242,38 +242,38 @@ namespace DashEditor.Model.DisplayObjects
                 {
                     if (bColorClipOnValues)
                     {
-                        _gradient.GradientStops.Add(new GradientStop(color, 0));
-                        _gradient.GradientStops.Add(new GradientStop(color2, (valueS1 - min) / valueMaximum));
-                        _gradient.GradientStops.Add(new GradientStop(color3, (valueS2 - min) / valueMaximum));
-                        _gradient.GradientStops.Add(new GradientStop(color4, (valueS3 - min) / valueMaximum));
-                        _gradient.GradientStops.Add(new GradientStop(color5, (valueS4 - min) / valueMaximum));
+                        _gradient.GradientStops.Add(new GradientStop(colorAL, 0));
+                        _gradient.GradientStops.Add(new GradientStop(colorWL, (valueS1 - min) / valueMaximum));
+                        _gradient.GradientStops.Add(new GradientStop(colorN, (valueS2 - min) / valueMaximum));
+                        _gradient.GradientStops.Add(new GradientStop(colorWH, (valueS3 - min) / valueMaximum));
+                        _gradient.GradientStops.Add(new GradientStop(colorAH, (valueS4 - min) / valueMaximum));
                     }
                     else
                     {
-                        _gradient.GradientStops.Add(new GradientStop(color, 0.2));
-                        _gradient.GradientStops.Add(new GradientStop(color2, 0.4));
-                        _gradient.GradientStops.Add(new GradientStop(color3, 0.6));
-                        _gradient.GradientStops.Add(new GradientStop(color4, 0.8));
-                        _gradient.GradientStops.Add(new GradientStop(color5, 1));
+                        _gradient.GradientStops.Add(new GradientStop(colorAL, 0.2));
+                        _gradient.GradientStops.Add(new GradientStop(colorWL, 0.4));
+                        _gradient.GradientStops.Add(new GradientStop(colorN, 0.6));
+                        _gradient.GradientStops.Add(new GradientStop(colorWH, 0.8));
+                        _gradient.GradientStops.Add(new GradientStop(colorAH, 1));
                     }
                 }
                 else
                 {
                     if (bColorClipOnValues)
                     {
-                        _gradient.GradientStops.Add(new GradientStop(color5, (max - valueS4) / valueMaximum));
-                        _gradient.GradientStops.Add(new GradientStop(color4, (max - valueS3) / valueMaximum));
-                        _gradient.GradientStops.Add(new GradientStop(color3, (max - valueS2) / valueMaximum));
-                        _gradient.GradientStops.Add(new GradientStop(color2, (max - valueS1) / valueMaximum));
-                        _gradient.GradientStops.Add(new GradientStop(color, 1));
+                        _gradient.GradientStops.Add(new GradientStop(colorAH, (max - valueS4) / valueMaximum));
+                        _gradient.GradientStops.Add(new GradientStop(colorWH, (max - valueS3) / valueMaximum));
+                        _gradient.GradientStops.Add(new GradientStop(colorN, (max - valueS2) / valueMaximum));
+                        _gradient.GradientStops.Add(new GradientStop(colorWL, (max - valueS1) / valueMaximum));
+                        _gradient.GradientStops.Add(new GradientStop(colorAL, 1));
                     }
                     else
                     {
-                        _gradient.GradientStops.Add(new GradientStop(color5, 0.2));
-                        _gradient.GradientStops.Add(new GradientStop(color4, 0.4));
-                        _gradient.GradientStops.Add(new GradientStop(color3, 0.6));
-                        _gradient.GradientStops.Add(new GradientStop(color2, 0.8));
-                        _gradient.GradientStops.Add(new GradientStop(color, 1));
+                        _gradient.GradientStops.Add(new GradientStop(colorAH, 0.2));
+                        _gradient.GradientStops.Add(new GradientStop(colorWH, 0.4));
+                        _gradient.GradientStops.Add(new GradientStop(colorN, 0.6));
+                        _gradient.GradientStops.Add(new GradientStop(colorWL, 0.8));
+                        _gradient.GradientStops.Add(new GradientStop(colorAL, 1));
                     }
                 }
             }
