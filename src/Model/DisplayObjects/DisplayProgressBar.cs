@@ -184,7 +184,7 @@ namespace DashEditor.Model.DisplayObjects
 
             // This is the divisor for every gradient offset. Equal min and max make it zero, so
             // the offsets come out infinite or NaN.
-            double valueMaximum = max - min;
+            double valueRange = max - min;
 
             // With bTrigo set, the gradient direction is reversed. In each orientation the colours
             // are ordered so the low-alarm colour lies at the end where the bar starts and the
@@ -197,10 +197,10 @@ namespace DashEditor.Model.DisplayObjects
                     {
                         // Offsets are measured from max for the reversed direction. On 0..100 with
                         // S4=90, colorAH stops at (100-90)/100 = 0.1.
-                        _gradient.GradientStops.Add(new GradientStop(colorAH, (max - valueS4) / valueMaximum));
-                        _gradient.GradientStops.Add(new GradientStop(colorWH, (max - valueS3) / valueMaximum));
-                        _gradient.GradientStops.Add(new GradientStop(colorN, (max - valueS2) / valueMaximum));
-                        _gradient.GradientStops.Add(new GradientStop(colorWL, (max - valueS1) / valueMaximum));
+                        _gradient.GradientStops.Add(new GradientStop(colorAH, (max - valueS4) / valueRange));
+                        _gradient.GradientStops.Add(new GradientStop(colorWH, (max - valueS3) / valueRange));
+                        _gradient.GradientStops.Add(new GradientStop(colorN, (max - valueS2) / valueRange));
+                        _gradient.GradientStops.Add(new GradientStop(colorWL, (max - valueS1) / valueRange));
                         _gradient.GradientStops.Add(new GradientStop(colorAL, 1));
                     }
                     else
@@ -221,10 +221,10 @@ namespace DashEditor.Model.DisplayObjects
                         _gradient.GradientStops.Add(new GradientStop(colorAL, 0));
                         // Offsets are measured from min. On 0..100 with S1=20, colorWL stops at
                         // 0.2.
-                        _gradient.GradientStops.Add(new GradientStop(colorWL, (valueS1 - min) / valueMaximum));
-                        _gradient.GradientStops.Add(new GradientStop(colorN, (valueS2 - min) / valueMaximum));
-                        _gradient.GradientStops.Add(new GradientStop(colorWH, (valueS3 - min) / valueMaximum));
-                        _gradient.GradientStops.Add(new GradientStop(colorAH, (valueS4 - min) / valueMaximum));
+                        _gradient.GradientStops.Add(new GradientStop(colorWL, (valueS1 - min) / valueRange));
+                        _gradient.GradientStops.Add(new GradientStop(colorN, (valueS2 - min) / valueRange));
+                        _gradient.GradientStops.Add(new GradientStop(colorWH, (valueS3 - min) / valueRange));
+                        _gradient.GradientStops.Add(new GradientStop(colorAH, (valueS4 - min) / valueRange));
                     }
                     else
                     {
@@ -243,10 +243,10 @@ namespace DashEditor.Model.DisplayObjects
                     if (bColorClipOnValues)
                     {
                         _gradient.GradientStops.Add(new GradientStop(colorAL, 0));
-                        _gradient.GradientStops.Add(new GradientStop(colorWL, (valueS1 - min) / valueMaximum));
-                        _gradient.GradientStops.Add(new GradientStop(colorN, (valueS2 - min) / valueMaximum));
-                        _gradient.GradientStops.Add(new GradientStop(colorWH, (valueS3 - min) / valueMaximum));
-                        _gradient.GradientStops.Add(new GradientStop(colorAH, (valueS4 - min) / valueMaximum));
+                        _gradient.GradientStops.Add(new GradientStop(colorWL, (valueS1 - min) / valueRange));
+                        _gradient.GradientStops.Add(new GradientStop(colorN, (valueS2 - min) / valueRange));
+                        _gradient.GradientStops.Add(new GradientStop(colorWH, (valueS3 - min) / valueRange));
+                        _gradient.GradientStops.Add(new GradientStop(colorAH, (valueS4 - min) / valueRange));
                     }
                     else
                     {
@@ -261,10 +261,10 @@ namespace DashEditor.Model.DisplayObjects
                 {
                     if (bColorClipOnValues)
                     {
-                        _gradient.GradientStops.Add(new GradientStop(colorAH, (max - valueS4) / valueMaximum));
-                        _gradient.GradientStops.Add(new GradientStop(colorWH, (max - valueS3) / valueMaximum));
-                        _gradient.GradientStops.Add(new GradientStop(colorN, (max - valueS2) / valueMaximum));
-                        _gradient.GradientStops.Add(new GradientStop(colorWL, (max - valueS1) / valueMaximum));
+                        _gradient.GradientStops.Add(new GradientStop(colorAH, (max - valueS4) / valueRange));
+                        _gradient.GradientStops.Add(new GradientStop(colorWH, (max - valueS3) / valueRange));
+                        _gradient.GradientStops.Add(new GradientStop(colorN, (max - valueS2) / valueRange));
+                        _gradient.GradientStops.Add(new GradientStop(colorWL, (max - valueS1) / valueRange));
                         _gradient.GradientStops.Add(new GradientStop(colorAL, 1));
                     }
                     else
