@@ -207,23 +207,23 @@ namespace DashEditor.Model.DisplayObjects
 			}
 			_path_geometry.Figures.Add(_path_figure);
 
-			System.Windows.Media.Color color = new System.Windows.Media.Color();
+			System.Windows.Media.Color bgColor = new System.Windows.Media.Color();
 			// BG is packed ARGB: alpha in bits 24-31, then red, green and blue in descending
 			// bytes. The long mask keeps 0xFF000000 from being read as a negative int.
-			color.R = (byte)((XapParent.BG & 0x00FF0000) >> 16);
-			color.G = (byte)((XapParent.BG & 0x0000FF00) >> 8);
-			color.B = (byte)((XapParent.BG & 0x000000FF));
-			color.A = (byte)((XapParent.BG & (long)0xFF000000) >> 24);
+			bgColor.R = (byte)((XapParent.BG & 0x00FF0000) >> 16);
+			bgColor.G = (byte)((XapParent.BG & 0x0000FF00) >> 8);
+			bgColor.B = (byte)((XapParent.BG & 0x000000FF));
+			bgColor.A = (byte)((XapParent.BG & (long)0xFF000000) >> 24);
 
 			_path.StrokeThickness = 0;
-			_path.Fill = new SolidColorBrush(color);
+			_path.Fill = new SolidColorBrush(bgColor);
 			_path.Data = _path_geometry;
 
-			System.Windows.Media.Color color2 = new System.Windows.Media.Color();
-			color2.R = (byte)((XapParent.FG & 0x00FF0000) >> 16);
-			color2.G = (byte)((XapParent.FG & 0x0000FF00) >> 8);
-			color2.B = (byte)((XapParent.FG & 0x000000FF));
-			color2.A = (byte)((XapParent.FG & (long)0xFF000000) >> 24);
+			System.Windows.Media.Color fgColor = new System.Windows.Media.Color();
+			fgColor.R = (byte)((XapParent.FG & 0x00FF0000) >> 16);
+			fgColor.G = (byte)((XapParent.FG & 0x0000FF00) >> 8);
+			fgColor.B = (byte)((XapParent.FG & 0x000000FF));
+			fgColor.A = (byte)((XapParent.FG & (long)0xFF000000) >> 24);
 
 			// The background ring is sent before the relief ring, so listeners get the relief
 			// last.
@@ -357,7 +357,7 @@ namespace DashEditor.Model.DisplayObjects
 				_path_geometry.Figures.Add(_path_figure);
 
 				_path.StrokeThickness = 0;
-				_path.Fill = new SolidColorBrush(color2);
+				_path.Fill = new SolidColorBrush(fgColor);
 				_path.Data = _path_geometry;
 
 				onGraphicPathNeedsUpdate(_path);

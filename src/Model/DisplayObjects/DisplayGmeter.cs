@@ -41,22 +41,22 @@ namespace DashEditor.Model.DisplayObjects
             _path_figure = new PathFigure();
             _path_geometry = new PathGeometry();
             _path = new Path();
-            Color newColor = new Color();
+            Color bgColor = new Color();
 
-            newColor.R = (byte)((XapParent.BG & 0xFF0000) >> 16);
-            newColor.G = (byte)((XapParent.BG & 0xFF00) >> 8);
-            newColor.B = (byte)((XapParent.BG) & 0xFF);
+            bgColor.R = (byte)((XapParent.BG & 0xFF0000) >> 16);
+            bgColor.G = (byte)((XapParent.BG & 0xFF00) >> 8);
+            bgColor.B = (byte)((XapParent.BG) & 0xFF);
             // Unlike the gauge, these colours carry alpha in the top byte, so a value without one
             // draws fully transparent.
-            newColor.A = (byte)((XapParent.BG & 0xFF000000) >> 24);
+            bgColor.A = (byte)((XapParent.BG & 0xFF000000) >> 24);
 
-            Color newColor2 = new Color();
+            Color fgColor = new Color();
 
 
-            newColor2.R = (byte)((XapParent.FG & 0xFF0000) >> 16);
-            newColor2.G = (byte)((XapParent.FG & 0xFF00) >> 8);
-            newColor2.B = (byte)((XapParent.FG) & 0xFF);
-            newColor2.A = (byte)((XapParent.FG & 0xFF000000) >> 24);
+            fgColor.R = (byte)((XapParent.FG & 0xFF0000) >> 16);
+            fgColor.G = (byte)((XapParent.FG & 0xFF00) >> 8);
+            fgColor.B = (byte)((XapParent.FG) & 0xFF);
+            fgColor.A = (byte)((XapParent.FG & 0xFF000000) >> 24);
 
             _point_collection.Add(new Point(0, Height/2));
             _point_collection.Add(new Point(Width, Height/2));
@@ -70,7 +70,7 @@ namespace DashEditor.Model.DisplayObjects
             _path_geometry.Figures.Add(_path_figure);
             // Axis strokes scale with the widget, at 1/50 of its width.
             _path.StrokeThickness = Width / 50;
-            _path.Stroke = new SolidColorBrush(newColor);
+            _path.Stroke = new SolidColorBrush(bgColor);
             _path.Data = _path_geometry;
             onGraphicPathNeedsUpdate(_path);
 
@@ -89,7 +89,7 @@ namespace DashEditor.Model.DisplayObjects
 
             _path_geometry.Figures.Add(_path_figure);
             _path.StrokeThickness = Width / 50;
-            _path.Stroke = new SolidColorBrush(newColor);
+            _path.Stroke = new SolidColorBrush(bgColor);
             _path.Data = _path_geometry;
             onGraphicPathNeedsUpdate(_path);
 
@@ -106,7 +106,7 @@ namespace DashEditor.Model.DisplayObjects
             _elipse = new EllipseGeometry(new Point(_valuePosX, _valuePosY), Width / 10, Width / 10);
 
             _path.Data = _elipse;
-            _path.Fill = new SolidColorBrush(newColor2);
+            _path.Fill = new SolidColorBrush(fgColor);
             onGraphicPathNeedsUpdate(_path);
         }
         #endregion
