@@ -44,28 +44,28 @@ namespace DashEditor.Model.DisplayObjects
         /// Loads the logo and resizes the model to the image's pixel size. Any failure is logged
         /// and shown to the user rather than thrown.
         /// </summary>
-        internal void SetMaskImage(string v, bool SetByUserParam)
+        internal void SetMaskImage(string imageNameParam, bool SetByUserParam)
         {
             try
             {
                 if (XapParent.GetType() == typeof(GalvozaLogo))
                 {
                     BitmapImage bi2 = new BitmapImage();
-                    (XapParent as GalvozaLogo).imageName = v;
+                    (XapParent as GalvozaLogo).imageName = imageNameParam;
 
                     if (SetByUserParam == false)
                     {
                         // FileMode.Create overwrites any copy already in the configuration folder.
-                        using (FileStream fs_inner = new FileStream(GalvozaPath.ROOT_PATH + "Logos\\" + v, FileMode.Open))
+                        using (FileStream fs_inner = new FileStream(GalvozaPath.ROOT_PATH + "Logos\\" + imageNameParam, FileMode.Open))
                         {
-                            using (FileStream fs_externe = new FileStream(GalvozaPath.PATH_CONFIGS + ScreenView._doc.Config._configName + "\\Logos\\" + v, FileMode.Create))
+                            using (FileStream fs_externe = new FileStream(GalvozaPath.PATH_CONFIGS + ScreenView._doc.Config._configName + "\\Logos\\" + imageNameParam, FileMode.Create))
                             {
                                 fs_inner.CopyTo(fs_externe);
                             }
                         }
 
                         bi2.BeginInit();
-                        bi2.UriSource = new Uri(GalvozaPath.ROOT_PATH + "Logos\\" + v);
+                        bi2.UriSource = new Uri(GalvozaPath.ROOT_PATH + "Logos\\" + imageNameParam);
                         // OnLoad reads the whole file at once, so the file is not kept locked
                         // afterwards.
                         bi2.CacheOption = BitmapCacheOption.OnLoad;
@@ -74,7 +74,7 @@ namespace DashEditor.Model.DisplayObjects
                     else
                     {
                         bi2.BeginInit();
-                        bi2.UriSource = new Uri(GalvozaPath.PATH_CONFIGS + ScreenView._doc.Config._configName + "\\Logos\\" + v);
+                        bi2.UriSource = new Uri(GalvozaPath.PATH_CONFIGS + ScreenView._doc.Config._configName + "\\Logos\\" + imageNameParam);
                         bi2.CacheOption = BitmapCacheOption.OnLoad;
                         bi2.EndInit();
                     }

@@ -33,13 +33,13 @@ namespace DashEditor.Model.DisplayObjects
          /// </summary>
          internal void InitBitmaps() { SetMaskImage((this.XapParent as GalvozaMask).imageName, false); }
 
-        internal void SetMaskImage(string v, bool SetByUserParam)
+        internal void SetMaskImage(string imageNameParam, bool SetByUserParam)
         {
             try
             {
                 if (XapParent.GetType() == typeof(GalvozaMask))
                 {
-                    (XapParent as GalvozaMask).imageName = v;
+                    (XapParent as GalvozaMask).imageName = imageNameParam;
 
                     // An empty name means no mask: the current size is kept and null is passed as
                     // the image.
@@ -48,7 +48,7 @@ namespace DashEditor.Model.DisplayObjects
                         BitmapImage bi2 = new BitmapImage();
 
                         bi2.BeginInit();
-                        bi2.UriSource = new Uri(GalvozaPath.PATH_CONFIGS + ScreenView._doc.Config._configName + "\\Masks\\" + v);
+                        bi2.UriSource = new Uri(GalvozaPath.PATH_CONFIGS + ScreenView._doc.Config._configName + "\\Masks\\" + imageNameParam);
                         bi2.CacheOption = BitmapCacheOption.OnLoad;
                         bi2.EndInit();
                         OnDrawingObjectSetsWithMask(bi2, bi2.Width, bi2.Height);
