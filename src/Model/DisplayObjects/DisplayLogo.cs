@@ -50,7 +50,7 @@ namespace DashEditor.Model.DisplayObjects
             {
                 if (XapParent.GetType() == typeof(GalvozaLogo))
                 {
-                    BitmapImage bi2 = new BitmapImage();
+                    BitmapImage bitmap = new BitmapImage();
                     (XapParent as GalvozaLogo).imageName = imageNameParam;
 
                     if (SetByUserParam == false)
@@ -64,24 +64,24 @@ namespace DashEditor.Model.DisplayObjects
                             }
                         }
 
-                        bi2.BeginInit();
-                        bi2.UriSource = new Uri(GalvozaPath.ROOT_PATH + "Logos\\" + imageNameParam);
+                        bitmap.BeginInit();
+                        bitmap.UriSource = new Uri(GalvozaPath.ROOT_PATH + "Logos\\" + imageNameParam);
                         // OnLoad reads the whole file at once, so the file is not kept locked
                         // afterwards.
-                        bi2.CacheOption = BitmapCacheOption.OnLoad;
-                        bi2.EndInit();
+                        bitmap.CacheOption = BitmapCacheOption.OnLoad;
+                        bitmap.EndInit();
                     }
                     else
                     {
-                        bi2.BeginInit();
-                        bi2.UriSource = new Uri(GalvozaPath.PATH_CONFIGS + ScreenView._doc.Config._configName + "\\Logos\\" + imageNameParam);
-                        bi2.CacheOption = BitmapCacheOption.OnLoad;
-                        bi2.EndInit();
+                        bitmap.BeginInit();
+                        bitmap.UriSource = new Uri(GalvozaPath.PATH_CONFIGS + ScreenView._doc.Config._configName + "\\Logos\\" + imageNameParam);
+                        bitmap.CacheOption = BitmapCacheOption.OnLoad;
+                        bitmap.EndInit();
                     }
 
-                    XapParent.Width = (ushort)bi2.Width;
-                    XapParent.Height = (ushort)bi2.Height;
-                    OnDrawingObjectSetsWithImage(bi2, bi2.Width, bi2.Height);
+                    XapParent.Width = (ushort)bitmap.Width;
+                    XapParent.Height = (ushort)bitmap.Height;
+                    OnDrawingObjectSetsWithImage(bitmap, bitmap.Width, bitmap.Height);
                 }
             }
             catch (Exception ex)

@@ -45,15 +45,15 @@ namespace DashEditor.Model.DisplayObjects
                     // the image.
                     if ((XapParent as GalvozaMask).imageName != "")
                     {
-                        BitmapImage bi2 = new BitmapImage();
+                        BitmapImage bitmap = new BitmapImage();
 
-                        bi2.BeginInit();
-                        bi2.UriSource = new Uri(GalvozaPath.PATH_CONFIGS + ScreenView._doc.Config._configName + "\\Masks\\" + imageNameParam);
-                        bi2.CacheOption = BitmapCacheOption.OnLoad;
-                        bi2.EndInit();
-                        OnDrawingObjectSetsWithMask(bi2, bi2.Width, bi2.Height);
-                        XapParent.Width = (ushort)bi2.Width;
-                        XapParent.Height = (ushort)bi2.Height;
+                        bitmap.BeginInit();
+                        bitmap.UriSource = new Uri(GalvozaPath.PATH_CONFIGS + ScreenView._doc.Config._configName + "\\Masks\\" + imageNameParam);
+                        bitmap.CacheOption = BitmapCacheOption.OnLoad;
+                        bitmap.EndInit();
+                        OnDrawingObjectSetsWithMask(bitmap, bitmap.Width, bitmap.Height);
+                        XapParent.Width = (ushort)bitmap.Width;
+                        XapParent.Height = (ushort)bitmap.Height;
                     }
                     else
                     {
