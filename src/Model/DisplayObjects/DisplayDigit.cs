@@ -375,11 +375,11 @@ namespace DashEditor.Model.DisplayObjects
         /// </summary>
         public void DigitFormatNumberWithDataConfiguration()
         {
-            double v = 0;//receive the value of the digit from a can message
+            double digitValue = 0;//receive the value of the digit from a can message
             if (XapData.Sign)
-                v = valueXapData; // getting value from XAP
+                digitValue = valueXapData; // getting value from XAP
             else
-                v = Math.Abs(valueXapData);
+                digitValue = Math.Abs(valueXapData);
             string buffer = "";
 
             try
@@ -417,8 +417,8 @@ namespace DashEditor.Model.DisplayObjects
                     {
                         // Rounded to FloatPart first, so 2.999 to two places carries into the
                         // integer part and shows 3.00.
-                        v = Math.Round(v, XapData.FloatPart);
-                        int integer_part = (int)v;
+                        digitValue = Math.Round(digitValue, XapData.FloatPart);
+                        int integer_part = (int)digitValue;
 
                         // More integer digits than IntPart show as all nines, as in SetFormat;
                         // IntPart 0 sets no limit.
@@ -428,7 +428,7 @@ namespace DashEditor.Model.DisplayObjects
                         else
                             str_bentiers = (XapData.IntPart > 0 && integer_part.ToString().Length > (XapData.IntPart + 1)) ? "-" + new string('9', XapData.IntPart) : integer_part.ToString();
                         int bentiers = int.Parse(str_bentiers);
-                        double Float_partie = Math.Round(v - Math.Truncate(v), XapData.FloatPart);
+                        double Float_partie = Math.Round(digitValue - Math.Truncate(digitValue), XapData.FloatPart);
                         string str = "";
 
                         if (XapData.IntPart > 0)//min int size: the integer part digit must take space even if the value is only 0 (if the size is 1 minimum)
@@ -625,7 +625,7 @@ namespace DashEditor.Model.DisplayObjects
                         }
                         if (XapData.Sign)
                         {
-                            if (v >= 0)
+                            if (digitValue >= 0)
                                 buffer = " " + buffer;
                             else
                                 buffer = "-" + buffer;
