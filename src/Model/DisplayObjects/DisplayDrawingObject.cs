@@ -182,7 +182,7 @@ namespace DashEditor.Model.DisplayObjects
 							//repositionne le point de druide si il est sur la mauvaise case
 							int mMin = startArc;
 							int mMax = endArc;
-							int tt = 0;
+							int iNegCount = 0;
 							// Normalizes the arc: the start is lifted to non-negative and the end
 							// is raised by 360 until it lies past the start, at least as many
 							// times as the start was lifted. Example: -30..30 becomes 330..390, a
@@ -190,12 +190,12 @@ namespace DashEditor.Model.DisplayObjects
 							while (mMin < 0)
 							{
 								mMin += 360;
-								tt += 1;
+								iNegCount += 1;
 							}
-							while (mMin >= mMax || tt > 0)
+							while (mMin >= mMax || iNegCount > 0)
 							{
 								mMax += 360;
-								tt -= 1;
+								iNegCount -= 1;
 							}
 
 							if (PosX >= 0 && PosX <= ScreenView.ObjectsCanvas.Width && PosY >= 0 && PosY <= ScreenView.ObjectsCanvas.Height &&
@@ -246,28 +246,28 @@ namespace DashEditor.Model.DisplayObjects
 								int mMin = angleMin;
 								int mMax = angleMax;
 								//repositionne le point de druide si il est sur la mauvaise case
-								int temp = 0;
+								int iNegCount = 0;
 								while (mMin < 0)
 								{
 									mMin += 360;
-									temp++;
+									iNegCount++;
 								}
-								while (mMin >= mMax || temp > 0)
+								while (mMin >= mMax || iNegCount > 0)
 								{
 									mMax += 360;
-									temp--;
+									iNegCount--;
 								}
 
-								temp = 0;
+								iNegCount = 0;
 								while (startValue < 0)
 								{
 									startValue += 360;
-									temp++;
+									iNegCount++;
 								}
-								while (startValue >= endValue || temp > 0)
+								while (startValue >= endValue || iNegCount > 0)
 								{
 									endValue += 360;
-									temp--;
+									iNegCount--;
 								}
 
 								// For amber bar gauges whose span changed, the edited end is
@@ -303,16 +303,16 @@ namespace DashEditor.Model.DisplayObjects
 											// span.
 											startValue = startArc;
 											endValue = endArc;
-											temp = 0;
+											iNegCount = 0;
 											while (startValue < 0)
 											{
 												startValue += 360;
-												temp += 1;
+												iNegCount += 1;
 											}
-											while (startValue >= endValue || temp > 0)
+											while (startValue >= endValue || iNegCount > 0)
 											{
 												endValue += 360;
-												temp -= 1;
+												iNegCount -= 1;
 											}
 										}
 									}
@@ -335,16 +335,16 @@ namespace DashEditor.Model.DisplayObjects
 											}
 											startValue = startArc;
 											endValue = endArc;
-											temp = 0;
+											iNegCount = 0;
 											while (startValue < 0)
 											{
 												startValue += 360;
-												temp += 1;
+												iNegCount += 1;
 											}
-											while (startValue >= endValue || temp > 0)
+											while (startValue >= endValue || iNegCount > 0)
 											{
 												endValue += 360;
-												temp -= 1;
+												iNegCount -= 1;
 											}
 										}
 									}
