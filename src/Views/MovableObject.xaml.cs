@@ -77,7 +77,7 @@ namespace DashEditor.Views
                 ObjDisplayed = new DisplayLabel(_screenParam, obj);
                 (ObjDisplayed as DisplayLabel).OnLabelSizeChanged += LabelDisplayed_OnLabelSizeChanged;
                 (ObjDisplayed as DisplayLabel).SetSize();
-                graphicObjectViewBox.Child = (ObjDisplayed as DisplayLabel).l;
+                graphicObjectViewBox.Child = (ObjDisplayed as DisplayLabel).lblText;
                 graphicObjectViewBox.Stretch = Stretch.Fill;
             }
 
@@ -96,7 +96,7 @@ namespace DashEditor.Views
                 digitPanel.ClipToBounds = true;
                 digitPanel.Margin = new Thickness(0, 0, 0, 0);
                 digitPanel.Children.Add((ObjDisplayed as DisplayDigit).lblDataName);
-                digitPanel.Children.Add((ObjDisplayed as DisplayDigit).l);
+                digitPanel.Children.Add((ObjDisplayed as DisplayDigit).lblText);
                 graphicObjectViewBox.Child = digitPanel;
             }
 
@@ -836,7 +836,7 @@ namespace DashEditor.Views
 
             if(e.PropertyName == "Text" && sender.GetType()==typeof(GalvozaLabel))
             {
-                (ObjDisplayed as DisplayLabel).l.Content = (sender as GalvozaLabel).Text;
+                (ObjDisplayed as DisplayLabel).lblText.Content = (sender as GalvozaLabel).Text;
                 ObjDisplayed.SetSize();
             }
 

@@ -30,19 +30,19 @@ namespace DashEditor.Model.DisplayObjects
         public DisplayDigit(ScreenView _screenParam, IGalvozaGraphicObject obj) : base(_screenParam, obj)
         {
             //initialise the graphic component Digit
-            l = new Label();
+            lblText = new Label();
             lblDataName = new Label();
             bDisplayLabel = (obj as GalvozaDigit).DisplayLabel;
             //Label Value
-            l.Content = (obj as GalvozaDigit).Value;
-            l.IsEnabled = false;
-            l.Name = "Display";
-            l.Content = valueXapData;
-            l.FontFamily = new System.Windows.Media.FontFamily(new Uri("pack://application:,,,/"), ScreenView._doc.tableFonts[iFontFamily].sName);
-            l.FontSize = ScreenView._doc.tableFonts[0].pSizes[0].iHeight;
-            l.Padding = new Thickness(0, 0, 0, 0);
-            l.Margin = new Thickness(0, 0, 0, 0);
-            l.HorizontalAlignment = System.Windows.HorizontalAlignment.Right;
+            lblText.Content = (obj as GalvozaDigit).Value;
+            lblText.IsEnabled = false;
+            lblText.Name = "Display";
+            lblText.Content = valueXapData;
+            lblText.FontFamily = new System.Windows.Media.FontFamily(new Uri("pack://application:,,,/"), ScreenView._doc.tableFonts[iFontFamily].sName);
+            lblText.FontSize = ScreenView._doc.tableFonts[0].pSizes[0].iHeight;
+            lblText.Padding = new Thickness(0, 0, 0, 0);
+            lblText.Margin = new Thickness(0, 0, 0, 0);
+            lblText.HorizontalAlignment = System.Windows.HorizontalAlignment.Right;
 
             //Label Name
             lblDataName.Content = (XapData.Name + "        ").Substring(0, 8);
@@ -165,7 +165,7 @@ namespace DashEditor.Model.DisplayObjects
                         }
                     }
 
-                    if (l.Content != null)
+                    if (lblText.Content != null)
                     {
                         if ((iNbDigitsBefore < 6) && (iNbDigitsAfter < 4))
                         {
@@ -246,7 +246,7 @@ namespace DashEditor.Model.DisplayObjects
                                     }
                                     else
                                     {
-                                        l.Content = sValue;
+                                        lblText.Content = sValue;
                                         bDisplayLabel = false;
                                     }
                                     if (XapData.Sign)
@@ -330,7 +330,7 @@ namespace DashEditor.Model.DisplayObjects
                         }
                         else
                         {
-                            l.Content = sValue;
+                            lblText.Content = sValue;
                             bDisplayLabel = false;
                         }
                         if (XapData.Sign)
@@ -370,7 +370,7 @@ namespace DashEditor.Model.DisplayObjects
         }
 
         /// <summary>
-        /// Fills l.Content from valueXapData according to the current format. Every exception is
+        /// Fills lblText.Content from valueXapData according to the current format. Every exception is
         /// swallowed, so a bad configuration leaves the previous text in place.
         /// </summary>
         public void DigitFormatNumberWithDataConfiguration()
@@ -411,7 +411,7 @@ namespace DashEditor.Model.DisplayObjects
                         {
                             caracter += buffer;
                         }
-                        l.Content = caracter;
+                        lblText.Content = caracter;
                     }
                     else
                     {
@@ -498,11 +498,11 @@ namespace DashEditor.Model.DisplayObjects
                             compteur++;
                         compteur += XapData.FloatPart;
 
-                        if (l != null)
+                        if (lblText != null)
                         {
                             // The text is padded to IntPart digits, plus the dot and FloatPart
                             // digits, so readouts line up on the right.
-                            l.Content = str.PadLeft(XapData.IntPart + compteur);
+                            lblText.Content = str.PadLeft(XapData.IntPart + compteur);
                         }
                         buffer = str.PadLeft(XapData.IntPart + compteur);
                     }
@@ -555,7 +555,7 @@ namespace DashEditor.Model.DisplayObjects
 
                             }
 
-                            l.Content = buffer;
+                            lblText.Content = buffer;
                             return;
                         }
                         else if (iDigitsTypeFormat == DigitsFormatType.CHARACTER)
@@ -567,7 +567,7 @@ namespace DashEditor.Model.DisplayObjects
                             else
                                 buffer = new string((char)((ushort)((valueXapData) % 128)), 1);
 
-                            l.Content = buffer;
+                            lblText.Content = buffer;
                             return;
                         }
                         else if (iDigitsTypeFormat == DigitsFormatType.ENUMERATION)
@@ -620,7 +620,7 @@ namespace DashEditor.Model.DisplayObjects
                                 sBuf += " ";
                             }
                             sBuf += listEnumString[iValue];
-                            l.Content = sBuf;
+                            lblText.Content = sBuf;
                             return;
                         }
                         if (XapData.Sign)
@@ -630,7 +630,7 @@ namespace DashEditor.Model.DisplayObjects
                             else
                                 buffer = "-" + buffer;
                         }
-                        l.Content = buffer;
+                        lblText.Content = buffer;
 
                     }
                 }
@@ -658,7 +658,7 @@ namespace DashEditor.Model.DisplayObjects
                     (ScreenView._doc.tableFonts[iFontFamily].pSizes[iFontSizeType + 1].iHeight <= Height))
             {
                 if (((ScreenView._doc.tableFonts[iFontFamily].pSizes[iFontSizeType + 1].iHeight + PosY) <= ScreenView.ObjectsCanvas.Height) && //can it be higher?
-                    ((ScreenView._doc.tableFonts[iFontFamily].pSizes[iFontSizeType + 1].iWidth * l.Content.ToString().Length + PosX) <= ScreenView.ObjectsCanvas.Width)) //can it be larger?
+                    ((ScreenView._doc.tableFonts[iFontFamily].pSizes[iFontSizeType + 1].iWidth * lblText.Content.ToString().Length + PosX) <= ScreenView.ObjectsCanvas.Width)) //can it be larger?
                 {
                     iFontSizeType++;
                 }
@@ -669,13 +669,13 @@ namespace DashEditor.Model.DisplayObjects
             }
             //if font is how it should, get the height and sum the label length
             h = ScreenView._doc.tableFonts[iFontFamily].pSizes[(XapParent as GalvozaDigit).FontSizes - 1].iHeight;
-            w = ScreenView._doc.tableFonts[iFontFamily].pSizes[(XapParent as GalvozaDigit).FontSizes - 1].iWidth * l.Content.ToString().Length;
+            w = ScreenView._doc.tableFonts[iFontFamily].pSizes[(XapParent as GalvozaDigit).FontSizes - 1].iWidth * lblText.Content.ToString().Length;
 
             if (bDisplayLabel)
             {
                 lblDataName.Visibility = Visibility.Visible;
                 w += ScreenView._doc.tableFonts[iFontFamily].pSizes[(XapParent as GalvozaDigit).FontSizes - 1].iWidth * lblDataName.Content.ToString().Length;
-                l.BorderThickness = new Thickness(0.0, 1.0, 1.0, 1.0);
+                lblText.BorderThickness = new Thickness(0.0, 1.0, 1.0, 1.0);
                 lblDataName.BorderThickness = new Thickness(1.0, 1.0, 0.0, 1.0);
                 lblDataName.Width = w;
                 // Two pixels are added for the border drawn around the value and name labels.
@@ -685,7 +685,7 @@ namespace DashEditor.Model.DisplayObjects
             else
             {
                 lblDataName.Visibility = Visibility.Collapsed;
-                l.BorderThickness = new Thickness(0.0, 0.0, 0.0, 0.0);
+                lblText.BorderThickness = new Thickness(0.0, 0.0, 0.0, 0.0);
                 lblDataName.BorderThickness = new Thickness(0.0, 0.0, 0.0, 0.0);
             }
 
@@ -713,10 +713,10 @@ namespace DashEditor.Model.DisplayObjects
 
         public override void UpdateDisplay()
         {
-            l.FontSize = ScreenView._doc.tableFonts[iFontFamily].pSizes[iFontSizeType].iHeight;
+            lblText.FontSize = ScreenView._doc.tableFonts[iFontFamily].pSizes[iFontSizeType].iHeight;
             // The family comes from the document's current configured font, while the size index
             // uses iFontFamily; these two can differ.
-            l.FontFamily = new System.Windows.Media.FontFamily(new Uri("pack://application:,,,/"), ScreenView._doc.tableFonts[ScreenView._doc.CurrentConfigFontFamily].sName);
+            lblText.FontFamily = new System.Windows.Media.FontFamily(new Uri("pack://application:,,,/"), ScreenView._doc.tableFonts[ScreenView._doc.CurrentConfigFontFamily].sName);
             lblDataName.FontSize = ScreenView._doc.tableFonts[iFontFamily].pSizes[iFontSizeType].iHeight;
             lblDataName.FontFamily = new System.Windows.Media.FontFamily(new Uri("pack://application:,,,/"), ScreenView._doc.tableFonts[ScreenView._doc.CurrentConfigFontFamily].sName);
             UpdateColors();

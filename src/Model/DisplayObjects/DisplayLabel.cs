@@ -15,14 +15,14 @@ namespace DashEditor.Model.DisplayObjects
 
         public DisplayLabel(ScreenView _screenParam, IGalvozaGraphicObject obj) : base(_screenParam, obj)
         {
-            l = new Label();
-            l.Content = (this.XapParent as GalvozaLabel).Text;
+            lblText = new Label();
+            lblText.Content = (this.XapParent as GalvozaLabel).Text;
             // The font family is looked up by name among the application's packed resources.
-            l.FontFamily = new FontFamily(new Uri("pack://application:,,,/"), ScreenView._doc.tableFonts[ScreenView._doc.CurrentConfigFontFamily].sName);
-            l.FontWeight = FontWeights.Thin;
-            l.FontSize = ScreenView._doc.tableFonts[iFontFamily].pSizes[iFontSizeType].iHeight;
-            l.Padding = new Thickness(0.0f);
-            l.Margin = new Thickness(0.0f);
+            lblText.FontFamily = new FontFamily(new Uri("pack://application:,,,/"), ScreenView._doc.tableFonts[ScreenView._doc.CurrentConfigFontFamily].sName);
+            lblText.FontWeight = FontWeights.Thin;
+            lblText.FontSize = ScreenView._doc.tableFonts[iFontFamily].pSizes[iFontSizeType].iHeight;
+            lblText.Padding = new Thickness(0.0f);
+            lblText.Margin = new Thickness(0.0f);
             SetColor(Colors.Black, Colors.White, Colors.Yellow, Colors.Orange, Colors.OrangeRed, Colors.Red, obj);
             // The background and first colour are marked so SetColor's defaults are not used for
             // them.
@@ -37,7 +37,7 @@ namespace DashEditor.Model.DisplayObjects
             // FontSizes is 1-based, hence the minus 1. A value of 0 would index out of range.
             h = ScreenView._doc.tableFonts[ScreenView._doc.CurrentConfigFontFamily].pSizes[((GalvozaLabel)XapParent).FontSizes - 1].iHeight;// hauteur;
             // Width assumes a fixed-pitch font: glyph width multiplied by the character count.
-            w = ScreenView._doc.tableFonts[ScreenView._doc.CurrentConfigFontFamily].pSizes[((GalvozaLabel)XapParent).FontSizes - 1].iWidth * l.Content.ToString().Length;// largeur;
+            w = ScreenView._doc.tableFonts[ScreenView._doc.CurrentConfigFontFamily].pSizes[((GalvozaLabel)XapParent).FontSizes - 1].iWidth * lblText.Content.ToString().Length;// largeur;
 
             // The new size is applied only if the whole label stays inside the canvas. Otherwise
             // the user is warned, and false is returned with nothing changed.
@@ -66,7 +66,7 @@ namespace DashEditor.Model.DisplayObjects
         {
             base.UpdateDisplay();
 
-            l.FontSize = ScreenView._doc.tableFonts[iFontFamily].pSizes[iFontSizeType].iHeight;
+            lblText.FontSize = ScreenView._doc.tableFonts[iFontFamily].pSizes[iFontSizeType].iHeight;
 
             _color.R = (byte)((XapParent.BG & 0xFF0000) >> 16);
             _color.G = (byte)((XapParent.BG & 0xFF00) >> 8);
@@ -74,12 +74,12 @@ namespace DashEditor.Model.DisplayObjects
             // The background takes alpha from the top byte of BG, while the foreground below is
             // always opaque.
             _color.A = (byte)((XapParent.BG & 0xFF000000) >> 24);
-            l.Background = new SolidColorBrush(_color);
+            lblText.Background = new SolidColorBrush(_color);
             _color.R = (byte)((XapParent.FG & 0xFF0000) >> 16);
             _color.G = (byte)((XapParent.FG & 0xFF00) >> 8);
             _color.B = (byte)((XapParent.FG) & 0xFF);
             _color.A = 0xFF;
-            l.Foreground = new SolidColorBrush(_color);
+            lblText.Foreground = new SolidColorBrush(_color);
 
         }
         #endregion

@@ -10,12 +10,12 @@ using DashEditor.Views;
 namespace DashEditor.Model.DisplayObjects
 {
     /// <summary>
-    /// A text widget whose value label l and name label lblDataName are coloured by the same alarm
+    /// A text widget whose value label lblText and name label lblDataName are coloured by the same alarm
     /// and warning bands as the progress bar.
     /// </summary>
     public class DisplayTextObject : DisplayObject
     {
-        public Label l;
+        public Label lblText;
         public Label lblDataName;
         public string sLabel;
         public int iFontSizeType;
@@ -40,7 +40,7 @@ namespace DashEditor.Model.DisplayObjects
             _colorBG.G = (byte)((this.XapParent.BG & 0x0000FF00) >> 8);
             _colorBG.B = (byte)((this.XapParent.BG & 0x000000FF) >> 0);
             _colorBG.A = (byte)((this.XapParent.BG & 0xFF000000) >> 24);
-            this.l.Background = new System.Windows.Media.SolidColorBrush(_colorBG);
+            this.lblText.Background = new System.Windows.Media.SolidColorBrush(_colorBG);
 
             if (this.XapData == null)
             {
@@ -85,13 +85,13 @@ namespace DashEditor.Model.DisplayObjects
                 _color.A = 255;
             }
 
-            this.l.Foreground = new System.Windows.Media.SolidColorBrush(_color);
+            this.lblText.Foreground = new System.Windows.Media.SolidColorBrush(_color);
             this.lblDataName.Background = new System.Windows.Media.SolidColorBrush(_color);
             this.lblDataName.BorderBrush = new System.Windows.Media.SolidColorBrush(_color);
             // Text on lblDataName is always black, because its background already carries the band
             // colour.
             this.lblDataName.Foreground = System.Windows.Media.Brushes.Black;
-            this.l.BorderBrush = new System.Windows.Media.SolidColorBrush(_color);
+            this.lblText.BorderBrush = new System.Windows.Media.SolidColorBrush(_color);
         }
 
         /// <summary>
@@ -106,10 +106,10 @@ namespace DashEditor.Model.DisplayObjects
                 {
                     if (this.ScreenView._doc.tableFonts[valueParam].pSizes.GetLength(0) > 0)
                     {
-                        this.l.FontFamily = new FontFamily(new System.Uri("pack://application:,,,/"), this.ScreenView._doc.tableFonts[valueParam].sName);
+                        this.lblText.FontFamily = new FontFamily(new System.Uri("pack://application:,,,/"), this.ScreenView._doc.tableFonts[valueParam].sName);
                         if (this.lblDataName != null)
                         {
-                            this.lblDataName.FontFamily = this.l.FontFamily;
+                            this.lblDataName.FontFamily = this.lblText.FontFamily;
                         }
                         // Steps iFontSizeType down to the last valid index. With 3 sizes, an index
                         // of 5 becomes 2.
@@ -117,10 +117,10 @@ namespace DashEditor.Model.DisplayObjects
                         {
                             this.iFontSizeType--;
                         }
-                        this.l.FontSize = this.ScreenView._doc.tableFonts[valueParam].pSizes[this.iFontSizeType].iHeight;
+                        this.lblText.FontSize = this.ScreenView._doc.tableFonts[valueParam].pSizes[this.iFontSizeType].iHeight;
                         if (this.lblDataName != null)
                         {
-                            this.lblDataName.FontSize = this.l.FontSize;
+                            this.lblDataName.FontSize = this.lblText.FontSize;
                         }
                         this.iFontFamily = valueParam;
                         this.SetSize();
