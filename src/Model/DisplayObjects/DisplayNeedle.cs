@@ -230,16 +230,16 @@ namespace DashEditor.Model.DisplayObjects
             _path_geometry_bg.Figures.Add(_path_figure_bg);
             _path_bg.Data = _path_geometry_bg;
 
-            Color _color = new Color();
-            _color.R = (byte)((this.XapParent.BG & 0x00FF0000) >> 16);
-            _color.G = (byte)((this.XapParent.BG & 0x0000FF00) >> 8);
-            _color.B = (byte)(this.XapParent.BG & 0x000000FF);
+            Color bgColor = new Color();
+            bgColor.R = (byte)((this.XapParent.BG & 0x00FF0000) >> 16);
+            bgColor.G = (byte)((this.XapParent.BG & 0x0000FF00) >> 8);
+            bgColor.B = (byte)(this.XapParent.BG & 0x000000FF);
             // Unlike the threshold colours, the background keeps the alpha byte stored in BG, so
             // it can be transparent.
-            _color.A = (byte)((this.XapParent.BG & 0xFF000000) >> 24);
+            bgColor.A = (byte)((this.XapParent.BG & 0xFF000000) >> 24);
 
             _path_bg.StrokeThickness = 0;
-            _path_bg.Fill = new SolidColorBrush(_color);
+            _path_bg.Fill = new SolidColorBrush(bgColor);
 
             OnGraphicPathNeedsUpdate(_path_bg);
 
