@@ -246,17 +246,17 @@ namespace DashEditor.Model.DisplayObjects
 
             //Calcul de l'angle de l'aiguille
 
-            double dWidth = (this.valueMax - this.valueMin) / (this.angleMax - this.angleMin);
-            // dWidth is value units per degree. It is negative in the clockwise direction, so the
+            double dValuePerDegree = (this.valueMax - this.valueMin) / (this.angleMax - this.angleMin);
+            // dValuePerDegree is value units per degree. It is negative in the clockwise direction, so the
             // needle starts from angleMax and moves down. For example, with min 0, max 100, angles
             // 0 to 180 and value 25, the counter-clockwise needle points at 45 degrees and the
             // clockwise one at 135 degrees. Equal angles, or equal min and max, give an infinite
             // or NaN angle.
-            if (this.bTrigo == false) dWidth = (this.valueMax - this.valueMin) / (this.angleMin - this.angleMax);
+            if (this.bTrigo == false) dValuePerDegree = (this.valueMax - this.valueMin) / (this.angleMin - this.angleMax);
 
-            dAngleNeedle = (this.valueXapData - this.valueMin) / dWidth + this.angleMin;
+            dAngleNeedle = (this.valueXapData - this.valueMin) / dValuePerDegree + this.angleMin;
 
-            if (this.bTrigo == false) dAngleNeedle = (this.valueXapData - this.valueMin) / dWidth + this.angleMax;
+            if (this.bTrigo == false) dAngleNeedle = (this.valueXapData - this.valueMin) / dValuePerDegree + this.angleMax;
 
 
 
