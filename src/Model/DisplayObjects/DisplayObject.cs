@@ -286,14 +286,14 @@ namespace DashEditor.Model.DisplayObjects
 					
 
 			uBkg = 0xFF000000;
-            uBkg |= (UInt32)(((UInt32)(colorBkg.R) << 16) & 0x00FF0000);
-            uBkg |= (UInt32)(((UInt32)(colorBkg.G) <<  8) & 0x0000FF00);
-            uBkg |= (UInt32)(((UInt32)(colorBkg.B) <<  0) & 0x000000FF);
+            uBkg |= ((UInt32)(colorBkg.R) << 16) & 0x00FF0000;
+            uBkg |= ((UInt32)(colorBkg.G) <<  8) & 0x0000FF00;
+            uBkg |= ((UInt32)(colorBkg.B) <<  0) & 0x000000FF;
 
             uS0 = 0xFF000000;
-			uS0 |= (UInt32)(((UInt32)(colorS0.R) << 16) & 0x00FF0000);
-			uS0 |= (UInt32)(((UInt32)(colorS0.G) <<  8) & 0x0000FF00);
-			uS0 |= (UInt32)(((UInt32)(colorS0.B) <<  0) & 0x000000FF);
+			uS0 |= ((UInt32)(colorS0.R) << 16) & 0x00FF0000;
+			uS0 |= ((UInt32)(colorS0.G) <<  8) & 0x0000FF00;
+			uS0 |= ((UInt32)(colorS0.B) <<  0) & 0x000000FF;
 
 
             // Labels have no threshold colours, so S1 to S4 stay 0 for them.
@@ -301,24 +301,24 @@ namespace DashEditor.Model.DisplayObjects
             {
 
                 uS1 = 0xFF000000;
-                uS1 |= (UInt32)(((UInt32)(colorS1.R) << 16) & 0x00FF0000);
-                uS1 |= (UInt32)(((UInt32)(colorS1.G) << 8) & 0x0000FF00);
-                uS1 |= (UInt32)(((UInt32)(colorS1.B) << 0) & 0x000000FF);
+                uS1 |= ((UInt32)(colorS1.R) << 16) & 0x00FF0000;
+                uS1 |= ((UInt32)(colorS1.G) << 8) & 0x0000FF00;
+                uS1 |= ((UInt32)(colorS1.B) << 0) & 0x000000FF;
 
                 uS2 = 0xFF000000;
-                uS2 |= (UInt32)(((UInt32)(colorS2.R) << 16) & 0x00FF0000);
-                uS2 |= (UInt32)(((UInt32)(colorS2.G) << 8) & 0x0000FF00);
-                uS2 |= (UInt32)(((UInt32)(colorS2.B) << 0) & 0x000000FF);
+                uS2 |= ((UInt32)(colorS2.R) << 16) & 0x00FF0000;
+                uS2 |= ((UInt32)(colorS2.G) << 8) & 0x0000FF00;
+                uS2 |= ((UInt32)(colorS2.B) << 0) & 0x000000FF;
 
                 uS3 = 0xFF000000;
-                uS3 |= (UInt32)(((UInt32)(colorS3.R) << 16) & 0x00FF0000);
-                uS3 |= (UInt32)(((UInt32)(colorS3.G) << 8) & 0x0000FF00);
-                uS3 |= (UInt32)(((UInt32)(colorS3.B) << 0) & 0x000000FF);
+                uS3 |= ((UInt32)(colorS3.R) << 16) & 0x00FF0000;
+                uS3 |= ((UInt32)(colorS3.G) << 8) & 0x0000FF00;
+                uS3 |= ((UInt32)(colorS3.B) << 0) & 0x000000FF;
 
                 uS4 = 0xFF000000;
-                uS4 |= (UInt32)(((UInt32)(colorS4.R) << 16) & 0x00FF0000);
-                uS4 |= (UInt32)(((UInt32)(colorS4.G) << 8) & 0x0000FF00);
-                uS4 |= (UInt32)(((UInt32)(colorS4.B) << 0) & 0x000000FF);
+                uS4 |= ((UInt32)(colorS4.R) << 16) & 0x00FF0000;
+                uS4 |= ((UInt32)(colorS4.G) << 8) & 0x0000FF00;
+                uS4 |= ((UInt32)(colorS4.B) << 0) & 0x000000FF;
 
 
             }
