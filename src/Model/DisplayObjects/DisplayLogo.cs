@@ -44,44 +44,44 @@ namespace DashEditor.Model.DisplayObjects
         /// Loads the logo and resizes the model to the image's pixel size. Any failure is logged
         /// and shown to the user rather than thrown.
         /// </summary>
-        internal void SetMaskImage(string v, bool SetByUserParam)
+        internal void SetMaskImage(string imageNameParam, bool SetByUserParam)
         {
             try
             {
                 if (XapParent.GetType() == typeof(GalvozaLogo))
                 {
-                    BitmapImage bi2 = new BitmapImage();
-                    (XapParent as GalvozaLogo).imageName = v;
+                    BitmapImage bitmap = new BitmapImage();
+                    (XapParent as GalvozaLogo).imageName = imageNameParam;
 
                     if (SetByUserParam == false)
                     {
                         // FileMode.Create overwrites any copy already in the configuration folder.
-                        using (FileStream fs_inner = new FileStream(GalvozaPath.ROOT_PATH + "Logos\\" + v, FileMode.Open))
+                        using (FileStream fs_inner = new FileStream(GalvozaPath.ROOT_PATH + "Logos\\" + imageNameParam, FileMode.Open))
                         {
-                            using (FileStream fs_externe = new FileStream(GalvozaPath.PATH_CONFIGS + ScreenView._doc.Config._configName + "\\Logos\\" + v, FileMode.Create))
+                            using (FileStream fs_externe = new FileStream(GalvozaPath.PATH_CONFIGS + ScreenView._doc.Config._configName + "\\Logos\\" + imageNameParam, FileMode.Create))
                             {
                                 fs_inner.CopyTo(fs_externe);
                             }
                         }
 
-                        bi2.BeginInit();
-                        bi2.UriSource = new Uri(GalvozaPath.ROOT_PATH + "Logos\\" + v);
+                        bitmap.BeginInit();
+                        bitmap.UriSource = new Uri(GalvozaPath.ROOT_PATH + "Logos\\" + imageNameParam);
                         // OnLoad reads the whole file at once, so the file is not kept locked
                         // afterwards.
-                        bi2.CacheOption = BitmapCacheOption.OnLoad;
-                        bi2.EndInit();
+                        bitmap.CacheOption = BitmapCacheOption.OnLoad;
+                        bitmap.EndInit();
                     }
                     else
                     {
-                        bi2.BeginInit();
-                        bi2.UriSource = new Uri(GalvozaPath.PATH_CONFIGS + ScreenView._doc.Config._configName + "\\Logos\\" + v);
-                        bi2.CacheOption = BitmapCacheOption.OnLoad;
-                        bi2.EndInit();
+                        bitmap.BeginInit();
+                        bitmap.UriSource = new Uri(GalvozaPath.PATH_CONFIGS + ScreenView._doc.Config._configName + "\\Logos\\" + imageNameParam);
+                        bitmap.CacheOption = BitmapCacheOption.OnLoad;
+                        bitmap.EndInit();
                     }
 
-                    XapParent.Width = (ushort)bi2.Width;
-                    XapParent.Height = (ushort)bi2.Height;
-                    OnDrawingObjectSetsWithImage(bi2, bi2.Width, bi2.Height);
+                    XapParent.Width = (ushort)bitmap.Width;
+                    XapParent.Height = (ushort)bitmap.Height;
+                    OnDrawingObjectSetsWithImage(bitmap, bitmap.Width, bitmap.Height);
                 }
             }
             catch (Exception ex)

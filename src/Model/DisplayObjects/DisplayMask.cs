@@ -33,27 +33,27 @@ namespace DashEditor.Model.DisplayObjects
          /// </summary>
          internal void InitBitmaps() { SetMaskImage((this.XapParent as GalvozaMask).imageName, false); }
 
-        internal void SetMaskImage(string v, bool SetByUserParam)
+        internal void SetMaskImage(string imageNameParam, bool SetByUserParam)
         {
             try
             {
                 if (XapParent.GetType() == typeof(GalvozaMask))
                 {
-                    (XapParent as GalvozaMask).imageName = v;
+                    (XapParent as GalvozaMask).imageName = imageNameParam;
 
                     // An empty name means no mask: the current size is kept and null is passed as
                     // the image.
                     if ((XapParent as GalvozaMask).imageName != "")
                     {
-                        BitmapImage bi2 = new BitmapImage();
+                        BitmapImage bitmap = new BitmapImage();
 
-                        bi2.BeginInit();
-                        bi2.UriSource = new Uri(GalvozaPath.PATH_CONFIGS + ScreenView._doc.Config._configName + "\\Masks\\" + v);
-                        bi2.CacheOption = BitmapCacheOption.OnLoad;
-                        bi2.EndInit();
-                        OnDrawingObjectSetsWithMask(bi2, bi2.Width, bi2.Height);
-                        XapParent.Width = (ushort)bi2.Width;
-                        XapParent.Height = (ushort)bi2.Height;
+                        bitmap.BeginInit();
+                        bitmap.UriSource = new Uri(GalvozaPath.PATH_CONFIGS + ScreenView._doc.Config._configName + "\\Masks\\" + imageNameParam);
+                        bitmap.CacheOption = BitmapCacheOption.OnLoad;
+                        bitmap.EndInit();
+                        OnDrawingObjectSetsWithMask(bitmap, bitmap.Width, bitmap.Height);
+                        XapParent.Width = (ushort)bitmap.Width;
+                        XapParent.Height = (ushort)bitmap.Height;
                     }
                     else
                     {

@@ -99,7 +99,7 @@ namespace DashEditor.Model.DisplayObjects
             if (valueXapData < XapData.ALVal)
             {
                 //On est en basse alaram
-                _color.R = (byte)((XapData.AL & 0xFF0000) >> 16); ;
+                _color.R = (byte)((XapData.AL & 0xFF0000) >> 16);
                 _color.G = (byte)((XapData.AL & 0x00FF00) >> 8);
                 _color.B = (byte)(XapData.AL & 0x0000FF);
                 _color.A = 255;
@@ -230,33 +230,33 @@ namespace DashEditor.Model.DisplayObjects
             _path_geometry_bg.Figures.Add(_path_figure_bg);
             _path_bg.Data = _path_geometry_bg;
 
-            Color _color = new Color();
-            _color.R = (byte)((this.XapParent.BG & 0x00FF0000) >> 16);
-            _color.G = (byte)((this.XapParent.BG & 0x0000FF00) >> 8);
-            _color.B = (byte)(this.XapParent.BG & 0x000000FF);
+            Color bgColor = new Color();
+            bgColor.R = (byte)((this.XapParent.BG & 0x00FF0000) >> 16);
+            bgColor.G = (byte)((this.XapParent.BG & 0x0000FF00) >> 8);
+            bgColor.B = (byte)(this.XapParent.BG & 0x000000FF);
             // Unlike the threshold colours, the background keeps the alpha byte stored in BG, so
             // it can be transparent.
-            _color.A = (byte)((this.XapParent.BG & 0xFF000000) >> 24);
+            bgColor.A = (byte)((this.XapParent.BG & 0xFF000000) >> 24);
 
             _path_bg.StrokeThickness = 0;
-            _path_bg.Fill = new SolidColorBrush(_color);
+            _path_bg.Fill = new SolidColorBrush(bgColor);
 
             OnGraphicPathNeedsUpdate(_path_bg);
 
 
             //Calcul de l'angle de l'aiguille
 
-            double dWidth = (this.valueMax - this.valueMin) / (this.angleMax - this.angleMin);
-            // dWidth is value units per degree. It is negative in the clockwise direction, so the
+            double dValuePerDegree = (this.valueMax - this.valueMin) / (this.angleMax - this.angleMin);
+            // dValuePerDegree is value units per degree. It is negative in the clockwise direction, so the
             // needle starts from angleMax and moves down. For example, with min 0, max 100, angles
             // 0 to 180 and value 25, the counter-clockwise needle points at 45 degrees and the
             // clockwise one at 135 degrees. Equal angles, or equal min and max, give an infinite
             // or NaN angle.
-            if (this.bTrigo == false) dWidth = (this.valueMax - this.valueMin) / (this.angleMin - this.angleMax);
+            if (this.bTrigo == false) dValuePerDegree = (this.valueMax - this.valueMin) / (this.angleMin - this.angleMax);
 
-            dAngleNeedle = (this.valueXapData - this.valueMin) / dWidth + this.angleMin;
+            dAngleNeedle = (this.valueXapData - this.valueMin) / dValuePerDegree + this.angleMin;
 
-            if (this.bTrigo == false) dAngleNeedle = (this.valueXapData - this.valueMin) / dWidth + this.angleMax;
+            if (this.bTrigo == false) dAngleNeedle = (this.valueXapData - this.valueMin) / dValuePerDegree + this.angleMax;
 
 
 
