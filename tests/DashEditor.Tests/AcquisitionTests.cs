@@ -9,7 +9,7 @@ using Xunit;
 namespace DashEditor.Tests
 {
 	/// <summary>
-	/// Acquisitions to CSV (BL/meta.cs), fed the way GalvozaAcquisToCsvWindow.SendCsvFile feeds it.
+	/// Acquisitions to CSV (BL/XapAcquisition.cs), fed the way GalvozaAcquisToCsvWindow.SendCsvFile feeds it.
 	/// On Linux FileStream.Name has no '\', so with the prefix "" each CSV is written as "&lt;acq path&gt;.csv".
 	/// </summary>
 	public class AcquisitionTests : IDisposable
