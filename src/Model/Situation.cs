@@ -315,7 +315,6 @@ namespace DashEditor.Model
                 this.iscrypted = situationtmp.iscrypted;
                 this.ScreenList = situationtmp.ScreenList;
                 this.LastIdUsed = situationtmp.LastIdUsed;
-                this.iscrypted = situationtmp.iscrypted;
                 // The font family is pushed to the Document before SetConfigSettings runs, so the
                 // settings are applied with the loaded value.
                 this._doc.CurrentConfigFontFamily = situationtmp.CurrentConfigFontFamily;
