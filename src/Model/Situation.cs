@@ -498,7 +498,7 @@ namespace DashEditor.Model
                         m.Write(obj.FG);
                         // Written one lower than the stored value, e.g. FontSizes 1 is written as
                         // 0.
-                        m.Write((obj.FontSizes-1));
+                        m.Write(obj.FontSizes-1);
                         // Label text takes a 32-byte field, so a Label record is a fixed size
                         // whatever the text length.
                         Encoding.UTF8.GetBytes(obj.Text).CopyTo(toS20, 0);
@@ -608,7 +608,7 @@ namespace DashEditor.Model
                         m.Write(obj.FG);
                         m.Write(Convert.ToInt32(obj.SourceTable));
                         m.Write(canDataInfos.ListeData.FindIndex(x => x.Equals(obj.Data)));
-                        if (obj.Control != null) { ((obj.Control.ObjDisplayed as DisplayDrawingObject).iCenterX) = ((obj.Control.ObjDisplayed as DisplayDrawingObject).PosX + (obj.Control.ObjDisplayed as DisplayDrawingObject).Width / 2); }
+                        if (obj.Control != null) { (obj.Control.ObjDisplayed as DisplayDrawingObject).iCenterX = ((obj.Control.ObjDisplayed as DisplayDrawingObject).PosX + (obj.Control.ObjDisplayed as DisplayDrawingObject).Width / 2); }
                         if (obj.Control != null) { (obj.Control.ObjDisplayed as DisplayDrawingObject).iCenterY = ((obj.Control.ObjDisplayed as DisplayDrawingObject).PosY + (obj.Control.ObjDisplayed as DisplayDrawingObject).Height / 2); }
                         if (obj.Control != null) { m.Write((obj.Control.ObjDisplayed as DisplayDrawingObject).iCenterX); } else { m.Write(0); }
                         if (obj.Control != null) { m.Write((obj.Control.ObjDisplayed as DisplayDrawingObject).iCenterY); } else { m.Write(0); }
@@ -647,7 +647,7 @@ namespace DashEditor.Model
                         m.Write(obj.FG);
                         m.Write(Convert.ToInt32(obj.SourceTable));
                         m.Write(canDataInfos.ListeData.FindIndex(x => x.Equals(obj.Data)));
-                        if (obj.Control != null) { ((obj.Control.ObjDisplayed as DisplayDrawingObject).iCenterX) = ((obj.Control.ObjDisplayed as DisplayDrawingObject).PosX + (obj.Control.ObjDisplayed as DisplayDrawingObject).Width / 2); }
+                        if (obj.Control != null) { (obj.Control.ObjDisplayed as DisplayDrawingObject).iCenterX = ((obj.Control.ObjDisplayed as DisplayDrawingObject).PosX + (obj.Control.ObjDisplayed as DisplayDrawingObject).Width / 2); }
                         if (obj.Control != null) { (obj.Control.ObjDisplayed as DisplayDrawingObject).iCenterY = ((obj.Control.ObjDisplayed as DisplayDrawingObject).PosY + (obj.Control.ObjDisplayed as DisplayDrawingObject).Height / 2); }
                         if (obj.Control != null) { m.Write((obj.Control.ObjDisplayed as DisplayDrawingObject).iCenterX); } else { m.Write(0); }
                         if (obj.Control != null) { m.Write((obj.Control.ObjDisplayed as DisplayDrawingObject).iCenterY); } else { m.Write(0); }
@@ -805,7 +805,7 @@ namespace DashEditor.Model
                         foreach (var screen in _doc.Situation.ScreenList)
                         {
                             // Screen name and background file name each take a 64-byte field.
-                            Encoding.UTF8.GetBytes((screen.Name)).CopyTo(toS10, 0);
+                            Encoding.UTF8.GetBytes(screen.Name).CopyTo(toS10, 0);
                             m.Write(toS10);
                             Array.Clear(toS10, 0, toS10.Length);
                             // Keeps the text after the last backslash, with .dat in place of .bmp.
