@@ -462,9 +462,9 @@ namespace DashEditor.Model
             // Fixed-size text fields. A string is copied in as UTF-8 with the rest of the field
             // zero-filled. A string longer than its field makes CopyTo throw, which ends the whole
             // export with false.
-            byte[] transitionTable = new byte[16];
-            byte[] toS10 = new byte[64];
-            byte[] toS20 = new byte[32];
+            byte[] versionField = new byte[16];
+            byte[] screenField = new byte[64];
+            byte[] textField = new byte[32];
             
             try
             {
@@ -478,11 +478,11 @@ namespace DashEditor.Model
                     // Every file starts with the same header: this 4-byte little-endian int, then
                     // the 16-byte field holding GALVOZA_EXPORT, then the element count.
                     m.Write(0x502058);
-                    Encoding.UTF8.GetBytes(GalvozaPath.GALVOZA_EXPORT).CopyTo(transitionTable, 0);
-                    m.Write(transitionTable);
+                    Encoding.UTF8.GetBytes(GalvozaPath.GALVOZA_EXPORT).CopyTo(versionField, 0);
+                    m.Write(versionField);
                     // Cleared after each use, because the next string may be shorter and must not
                     // carry over old bytes.
-                    Array.Clear(transitionTable, 0, transitionTable.Length);
+                    Array.Clear(versionField, 0, versionField.Length);
 
                     m.Write(this._LabelLayer.Count);
                     foreach (var obj in _LabelLayer)
@@ -501,9 +501,9 @@ namespace DashEditor.Model
                         m.Write(obj.FontSizes-1);
                         // Label text takes a 32-byte field, so a Label record is a fixed size
                         // whatever the text length.
-                        Encoding.UTF8.GetBytes(obj.Text).CopyTo(toS20, 0);
-                        m.Write(toS20);
-                        Array.Clear(toS20, 0, toS20.Length);
+                        Encoding.UTF8.GetBytes(obj.Text).CopyTo(textField, 0);
+                        m.Write(textField);
+                        Array.Clear(textField, 0, textField.Length);
                     }
                     m.Close();
                 }
@@ -513,9 +513,9 @@ namespace DashEditor.Model
                 {
                     var m = new BinaryWriter(f, Encoding.UTF8);
                     m.Write(0x502058);
-                    Encoding.UTF8.GetBytes(GalvozaPath.GALVOZA_EXPORT).CopyTo(transitionTable, 0);
-                    m.Write(transitionTable);
-                    Array.Clear(transitionTable, 0, transitionTable.Length);
+                    Encoding.UTF8.GetBytes(GalvozaPath.GALVOZA_EXPORT).CopyTo(versionField, 0);
+                    m.Write(versionField);
+                    Array.Clear(versionField, 0, versionField.Length);
                     m.Write(this._DigitLayer.Count);
                     foreach (var obj in _DigitLayer)
                     {
@@ -542,9 +542,9 @@ namespace DashEditor.Model
                 {
                     var m = new BinaryWriter(f, Encoding.UTF8);
                     m.Write(0x502058);
-                    Encoding.UTF8.GetBytes(GalvozaPath.GALVOZA_EXPORT).CopyTo(transitionTable, 0);
-                    m.Write(transitionTable);
-                    Array.Clear(transitionTable, 0, transitionTable.Length);
+                    Encoding.UTF8.GetBytes(GalvozaPath.GALVOZA_EXPORT).CopyTo(versionField, 0);
+                    m.Write(versionField);
+                    Array.Clear(versionField, 0, versionField.Length);
                     m.Write(this._BarGraphLayer.Count);
                     foreach (var obj in _BarGraphLayer)
                     {
@@ -568,9 +568,9 @@ namespace DashEditor.Model
                 {
                     var m = new BinaryWriter(f, Encoding.UTF8);
                     m.Write(0x502058);
-                    Encoding.UTF8.GetBytes(GalvozaPath.GALVOZA_EXPORT).CopyTo(transitionTable, 0);
-                    m.Write(transitionTable);
-                    Array.Clear(transitionTable, 0, transitionTable.Length);
+                    Encoding.UTF8.GetBytes(GalvozaPath.GALVOZA_EXPORT).CopyTo(versionField, 0);
+                    m.Write(versionField);
+                    Array.Clear(versionField, 0, versionField.Length);
                     m.Write(this._ProgressBarLayer.Count);
                     foreach (var obj in _ProgressBarLayer)
                     {
@@ -594,9 +594,9 @@ namespace DashEditor.Model
                 {
                     var m = new BinaryWriter(f, Encoding.UTF8);
                     m.Write(0x502058);
-                    Encoding.UTF8.GetBytes(GalvozaPath.GALVOZA_EXPORT).CopyTo(transitionTable, 0);
-                    m.Write(transitionTable);
-                    Array.Clear(transitionTable, 0, transitionTable.Length);
+                    Encoding.UTF8.GetBytes(GalvozaPath.GALVOZA_EXPORT).CopyTo(versionField, 0);
+                    m.Write(versionField);
+                    Array.Clear(versionField, 0, versionField.Length);
                     m.Write(this._GaugeLayer.Count);
                     foreach (var obj in _GaugeLayer)
                     {
@@ -633,9 +633,9 @@ namespace DashEditor.Model
                 {
                     var m = new BinaryWriter(f, Encoding.UTF8);
                     m.Write(0x502058);
-                    Encoding.UTF8.GetBytes(GalvozaPath.GALVOZA_EXPORT).CopyTo(transitionTable, 0);
-                    m.Write(transitionTable);
-                    Array.Clear(transitionTable, 0, transitionTable.Length);
+                    Encoding.UTF8.GetBytes(GalvozaPath.GALVOZA_EXPORT).CopyTo(versionField, 0);
+                    m.Write(versionField);
+                    Array.Clear(versionField, 0, versionField.Length);
                     m.Write(this._NeedleLayer.Count);
                     foreach (var obj in _NeedleLayer)
                     {
@@ -670,9 +670,9 @@ namespace DashEditor.Model
                 {
                     var m = new BinaryWriter(f, Encoding.UTF8);
                     m.Write(0x502058);
-                    Encoding.UTF8.GetBytes(GalvozaPath.GALVOZA_EXPORT).CopyTo(transitionTable, 0);
-                    m.Write(transitionTable);
-                    Array.Clear(transitionTable, 0, transitionTable.Length);
+                    Encoding.UTF8.GetBytes(GalvozaPath.GALVOZA_EXPORT).CopyTo(versionField, 0);
+                    m.Write(versionField);
+                    Array.Clear(versionField, 0, versionField.Length);
                     m.Write(this._MaskLayer.Count);
                     foreach (var obj in _MaskLayer)
                     {
@@ -684,10 +684,10 @@ namespace DashEditor.Model
                         // the text after the first backslash is kept.
                         var name = obj.imageName.Replace(".png", ".bmp");
                         if (name.Contains("\\"))
-                            Encoding.UTF8.GetBytes(name.Substring(name.IndexOf("\\") + 1)).CopyTo(toS20, 0);
-                        else Encoding.UTF8.GetBytes(name).CopyTo(toS20, 0);
-                        m.Write(toS20);
-                        Array.Clear(toS20, 0, toS20.Length);
+                            Encoding.UTF8.GetBytes(name.Substring(name.IndexOf("\\") + 1)).CopyTo(textField, 0);
+                        else Encoding.UTF8.GetBytes(name).CopyTo(textField, 0);
+                        m.Write(textField);
+                        Array.Clear(textField, 0, textField.Length);
                         m.Write(Convert.ToInt32(obj.SourceTable));
                         m.Write(canDataInfos.ListeData.FindIndex(x => x.Equals(obj.Data)));
                     }
@@ -699,9 +699,9 @@ namespace DashEditor.Model
                 {
                     var m = new BinaryWriter(f, Encoding.UTF8);
                     m.Write(0x502058);
-                    Encoding.UTF8.GetBytes(GalvozaPath.GALVOZA_EXPORT).CopyTo(transitionTable, 0);
-                    m.Write(transitionTable);
-                    Array.Clear(transitionTable, 0, transitionTable.Length);
+                    Encoding.UTF8.GetBytes(GalvozaPath.GALVOZA_EXPORT).CopyTo(versionField, 0);
+                    m.Write(versionField);
+                    Array.Clear(versionField, 0, versionField.Length);
                     m.Write(this._FrameLayer.Count);
                     foreach (var obj in _FrameLayer)
                     {
@@ -724,9 +724,9 @@ namespace DashEditor.Model
                 {
                     var m = new BinaryWriter(f, Encoding.UTF8);
                     m.Write(0x502058);
-                    Encoding.UTF8.GetBytes(GalvozaPath.GALVOZA_EXPORT).CopyTo(transitionTable, 0);
-                    m.Write(transitionTable);
-                    Array.Clear(transitionTable, 0, transitionTable.Length);
+                    Encoding.UTF8.GetBytes(GalvozaPath.GALVOZA_EXPORT).CopyTo(versionField, 0);
+                    m.Write(versionField);
+                    Array.Clear(versionField, 0, versionField.Length);
                     m.Write(this._LogoLayer.Count);
                     foreach (var obj in _LogoLayer)
                     {
@@ -738,10 +738,10 @@ namespace DashEditor.Model
                         // backslash.
                         var name = obj.imageName.Replace(".bmp", ".dat");
                         if (name.Contains("\\"))
-                            Encoding.UTF8.GetBytes(name.Substring(name.IndexOf("\\") + 1)).CopyTo(toS20, 0);
-                        else Encoding.UTF8.GetBytes(name).CopyTo(toS20, 0);
-                        m.Write(toS20);
-                        Array.Clear(toS20, 0, toS20.Length);
+                            Encoding.UTF8.GetBytes(name.Substring(name.IndexOf("\\") + 1)).CopyTo(textField, 0);
+                        else Encoding.UTF8.GetBytes(name).CopyTo(textField, 0);
+                        m.Write(textField);
+                        Array.Clear(textField, 0, textField.Length);
                     }
                     m.Close();
                 }
@@ -751,9 +751,9 @@ namespace DashEditor.Model
                 {
                     var m = new BinaryWriter(f, Encoding.UTF8);
                     m.Write(0x502058);
-                    Encoding.UTF8.GetBytes(GalvozaPath.GALVOZA_EXPORT).CopyTo(transitionTable, 0);
-                    m.Write(transitionTable);
-                    Array.Clear(transitionTable, 0, transitionTable.Length);
+                    Encoding.UTF8.GetBytes(GalvozaPath.GALVOZA_EXPORT).CopyTo(versionField, 0);
+                    m.Write(versionField);
+                    Array.Clear(versionField, 0, versionField.Length);
                     m.Write(this._GmeterLayer.Count);
                     foreach (var obj in _GmeterLayer)
                     {
@@ -778,9 +778,9 @@ namespace DashEditor.Model
                 {
                     var m = new BinaryWriter(f, Encoding.UTF8);
                     m.Write(0x502058);
-                    Encoding.UTF8.GetBytes(GalvozaPath.GALVOZA_EXPORT).CopyTo(transitionTable, 0);
-                    m.Write(transitionTable);
-                    Array.Clear(transitionTable, 0, transitionTable.Length);
+                    Encoding.UTF8.GetBytes(GalvozaPath.GALVOZA_EXPORT).CopyTo(versionField, 0);
+                    m.Write(versionField);
+                    Array.Clear(versionField, 0, versionField.Length);
                     m.Write(this._MapLayer.Count);
                     foreach (var obj in _MapLayer)
                     {
@@ -796,26 +796,26 @@ namespace DashEditor.Model
                     {
                         var m = new BinaryWriter(f, Encoding.UTF8);
                         m.Write(0x502058);
-                        Encoding.UTF8.GetBytes(GalvozaPath.GALVOZA_EXPORT).CopyTo(transitionTable, 0);
-                        m.Write(transitionTable);
-                        Array.Clear(transitionTable, 0, transitionTable.Length);
+                        Encoding.UTF8.GetBytes(GalvozaPath.GALVOZA_EXPORT).CopyTo(versionField, 0);
+                        m.Write(versionField);
+                        Array.Clear(versionField, 0, versionField.Length);
                         // Screens are read through the Document's Situation, not this instance's
                         // ScreenList.
                         m.Write(this._doc.Situation.ScreenList.Count);
                         foreach (var screen in _doc.Situation.ScreenList)
                         {
                             // Screen name and background file name each take a 64-byte field.
-                            Encoding.UTF8.GetBytes(screen.Name).CopyTo(toS10, 0);
-                            m.Write(toS10);
-                            Array.Clear(toS10, 0, toS10.Length);
+                            Encoding.UTF8.GetBytes(screen.Name).CopyTo(screenField, 0);
+                            m.Write(screenField);
+                            Array.Clear(screenField, 0, screenField.Length);
                             // Keeps the text after the last backslash, with .dat in place of .bmp.
                             // With no backslash, LastIndexOf gives -1 and the whole string is
                             // kept, e.g. "bg.bmp" becomes "bg.dat".
                             var name2 = screen.BackgroundImage.Substring(screen.BackgroundImage.LastIndexOf('\\') + 1, screen.BackgroundImage.Length - 1 - screen.BackgroundImage.LastIndexOf('\\')).Replace(".bmp", ".dat");
                             {
-                                Encoding.UTF8.GetBytes(name2).CopyTo(toS10, 0);
-                                m.Write(toS10);
-                                Array.Clear(toS10, 0, toS10.Length);
+                                Encoding.UTF8.GetBytes(name2).CopyTo(screenField, 0);
+                                m.Write(screenField);
+                                Array.Clear(screenField, 0, screenField.Length);
                             }
                             m.Write(screen.TypeScreen);
                             // This is the real object count, but exactly 100 slots follow. Objects
