@@ -811,9 +811,9 @@ namespace DashEditor.Model
                             // Keeps the text after the last backslash, with .dat in place of .bmp.
                             // With no backslash, LastIndexOf gives -1 and the whole string is
                             // kept, e.g. "bg.bmp" becomes "bg.dat".
-                            var name2 = screen.BackgroundImage.Substring(screen.BackgroundImage.LastIndexOf('\\') + 1, screen.BackgroundImage.Length - 1 - screen.BackgroundImage.LastIndexOf('\\')).Replace(".bmp", ".dat");
+                            var backgroundName = screen.BackgroundImage.Substring(screen.BackgroundImage.LastIndexOf('\\') + 1, screen.BackgroundImage.Length - 1 - screen.BackgroundImage.LastIndexOf('\\')).Replace(".bmp", ".dat");
                             {
-                                Encoding.UTF8.GetBytes(name2).CopyTo(screenField, 0);
+                                Encoding.UTF8.GetBytes(backgroundName).CopyTo(screenField, 0);
                                 m.Write(screenField);
                                 Array.Clear(screenField, 0, screenField.Length);
                             }
