@@ -352,11 +352,11 @@ namespace DashEditor.Model
                 {
                     // An Id found in no layer is skipped without notice. An Id found in more than
                     // one layer is added once per match.
-                    foreach (int gob in item.GraphicObjectList)
+                    foreach (int objectId in item.GraphicObjectList)
                     {
                         foreach (var obj in BarGraphLayer)
                         {
-                            if (obj.Id == gob)
+                            if (obj.Id == objectId)
                             {
                                 // The position comes from the stored PosX/PosY, so a reload puts
                                 // each widget back where it was saved.
@@ -365,77 +365,77 @@ namespace DashEditor.Model
                         }
                         foreach (GalvozaDigit obj in DigitLayer)
                         {
-                            if (obj.Id == gob)
+                            if (obj.Id == objectId)
                             {
                                 _doc.addComponent(obj, _doc.ScreenView, 0, obj.PosX, obj.PosY, item, false);
                             }
                         }
                         foreach (var obj in FrameLayer)
                         {
-                            if (obj.Id == gob)
+                            if (obj.Id == objectId)
                             {
                                 _doc.addComponent(obj, _doc.ScreenView, 0, obj.PosX, obj.PosY, item, false);
                             }
                         }
                         foreach (var obj in GaugeLayer)
                         {
-                            if (obj.Id == gob)
+                            if (obj.Id == objectId)
                             {
                                 _doc.addComponent(obj, _doc.ScreenView, 0, obj.PosX, obj.PosY, item, false);
                             }
                         }
                         foreach (var obj in LabelLayer)
                         {
-                            if (obj.Id == gob)
+                            if (obj.Id == objectId)
                             {
                                 _doc.addComponent(obj, _doc.ScreenView, 0, obj.PosX, obj.PosY, item, false);
                             }
                         }
                         foreach (var obj in LogoLayer)
                         {
-                            if (obj.Id == gob)
+                            if (obj.Id == objectId)
                             {
                                 _doc.addComponent(obj, _doc.ScreenView, 0, obj.PosX, obj.PosY, item, false);
                             }
                         }
                         foreach (var obj in MaskLayer)
                         {
-                            if (obj.Id == gob)
+                            if (obj.Id == objectId)
                             {
                                 _doc.addComponent(obj, _doc.ScreenView, 0, obj.PosX, obj.PosY, item, false);
                             }
                         }
                         foreach (var obj in NeedleLayer)
                         {
-                            if (obj.Id == gob)
+                            if (obj.Id == objectId)
                             {
                                 _doc.addComponent(obj, _doc.ScreenView, 0, obj.PosX, obj.PosY, item, false);
                             }
                         }
                         foreach (var obj in ProgressBarLayer)
                         {
-                            if (obj.Id == gob)
+                            if (obj.Id == objectId)
                             {
                                 _doc.addComponent(obj, _doc.ScreenView, 0, obj.PosX, obj.PosY, item, false);
                             }
                         }
                         foreach (var obj in GmeterLayer)
                         {
-                            if (obj.Id == gob)
+                            if (obj.Id == objectId)
                             {
                                 _doc.addComponent(obj, _doc.ScreenView, 0, obj.PosX, obj.PosY, item, false);
                             }
                         }
                         foreach (var obj in MapLayer)
                         {
-                            if (obj.Id == gob)
+                            if (obj.Id == objectId)
                             {
                                 _doc.addComponent(obj, _doc.ScreenView, 0, obj.PosX, obj.PosY, item, false);
                             }
                         }
                         foreach (var obj in CompositeLayer)
                         {
-                            if (obj.Id == gob)
+                            if (obj.Id == objectId)
                             {
                                 _doc.addComponent(obj, _doc.ScreenView, 0, obj.PosX, obj.PosY, item, false);
                             }
