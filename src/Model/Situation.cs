@@ -294,31 +294,31 @@ namespace DashEditor.Model
                 XmlSerializer serialiser = new XmlSerializer(typeof(Situation));
                 // Layers missing from the XML come back as the empty lists the field initialisers
                 // create, not as null.
-                Situation situationtmp = (Situation)serialiser.Deserialize(tr);
+                Situation loadedSituation = (Situation)serialiser.Deserialize(tr);
                 tr.Close();
-                this.BarGraphLayer = situationtmp.BarGraphLayer;
-                this.DigitLayer = situationtmp.DigitLayer;
-                this.FrameLayer = situationtmp.FrameLayer;
-                this.GaugeLayer = situationtmp.GaugeLayer;
-                this.LabelLayer = situationtmp.LabelLayer;
-                this.LogoLayer = situationtmp.LogoLayer;
-                this.MaskLayer = situationtmp.MaskLayer;
-                this.NeedleLayer = situationtmp.NeedleLayer;
-                this.ProgressBarLayer = situationtmp.ProgressBarLayer;
-                this.GmeterLayer = situationtmp.GmeterLayer;
-                this.MapLayer = situationtmp.MapLayer;
-                this.CompositeLayer = situationtmp.CompositeLayer;
+                this.BarGraphLayer = loadedSituation.BarGraphLayer;
+                this.DigitLayer = loadedSituation.DigitLayer;
+                this.FrameLayer = loadedSituation.FrameLayer;
+                this.GaugeLayer = loadedSituation.GaugeLayer;
+                this.LabelLayer = loadedSituation.LabelLayer;
+                this.LogoLayer = loadedSituation.LogoLayer;
+                this.MaskLayer = loadedSituation.MaskLayer;
+                this.NeedleLayer = loadedSituation.NeedleLayer;
+                this.ProgressBarLayer = loadedSituation.ProgressBarLayer;
+                this.GmeterLayer = loadedSituation.GmeterLayer;
+                this.MapLayer = loadedSituation.MapLayer;
+                this.CompositeLayer = loadedSituation.CompositeLayer;
 
-                this.Name = situationtmp.Name;
-                this.Type = situationtmp.Type;
-                this.ecuType = situationtmp.ecuType;
-                this.iscrypted = situationtmp.iscrypted;
-                this.ScreenList = situationtmp.ScreenList;
-                this.LastIdUsed = situationtmp.LastIdUsed;
+                this.Name = loadedSituation.Name;
+                this.Type = loadedSituation.Type;
+                this.ecuType = loadedSituation.ecuType;
+                this.iscrypted = loadedSituation.iscrypted;
+                this.ScreenList = loadedSituation.ScreenList;
+                this.LastIdUsed = loadedSituation.LastIdUsed;
                 // The font family is pushed to the Document before SetConfigSettings runs, so the
                 // settings are applied with the loaded value.
-                this._doc.CurrentConfigFontFamily = situationtmp.CurrentConfigFontFamily;
-                this.CurrentConfigFontFamily = situationtmp.CurrentConfigFontFamily;
+                this._doc.CurrentConfigFontFamily = loadedSituation.CurrentConfigFontFamily;
+                this.CurrentConfigFontFamily = loadedSituation.CurrentConfigFontFamily;
               
                 this._doc.SetConfigSettings();
                 // Canvas size is recomputed after the settings, so it uses the configuration just
