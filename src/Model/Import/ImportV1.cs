@@ -466,14 +466,14 @@ namespace DashEditor.Model.Import
                             {
                                 if (config.Name.Equals("Reception"))
                                 {
-                                    foreach (XmlNode child in config.ChildNodes)
+                                    foreach (XmlNode rxNode in config.ChildNodes)
                                     {
                                         // Identifiers are stored as decimal in the old file and as
                                         // uppercase hexadecimal text without padding in the new
                                         // one. Example: "291" becomes "123".
                                         GalvozaRxFrame rxFr = new GalvozaRxFrame();
 
-                                        string string_cspEC = child.Attributes["Identifier"]?.InnerText;
+                                        string string_cspEC = rxNode.Attributes["Identifier"]?.InnerText;
                                         int idCsp = 0;
                                         int.TryParse(string_cspEC, out idCsp);
                                         string strIdCSP = idCsp.ToString("X");
@@ -483,14 +483,14 @@ namespace DashEditor.Model.Import
                                 }
                                 if (config.Name.Equals("RappEng"))
                                 {
-                                    foreach (XmlNode child2 in config.ChildNodes)
+                                    foreach (XmlNode gearNode in config.ChildNodes)
                                     {
                                         GalvozaGear eng = new GalvozaGear();
-                                        string string_el = child2.Attributes["Value"]?.InnerText;
+                                        string string_el = gearNode.Attributes["Value"]?.InnerText;
                                         int el = 0;
                                         int.TryParse(string_el, out el);
                                         eng.Value = el;
-                                        string string_display = child2.Attributes["Display"]?.InnerText;
+                                        string string_display = gearNode.Attributes["Display"]?.InnerText;
                                         // The gear display is reduced to its first character. A
                                         // missing or empty "Display" attribute throws here, and
                                         // the whole ConfigCan node is then reported as one CAN
@@ -501,12 +501,12 @@ namespace DashEditor.Model.Import
                                 }
                                 if (config.Name.Equals("PosValeurs"))
                                 {
-                                    foreach (XmlNode child3 in config.ChildNodes)
+                                    foreach (XmlNode bindNode in config.ChildNodes)
                                     {
                                         GalvozaBindValue bind = new GalvozaBindValue();
-                                        string string_cspa = child3.Attributes["Inf"]?.InnerText;
+                                        string string_cspa = bindNode.Attributes["Inf"]?.InnerText;
                                         bind.BindId = string_cspa;
-                                        string string_channel = child3.Attributes["Binding"]?.InnerText;
+                                        string string_channel = bindNode.Attributes["Binding"]?.InnerText;
                                         int converted = 0;
                                         int.TryParse(string_channel, out converted);
                                         // Binding channels are shifted from 0-based to 1-based, as
@@ -520,20 +520,20 @@ namespace DashEditor.Model.Import
                                 }
                                 if (config.Name.Equals("Emission"))
                                 {
-                                    foreach (XmlNode child4 in config.ChildNodes)
+                                    foreach (XmlNode emissionNode in config.ChildNodes)
                                     {
-                                        if (child4.Name.Equals("Envois"))
+                                        if (emissionNode.Name.Equals("Envois"))
                                         {
-                                            foreach (XmlNode child5 in child4.ChildNodes)
+                                            foreach (XmlNode txNode in emissionNode.ChildNodes)
                                             {
                                                 GalvozaTxFrame txFr = new GalvozaTxFrame();
-                                                string string_cspE = child5.Attributes["Identifier"]?.InnerText;
+                                                string string_cspE = txNode.Attributes["Identifier"]?.InnerText;
                                                 int cspE = 0;
                                                 int.TryParse(string_cspE, out cspE);
                                                 string strCspE = cspE.ToString("X");
                                                 txFr.ID = strCspE;
                                                 //NOT INTERESTING FOR M-DASH
-                                                string string_enabled = child5.Attributes["IsEnabled"]?.InnerText;
+                                                string string_enabled = txNode.Attributes["IsEnabled"]?.InnerText;
                                                 // The old IsEnabled flag is read but not carried
                                                 // over. Every transmitted frame is written as a
                                                 // standard, non-extended frame.
@@ -541,18 +541,18 @@ namespace DashEditor.Model.Import
                                                 canConfig.ListeTxFrames.Add(txFr);
                                             }
                                         }
-                                        if (child4.Name.Equals("Requetes"))
+                                        if (emissionNode.Name.Equals("Requetes"))
                                         {
-                                            foreach (XmlNode child6 in child4.ChildNodes)
+                                            foreach (XmlNode requestNode in emissionNode.ChildNodes)
                                             {
                                                 GalvozaRequest req = new GalvozaRequest();
-                                                string string_cspA = child6.Attributes["Identifier"]?.InnerText;
+                                                string string_cspA = requestNode.Attributes["Identifier"]?.InnerText;
                                                 int cspA = 0;
                                                 int.TryParse(string_cspA, out cspA);
                                                 string strCspA = cspA.ToString("X");
                                                 req.ID = strCspA;
                                                 //CONVERT NUMBER TO BYTES
-                                                string string_cspa = child6.Attributes["ValueW0"]?.InnerText;
+                                                string string_cspa = requestNode.Attributes["ValueW0"]?.InnerText;
                                                 int w0 = 0;
                                                 int.TryParse(string_cspa, out w0);
                                                 // Each 16-bit word becomes two hexadecimal byte
@@ -570,7 +570,7 @@ namespace DashEditor.Model.Import
                                                 req.B0 = b0S0;
                                                 req.B1 = b1S0;
                                                 //CONVERT NUMBER TO BYTES
-                                                string string_cspb = child6.Attributes["ValueW1"]?.InnerText;
+                                                string string_cspb = requestNode.Attributes["ValueW1"]?.InnerText;
                                                 int w1 = 0;
                                                 int.TryParse(string_cspb, out w1);
                                                 byte[] w1Bytes = BitConverter.GetBytes(w1);
@@ -581,7 +581,7 @@ namespace DashEditor.Model.Import
                                                 req.B2 = b2S0;
                                                 req.B3 = b3S0;
                                                 //CONVERT NUMBER TO BYTES
-                                                string string_cspc = child6.Attributes["ValueW2"]?.InnerText;
+                                                string string_cspc = requestNode.Attributes["ValueW2"]?.InnerText;
                                                 int w2 = 0;
                                                 int.TryParse(string_cspc, out w2);
                                                 byte[] w2Bytes = BitConverter.GetBytes(w2);
@@ -592,7 +592,7 @@ namespace DashEditor.Model.Import
                                                 req.B4 = b4S0;
                                                 req.B5 = b5S0;
                                                 //CONVERT NUMBER TO BYTES
-                                                string string_cspd = child6.Attributes["ValueW3"]?.InnerText;
+                                                string string_cspd = requestNode.Attributes["ValueW3"]?.InnerText;
                                                 int w3 = 0;
                                                 int.TryParse(string_cspd, out w3);
                                                 byte[] w3Bytes = BitConverter.GetBytes(w3);
@@ -603,7 +603,7 @@ namespace DashEditor.Model.Import
                                                 req.B6 = b6S0;
                                                 req.B7 = b7S0;
                                                 ushort freq;
-                                                string string_isEnabled = child6.Attributes["IsEnabled"]?.InnerText;
+                                                string string_isEnabled = requestNode.Attributes["IsEnabled"]?.InnerText;
                                                 // Only an enabled request gets frequency code 4; all
                                                 // others get 0. Every request is written with a
                                                 // length of 8 bytes.
