@@ -107,8 +107,8 @@ namespace DashEditor.Model.Import
 						int entier = 0;
 						int.TryParse(string_entier, out entier);
 						string string_float = node.Attributes["FloatPart"]?.InnerText;
-						int ten = 0;
-						int.TryParse(string_float, out ten);
+						int floatPart = 0;
+						int.TryParse(string_float, out floatPart);
 						float vmin = float.Parse(node.Attributes["Min"]?.InnerText, System.Globalization.CultureInfo.InvariantCulture.NumberFormat);
 						float vmax = float.Parse(node.Attributes["Max"]?.InnerText, System.Globalization.CultureInfo.InvariantCulture.NumberFormat);
 						float triggerAL = float.Parse(node.Attributes["triggerS1"]?.InnerText, System.Globalization.CultureInfo.InvariantCulture.NumberFormat);
@@ -265,7 +265,7 @@ namespace DashEditor.Model.Import
 						data.Value = vmin + ((vmax - vmin) / 2);
 						data.Sign = sign;
 						data.IntPart = entier;
-						data.FloatPart = ten;
+						data.FloatPart = floatPart;
 						data.Min = vmin;
 						data.Max = vmax;
 						data.ALVal = triggerAL;
