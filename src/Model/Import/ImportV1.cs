@@ -115,7 +115,7 @@ namespace DashEditor.Model.Import
 						float triggerWL = float.Parse(node.Attributes["triggerS2"]?.InnerText, System.Globalization.CultureInfo.InvariantCulture.NumberFormat);
 						float triggerWH = float.Parse(node.Attributes["triggerS3"]?.InnerText, System.Globalization.CultureInfo.InvariantCulture.NumberFormat);
 						float triggerAH = float.Parse(node.Attributes["triggerS4"]?.InnerText, System.Globalization.CultureInfo.InvariantCulture.NumberFormat);
-						string EndAttributes = node.Attributes["colorBackground"]?.InnerText;
+						string string_color = node.Attributes["colorBackground"]?.InnerText;
 						// The colour is a 32-bit ARGB integer written as decimal text. On a
 						// little-endian machine BitConverter puts the low byte first, so bytes[3]
 						// is alpha and bytes[0] is blue. Example: 4279246896 = 0xFF102030 gives
@@ -123,32 +123,32 @@ namespace DashEditor.Model.Import
 						// which includes every opaque colour, still parse. A missing or bad value
 						// gives 0, which is fully transparent black.
 						Int64 argb = 0;
-						Int64.TryParse(EndAttributes, out argb);
+						Int64.TryParse(string_color, out argb);
 						byte[] bytes = BitConverter.GetBytes(argb);
 						Color bG = Color.FromArgb(bytes[3], bytes[2], bytes[1], bytes[0]);
-						EndAttributes = node.Attributes["colorS0"]?.InnerText;
+						string_color = node.Attributes["colorS0"]?.InnerText;
 						argb = 0;
-						Int64.TryParse(EndAttributes, out argb);
+						Int64.TryParse(string_color, out argb);
 						bytes = BitConverter.GetBytes(argb);
 						Color aL = Color.FromArgb(bytes[3], bytes[2], bytes[1], bytes[0]);
-						EndAttributes = node.Attributes["colorS1"]?.InnerText;
+						string_color = node.Attributes["colorS1"]?.InnerText;
 						argb = 0;
-						Int64.TryParse(EndAttributes, out argb);
+						Int64.TryParse(string_color, out argb);
 						bytes = BitConverter.GetBytes(argb);
 						Color wL = Color.FromArgb(bytes[3], bytes[2], bytes[1], bytes[0]);
-						EndAttributes = node.Attributes["colorS2"]?.InnerText;
+						string_color = node.Attributes["colorS2"]?.InnerText;
 						argb = 0;
-						Int64.TryParse(EndAttributes, out argb);
+						Int64.TryParse(string_color, out argb);
 						bytes = BitConverter.GetBytes(argb);
 						Color n = Color.FromArgb(bytes[3], bytes[2], bytes[1], bytes[0]);
-						EndAttributes = node.Attributes["colorS3"]?.InnerText;
+						string_color = node.Attributes["colorS3"]?.InnerText;
 						argb = 0;
-						Int64.TryParse(EndAttributes, out argb);
+						Int64.TryParse(string_color, out argb);
 						bytes = BitConverter.GetBytes(argb);
 						Color wH = Color.FromArgb(bytes[3], bytes[2], bytes[1], bytes[0]);
-						EndAttributes = node.Attributes["colorS4"]?.InnerText;
+						string_color = node.Attributes["colorS4"]?.InnerText;
 						argb = 0;
-						Int64.TryParse(EndAttributes, out argb);
+						Int64.TryParse(string_color, out argb);
 						bytes = BitConverter.GetBytes(argb);
 						Color aH = Color.FromArgb(bytes[3], bytes[2], bytes[1], bytes[0]);
 						// The old file counts sources from 0 and the new model from 1, so 1 is
