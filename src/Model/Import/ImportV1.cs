@@ -159,8 +159,7 @@ namespace DashEditor.Model.Import
 						int AlertData = 0;
 						int.TryParse(string_AlertData, out AlertData);
 						AlertData = AlertData + 1;
-						ushort converted = 0;
-						converted = Convert.ToUInt16(AlertData);
+						ushort converted = Convert.ToUInt16(AlertData);
 						float triggerS0 = float.Parse(node.Attributes["trigAlert"]?.InnerText, System.Globalization.CultureInfo.InvariantCulture.NumberFormat);
 						string string_tempo = node.Attributes["tempo"]?.InnerText;
 						int tempo = 0;
@@ -456,8 +455,7 @@ namespace DashEditor.Model.Import
                                 canConfig.Speed = 2;
                             }
                             canConfig.Alignment = 0;
-                            string string_multiplexer = node.Attributes["Multiplex"]?.InnerText;
-                            canConfig.Multiplexing = string_multiplexer;
+                            canConfig.Multiplexing = node.Attributes["Multiplex"]?.InnerText;
                             string string_refreshT = node.Attributes["Periode"]?.InnerText;
                             int refreshTime = 0;
                             int.TryParse(string_refreshT, out refreshTime);
@@ -476,8 +474,7 @@ namespace DashEditor.Model.Import
                                         string string_cspEC = rxNode.Attributes["Identifier"]?.InnerText;
                                         int idCsp = 0;
                                         int.TryParse(string_cspEC, out idCsp);
-                                        string strIdCSP = idCsp.ToString("X");
-                                        rxFr.ID = strIdCSP;
+                                        rxFr.ID = idCsp.ToString("X");
                                         canConfig.ListeRxFrames.Add(rxFr);
                                     }
                                 }
@@ -504,17 +501,14 @@ namespace DashEditor.Model.Import
                                     foreach (XmlNode bindNode in config.ChildNodes)
                                     {
                                         GalvozaBindValue bind = new GalvozaBindValue();
-                                        string string_cspa = bindNode.Attributes["Inf"]?.InnerText;
-                                        bind.BindId = string_cspa;
+                                        bind.BindId = bindNode.Attributes["Inf"]?.InnerText;
                                         string string_channel = bindNode.Attributes["Binding"]?.InnerText;
                                         int converted = 0;
                                         int.TryParse(string_channel, out converted);
                                         // Binding channels are shifted from 0-based to 1-based, as
                                         // with srcAlert in the data table.
                                         converted = converted + 1;
-                                        ushort channel = 0;
-                                        channel = Convert.ToUInt16(converted);
-                                        bind.Channel = channel;
+                                        bind.Channel = Convert.ToUInt16(converted);
                                         canConfig.ListeBindValues.Add(bind);
                                     }
                                 }
@@ -530,8 +524,7 @@ namespace DashEditor.Model.Import
                                                 string string_cspE = txNode.Attributes["Identifier"]?.InnerText;
                                                 int cspE = 0;
                                                 int.TryParse(string_cspE, out cspE);
-                                                string strCspE = cspE.ToString("X");
-                                                txFr.ID = strCspE;
+                                                txFr.ID = cspE.ToString("X");
                                                 //NOT INTERESTING FOR M-DASH
                                                 string string_enabled = txNode.Attributes["IsEnabled"]?.InnerText;
                                                 // The old IsEnabled flag is read but not carried
@@ -549,8 +542,7 @@ namespace DashEditor.Model.Import
                                                 string string_cspA = requestNode.Attributes["Identifier"]?.InnerText;
                                                 int cspA = 0;
                                                 int.TryParse(string_cspA, out cspA);
-                                                string strCspA = cspA.ToString("X");
-                                                req.ID = strCspA;
+                                                req.ID = cspA.ToString("X");
                                                 //CONVERT NUMBER TO BYTES
                                                 string string_cspa = requestNode.Attributes["ValueW0"]?.InnerText;
                                                 int w0 = 0;
@@ -914,8 +906,7 @@ namespace DashEditor.Model.Import
                                             string string_dataconv = graph.FirstChild.Attributes["Source"]?.InnerText;
                                             int Dataconv = 0;
                                             int.TryParse(string_dataconv, out Dataconv);
-                                            string appliedData = ListDataDE1Name[Dataconv];
-                                            maskIm.Data = appliedData;
+                                            maskIm.Data = ListDataDE1Name[Dataconv];
                                             maskIm.ZIndex = 10;
                                             maskIm.Id = uniqueID;
                                             screen.GraphicObjectList.Add(uniqueID);
@@ -982,8 +973,7 @@ namespace DashEditor.Model.Import
                                             string string_dataconv = graph.FirstChild.Attributes["Source"]?.InnerText;
                                             int Dataconv = 0;
                                             int.TryParse(string_dataconv, out Dataconv);
-                                            string appliedData = ListDataDE1Name[Dataconv];
-                                            bGraph.Data = appliedData;
+                                            bGraph.Data = ListDataDE1Name[Dataconv];
                                             // Without its own background colour, the element takes
                                             // the background colour of its bound data. With an
                                             // explicit colour, the parsed value is kept even when
@@ -1110,8 +1100,7 @@ namespace DashEditor.Model.Import
                                             string string_dataconv = graph.FirstChild.Attributes["Source"]?.InnerText;
                                             int Dataconv = 0;
                                             int.TryParse(string_dataconv, out Dataconv);
-                                            string appliedData = ListDataDE1Name[Dataconv];
-                                            gauge.Data = appliedData;
+                                            gauge.Data = ListDataDE1Name[Dataconv];
                                             if ((string_bg == null) && ImportedDatas.Any(x => x.Name == ListDataDE1Name[Dataconv]))
                                             {
                                                 GalvozaDataVals FindData = ImportedDatas.First(x => x.Name == ListDataDE1Name[Dataconv]);
@@ -1237,8 +1226,7 @@ namespace DashEditor.Model.Import
                                             string string_dataconv = graph.FirstChild.Attributes["Source"]?.InnerText;
                                             int Dataconv = 0;
                                             int.TryParse(string_dataconv, out Dataconv);
-                                            string appliedData = ListDataDE1Name[Dataconv];
-                                            needle.Data = appliedData;
+                                            needle.Data = ListDataDE1Name[Dataconv];
                                             string string_bg = graph.Attributes["colorBackground"]?.InnerText;
                                             Int64 argb = 0;
                                             Int64.TryParse(string_bg, out argb);
@@ -1314,8 +1302,7 @@ namespace DashEditor.Model.Import
                                             string string_dataconv = graph.FirstChild.Attributes["Source"]?.InnerText;
                                             int Dataconv = 0;
                                             int.TryParse(string_dataconv, out Dataconv);
-                                            string appliedData = ListDataDE1Name[Dataconv];
-                                            pb.Data = appliedData;
+                                            pb.Data = ListDataDE1Name[Dataconv];
                                             string string_bg = graph.Attributes["colorBackground"]?.InnerText;
                                             Int64 argb = 0;
                                             Int64.TryParse(string_bg, out argb);
@@ -1379,8 +1366,7 @@ namespace DashEditor.Model.Import
                                             string string_dataconv = graph.FirstChild.Attributes["Source"]?.InnerText;
                                             int Dataconv = 0;
                                             int.TryParse(string_dataconv, out Dataconv);
-                                            string appliedData = ListDataDE1Name[Dataconv];
-                                            digit.Data = appliedData;
+                                            digit.Data = ListDataDE1Name[Dataconv];
                                             if ((string_bg == null) && ImportedDatas.Any(x => x.Name == ListDataDE1Name[Dataconv]))
                                             {
                                                 GalvozaDataVals FindData = ImportedDatas.First(x => x.Name == ListDataDE1Name[Dataconv]);
@@ -1656,8 +1642,7 @@ namespace DashEditor.Model.Import
 						{
 							diagVal.Name = Name;
 						}
-						string string_description = node.Attributes["Msg"]?.InnerText;
-						diagVal.Description = string_description;
+						diagVal.Description = node.Attributes["Msg"]?.InnerText;
 						int mask = 0;
 						int.TryParse(node.Attributes["Mask"]?.InnerText, out mask);
 						diagVal.Mask = mask;
@@ -1665,8 +1650,7 @@ namespace DashEditor.Model.Import
 						int.TryParse(node.Attributes["Binding"]?.InnerText, out source);
 						// Diag bindings are shifted from 0-based to 1-based, as with LED sources.
 						source = source + 1;
-						ushort converted = Convert.ToUInt16(source);
-						diagVal.Channel = converted;
+						diagVal.Channel = Convert.ToUInt16(source);
 						int priority = 0;
 						int.TryParse(node.Attributes["Priority"]?.InnerText, out priority);
 						diagVal.Priority = priority;
