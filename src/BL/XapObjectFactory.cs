@@ -84,65 +84,65 @@ namespace DashEditor.BL
 
         public void MakeLabel(IGalvozaGraphicObject obj, ScreenView ScreenView, int layerIndex, ushort pX, ushort pY, bool Dropped)
         {
-            GalvozaLabel RxLabel = (GalvozaLabel)obj;
+            GalvozaLabel label = (GalvozaLabel)obj;
             // The control is added to the canvas before the move event is wired, and the position
             // is stored only on a drop.
             MovableObject movObj = new MovableObject(true, true, new Uri("pack://application:,,,/DashEditor;component/assets/Label.png", UriKind.Absolute), obj, ScreenView);
-            RxLabel.Control = movObj;
+            label.Control = movObj;
             ScreenView.AddUserMovableToCanvasAt(movObj, pX, pY, layerIndex);
-            RxLabel.ConnectToMoveEvent();
+            label.ConnectToMoveEvent();
             if (Dropped)
             {
-                RxLabel.PosX = pX;
-                RxLabel.PosY = pY;
+                label.PosX = pX;
+                label.PosY = pY;
                 // Only a dropped object is added to the document; objects loaded otherwise are
                 // expected to be in it already.
-                _doc.Situation.AddObject(RxLabel);
+                _doc.Situation.AddObject(label);
             }
         }
 
         public void MakeDigit(IGalvozaGraphicObject obj, ScreenView ScreenView, int layerIndex, ushort pX, ushort pY, bool Dropped)
         {
-            GalvozaDigit RxDigit = (GalvozaDigit)obj;
+            GalvozaDigit digit = (GalvozaDigit)obj;
             MovableObject movObj = new MovableObject(true, true, new Uri("pack://application:,,,/DashEditor;component/assets/Digit.png", UriKind.Absolute), obj, ScreenView);
-            RxDigit.Control = movObj;
+            digit.Control = movObj;
             ScreenView.AddUserMovableToCanvasAt(movObj, pX, pY, layerIndex);
-            RxDigit.ConnectToMoveEvent();
+            digit.ConnectToMoveEvent();
             if (Dropped)
             {
-                RxDigit.PosX = pX;
-                RxDigit.PosY = pY;
-                _doc.Situation.AddObject(RxDigit);
+                digit.PosX = pX;
+                digit.PosY = pY;
+                _doc.Situation.AddObject(digit);
             }
         }
 
         public void MakeBarGraph(IGalvozaGraphicObject obj, ScreenView ScreenView, int layerIndex, ushort pX, ushort pY, bool Dropped)
         {
-            GalvozaBarGraph RxBarGraph = (GalvozaBarGraph)obj;
+            GalvozaBarGraph barGraph = (GalvozaBarGraph)obj;
             MovableObject movObj = new MovableObject(true, true, new Uri("pack://application:,,,/DashEditor;component/assets/BarGraph.png", UriKind.Absolute), obj, ScreenView);
-            RxBarGraph.Control = movObj;
+            barGraph.Control = movObj;
             ScreenView.AddUserMovableToCanvasAt(movObj, pX, pY, layerIndex);
-            RxBarGraph.ConnectToMoveEvent();
+            barGraph.ConnectToMoveEvent();
             if (Dropped)
             {
-                RxBarGraph.PosX = pX;
-                RxBarGraph.PosY = pY;
-                _doc.Situation.AddObject(RxBarGraph);
+                barGraph.PosX = pX;
+                barGraph.PosY = pY;
+                _doc.Situation.AddObject(barGraph);
             }
         }
 
         public void MakeProgressBar(IGalvozaGraphicObject obj, ScreenView ScreenView, int layerIndex, ushort pX, ushort pY, bool Dropped)
         {
-            GalvozaProgressBar RxProgressBar = (GalvozaProgressBar)obj;
+            GalvozaProgressBar progressBar = (GalvozaProgressBar)obj;
             MovableObject movObj = new MovableObject(true, true, new Uri("pack://application:,,,/DashEditor;component/assets/ProgressBar.png", UriKind.Absolute), obj, ScreenView);
-            RxProgressBar.Control = movObj;
+            progressBar.Control = movObj;
             ScreenView.AddUserMovableToCanvasAt(movObj, pX, pY, layerIndex);
-            RxProgressBar.ConnectToMoveEvent();
+            progressBar.ConnectToMoveEvent();
             if (Dropped)
             {
-                RxProgressBar.PosX = pX;
-                RxProgressBar.PosY = pY;
-                _doc.Situation.AddObject(RxProgressBar);
+                progressBar.PosX = pX;
+                progressBar.PosY = pY;
+                _doc.Situation.AddObject(progressBar);
             }
         }
 
@@ -155,17 +155,17 @@ namespace DashEditor.BL
                 obj.Width = 150;
                 obj.Height = 150;
             }
-            GalvozaGauge RxGauge = (GalvozaGauge)obj;
+            GalvozaGauge gauge = (GalvozaGauge)obj;
             MovableObject movObj = new MovableObject(true, true, new Uri("pack://application:,,,/DashEditor;component/assets/Gauge.png", UriKind.Absolute), obj, ScreenView);
-            RxGauge.Control = movObj;
+            gauge.Control = movObj;
             ScreenView.AddUserMovableToCanvasAt(movObj, pX, pY, layerIndex);
-            RxGauge.ConnectToMoveEvent();
+            gauge.ConnectToMoveEvent();
             if (Dropped)
             {
 
-                RxGauge.PosX = pX;
-                RxGauge.PosY = pY;
-                _doc.Situation.AddObject(RxGauge);
+                gauge.PosX = pX;
+                gauge.PosY = pY;
+                _doc.Situation.AddObject(gauge);
             }
         }
         public void MakeNeedle(IGalvozaGraphicObject obj, ScreenView ScreenView, int layerIndex, ushort pX, ushort pY, bool Dropped)
@@ -175,16 +175,16 @@ namespace DashEditor.BL
                 obj.Width = 150;
                 obj.Height = 150;
             }
-            GalvozaNeedle RxNeedle = (GalvozaNeedle)obj;
+            GalvozaNeedle needle = (GalvozaNeedle)obj;
             MovableObject movObj = new MovableObject(true, true, new Uri("pack://application:,,,/DashEditor;component/assets/Needle.png", UriKind.Absolute), obj, ScreenView);
-            RxNeedle.Control = movObj;
+            needle.Control = movObj;
             ScreenView.AddUserMovableToCanvasAt(movObj, pX, pY, layerIndex);
-            RxNeedle.ConnectToMoveEvent();
+            needle.ConnectToMoveEvent();
             if (Dropped)
             {
-                RxNeedle.PosX = pX;
-                RxNeedle.PosY = pY;
-                _doc.Situation.AddObject(RxNeedle);
+                needle.PosX = pX;
+                needle.PosY = pY;
+                _doc.Situation.AddObject(needle);
             }
         }
 
@@ -196,46 +196,46 @@ namespace DashEditor.BL
                 obj.Width = 25;
                 obj.Height = 25;
             }
-            GalvozaMask RxMask = (GalvozaMask)obj;
+            GalvozaMask mask = (GalvozaMask)obj;
             MovableObject movObj = new MovableObject(true, true, new Uri("pack://application:,,,/DashEditor;component/assets/Mask.png", UriKind.Absolute), obj, ScreenView);
-            RxMask.Control = movObj;
+            mask.Control = movObj;
             ScreenView.AddUserMovableToCanvasAt(movObj, pX, pY, layerIndex);
-            RxMask.ConnectToMoveEvent();
+            mask.ConnectToMoveEvent();
             if (Dropped)
             {
-                RxMask.PosX = pX;
-                RxMask.PosY = pY;
-                _doc.Situation.AddObject(RxMask);
+                mask.PosX = pX;
+                mask.PosY = pY;
+                _doc.Situation.AddObject(mask);
             }
         }
 
         public void MakeFrame(IGalvozaGraphicObject obj, ScreenView ScreenView, int layerIndex, ushort pX, ushort pY, bool Dropped)
         {
-            GalvozaFrame RxFrame = (GalvozaFrame)obj;
+            GalvozaFrame frame = (GalvozaFrame)obj;
             MovableObject movObj = new MovableObject(true, true, new Uri("pack://application:,,,/DashEditor;component/assets/Frame.png", UriKind.Absolute), obj, ScreenView);
-            RxFrame.Control = movObj;
+            frame.Control = movObj;
             ScreenView.AddUserMovableToCanvasAt(movObj, pX, pY, layerIndex);
-            RxFrame.ConnectToMoveEvent();
+            frame.ConnectToMoveEvent();
             if (Dropped)
             {
-                RxFrame.PosX = pX;
-                RxFrame.PosY = pY;
-                _doc.Situation.AddObject(RxFrame);
+                frame.PosX = pX;
+                frame.PosY = pY;
+                _doc.Situation.AddObject(frame);
             }
         }
 
         public void MakeLogo(IGalvozaGraphicObject obj, ScreenView ScreenView, int layerIndex, ushort pX, ushort pY, bool Dropped)
         {
-            GalvozaLogo RxLogo = (GalvozaLogo)obj;
+            GalvozaLogo logo = (GalvozaLogo)obj;
             MovableObject movObj = new MovableObject(true, true, new Uri("pack://application:,,,/DashEditor;component/assets/Logo.png", UriKind.Absolute), obj, ScreenView);
-            RxLogo.Control = movObj;
+            logo.Control = movObj;
             ScreenView.AddUserMovableToCanvasAt(movObj, pX, pY, layerIndex);
-            RxLogo.ConnectToMoveEvent();
+            logo.ConnectToMoveEvent();
             if (Dropped)
             {
-                RxLogo.PosX = pX;
-                RxLogo.PosY = pY;
-                _doc.Situation.AddObject(RxLogo);
+                logo.PosX = pX;
+                logo.PosY = pY;
+                _doc.Situation.AddObject(logo);
             }
         }
 
@@ -246,17 +246,17 @@ namespace DashEditor.BL
                 obj.Width = 150;
                 obj.Height = 150;
             }
-            GalvozaGmeter RxGmeter = (GalvozaGmeter)obj;
+            GalvozaGmeter gmeter = (GalvozaGmeter)obj;
             // Gmeter, map and composite all reuse the Logo image.
             MovableObject movObj = new MovableObject(true, true, new Uri("pack://application:,,,/DashEditor;component/assets/Logo.png", UriKind.Absolute), obj, ScreenView);
-            RxGmeter.Control = movObj;
+            gmeter.Control = movObj;
             ScreenView.AddUserMovableToCanvasAt(movObj, pX, pY, layerIndex);
-            RxGmeter.ConnectToMoveEvent();
+            gmeter.ConnectToMoveEvent();
             if (Dropped)
             {
-                RxGmeter.PosX = pX;
-                RxGmeter.PosY = pY;
-                _doc.Situation.AddObject(RxGmeter);
+                gmeter.PosX = pX;
+                gmeter.PosY = pY;
+                _doc.Situation.AddObject(gmeter);
             }
         }
 
@@ -267,30 +267,30 @@ namespace DashEditor.BL
                 obj.Width = 150;
                 obj.Height = 150;
             }
-            GalvozaMap RxMap = (GalvozaMap)obj;
+            GalvozaMap map = (GalvozaMap)obj;
             MovableObject movObj = new MovableObject(true, true, new Uri("pack://application:,,,/DashEditor;component/assets/Logo.png", UriKind.Absolute), obj, ScreenView);
-            RxMap.Control = movObj;
+            map.Control = movObj;
             ScreenView.AddUserMovableToCanvasAt(movObj, pX, pY, layerIndex);
-            RxMap.ConnectToMoveEvent();
+            map.ConnectToMoveEvent();
             if (Dropped)
             {
-                RxMap.PosX = pX;
-                RxMap.PosY = pY;
-                _doc.Situation.AddObject(RxMap);
+                map.PosX = pX;
+                map.PosY = pY;
+                _doc.Situation.AddObject(map);
             }
         }
 
         public void MakeComposite(IGalvozaGraphicObject obj, ScreenView ScreenView, int layerIndex, ushort pX, ushort pY, bool Dropped)
         {
-            GalvozaComposite RxComponent = (GalvozaComposite)obj;
+            GalvozaComposite composite = (GalvozaComposite)obj;
             // A composite is neither placed on the canvas nor given a position here; the first
             // flag follows Dropped, not true.
             MovableObject movObj = new MovableObject(Dropped, true, new Uri("pack://application:,,,/DashEditor;component/assets/Logo.png", UriKind.Absolute), obj, ScreenView);
-            RxComponent.Control = movObj;
-            RxComponent.ConnectToMoveEvent();
+            composite.Control = movObj;
+            composite.ConnectToMoveEvent();
             if (Dropped)
             {
-                _doc.Situation.AddObject(RxComponent);
+                _doc.Situation.AddObject(composite);
             }
         }
     }
