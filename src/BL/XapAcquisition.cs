@@ -252,7 +252,6 @@ namespace DashEditor.BL
 			in_stream.BaseStream.Seek(7, SeekOrigin.Begin);
 			string secondString = string.Empty;
 			string thirdString = string.Empty;
-			string actuaAcqui = in_file.AcquiFile.Name.Substring(in_file.AcquiFile.Name.LastIndexOf("\\") + 1, in_file.AcquiFile.Name.Length - in_file.AcquiFile.Name.LastIndexOf("\\") - 1);
 			//get channel and calibration infos
 			for (i = 0; i < nb_chanels; i++)
 			{
