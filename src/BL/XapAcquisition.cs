@@ -137,9 +137,9 @@ namespace DashEditor.BL
 			debut = 0;
 			fin = (int)nb_data;
 			chanelArray = new channel_t[nb_chanels];
-			string firstString = string.Empty;
+			string line = string.Empty;
 			in_stream.BaseStream.Seek(7, SeekOrigin.Begin);
-			string secondString = string.Empty;
+			string trimmedLine = string.Empty;
 			// The file name is taken after the last backslash; with no backslash, LastIndexOf
 			// gives -1 and the whole name is used.
 			string actuaAcqui = in_file.AcquiFile.Name.Substring(in_file.AcquiFile.Name.LastIndexOf("\\") + 1, in_file.AcquiFile.Name.Length - in_file.AcquiFile.Name.LastIndexOf("\\") - 1);
@@ -155,11 +155,11 @@ namespace DashEditor.BL
 					string str = new string(chanelArray[i].name);
 					// Names are padded with NULs to 8 chars; the NULs are removed before the names
 					// are joined with ';'.
-					firstString = firstString + str.Replace("\0", string.Empty) + ";";
+					line = line + str.Replace("\0", string.Empty) + ";";
 				}
 				//Write out frame label
-				secondString = firstString.Remove(firstString.Length - 1, 1);
-				writer.WriteLine(secondString);
+				trimmedLine = line.Remove(line.Length - 1, 1);
+				writer.WriteLine(trimmedLine);
 				// 16 bytes per channel record: 8 name bytes + two 4-byte floats. Example: 3
 				// channels put the samples at offset 7 + 48 = 55.
 				in_stream.BaseStream.Seek(7 + 16 * nb_chanels, SeekOrigin.Begin);
@@ -185,14 +185,14 @@ namespace DashEditor.BL
 				//Write out frame data
 				for (j = debut; j < fin; j++)
 				{
-					firstString = "";
+					line = "";
 					for (i = 0; i < nb_chanels; i++)
 					{
 						// The scaled value uses the current culture; where the decimal mark is a
 						// comma, values still keep ';' as the separator.
-						firstString = firstString + (chanelArray[i].data[j] * chanelArray[i].A + chanelArray[i].B).ToString() + ";";
+						line = line + (chanelArray[i].data[j] * chanelArray[i].A + chanelArray[i].B).ToString() + ";";
 					}
-					writer.WriteLine(firstString.Remove(firstString.Length - 1, 1));
+					writer.WriteLine(line.Remove(line.Length - 1, 1));
 				}
 				writer.Flush();
 			}
@@ -248,10 +248,10 @@ namespace DashEditor.BL
 			// One more slot than the channel count is allocated; only the first nb_chanels slots
 			// are filled or read.
 			chanelArray = new channel_t[nb_chanels + 1];
-			string firstString = string.Empty;
+			string line = string.Empty;
 			in_stream.BaseStream.Seek(7, SeekOrigin.Begin);
-			string secondString = string.Empty;
-			string thirdString = string.Empty;
+			string trimmedLine = string.Empty;
+			string indexedLine = string.Empty;
 			//get channel and calibration infos
 			for (i = 0; i < nb_chanels; i++)
 			{
@@ -260,11 +260,11 @@ namespace DashEditor.BL
 				chanelArray[i].B = in_stream.ReadSingle();
 				chanelArray[i].data = new ushort[nb_data];
 				string str = new string(chanelArray[i].name);
-				firstString = firstString + str.Replace("\0", string.Empty) + ";";
+				line = line + str.Replace("\0", string.Empty) + ";";
 			}
-			secondString = firstString.Remove(firstString.Length - 1, 1);
-			thirdString = "indice;" + secondString;
-			ret.Append(thirdString + "|");
+			trimmedLine = line.Remove(line.Length - 1, 1);
+			indexedLine = "indice;" + trimmedLine;
+			ret.Append(indexedLine + "|");
 			in_stream.BaseStream.Seek(7 + 16 * nb_chanels, SeekOrigin.Begin);
 			for (i = debut; i < fin; i++)
 			{
@@ -283,16 +283,16 @@ namespace DashEditor.BL
 
 			for (j = debut; j < fin; j++)
 			{
-				firstString = "";
+				line = "";
 				for (i = 0; i < nb_chanels; i++)
 				{
-					firstString = firstString + (chanelArray[i].data[j] * chanelArray[i].A + chanelArray[i].B).ToString() + ";";
+					line = line + (chanelArray[i].data[j] * chanelArray[i].A + chanelArray[i].B).ToString() + ";";
 				}
-				secondString = firstString.Remove(firstString.Length - 1, 1);
+				trimmedLine = line.Remove(line.Length - 1, 1);
 				// Each row starts with its sample index, matching the "indice" column of the
 				// header.
-				thirdString = j.ToString() + ";" + secondString;
-				ret.Append(thirdString + "|");
+				indexedLine = j.ToString() + ";" + trimmedLine;
+				ret.Append(indexedLine + "|");
 			}
 
 			return nb_chanels;
