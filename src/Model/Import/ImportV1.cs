@@ -852,10 +852,10 @@ namespace DashEditor.Model.Import
                                             // shorter than four characters throws.
                                             string imageName = (graph.Attributes["Mask"]?.InnerText).Substring(8);
                                             string oldFilePath2 = @"\Masks\" + imageName;
-                                            string imageName2 = imageName.Substring(0, imageName.Length - 4) + ".png";
+                                            string pngName = imageName.Substring(0, imageName.Length - 4) + ".png";
                                             CheckFileInFolder(oldPath + @"\Masks", imageName);
-                                            CheckFileInFolder(newPath + @"\Masks", imageName2);
-                                            string newFilePath2 = @"\Masks\" + imageName2;
+                                            CheckFileInFolder(newPath + @"\Masks", pngName);
+                                            string newFilePath2 = @"\Masks\" + pngName;
 
                                             // The mask is read from the old folder without a
                                             // File.Exists check, so a missing file fails this
@@ -889,7 +889,7 @@ namespace DashEditor.Model.Import
                                             // The two Bitmap objects are not disposed here, so the
                                             // old file can stay locked until they are collected.
                                             editedBitmap.Save(newPath + newFilePath2, System.Drawing.Imaging.ImageFormat.Png);
-                                            maskIm.imageName = @"\" + imageName2;
+                                            maskIm.imageName = @"\" + pngName;
                                             string string_posx = graph.Attributes["PosX"]?.InnerText;
                                             ushort pox = 0;
                                             ushort.TryParse(string_posx, out pox);
