@@ -294,32 +294,31 @@ namespace DashEditor.Model
                 XmlSerializer serialiser = new XmlSerializer(typeof(Situation));
                 // Layers missing from the XML come back as the empty lists the field initialisers
                 // create, not as null.
-                Situation situationtmp = (Situation)serialiser.Deserialize(tr);
+                Situation loadedSituation = (Situation)serialiser.Deserialize(tr);
                 tr.Close();
-                this.BarGraphLayer = situationtmp.BarGraphLayer;
-                this.DigitLayer = situationtmp.DigitLayer;
-                this.FrameLayer = situationtmp.FrameLayer;
-                this.GaugeLayer = situationtmp.GaugeLayer;
-                this.LabelLayer = situationtmp.LabelLayer;
-                this.LogoLayer = situationtmp.LogoLayer;
-                this.MaskLayer = situationtmp.MaskLayer;
-                this.NeedleLayer = situationtmp.NeedleLayer;
-                this.ProgressBarLayer = situationtmp.ProgressBarLayer;
-                this.GmeterLayer = situationtmp.GmeterLayer;
-                this.MapLayer = situationtmp.MapLayer;
-                this.CompositeLayer = situationtmp.CompositeLayer;
+                this.BarGraphLayer = loadedSituation.BarGraphLayer;
+                this.DigitLayer = loadedSituation.DigitLayer;
+                this.FrameLayer = loadedSituation.FrameLayer;
+                this.GaugeLayer = loadedSituation.GaugeLayer;
+                this.LabelLayer = loadedSituation.LabelLayer;
+                this.LogoLayer = loadedSituation.LogoLayer;
+                this.MaskLayer = loadedSituation.MaskLayer;
+                this.NeedleLayer = loadedSituation.NeedleLayer;
+                this.ProgressBarLayer = loadedSituation.ProgressBarLayer;
+                this.GmeterLayer = loadedSituation.GmeterLayer;
+                this.MapLayer = loadedSituation.MapLayer;
+                this.CompositeLayer = loadedSituation.CompositeLayer;
 
-                this.Name = situationtmp.Name;
-                this.Type = situationtmp.Type;
-                this.ecuType = situationtmp.ecuType;
-                this.iscrypted = situationtmp.iscrypted;
-                this.ScreenList = situationtmp.ScreenList;
-                this.LastIdUsed = situationtmp.LastIdUsed;
-                this.iscrypted = situationtmp.iscrypted;
+                this.Name = loadedSituation.Name;
+                this.Type = loadedSituation.Type;
+                this.ecuType = loadedSituation.ecuType;
+                this.iscrypted = loadedSituation.iscrypted;
+                this.ScreenList = loadedSituation.ScreenList;
+                this.LastIdUsed = loadedSituation.LastIdUsed;
                 // The font family is pushed to the Document before SetConfigSettings runs, so the
                 // settings are applied with the loaded value.
-                this._doc.CurrentConfigFontFamily = situationtmp.CurrentConfigFontFamily;
-                this.CurrentConfigFontFamily = situationtmp.CurrentConfigFontFamily;
+                this._doc.CurrentConfigFontFamily = loadedSituation.CurrentConfigFontFamily;
+                this.CurrentConfigFontFamily = loadedSituation.CurrentConfigFontFamily;
               
                 this._doc.SetConfigSettings();
                 // Canvas size is recomputed after the settings, so it uses the configuration just
@@ -353,11 +352,11 @@ namespace DashEditor.Model
                 {
                     // An Id found in no layer is skipped without notice. An Id found in more than
                     // one layer is added once per match.
-                    foreach (int gob in item.GraphicObjectList)
+                    foreach (int objectId in item.GraphicObjectList)
                     {
                         foreach (var obj in BarGraphLayer)
                         {
-                            if (obj.Id == gob)
+                            if (obj.Id == objectId)
                             {
                                 // The position comes from the stored PosX/PosY, so a reload puts
                                 // each widget back where it was saved.
@@ -366,77 +365,77 @@ namespace DashEditor.Model
                         }
                         foreach (GalvozaDigit obj in DigitLayer)
                         {
-                            if (obj.Id == gob)
+                            if (obj.Id == objectId)
                             {
                                 _doc.addComponent(obj, _doc.ScreenView, 0, obj.PosX, obj.PosY, item, false);
                             }
                         }
                         foreach (var obj in FrameLayer)
                         {
-                            if (obj.Id == gob)
+                            if (obj.Id == objectId)
                             {
                                 _doc.addComponent(obj, _doc.ScreenView, 0, obj.PosX, obj.PosY, item, false);
                             }
                         }
                         foreach (var obj in GaugeLayer)
                         {
-                            if (obj.Id == gob)
+                            if (obj.Id == objectId)
                             {
                                 _doc.addComponent(obj, _doc.ScreenView, 0, obj.PosX, obj.PosY, item, false);
                             }
                         }
                         foreach (var obj in LabelLayer)
                         {
-                            if (obj.Id == gob)
+                            if (obj.Id == objectId)
                             {
                                 _doc.addComponent(obj, _doc.ScreenView, 0, obj.PosX, obj.PosY, item, false);
                             }
                         }
                         foreach (var obj in LogoLayer)
                         {
-                            if (obj.Id == gob)
+                            if (obj.Id == objectId)
                             {
                                 _doc.addComponent(obj, _doc.ScreenView, 0, obj.PosX, obj.PosY, item, false);
                             }
                         }
                         foreach (var obj in MaskLayer)
                         {
-                            if (obj.Id == gob)
+                            if (obj.Id == objectId)
                             {
                                 _doc.addComponent(obj, _doc.ScreenView, 0, obj.PosX, obj.PosY, item, false);
                             }
                         }
                         foreach (var obj in NeedleLayer)
                         {
-                            if (obj.Id == gob)
+                            if (obj.Id == objectId)
                             {
                                 _doc.addComponent(obj, _doc.ScreenView, 0, obj.PosX, obj.PosY, item, false);
                             }
                         }
                         foreach (var obj in ProgressBarLayer)
                         {
-                            if (obj.Id == gob)
+                            if (obj.Id == objectId)
                             {
                                 _doc.addComponent(obj, _doc.ScreenView, 0, obj.PosX, obj.PosY, item, false);
                             }
                         }
                         foreach (var obj in GmeterLayer)
                         {
-                            if (obj.Id == gob)
+                            if (obj.Id == objectId)
                             {
                                 _doc.addComponent(obj, _doc.ScreenView, 0, obj.PosX, obj.PosY, item, false);
                             }
                         }
                         foreach (var obj in MapLayer)
                         {
-                            if (obj.Id == gob)
+                            if (obj.Id == objectId)
                             {
                                 _doc.addComponent(obj, _doc.ScreenView, 0, obj.PosX, obj.PosY, item, false);
                             }
                         }
                         foreach (var obj in CompositeLayer)
                         {
-                            if (obj.Id == gob)
+                            if (obj.Id == objectId)
                             {
                                 _doc.addComponent(obj, _doc.ScreenView, 0, obj.PosX, obj.PosY, item, false);
                             }
@@ -463,9 +462,9 @@ namespace DashEditor.Model
             // Fixed-size text fields. A string is copied in as UTF-8 with the rest of the field
             // zero-filled. A string longer than its field makes CopyTo throw, which ends the whole
             // export with false.
-            byte[] transitionTable = new byte[16];
-            byte[] toS10 = new byte[64];
-            byte[] toS20 = new byte[32];
+            byte[] versionField = new byte[16];
+            byte[] screenField = new byte[64];
+            byte[] textField = new byte[32];
             
             try
             {
@@ -479,11 +478,11 @@ namespace DashEditor.Model
                     // Every file starts with the same header: this 4-byte little-endian int, then
                     // the 16-byte field holding GALVOZA_EXPORT, then the element count.
                     m.Write(0x502058);
-                    Encoding.UTF8.GetBytes(GalvozaPath.GALVOZA_EXPORT).CopyTo(transitionTable, 0);
-                    m.Write(transitionTable);
+                    Encoding.UTF8.GetBytes(GalvozaPath.GALVOZA_EXPORT).CopyTo(versionField, 0);
+                    m.Write(versionField);
                     // Cleared after each use, because the next string may be shorter and must not
                     // carry over old bytes.
-                    Array.Clear(transitionTable, 0, transitionTable.Length);
+                    Array.Clear(versionField, 0, versionField.Length);
 
                     m.Write(this._LabelLayer.Count);
                     foreach (var obj in _LabelLayer)
@@ -499,12 +498,12 @@ namespace DashEditor.Model
                         m.Write(obj.FG);
                         // Written one lower than the stored value, e.g. FontSizes 1 is written as
                         // 0.
-                        m.Write((obj.FontSizes-1));
+                        m.Write(obj.FontSizes-1);
                         // Label text takes a 32-byte field, so a Label record is a fixed size
                         // whatever the text length.
-                        Encoding.UTF8.GetBytes(obj.Text).CopyTo(toS20, 0);
-                        m.Write(toS20);
-                        Array.Clear(toS20, 0, toS20.Length);
+                        Encoding.UTF8.GetBytes(obj.Text).CopyTo(textField, 0);
+                        m.Write(textField);
+                        Array.Clear(textField, 0, textField.Length);
                     }
                     m.Close();
                 }
@@ -514,9 +513,9 @@ namespace DashEditor.Model
                 {
                     var m = new BinaryWriter(f, Encoding.UTF8);
                     m.Write(0x502058);
-                    Encoding.UTF8.GetBytes(GalvozaPath.GALVOZA_EXPORT).CopyTo(transitionTable, 0);
-                    m.Write(transitionTable);
-                    Array.Clear(transitionTable, 0, transitionTable.Length);
+                    Encoding.UTF8.GetBytes(GalvozaPath.GALVOZA_EXPORT).CopyTo(versionField, 0);
+                    m.Write(versionField);
+                    Array.Clear(versionField, 0, versionField.Length);
                     m.Write(this._DigitLayer.Count);
                     foreach (var obj in _DigitLayer)
                     {
@@ -543,9 +542,9 @@ namespace DashEditor.Model
                 {
                     var m = new BinaryWriter(f, Encoding.UTF8);
                     m.Write(0x502058);
-                    Encoding.UTF8.GetBytes(GalvozaPath.GALVOZA_EXPORT).CopyTo(transitionTable, 0);
-                    m.Write(transitionTable);
-                    Array.Clear(transitionTable, 0, transitionTable.Length);
+                    Encoding.UTF8.GetBytes(GalvozaPath.GALVOZA_EXPORT).CopyTo(versionField, 0);
+                    m.Write(versionField);
+                    Array.Clear(versionField, 0, versionField.Length);
                     m.Write(this._BarGraphLayer.Count);
                     foreach (var obj in _BarGraphLayer)
                     {
@@ -569,9 +568,9 @@ namespace DashEditor.Model
                 {
                     var m = new BinaryWriter(f, Encoding.UTF8);
                     m.Write(0x502058);
-                    Encoding.UTF8.GetBytes(GalvozaPath.GALVOZA_EXPORT).CopyTo(transitionTable, 0);
-                    m.Write(transitionTable);
-                    Array.Clear(transitionTable, 0, transitionTable.Length);
+                    Encoding.UTF8.GetBytes(GalvozaPath.GALVOZA_EXPORT).CopyTo(versionField, 0);
+                    m.Write(versionField);
+                    Array.Clear(versionField, 0, versionField.Length);
                     m.Write(this._ProgressBarLayer.Count);
                     foreach (var obj in _ProgressBarLayer)
                     {
@@ -595,9 +594,9 @@ namespace DashEditor.Model
                 {
                     var m = new BinaryWriter(f, Encoding.UTF8);
                     m.Write(0x502058);
-                    Encoding.UTF8.GetBytes(GalvozaPath.GALVOZA_EXPORT).CopyTo(transitionTable, 0);
-                    m.Write(transitionTable);
-                    Array.Clear(transitionTable, 0, transitionTable.Length);
+                    Encoding.UTF8.GetBytes(GalvozaPath.GALVOZA_EXPORT).CopyTo(versionField, 0);
+                    m.Write(versionField);
+                    Array.Clear(versionField, 0, versionField.Length);
                     m.Write(this._GaugeLayer.Count);
                     foreach (var obj in _GaugeLayer)
                     {
@@ -609,7 +608,7 @@ namespace DashEditor.Model
                         m.Write(obj.FG);
                         m.Write(Convert.ToInt32(obj.SourceTable));
                         m.Write(canDataInfos.ListeData.FindIndex(x => x.Equals(obj.Data)));
-                        if (obj.Control != null) { ((obj.Control.ObjDisplayed as DisplayDrawingObject).iCenterX) = ((obj.Control.ObjDisplayed as DisplayDrawingObject).PosX + (obj.Control.ObjDisplayed as DisplayDrawingObject).Width / 2); }
+                        if (obj.Control != null) { (obj.Control.ObjDisplayed as DisplayDrawingObject).iCenterX = ((obj.Control.ObjDisplayed as DisplayDrawingObject).PosX + (obj.Control.ObjDisplayed as DisplayDrawingObject).Width / 2); }
                         if (obj.Control != null) { (obj.Control.ObjDisplayed as DisplayDrawingObject).iCenterY = ((obj.Control.ObjDisplayed as DisplayDrawingObject).PosY + (obj.Control.ObjDisplayed as DisplayDrawingObject).Height / 2); }
                         if (obj.Control != null) { m.Write((obj.Control.ObjDisplayed as DisplayDrawingObject).iCenterX); } else { m.Write(0); }
                         if (obj.Control != null) { m.Write((obj.Control.ObjDisplayed as DisplayDrawingObject).iCenterY); } else { m.Write(0); }
@@ -634,9 +633,9 @@ namespace DashEditor.Model
                 {
                     var m = new BinaryWriter(f, Encoding.UTF8);
                     m.Write(0x502058);
-                    Encoding.UTF8.GetBytes(GalvozaPath.GALVOZA_EXPORT).CopyTo(transitionTable, 0);
-                    m.Write(transitionTable);
-                    Array.Clear(transitionTable, 0, transitionTable.Length);
+                    Encoding.UTF8.GetBytes(GalvozaPath.GALVOZA_EXPORT).CopyTo(versionField, 0);
+                    m.Write(versionField);
+                    Array.Clear(versionField, 0, versionField.Length);
                     m.Write(this._NeedleLayer.Count);
                     foreach (var obj in _NeedleLayer)
                     {
@@ -648,7 +647,7 @@ namespace DashEditor.Model
                         m.Write(obj.FG);
                         m.Write(Convert.ToInt32(obj.SourceTable));
                         m.Write(canDataInfos.ListeData.FindIndex(x => x.Equals(obj.Data)));
-                        if (obj.Control != null) { ((obj.Control.ObjDisplayed as DisplayDrawingObject).iCenterX) = ((obj.Control.ObjDisplayed as DisplayDrawingObject).PosX + (obj.Control.ObjDisplayed as DisplayDrawingObject).Width / 2); }
+                        if (obj.Control != null) { (obj.Control.ObjDisplayed as DisplayDrawingObject).iCenterX = ((obj.Control.ObjDisplayed as DisplayDrawingObject).PosX + (obj.Control.ObjDisplayed as DisplayDrawingObject).Width / 2); }
                         if (obj.Control != null) { (obj.Control.ObjDisplayed as DisplayDrawingObject).iCenterY = ((obj.Control.ObjDisplayed as DisplayDrawingObject).PosY + (obj.Control.ObjDisplayed as DisplayDrawingObject).Height / 2); }
                         if (obj.Control != null) { m.Write((obj.Control.ObjDisplayed as DisplayDrawingObject).iCenterX); } else { m.Write(0); }
                         if (obj.Control != null) { m.Write((obj.Control.ObjDisplayed as DisplayDrawingObject).iCenterY); } else { m.Write(0); }
@@ -671,9 +670,9 @@ namespace DashEditor.Model
                 {
                     var m = new BinaryWriter(f, Encoding.UTF8);
                     m.Write(0x502058);
-                    Encoding.UTF8.GetBytes(GalvozaPath.GALVOZA_EXPORT).CopyTo(transitionTable, 0);
-                    m.Write(transitionTable);
-                    Array.Clear(transitionTable, 0, transitionTable.Length);
+                    Encoding.UTF8.GetBytes(GalvozaPath.GALVOZA_EXPORT).CopyTo(versionField, 0);
+                    m.Write(versionField);
+                    Array.Clear(versionField, 0, versionField.Length);
                     m.Write(this._MaskLayer.Count);
                     foreach (var obj in _MaskLayer)
                     {
@@ -685,10 +684,10 @@ namespace DashEditor.Model
                         // the text after the first backslash is kept.
                         var name = obj.imageName.Replace(".png", ".bmp");
                         if (name.Contains("\\"))
-                            Encoding.UTF8.GetBytes(name.Substring(name.IndexOf("\\") + 1)).CopyTo(toS20, 0);
-                        else Encoding.UTF8.GetBytes(name).CopyTo(toS20, 0);
-                        m.Write(toS20);
-                        Array.Clear(toS20, 0, toS20.Length);
+                            Encoding.UTF8.GetBytes(name.Substring(name.IndexOf("\\") + 1)).CopyTo(textField, 0);
+                        else Encoding.UTF8.GetBytes(name).CopyTo(textField, 0);
+                        m.Write(textField);
+                        Array.Clear(textField, 0, textField.Length);
                         m.Write(Convert.ToInt32(obj.SourceTable));
                         m.Write(canDataInfos.ListeData.FindIndex(x => x.Equals(obj.Data)));
                     }
@@ -700,9 +699,9 @@ namespace DashEditor.Model
                 {
                     var m = new BinaryWriter(f, Encoding.UTF8);
                     m.Write(0x502058);
-                    Encoding.UTF8.GetBytes(GalvozaPath.GALVOZA_EXPORT).CopyTo(transitionTable, 0);
-                    m.Write(transitionTable);
-                    Array.Clear(transitionTable, 0, transitionTable.Length);
+                    Encoding.UTF8.GetBytes(GalvozaPath.GALVOZA_EXPORT).CopyTo(versionField, 0);
+                    m.Write(versionField);
+                    Array.Clear(versionField, 0, versionField.Length);
                     m.Write(this._FrameLayer.Count);
                     foreach (var obj in _FrameLayer)
                     {
@@ -725,9 +724,9 @@ namespace DashEditor.Model
                 {
                     var m = new BinaryWriter(f, Encoding.UTF8);
                     m.Write(0x502058);
-                    Encoding.UTF8.GetBytes(GalvozaPath.GALVOZA_EXPORT).CopyTo(transitionTable, 0);
-                    m.Write(transitionTable);
-                    Array.Clear(transitionTable, 0, transitionTable.Length);
+                    Encoding.UTF8.GetBytes(GalvozaPath.GALVOZA_EXPORT).CopyTo(versionField, 0);
+                    m.Write(versionField);
+                    Array.Clear(versionField, 0, versionField.Length);
                     m.Write(this._LogoLayer.Count);
                     foreach (var obj in _LogoLayer)
                     {
@@ -739,10 +738,10 @@ namespace DashEditor.Model
                         // backslash.
                         var name = obj.imageName.Replace(".bmp", ".dat");
                         if (name.Contains("\\"))
-                            Encoding.UTF8.GetBytes(name.Substring(name.IndexOf("\\") + 1)).CopyTo(toS20, 0);
-                        else Encoding.UTF8.GetBytes(name).CopyTo(toS20, 0);
-                        m.Write(toS20);
-                        Array.Clear(toS20, 0, toS20.Length);
+                            Encoding.UTF8.GetBytes(name.Substring(name.IndexOf("\\") + 1)).CopyTo(textField, 0);
+                        else Encoding.UTF8.GetBytes(name).CopyTo(textField, 0);
+                        m.Write(textField);
+                        Array.Clear(textField, 0, textField.Length);
                     }
                     m.Close();
                 }
@@ -752,9 +751,9 @@ namespace DashEditor.Model
                 {
                     var m = new BinaryWriter(f, Encoding.UTF8);
                     m.Write(0x502058);
-                    Encoding.UTF8.GetBytes(GalvozaPath.GALVOZA_EXPORT).CopyTo(transitionTable, 0);
-                    m.Write(transitionTable);
-                    Array.Clear(transitionTable, 0, transitionTable.Length);
+                    Encoding.UTF8.GetBytes(GalvozaPath.GALVOZA_EXPORT).CopyTo(versionField, 0);
+                    m.Write(versionField);
+                    Array.Clear(versionField, 0, versionField.Length);
                     m.Write(this._GmeterLayer.Count);
                     foreach (var obj in _GmeterLayer)
                     {
@@ -779,9 +778,9 @@ namespace DashEditor.Model
                 {
                     var m = new BinaryWriter(f, Encoding.UTF8);
                     m.Write(0x502058);
-                    Encoding.UTF8.GetBytes(GalvozaPath.GALVOZA_EXPORT).CopyTo(transitionTable, 0);
-                    m.Write(transitionTable);
-                    Array.Clear(transitionTable, 0, transitionTable.Length);
+                    Encoding.UTF8.GetBytes(GalvozaPath.GALVOZA_EXPORT).CopyTo(versionField, 0);
+                    m.Write(versionField);
+                    Array.Clear(versionField, 0, versionField.Length);
                     m.Write(this._MapLayer.Count);
                     foreach (var obj in _MapLayer)
                     {
@@ -797,26 +796,26 @@ namespace DashEditor.Model
                     {
                         var m = new BinaryWriter(f, Encoding.UTF8);
                         m.Write(0x502058);
-                        Encoding.UTF8.GetBytes(GalvozaPath.GALVOZA_EXPORT).CopyTo(transitionTable, 0);
-                        m.Write(transitionTable);
-                        Array.Clear(transitionTable, 0, transitionTable.Length);
+                        Encoding.UTF8.GetBytes(GalvozaPath.GALVOZA_EXPORT).CopyTo(versionField, 0);
+                        m.Write(versionField);
+                        Array.Clear(versionField, 0, versionField.Length);
                         // Screens are read through the Document's Situation, not this instance's
                         // ScreenList.
                         m.Write(this._doc.Situation.ScreenList.Count);
                         foreach (var screen in _doc.Situation.ScreenList)
                         {
                             // Screen name and background file name each take a 64-byte field.
-                            Encoding.UTF8.GetBytes((screen.Name)).CopyTo(toS10, 0);
-                            m.Write(toS10);
-                            Array.Clear(toS10, 0, toS10.Length);
+                            Encoding.UTF8.GetBytes(screen.Name).CopyTo(screenField, 0);
+                            m.Write(screenField);
+                            Array.Clear(screenField, 0, screenField.Length);
                             // Keeps the text after the last backslash, with .dat in place of .bmp.
                             // With no backslash, LastIndexOf gives -1 and the whole string is
                             // kept, e.g. "bg.bmp" becomes "bg.dat".
-                            var name2 = screen.BackgroundImage.Substring(screen.BackgroundImage.LastIndexOf('\\') + 1, screen.BackgroundImage.Length - 1 - screen.BackgroundImage.LastIndexOf('\\')).Replace(".bmp", ".dat");
+                            var backgroundName = screen.BackgroundImage.Substring(screen.BackgroundImage.LastIndexOf('\\') + 1, screen.BackgroundImage.Length - 1 - screen.BackgroundImage.LastIndexOf('\\')).Replace(".bmp", ".dat");
                             {
-                                Encoding.UTF8.GetBytes(name2).CopyTo(toS10, 0);
-                                m.Write(toS10);
-                                Array.Clear(toS10, 0, toS10.Length);
+                                Encoding.UTF8.GetBytes(backgroundName).CopyTo(screenField, 0);
+                                m.Write(screenField);
+                                Array.Clear(screenField, 0, screenField.Length);
                             }
                             m.Write(screen.TypeScreen);
                             // This is the real object count, but exactly 100 slots follow. Objects

@@ -107,15 +107,15 @@ namespace DashEditor.Model.Import
 						int entier = 0;
 						int.TryParse(string_entier, out entier);
 						string string_float = node.Attributes["FloatPart"]?.InnerText;
-						int ten = 0;
-						int.TryParse(string_float, out ten);
+						int floatPart = 0;
+						int.TryParse(string_float, out floatPart);
 						float vmin = float.Parse(node.Attributes["Min"]?.InnerText, System.Globalization.CultureInfo.InvariantCulture.NumberFormat);
 						float vmax = float.Parse(node.Attributes["Max"]?.InnerText, System.Globalization.CultureInfo.InvariantCulture.NumberFormat);
 						float triggerAL = float.Parse(node.Attributes["triggerS1"]?.InnerText, System.Globalization.CultureInfo.InvariantCulture.NumberFormat);
 						float triggerWL = float.Parse(node.Attributes["triggerS2"]?.InnerText, System.Globalization.CultureInfo.InvariantCulture.NumberFormat);
 						float triggerWH = float.Parse(node.Attributes["triggerS3"]?.InnerText, System.Globalization.CultureInfo.InvariantCulture.NumberFormat);
 						float triggerAH = float.Parse(node.Attributes["triggerS4"]?.InnerText, System.Globalization.CultureInfo.InvariantCulture.NumberFormat);
-						string EndAttributes = node.Attributes["colorBackground"]?.InnerText;
+						string string_color = node.Attributes["colorBackground"]?.InnerText;
 						// The colour is a 32-bit ARGB integer written as decimal text. On a
 						// little-endian machine BitConverter puts the low byte first, so bytes[3]
 						// is alpha and bytes[0] is blue. Example: 4279246896 = 0xFF102030 gives
@@ -123,32 +123,32 @@ namespace DashEditor.Model.Import
 						// which includes every opaque colour, still parse. A missing or bad value
 						// gives 0, which is fully transparent black.
 						Int64 argb = 0;
-						Int64.TryParse(EndAttributes, out argb);
+						Int64.TryParse(string_color, out argb);
 						byte[] bytes = BitConverter.GetBytes(argb);
 						Color bG = Color.FromArgb(bytes[3], bytes[2], bytes[1], bytes[0]);
-						EndAttributes = node.Attributes["colorS0"]?.InnerText;
+						string_color = node.Attributes["colorS0"]?.InnerText;
 						argb = 0;
-						Int64.TryParse(EndAttributes, out argb);
+						Int64.TryParse(string_color, out argb);
 						bytes = BitConverter.GetBytes(argb);
 						Color aL = Color.FromArgb(bytes[3], bytes[2], bytes[1], bytes[0]);
-						EndAttributes = node.Attributes["colorS1"]?.InnerText;
+						string_color = node.Attributes["colorS1"]?.InnerText;
 						argb = 0;
-						Int64.TryParse(EndAttributes, out argb);
+						Int64.TryParse(string_color, out argb);
 						bytes = BitConverter.GetBytes(argb);
 						Color wL = Color.FromArgb(bytes[3], bytes[2], bytes[1], bytes[0]);
-						EndAttributes = node.Attributes["colorS2"]?.InnerText;
+						string_color = node.Attributes["colorS2"]?.InnerText;
 						argb = 0;
-						Int64.TryParse(EndAttributes, out argb);
+						Int64.TryParse(string_color, out argb);
 						bytes = BitConverter.GetBytes(argb);
 						Color n = Color.FromArgb(bytes[3], bytes[2], bytes[1], bytes[0]);
-						EndAttributes = node.Attributes["colorS3"]?.InnerText;
+						string_color = node.Attributes["colorS3"]?.InnerText;
 						argb = 0;
-						Int64.TryParse(EndAttributes, out argb);
+						Int64.TryParse(string_color, out argb);
 						bytes = BitConverter.GetBytes(argb);
 						Color wH = Color.FromArgb(bytes[3], bytes[2], bytes[1], bytes[0]);
-						EndAttributes = node.Attributes["colorS4"]?.InnerText;
+						string_color = node.Attributes["colorS4"]?.InnerText;
 						argb = 0;
-						Int64.TryParse(EndAttributes, out argb);
+						Int64.TryParse(string_color, out argb);
 						bytes = BitConverter.GetBytes(argb);
 						Color aH = Color.FromArgb(bytes[3], bytes[2], bytes[1], bytes[0]);
 						// The old file counts sources from 0 and the new model from 1, so 1 is
@@ -159,8 +159,7 @@ namespace DashEditor.Model.Import
 						int AlertData = 0;
 						int.TryParse(string_AlertData, out AlertData);
 						AlertData = AlertData + 1;
-						ushort converted = 0;
-						converted = Convert.ToUInt16(AlertData);
+						ushort converted = Convert.ToUInt16(AlertData);
 						float triggerS0 = float.Parse(node.Attributes["trigAlert"]?.InnerText, System.Globalization.CultureInfo.InvariantCulture.NumberFormat);
 						string string_tempo = node.Attributes["tempo"]?.InnerText;
 						int tempo = 0;
@@ -175,17 +174,17 @@ namespace DashEditor.Model.Import
 						ushort conversiontype = 0;
 						ushort.TryParse(string_conversiontype, out conversiontype);
 						float conversionGain = float.Parse(node.Attributes["conversionLinFactorA"]?.InnerText, System.Globalization.CultureInfo.InvariantCulture.NumberFormat);
-						float conversionOffset = float.Parse(node.Attributes["conversionLinFactorB"]?.InnerText, System.Globalization.CultureInfo.InvariantCulture.NumberFormat); ;
-						float trig1x = float.Parse(node.Attributes["conversionPartTrig01X"]?.InnerText, System.Globalization.CultureInfo.InvariantCulture.NumberFormat); ;
-						float trig1y = float.Parse(node.Attributes["conversionPartTrig01Y"]?.InnerText, System.Globalization.CultureInfo.InvariantCulture.NumberFormat); ;
-						float trig2x = float.Parse(node.Attributes["conversionPartTrig02X"]?.InnerText, System.Globalization.CultureInfo.InvariantCulture.NumberFormat); ;
-						float trig2y = float.Parse(node.Attributes["conversionPartTrig02Y"]?.InnerText, System.Globalization.CultureInfo.InvariantCulture.NumberFormat); ;
-						float trig3x = float.Parse(node.Attributes["conversionPartTrig03X"]?.InnerText, System.Globalization.CultureInfo.InvariantCulture.NumberFormat); ;
-						float trig3y = float.Parse(node.Attributes["conversionPartTrig03Y"]?.InnerText, System.Globalization.CultureInfo.InvariantCulture.NumberFormat); ;
-						float trig4x = float.Parse(node.Attributes["conversionPartTrig04X"]?.InnerText, System.Globalization.CultureInfo.InvariantCulture.NumberFormat); ;
-						float trig4y = float.Parse(node.Attributes["conversionPartTrig04Y"]?.InnerText, System.Globalization.CultureInfo.InvariantCulture.NumberFormat); ;
-						float trig5x = float.Parse(node.Attributes["conversionPartTrig05X"]?.InnerText, System.Globalization.CultureInfo.InvariantCulture.NumberFormat); ;
-						float trig5y = float.Parse(node.Attributes["conversionPartTrig05Y"]?.InnerText, System.Globalization.CultureInfo.InvariantCulture.NumberFormat); ;
+						float conversionOffset = float.Parse(node.Attributes["conversionLinFactorB"]?.InnerText, System.Globalization.CultureInfo.InvariantCulture.NumberFormat);
+						float trig1x = float.Parse(node.Attributes["conversionPartTrig01X"]?.InnerText, System.Globalization.CultureInfo.InvariantCulture.NumberFormat);
+						float trig1y = float.Parse(node.Attributes["conversionPartTrig01Y"]?.InnerText, System.Globalization.CultureInfo.InvariantCulture.NumberFormat);
+						float trig2x = float.Parse(node.Attributes["conversionPartTrig02X"]?.InnerText, System.Globalization.CultureInfo.InvariantCulture.NumberFormat);
+						float trig2y = float.Parse(node.Attributes["conversionPartTrig02Y"]?.InnerText, System.Globalization.CultureInfo.InvariantCulture.NumberFormat);
+						float trig3x = float.Parse(node.Attributes["conversionPartTrig03X"]?.InnerText, System.Globalization.CultureInfo.InvariantCulture.NumberFormat);
+						float trig3y = float.Parse(node.Attributes["conversionPartTrig03Y"]?.InnerText, System.Globalization.CultureInfo.InvariantCulture.NumberFormat);
+						float trig4x = float.Parse(node.Attributes["conversionPartTrig04X"]?.InnerText, System.Globalization.CultureInfo.InvariantCulture.NumberFormat);
+						float trig4y = float.Parse(node.Attributes["conversionPartTrig04Y"]?.InnerText, System.Globalization.CultureInfo.InvariantCulture.NumberFormat);
+						float trig5x = float.Parse(node.Attributes["conversionPartTrig05X"]?.InnerText, System.Globalization.CultureInfo.InvariantCulture.NumberFormat);
+						float trig5y = float.Parse(node.Attributes["conversionPartTrig05Y"]?.InnerText, System.Globalization.CultureInfo.InvariantCulture.NumberFormat);
 						string string_openCanTrame = node.Attributes["openCanTrame"]?.InnerText;
 						int openCan = 0;
 						int.TryParse(string_openCanTrame, out openCan);
@@ -265,7 +264,7 @@ namespace DashEditor.Model.Import
 						data.Value = vmin + ((vmax - vmin) / 2);
 						data.Sign = sign;
 						data.IntPart = entier;
-						data.FloatPart = ten;
+						data.FloatPart = floatPart;
 						data.Min = vmin;
 						data.Max = vmax;
 						data.ALVal = triggerAL;
@@ -456,8 +455,7 @@ namespace DashEditor.Model.Import
                                 canConfig.Speed = 2;
                             }
                             canConfig.Alignment = 0;
-                            string string_multiplexer = node.Attributes["Multiplex"]?.InnerText;
-                            canConfig.Multiplexing = string_multiplexer;
+                            canConfig.Multiplexing = node.Attributes["Multiplex"]?.InnerText;
                             string string_refreshT = node.Attributes["Periode"]?.InnerText;
                             int refreshTime = 0;
                             int.TryParse(string_refreshT, out refreshTime);
@@ -466,31 +464,30 @@ namespace DashEditor.Model.Import
                             {
                                 if (config.Name.Equals("Reception"))
                                 {
-                                    foreach (XmlNode child in config.ChildNodes)
+                                    foreach (XmlNode rxNode in config.ChildNodes)
                                     {
                                         // Identifiers are stored as decimal in the old file and as
                                         // uppercase hexadecimal text without padding in the new
                                         // one. Example: "291" becomes "123".
                                         GalvozaRxFrame rxFr = new GalvozaRxFrame();
 
-                                        string string_cspEC = child.Attributes["Identifier"]?.InnerText;
+                                        string string_cspEC = rxNode.Attributes["Identifier"]?.InnerText;
                                         int idCsp = 0;
                                         int.TryParse(string_cspEC, out idCsp);
-                                        string strIdCSP = idCsp.ToString("X");
-                                        rxFr.ID = strIdCSP;
+                                        rxFr.ID = idCsp.ToString("X");
                                         canConfig.ListeRxFrames.Add(rxFr);
                                     }
                                 }
                                 if (config.Name.Equals("RappEng"))
                                 {
-                                    foreach (XmlNode child2 in config.ChildNodes)
+                                    foreach (XmlNode gearNode in config.ChildNodes)
                                     {
                                         GalvozaGear eng = new GalvozaGear();
-                                        string string_el = child2.Attributes["Value"]?.InnerText;
+                                        string string_el = gearNode.Attributes["Value"]?.InnerText;
                                         int el = 0;
                                         int.TryParse(string_el, out el);
                                         eng.Value = el;
-                                        string string_display = child2.Attributes["Display"]?.InnerText;
+                                        string string_display = gearNode.Attributes["Display"]?.InnerText;
                                         // The gear display is reduced to its first character. A
                                         // missing or empty "Display" attribute throws here, and
                                         // the whole ConfigCan node is then reported as one CAN
@@ -501,39 +498,35 @@ namespace DashEditor.Model.Import
                                 }
                                 if (config.Name.Equals("PosValeurs"))
                                 {
-                                    foreach (XmlNode child3 in config.ChildNodes)
+                                    foreach (XmlNode bindNode in config.ChildNodes)
                                     {
                                         GalvozaBindValue bind = new GalvozaBindValue();
-                                        string string_cspa = child3.Attributes["Inf"]?.InnerText;
-                                        bind.BindId = string_cspa;
-                                        string string_channel = child3.Attributes["Binding"]?.InnerText;
+                                        bind.BindId = bindNode.Attributes["Inf"]?.InnerText;
+                                        string string_channel = bindNode.Attributes["Binding"]?.InnerText;
                                         int converted = 0;
                                         int.TryParse(string_channel, out converted);
                                         // Binding channels are shifted from 0-based to 1-based, as
                                         // with srcAlert in the data table.
                                         converted = converted + 1;
-                                        ushort channel = 0;
-                                        channel = Convert.ToUInt16(converted);
-                                        bind.Channel = channel;
+                                        bind.Channel = Convert.ToUInt16(converted);
                                         canConfig.ListeBindValues.Add(bind);
                                     }
                                 }
                                 if (config.Name.Equals("Emission"))
                                 {
-                                    foreach (XmlNode child4 in config.ChildNodes)
+                                    foreach (XmlNode emissionNode in config.ChildNodes)
                                     {
-                                        if (child4.Name.Equals("Envois"))
+                                        if (emissionNode.Name.Equals("Envois"))
                                         {
-                                            foreach (XmlNode child5 in child4.ChildNodes)
+                                            foreach (XmlNode txNode in emissionNode.ChildNodes)
                                             {
                                                 GalvozaTxFrame txFr = new GalvozaTxFrame();
-                                                string string_cspE = child5.Attributes["Identifier"]?.InnerText;
+                                                string string_cspE = txNode.Attributes["Identifier"]?.InnerText;
                                                 int cspE = 0;
                                                 int.TryParse(string_cspE, out cspE);
-                                                string strCspE = cspE.ToString("X");
-                                                txFr.ID = strCspE;
+                                                txFr.ID = cspE.ToString("X");
                                                 //NOT INTERESTING FOR M-DASH
-                                                string string_enabled = child5.Attributes["IsEnabled"]?.InnerText;
+                                                string string_enabled = txNode.Attributes["IsEnabled"]?.InnerText;
                                                 // The old IsEnabled flag is read but not carried
                                                 // over. Every transmitted frame is written as a
                                                 // standard, non-extended frame.
@@ -541,18 +534,17 @@ namespace DashEditor.Model.Import
                                                 canConfig.ListeTxFrames.Add(txFr);
                                             }
                                         }
-                                        if (child4.Name.Equals("Requetes"))
+                                        if (emissionNode.Name.Equals("Requetes"))
                                         {
-                                            foreach (XmlNode child6 in child4.ChildNodes)
+                                            foreach (XmlNode requestNode in emissionNode.ChildNodes)
                                             {
                                                 GalvozaRequest req = new GalvozaRequest();
-                                                string string_cspA = child6.Attributes["Identifier"]?.InnerText;
+                                                string string_cspA = requestNode.Attributes["Identifier"]?.InnerText;
                                                 int cspA = 0;
                                                 int.TryParse(string_cspA, out cspA);
-                                                string strCspA = cspA.ToString("X");
-                                                req.ID = strCspA;
+                                                req.ID = cspA.ToString("X");
                                                 //CONVERT NUMBER TO BYTES
-                                                string string_cspa = child6.Attributes["ValueW0"]?.InnerText;
+                                                string string_cspa = requestNode.Attributes["ValueW0"]?.InnerText;
                                                 int w0 = 0;
                                                 int.TryParse(string_cspa, out w0);
                                                 // Each 16-bit word becomes two hexadecimal byte
@@ -570,7 +562,7 @@ namespace DashEditor.Model.Import
                                                 req.B0 = b0S0;
                                                 req.B1 = b1S0;
                                                 //CONVERT NUMBER TO BYTES
-                                                string string_cspb = child6.Attributes["ValueW1"]?.InnerText;
+                                                string string_cspb = requestNode.Attributes["ValueW1"]?.InnerText;
                                                 int w1 = 0;
                                                 int.TryParse(string_cspb, out w1);
                                                 byte[] w1Bytes = BitConverter.GetBytes(w1);
@@ -581,7 +573,7 @@ namespace DashEditor.Model.Import
                                                 req.B2 = b2S0;
                                                 req.B3 = b3S0;
                                                 //CONVERT NUMBER TO BYTES
-                                                string string_cspc = child6.Attributes["ValueW2"]?.InnerText;
+                                                string string_cspc = requestNode.Attributes["ValueW2"]?.InnerText;
                                                 int w2 = 0;
                                                 int.TryParse(string_cspc, out w2);
                                                 byte[] w2Bytes = BitConverter.GetBytes(w2);
@@ -592,7 +584,7 @@ namespace DashEditor.Model.Import
                                                 req.B4 = b4S0;
                                                 req.B5 = b5S0;
                                                 //CONVERT NUMBER TO BYTES
-                                                string string_cspd = child6.Attributes["ValueW3"]?.InnerText;
+                                                string string_cspd = requestNode.Attributes["ValueW3"]?.InnerText;
                                                 int w3 = 0;
                                                 int.TryParse(string_cspd, out w3);
                                                 byte[] w3Bytes = BitConverter.GetBytes(w3);
@@ -603,7 +595,7 @@ namespace DashEditor.Model.Import
                                                 req.B6 = b6S0;
                                                 req.B7 = b7S0;
                                                 ushort freq;
-                                                string string_isEnabled = child6.Attributes["IsEnabled"]?.InnerText;
+                                                string string_isEnabled = requestNode.Attributes["IsEnabled"]?.InnerText;
                                                 // Only an enabled request gets frequency code 4; all
                                                 // others get 0. Every request is written with a
                                                 // length of 8 bytes.
@@ -860,10 +852,10 @@ namespace DashEditor.Model.Import
                                             // shorter than four characters throws.
                                             string imageName = (graph.Attributes["Mask"]?.InnerText).Substring(8);
                                             string oldFilePath2 = @"\Masks\" + imageName;
-                                            string imageName2 = imageName.Substring(0, imageName.Length - 4) + ".png";
+                                            string pngName = imageName.Substring(0, imageName.Length - 4) + ".png";
                                             CheckFileInFolder(oldPath + @"\Masks", imageName);
-                                            CheckFileInFolder(newPath + @"\Masks", imageName2);
-                                            string newFilePath2 = @"\Masks\" + imageName2;
+                                            CheckFileInFolder(newPath + @"\Masks", pngName);
+                                            string newFilePath2 = @"\Masks\" + pngName;
 
                                             // The mask is read from the old folder without a
                                             // File.Exists check, so a missing file fails this
@@ -897,7 +889,7 @@ namespace DashEditor.Model.Import
                                             // The two Bitmap objects are not disposed here, so the
                                             // old file can stay locked until they are collected.
                                             editedBitmap.Save(newPath + newFilePath2, System.Drawing.Imaging.ImageFormat.Png);
-                                            maskIm.imageName = @"\" + imageName2;
+                                            maskIm.imageName = @"\" + pngName;
                                             string string_posx = graph.Attributes["PosX"]?.InnerText;
                                             ushort pox = 0;
                                             ushort.TryParse(string_posx, out pox);
@@ -914,8 +906,7 @@ namespace DashEditor.Model.Import
                                             string string_dataconv = graph.FirstChild.Attributes["Source"]?.InnerText;
                                             int Dataconv = 0;
                                             int.TryParse(string_dataconv, out Dataconv);
-                                            string appliedData = ListDataDE1Name[Dataconv];
-                                            maskIm.Data = appliedData;
+                                            maskIm.Data = ListDataDE1Name[Dataconv];
                                             maskIm.ZIndex = 10;
                                             maskIm.Id = uniqueID;
                                             screen.GraphicObjectList.Add(uniqueID);
@@ -982,8 +973,7 @@ namespace DashEditor.Model.Import
                                             string string_dataconv = graph.FirstChild.Attributes["Source"]?.InnerText;
                                             int Dataconv = 0;
                                             int.TryParse(string_dataconv, out Dataconv);
-                                            string appliedData = ListDataDE1Name[Dataconv];
-                                            bGraph.Data = appliedData;
+                                            bGraph.Data = ListDataDE1Name[Dataconv];
                                             // Without its own background colour, the element takes
                                             // the background colour of its bound data. With an
                                             // explicit colour, the parsed value is kept even when
@@ -1110,8 +1100,7 @@ namespace DashEditor.Model.Import
                                             string string_dataconv = graph.FirstChild.Attributes["Source"]?.InnerText;
                                             int Dataconv = 0;
                                             int.TryParse(string_dataconv, out Dataconv);
-                                            string appliedData = ListDataDE1Name[Dataconv];
-                                            gauge.Data = appliedData;
+                                            gauge.Data = ListDataDE1Name[Dataconv];
                                             if ((string_bg == null) && ImportedDatas.Any(x => x.Name == ListDataDE1Name[Dataconv]))
                                             {
                                                 GalvozaDataVals FindData = ImportedDatas.First(x => x.Name == ListDataDE1Name[Dataconv]);
@@ -1237,8 +1226,7 @@ namespace DashEditor.Model.Import
                                             string string_dataconv = graph.FirstChild.Attributes["Source"]?.InnerText;
                                             int Dataconv = 0;
                                             int.TryParse(string_dataconv, out Dataconv);
-                                            string appliedData = ListDataDE1Name[Dataconv];
-                                            needle.Data = appliedData;
+                                            needle.Data = ListDataDE1Name[Dataconv];
                                             string string_bg = graph.Attributes["colorBackground"]?.InnerText;
                                             Int64 argb = 0;
                                             Int64.TryParse(string_bg, out argb);
@@ -1314,8 +1302,7 @@ namespace DashEditor.Model.Import
                                             string string_dataconv = graph.FirstChild.Attributes["Source"]?.InnerText;
                                             int Dataconv = 0;
                                             int.TryParse(string_dataconv, out Dataconv);
-                                            string appliedData = ListDataDE1Name[Dataconv];
-                                            pb.Data = appliedData;
+                                            pb.Data = ListDataDE1Name[Dataconv];
                                             string string_bg = graph.Attributes["colorBackground"]?.InnerText;
                                             Int64 argb = 0;
                                             Int64.TryParse(string_bg, out argb);
@@ -1379,8 +1366,7 @@ namespace DashEditor.Model.Import
                                             string string_dataconv = graph.FirstChild.Attributes["Source"]?.InnerText;
                                             int Dataconv = 0;
                                             int.TryParse(string_dataconv, out Dataconv);
-                                            string appliedData = ListDataDE1Name[Dataconv];
-                                            digit.Data = appliedData;
+                                            digit.Data = ListDataDE1Name[Dataconv];
                                             if ((string_bg == null) && ImportedDatas.Any(x => x.Name == ListDataDE1Name[Dataconv]))
                                             {
                                                 GalvozaDataVals FindData = ImportedDatas.First(x => x.Name == ListDataDE1Name[Dataconv]);
@@ -1656,8 +1642,7 @@ namespace DashEditor.Model.Import
 						{
 							diagVal.Name = Name;
 						}
-						string string_description = node.Attributes["Msg"]?.InnerText;
-						diagVal.Description = string_description;
+						diagVal.Description = node.Attributes["Msg"]?.InnerText;
 						int mask = 0;
 						int.TryParse(node.Attributes["Mask"]?.InnerText, out mask);
 						diagVal.Mask = mask;
@@ -1665,8 +1650,7 @@ namespace DashEditor.Model.Import
 						int.TryParse(node.Attributes["Binding"]?.InnerText, out source);
 						// Diag bindings are shifted from 0-based to 1-based, as with LED sources.
 						source = source + 1;
-						ushort converted = Convert.ToUInt16(source);
-						diagVal.Channel = converted;
+						diagVal.Channel = Convert.ToUInt16(source);
 						int priority = 0;
 						int.TryParse(node.Attributes["Priority"]?.InnerText, out priority);
 						diagVal.Priority = priority;
